@@ -1,0 +1,371 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace reWASDCommon.Infrastructure.Enums;
+
+/// <summary>
+/// Saved by name through StringEnumConverter, so renaming a member breaks stored settings. Numeric
+/// values come from position, so inserting a member shifts every later value; add new members at
+/// the end instead.
+/// </summary>
+[JsonConverter(typeof(StringEnumConverter))]
+public enum GamepadButton
+{
+    #region Not specified function
+
+    //NOTE: Don't remove
+    BTN_CONNECT, //non-default button for user command in macros
+
+    #endregion
+
+    //NOTE: BUTTONS up to 27 maximum only
+    #region Abstract Buttons constant
+
+    BUTTON_1,
+    /// <summary>
+    /// BTN_CONNECT takes 0, so each BUTTON_n equals n, and BUTTON_2 is 2. Removing BTN_CONNECT
+    /// would lower every later value by one.
+    /// </summary>
+    BUTTON_2,
+    BUTTON_3,
+    BUTTON_4,
+    BUTTON_5,
+    BUTTON_6,
+    BUTTON_7,
+    BUTTON_8,
+    BUTTON_9,
+    BUTTON_10,
+    BUTTON_11,
+    BUTTON_12,
+    BUTTON_13,
+    BUTTON_14,
+    BUTTON_15,
+    BUTTON_16,
+    BUTTON_17,
+    BUTTON_18,
+    BUTTON_19,
+    BUTTON_20,
+    BUTTON_21,
+    BUTTON_22,
+    BUTTON_23,
+    BUTTON_24,
+    BUTTON_25,
+    BUTTON_26,
+    /// <summary>
+    /// BUTTON_27 stays at 27. Value 28 has no member, and the paddles start at 29.
+    /// </summary>
+    BUTTON_27,
+
+    #endregion
+
+    // NOTE: add new elements at the end to ensure backward compatibility
+    #region Symbolic function
+
+    // 28 is reserved for future common controller buttons
+
+    // Symbolic functions, for internal use, leaving here to check for compatibility (do not change the order!)
+    BTN_LEFT_UPPER_PADDLE = 29,
+    /// <summary>
+    /// Counting resumes from the explicit 29, so this is 30 and BTN_DPAD_UP below is 33.
+    /// </summary>
+    BTN_RIGHT_UPPER_PADDLE,
+    BTN_LEFT_LOWER_PADDLE,
+    BTN_RIGHT_LOWER_PADDLE,
+
+    BTN_DPAD_UP,
+    BTN_DPAD_DOWN,
+    BTN_DPAD_LEFT,
+    BTN_DPAD_RIGHT,
+
+    // Sticks
+    BTN_LEFT_THUMBSTICK_LOW,
+    BTN_LEFT_THUMBSTICK_MED,
+    BTN_LEFT_THUMBSTICK_HIGH,
+    BTN_LEFT_THUMBSTICK_UP,
+    BTN_LEFT_THUMBSTICK_DOWN,
+    BTN_LEFT_THUMBSTICK_LEFT,
+    BTN_LEFT_THUMBSTICK_RIGHT,
+
+    BTN_RIGHT_THUMBSTICK_LOW,
+    BTN_RIGHT_THUMBSTICK_MED,
+    BTN_RIGHT_THUMBSTICK_HIGH,
+    BTN_RIGHT_THUMBSTICK_UP,
+    BTN_RIGHT_THUMBSTICK_DOWN,
+    BTN_RIGHT_THUMBSTICK_LEFT,
+    BTN_RIGHT_THUMBSTICK_RIGHT,
+
+    // Triggers
+    BTN_LEFT_TRIGGER,
+    BTN_LEFT_TRIGGER_LOW,
+    BTN_LEFT_TRIGGER_MED,
+    BTN_LEFT_TRIGGER_HIGH,
+    BTN_RIGHT_TRIGGER,
+    BTN_RIGHT_TRIGGER_LOW,
+    BTN_RIGHT_TRIGGER_MED,
+    BTN_RIGHT_TRIGGER_HIGH,
+
+    BTN_LEFT_TRIGGER_ANALOG,
+    BTN_RIGHT_TRIGGER_ANALOG,
+    BTN_MOUSE_LOW,
+    BTN_MOUSE_MED,
+    BTN_MOUSE_HIGH,
+    BTN_MOUSE_UP,
+    BTN_MOUSE_DOWN,
+    BTN_MOUSE_LEFT,
+    BTN_MOUSE_RIGHT,
+
+    // Gyroscope
+    BTN_GYRO_TILT_UP,
+    BTN_GYRO_TILT_DOWN,
+    BTN_GYRO_TILT_LEFT,
+    BTN_GYRO_TILT_RIGHT,
+    BTN_GYRO_TILT_LEAN_LEFT,
+    BTN_GYRO_TILT_LEAN_RIGHT,
+
+    //Sensetivity
+    BTN_GYRO_TILT_LOW,
+    BTN_GYRO_TILT_MED,
+    BTN_GYRO_TILT_HIGH,
+
+    // Touchpad
+    BTN_TOUCHPAD_TAP_LEFT,
+    BTN_TOUCHPAD_TAP_RIGHT,
+    BTN_TOUCHPAD_TAP_CENTER,
+    BTN_TOUCHPAD_MULTI_TAP,
+
+    BTN_TOUCHPAD_ZOOM_IN,
+    BTN_TOUCHPAD_ZOOM_OUT,
+
+    BTN_TOUCHPAD_SWIPE_ONE_FINGER_UP,
+    BTN_TOUCHPAD_SWIPE_ONE_FINGER_DOWN,
+    BTN_TOUCHPAD_SWIPE_ONE_FINGER_LEFT,
+    BTN_TOUCHPAD_SWIPE_ONE_FINGER_RIGHT,
+
+    BTN_TOUCHPAD_SWIPE_TWO_FINGERS_UP,
+    BTN_TOUCHPAD_SWIPE_TWO_FINGERS_DOWN,
+    BTN_TOUCHPAD_SWIPE_TWO_FINGERS_LEFT,
+    BTN_TOUCHPAD_SWIPE_TWO_FINGERS_RIGHT,
+
+    // Trackpads
+    BTN_TRACKPAD_1_UP,
+    BTN_TRACKPAD_1_DOWN,
+    BTN_TRACKPAD_1_LEFT,
+    BTN_TRACKPAD_1_RIGHT,
+    BTN_TRACKPAD_1_UP_LEFT,
+    BTN_TRACKPAD_1_UP_RIGHT,
+    BTN_TRACKPAD_1_DOWN_LEFT,
+    BTN_TRACKPAD_1_DOWN_RIGHT,
+    BTN_TRACKPAD_1_CLICK,
+
+    BTN_TRACKPAD_2_UP,
+    BTN_TRACKPAD_2_DOWN,
+    BTN_TRACKPAD_2_LEFT,
+    BTN_TRACKPAD_2_RIGHT,
+    BTN_TRACKPAD_2_UP_LEFT,
+    BTN_TRACKPAD_2_UP_RIGHT,
+    BTN_TRACKPAD_2_DOWN_LEFT,
+    BTN_TRACKPAD_2_DOWN_RIGHT,
+    BTN_TRACKPAD_2_CLICK,
+
+    // Zones
+    BTN_LEFT_THUMBSTICK_LOW_UP,
+    /// <summary>
+    /// Zones start at 109 with BTN_LEFT_THUMBSTICK_LOW_UP. Each level adds four, so
+    /// BTN_LEFT_THUMBSTICK_MED_UP is 113.
+    /// </summary>
+    BTN_LEFT_THUMBSTICK_LOW_DOWN,
+    BTN_LEFT_THUMBSTICK_LOW_LEFT,
+    BTN_LEFT_THUMBSTICK_LOW_RIGHT,
+
+    BTN_LEFT_THUMBSTICK_MED_UP,
+    BTN_LEFT_THUMBSTICK_MED_DOWN,
+    BTN_LEFT_THUMBSTICK_MED_LEFT,
+    BTN_LEFT_THUMBSTICK_MED_RIGHT,
+
+    BTN_LEFT_THUMBSTICK_HIGH_UP,
+    BTN_LEFT_THUMBSTICK_HIGH_DOWN,
+    BTN_LEFT_THUMBSTICK_HIGH_LEFT,
+    BTN_LEFT_THUMBSTICK_HIGH_RIGHT,
+
+    BTN_RIGHT_THUMBSTICK_LOW_UP,
+    BTN_RIGHT_THUMBSTICK_LOW_DOWN,
+    BTN_RIGHT_THUMBSTICK_LOW_LEFT,
+    BTN_RIGHT_THUMBSTICK_LOW_RIGHT,
+
+    BTN_RIGHT_THUMBSTICK_MED_UP,
+    BTN_RIGHT_THUMBSTICK_MED_DOWN,
+    BTN_RIGHT_THUMBSTICK_MED_LEFT,
+    BTN_RIGHT_THUMBSTICK_MED_RIGHT,
+
+    BTN_RIGHT_THUMBSTICK_HIGH_UP,
+    BTN_RIGHT_THUMBSTICK_HIGH_DOWN,
+    BTN_RIGHT_THUMBSTICK_HIGH_LEFT,
+    BTN_RIGHT_THUMBSTICK_HIGH_RIGHT,
+
+    BTN_MOUSE_LOW_UP,
+    BTN_MOUSE_LOW_DOWN,
+    BTN_MOUSE_LOW_LEFT,
+    BTN_MOUSE_LOW_RIGHT,
+
+    BTN_MOUSE_MED_UP,
+    BTN_MOUSE_MED_DOWN,
+    BTN_MOUSE_MED_LEFT,
+    BTN_MOUSE_MED_RIGHT,
+
+    BTN_MOUSE_HIGH_UP,
+    BTN_MOUSE_HIGH_DOWN,
+    BTN_MOUSE_HIGH_LEFT,
+    BTN_MOUSE_HIGH_RIGHT,
+
+    BTN_GYRO_TILT_LOW_UP,
+    BTN_GYRO_TILT_LOW_DOWN,
+    BTN_GYRO_TILT_LOW_LEFT,
+    BTN_GYRO_TILT_LOW_RIGHT,
+
+    BTN_GYRO_TILT_MED_UP,
+    BTN_GYRO_TILT_MED_DOWN,
+    BTN_GYRO_TILT_MED_LEFT,
+    BTN_GYRO_TILT_MED_RIGHT,
+
+    BTN_GYRO_TILT_HIGH_UP,
+    BTN_GYRO_TILT_HIGH_DOWN,
+    BTN_GYRO_TILT_HIGH_LEFT,
+    BTN_GYRO_TILT_HIGH_RIGHT,
+
+    BTN_GYRO_TILT_LEAN_LOW_LEFT,
+    BTN_GYRO_TILT_LEAN_LOW_RIGHT,
+    BTN_GYRO_TILT_LEAN_MED_LEFT,
+    BTN_GYRO_TILT_LEAN_MED_RIGHT,
+    BTN_GYRO_TILT_LEAN_HIGH_LEFT,
+    BTN_GYRO_TILT_LEAN_HIGH_RIGHT,
+
+    //Misc
+    BTN_TRACKPAD_1_TAP,
+    BTN_TRACKPAD_2_TAP,
+    BTN_VIRTUAL_TOUCHPAD_UP,
+    BTN_VIRTUAL_TOUCHPAD_DOWN,
+    BTN_VIRTUAL_TOUCHPAD_LEFT,
+    BTN_VIRTUAL_TOUCHPAD_RIGHT,
+    BTN_LEFT_TRIGGER_FULL_PULL,
+    BTN_RIGHT_TRIGGER_FULL_PULL,
+
+    BTN_MOUSE_SCROLL_UP,
+    BTN_MOUSE_SCROLL_DOWN,
+    BTN_MOUSE_SCROLL_LEFT,
+    BTN_MOUSE_SCROLL_RIGHT,
+
+    //Diagonal Direction
+    BTN_LEFT_THUMBSTICK_UP_LEFT,
+    BTN_LEFT_THUMBSTICK_UP_RIGHT,
+    BTN_LEFT_THUMBSTICK_DOWN_LEFT,
+    BTN_LEFT_THUMBSTICK_DOWN_RIGHT,
+    BTN_RIGHT_THUMBSTICK_UP_LEFT,
+    BTN_RIGHT_THUMBSTICK_UP_RIGHT,
+    BTN_RIGHT_THUMBSTICK_DOWN_LEFT,
+    BTN_RIGHT_THUMBSTICK_DOWN_RIGHT,
+
+    //bumper
+    BTN_LEFT_BUMPER_LOW,
+    BTN_LEFT_BUMPER_MED,
+    BTN_LEFT_BUMPER_HIGH,
+    BTN_RIGHT_BUMPER_LOW,
+    BTN_RIGHT_BUMPER_MED,
+    BTN_RIGHT_BUMPER_HIGH,
+
+    //Face buttons
+    BTN_CROSS_LOW,
+    BTN_CROSS_MED,
+    BTN_CROSS_HIGH,
+
+    BTN_TRIANGLE_LOW,
+    BTN_TRIANGLE_MED,
+    BTN_TRIANGLE_HIGH,
+
+    BTN_CIRCLE_LOW,
+    BTN_CIRCLE_MED,
+    BTN_CIRCLE_HIGH,
+
+    BTN_SQUARE_LOW,
+    BTN_SQUARE_MED,
+    BTN_SQUARE_HIGH,
+
+    //D-pad
+    BTN_DPAD_UP_LOW,
+    BTN_DPAD_UP_MED,
+    BTN_DPAD_UP_HIGH,
+
+    BTN_DPAD_DOWN_LOW,
+    BTN_DPAD_DOWN_MED,
+    BTN_DPAD_DOWN_HIGH,
+
+    BTN_DPAD_LEFT_LOW,
+    BTN_DPAD_LEFT_MED,
+    BTN_DPAD_LEFT_HIGH,
+
+    BTN_DPAD_RIGHT_LOW,
+    BTN_DPAD_RIGHT_MED,
+    BTN_DPAD_RIGHT_HIGH,
+
+    //thumbstick 3
+    BTN_THUMBSTICK_3_LOW,
+    BTN_THUMBSTICK_3_MED,
+    BTN_THUMBSTICK_3_HIGH,
+    BTN_THUMBSTICK_3_UP,
+    BTN_THUMBSTICK_3_DOWN,
+    BTN_THUMBSTICK_3_LEFT,
+    BTN_THUMBSTICK_3_RIGHT,
+    BTN_THUMBSTICK_3_UP_LEFT,
+    BTN_THUMBSTICK_3_UP_RIGHT,
+    BTN_THUMBSTICK_3_DOWN_LEFT,
+    BTN_THUMBSTICK_3_DOWN_RIGHT,
+    BTN_THUMBSTICK_3_LOW_UP,
+    BTN_THUMBSTICK_3_LOW_DOWN,
+    BTN_THUMBSTICK_3_LOW_LEFT,
+    BTN_THUMBSTICK_3_LOW_RIGHT,
+    BTN_THUMBSTICK_3_MED_UP,
+    BTN_THUMBSTICK_3_MED_DOWN,
+    BTN_THUMBSTICK_3_MED_LEFT,
+    BTN_THUMBSTICK_3_MED_RIGHT,
+    BTN_THUMBSTICK_3_HIGH_UP,
+    BTN_THUMBSTICK_3_HIGH_DOWN,
+    BTN_THUMBSTICK_3_HIGH_LEFT,
+    BTN_THUMBSTICK_3_HIGH_RIGHT,
+
+    //Trackpad 1 and 2
+    BTN_TRACKPAD_1_PRESSURE_LOW,
+    BTN_TRACKPAD_1_PRESSURE_MED,
+    BTN_TRACKPAD_1_PRESSURE_HIGH,
+    BTN_TRACKPAD_2_PRESSURE_LOW,
+    BTN_TRACKPAD_2_PRESSURE_MED,
+    BTN_TRACKPAD_2_PRESSURE_HIGH,
+    /// <summary>
+    /// These come after the LOW, MED and HIGH entries of both trackpads and take 242 and 243.
+    /// </summary>
+    BTN_TRACKPAD_1_PRESSURE,
+    BTN_TRACKPAD_2_PRESSURE,
+
+    //Gyroscope
+    BTN_TILT_UP,
+    BTN_TILT_DOWN,
+    BTN_TILT_LEFT,
+    /// <summary>
+    /// BTN_TILT_RIGHT is 247, the last real entry. New buttons go after it.
+    /// </summary>
+    BTN_TILT_RIGHT,
+
+    #endregion
+
+    #region Special Entries at the end of the list
+    /// <summary>
+    /// Takes the value after the last real entry, 248 now. It rises with each added button and has
+    /// to stay below 2000, or it would share a value with BTN_EMPTY.
+    /// </summary>
+    BTN_LAST_ITEM, // max constant
+    /// <summary>
+    /// Pinned at 2000, so adding buttons never moves it. BTN_NOT_SELECTED follows as 2001.
+    /// </summary>
+    BTN_EMPTY = 2000,
+    //NOTE: its used for "None" button in gui mapping menu.
+    BTN_NOT_SELECTED // special constant
+    #endregion
+}

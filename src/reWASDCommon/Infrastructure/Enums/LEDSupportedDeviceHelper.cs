@@ -1,0 +1,40 @@
+using JalraLia.NET.Common.Utils;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using reWASDCommon.Infrastructure;
+using reWASDCommon.Infrastructure.JSONModel;
+using reWASDCommon.Infrastructure.Shell;
+using reWASDCommon.Misc;
+using reWASDCommon.Runtime;
+using reWASDCommon.Services;
+using reWASDEngine;
+using reWASDEngine.Controllers.Config.Definitions;
+using reWASDEngine.Controllers.EngineControllers;
+using reWASDEngine.Infrastructure.Enums;
+using reWASDEngine.Infrastructure.Extensions;
+using reWASDEngine.Runtime.DeviceSchema;
+using reWASDEngine.Runtime.TypeProcessors;
+using reWASDEngine.Services;
+using ScpDriverInterface;
+using System;
+using System.Collections.Generic;
+using XBEliteWPF.Infrastructure;
+
+namespace reWASDCommon.Infrastructure.Enums
+{
+    /// <summary>
+    /// Builds the device choices offered to the user.
+    /// </summary>
+    public static class LEDSupportedDeviceHelper
+    {
+        public static List<LEDSupportedDevice> GetUserAvailableItems()
+        {
+            // Takes every enum value in declaration order, so the list follows the enum's order.
+            var lst = new List<LEDSupportedDevice>(Enum.GetValues<LEDSupportedDevice>());
+            // DeviceIndependant is not a pickable device, so it is dropped; Remove takes out only
+            // its first occurrence.
+            lst.Remove(LEDSupportedDevice.DeviceIndependant);
+            return lst;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace reWASDCommon.Infrastructure.JSONModel
+{
+    public partial class ConfigJSON_3_0
+    {
+    }
+}
