@@ -11,15 +11,15 @@ namespace UtilsOverlay
 
 			// Support Old/New format of screen scale
 
-			if (scale < 0.60f)
+			if (scale < 0.60)
 			{
 				newScale = (double)50 / 100;
 			}
-			else if ((scale >= 0.60f) && (scale < 0.80f))
+			else if ((scale >= 0.60) && (scale < 0.80))
 			{
 				newScale = 0.70f;
 			}
-			else if (scale >= 0.80f)
+			else if (scale >= 0.80)
 			{
 				newScale = 0.90f;
 			}

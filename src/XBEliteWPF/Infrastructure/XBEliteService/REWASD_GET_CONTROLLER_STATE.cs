@@ -1,4 +1,3 @@
-using System.Runtime.InteropServices.Marshalling;
 using System.Security.Cryptography;
 using System.ServiceModel;
 using System.ServiceProcess;

@@ -1,5 +1,4 @@
 using Microsoft.Win32.SafeHandles;
-using System.Runtime.InteropServices.Marshalling;
 using System.Threading.Tasks;
 using BelsaZo;
 using XBEliteWPF.Infrastructure;

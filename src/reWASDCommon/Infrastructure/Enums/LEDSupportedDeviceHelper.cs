@@ -30,7 +30,7 @@ namespace reWASDCommon.Infrastructure.Enums
         public static List<LEDSupportedDevice> GetUserAvailableItems()
         {
             // Takes every enum value in declaration order, so the list follows the enum's order.
-            var lst = new List<LEDSupportedDevice>(Enum.GetValues<LEDSupportedDevice>());
+            var lst = new List<LEDSupportedDevice>((LEDSupportedDevice[])Enum.GetValues(typeof(LEDSupportedDevice)));
             // DeviceIndependant is not a pickable device, so it is dropped; Remove takes out only
             // its first occurrence.
             lst.Remove(LEDSupportedDevice.DeviceIndependant);
