@@ -43,7 +43,8 @@ namespace BelsaZo
         m_call_rel,
         m_call_abs_ulong,
         /// <summary>
-        /// Codes 12 to 19 are left unused; pause commands start a new range at 20.
+        /// Pause commands start a new range at 20; codes 12 to 19 are taken by commands added at
+        /// the end of the enum.
         /// </summary>
         m_pause_ushort = 20,
         m_pause_ulong,
@@ -274,6 +275,75 @@ namespace BelsaZo
         /// The highest value a byte code can take.
         /// </summary>
         m_nop = 255,
+
+        /// <summary>
+        /// Other names the compiler uses for the commands above: the byte comes from the
+        /// compiler's comments (90/0x5a, 91/0x5b, "14 46 00", "D0 01 01 03 ...") and from the raw
+        /// bytes it writes for the same command elsewhere (0x06 jumps, 0x1E button tests, 0x96,
+        /// 0xAE and 0xB6 with the same operands, 54 to 57 for the motors, the switch cases the
+        /// stick and finger commands are looked up by).
+        /// </summary>
+        m_return = m_ret,
+        BINDING_TYPE_SCANCODE = m_stop_press_macro_and_ret,
+        JUMP = m_goto_rel,
+        m_jump = m_goto_rel,
+        TIMER_BLOCK = m_pause_ushort,
+        PAUSE = m_pause_ushort,
+        m_pause = m_pause_ushort,
+        m_delay_ms = m_pause_ushort,
+        IFEXT = m_if_button_pressed,
+        LeftTrackPad = m_get_left_finger,
+        RightTrackPad = m_get_right_finger,
+        MOTOR_X = m_get_left_motor,
+        MOTOR_Y = m_get_right_motor,
+        MOTOR_LEFT_TRIGGER = m_get_left_trigger_motor,
+        MOTOR_RIGHT_TRIGGER = m_get_right_trigger_motor,
+        VIRT_X_BUTTON_DA_B_C = m_virtual_key_down,
+        VIRT_X_BUTTON_DUA_B_C = m_virtual_key_up,
+        VIRT_X_AXIS_LOAD_ABS = m_virtual_trigger_abs,
+        m_set_left_stick_axis = m_virtual_left_stick_x_abs,
+        m_set_left_stick_axis_y = m_virtual_left_stick_y_abs,
+        m_set_right_stick_axis = m_virtual_right_stick_x_abs,
+        m_set_right_stick_axis_y = m_virtual_right_stick_y_abs,
+        m_virtual_touchpad_one_x_abs = m_virtual_left_finger_x_abs,
+        m_virtual_touchpad_one_y_abs = m_virtual_left_finger_y_abs,
+        m_virtual_touchpad_two_x_abs = m_virtual_right_finger_x_abs,
+        m_virtual_touchpad_two_y_abs = m_virtual_right_finger_y_abs,
+        VAR_SET_IMM = m_var_set_ushort,
+        m_copy_const_to_var = m_var_set_ushort,
+        m_add_c_var = m_var_add_ushort,
+        m_sub_c_var = m_var_sub_ushort,
+        VAR_MUL_IMM = m_var_mul_ushort,
+        VAR_DIV_IMM = m_var_div_ushort,
+        m_jump_if_var_greater_c = m_if_var_ge_ushort,
+        m_jump_if_var_less_c = m_if_var_less_ushort,
+        VAR_SET_IF_ZERO = m_if_var_equal_ushort,
+        m_jump_if_var_equal_c = m_if_var_equal_ushort,
+        VTF = m_var_set_var,
+        m_copy_var_to_var = m_var_set_var,
+        m_add_v_var = m_var_add_var,
+        m_sub_v_var = m_var_sub_var,
+        BREAK = m_is_profile_bit_set,
+
+        /// <summary>
+        /// Commands the compiler uses whose byte the code does not give: they take the codes the
+        /// enum leaves free, from 251 to 254 and then from 12 up.
+        /// </summary>
+        DEREFERENCE = 251,
+        CLAMP = 252,
+        VAR_VIRTUAL_INCLAMP = 253,
+        VAR_VIRT_TO_ABS_BRIDGE = 254,
+        VIRT_X_AXIS_STICK_LOAD_REL = 12,
+        m_abs_var = 13,
+        m_call_virtual_analog_button_by_index = 14,
+        m_copy_var_to_var_once = 15,
+        m_get_left_stick_y = 16,
+        m_get_right_stick_y = 17,
+        m_jump_if_mask_not_equal = 18,
+        m_jump_if_var_less_var = 19,
+        m_mask_trigger = 25,
+        m_unmask_trigger = 26,
+        m_read_virtual_touchpad = 27,
     }
 
     public enum REWASD_CURVE_TYPE

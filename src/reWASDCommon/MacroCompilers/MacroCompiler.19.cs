@@ -521,7 +521,7 @@ namespace reWASDCommon.MacroCompilers
             {
                 // The macro limit is checked before the button validity check. Reaching
                 // REWASD_MAX_MACROS fails the whole compile even if the button turns out invalid.
-                if (macroCounter < REWASD_MAX_MACROS)
+                if (macroCounter < 2048)
                 {
                     // An invalid or null virtual button adds no macro and is not treated as an
                     // error.

@@ -389,8 +389,7 @@ namespace reWASDCommon.MacroCompilers
             {
                 if (controllerInfos.Any(c => c.ControllerFamily == ControllerFamily.Mouse))
                 {
-                    if (controllerInfos.Any(c => c.ControllerFamily == ControllerFamily.Consumer ||
-                                                 c.ControllerFamily == ControllerFamily.Keyboard ||
+                    if (controllerInfos.Any(c => c.ControllerFamily == ControllerFamily.Keyboard ||
                                                  c.ControllerFamily == ControllerFamily.Gamepad))
                     {
                         TryShowUnmappedMouseWarning(configPath, configData, licenseData, debugPrefix, out shouldCancelApply, out shouldReloadConfig, showGuiMessages, enableRemapBundle, enableRemapResponse);
@@ -541,7 +540,7 @@ namespace reWASDCommon.MacroCompilers
                             // Controller_BT entry.
                             if (authId > 0 && simpleDeviceInfoList != null)
                             {
-                                if (!simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.Isoffline))
+                                if (!simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.InvalidDevice))
                                 {
                                     Tracer.TraceWrite("CompileConfigToControllerProfileSlot: Error! GamepadAuth is offline now", false);
                                     applyToExternal = false;
@@ -550,9 +549,9 @@ namespace reWASDCommon.MacroCompilers
 
                                 if (authId > 0 && configData.VirtualGamepadType == VirtualGamepadType.XboxOneBT)
                                 {
-                                    if (simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.Isoffline && x.Item2.ExclusiveAccess))
+                                    if (simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.InvalidDevice && x.Item2.ExclusiveAccessSupport))
                                     {
-                                        if (!simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.Isoffline && x.Item2.ControllerType == ControllerTypeEnum.Controller_BT))
+                                        if (!simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.InvalidDevice && x.Item2.Type == (uint)ControllerTypeEnum.Controller_BT))
                                         {
                                             Tracer.TraceWrite("CompileConfigToControllerProfileSlot: Error! Xbox GamepadAuth without ExclusiveAccess flag", false);
                                             applyToExternal = false;
@@ -1494,7 +1493,7 @@ namespace reWASDCommon.MacroCompilers
                                         {
                                             if (controllerType.IsGamepad())
                                             {
-                                                if (!string.IsNullOrEmpty(debugPrefix) && mainXbBindingCollection.VirtualKeyboardRepeatRate != KeyboardRepeatType.Disable)
+                                                if (!string.IsNullOrEmpty(debugPrefix) && mainXbBindingCollection.VirtualKeyboardRepeatRate != KeyboardRepeatType.Disabled)
                                                 {
                                                     Tracer.TraceWriteTag(debugPrefix, "Virtual keyboard repeat rate: " + $"{mainXbBindingCollection.VirtualKeyboardRepeatRate.GetDescription()}", false);
                                                 }
@@ -1725,7 +1724,7 @@ namespace reWASDCommon.MacroCompilers
                                                 {
                                                     if (fullControllersList != null &&
                                                         fullControllersList.Exists(x => x.ContainerId == containerId &&
-                                                                                        x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Consumer))
+                                                                                        x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard))
                                                     {
                                                         // A built-in consumer or mouse part of the same
                                                         // container takes the next controller index. It is
@@ -1734,7 +1733,7 @@ namespace reWASDCommon.MacroCompilers
                                                         controllerIndex++;
 
                                                         var consumerRewasdControllerInfo = fullControllersList.Find(x => x.ContainerId == containerId &&
-                                                                                                          x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Consumer);
+                                                                                                          x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard);
 
                                                         if (!string.IsNullOrEmpty(debugPrefix))
                                                         {
@@ -1774,12 +1773,12 @@ namespace reWASDCommon.MacroCompilers
                                                 {
                                                     if (fullControllersList != null &&
                                                         fullControllersList.Exists(x => x.ContainerId == containerId &&
-                                                                                        x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Mouse))
+                                                                                        x.Type == (uint)ControllerTypeEnum.BuiltInMouse))
                                                     {
                                                         controllerIndex++;
 
                                                         var mouseRewasdControllerInfo = fullControllersList.Find(x => x.ContainerId == containerId &&
-                                                                                                  x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Mouse);
+                                                                                                  x.Type == (uint)ControllerTypeEnum.BuiltInMouse);
 
                                                         if (!string.IsNullOrEmpty(debugPrefix))
                                                         {
@@ -1904,7 +1903,7 @@ namespace reWASDCommon.MacroCompilers
                                         {
                                             if (!string.IsNullOrEmpty(debugPrefix))
                                             {
-                                                if (mainXbBindingCollection.VirtualKeyboardRepeatRate != KeyboardRepeatType.Disable)
+                                                if (mainXbBindingCollection.VirtualKeyboardRepeatRate != KeyboardRepeatType.Disabled)
                                                 {
                                                     Tracer.TraceWriteTag(debugPrefix, "Virtual keyboard repeat rate: " + $"{mainXbBindingCollection.VirtualKeyboardRepeatRate.GetDescription()}", false);
                                                 }
@@ -2205,12 +2204,12 @@ namespace reWASDCommon.MacroCompilers
                                                     {
                                                         if (fullControllersList != null &&
                                                             fullControllersList.Exists(x => x.ContainerId == containerId &&
-                                                                                            x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Consumer))
+                                                                                            x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard))
                                                         {
                                                             controllerIndex++;
 
                                                             var consumerRewasdControllerInfo = fullControllersList.Find(x => x.ContainerId == containerId &&
-                                                                                                              x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Consumer);
+                                                                                                              x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard);
 
                                                             if (!string.IsNullOrEmpty(debugPrefix))
                                                             {
@@ -2252,12 +2251,12 @@ namespace reWASDCommon.MacroCompilers
                                                     {
                                                         if (fullControllersList != null &&
                                                             fullControllersList.Exists(x => x.ContainerId == containerId &&
-                                                                                            x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Mouse))
+                                                                                            x.Type == (uint)ControllerTypeEnum.BuiltInMouse))
                                                         {
                                                             controllerIndex++;
 
                                                             var mouseRewasdControllerInfo = fullControllersList.Find(x => x.ContainerId == containerId &&
-                                                                                                      x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Mouse);
+                                                                                                      x.Type == (uint)ControllerTypeEnum.BuiltInMouse);
 
                                                             if (!string.IsNullOrEmpty(debugPrefix))
                                                             {

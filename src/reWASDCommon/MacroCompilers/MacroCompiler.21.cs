@@ -41,7 +41,7 @@ namespace reWASDCommon.MacroCompilers
             var hasJoyCon = IsJoyconPair(ref controllerInfos);
             // SlotOne starts at shift 0 and every other slot at 64. The value is passed as the
             // start shift of the macro.
-            var startshift = slot == Slot.SlotOne ? 0u : 64u;
+            var startshift = slot == Slot.Slot1 ? 0u : 64u;
 
             var slotHotkeyCollections = new List<List<AssociatedControllerButton>> { slotAssociatedButtonCollection };
             var convertedMaskItemConditions = XBUtils.ConvertSlotHotkeyToMaskItemConditionCollectionList(

@@ -393,7 +393,7 @@ namespace reWASDCommon.MacroCompilers
                 if (mainXBBindingCollection?.IsRadialMenuCollection == true && licenseData.IsRadialMenuFeatureUnlocked)
                 {
                     // A missing binding for the trigger counts as having no radial menu activator.
-                    bool isRadialMenuButtonValid = mainXBBindingCollection.TryGetValue(directionGlobalAnalogButtonType == VirtualGlobalAnalogButtonEnum.LeftTrigger ? GamepadButton.LeftTrigger : GamepadButton.RightTrigger)?.IsAnyActivatorRadialMenuPresent ?? false;
+                    bool isRadialMenuButtonValid = mainXBBindingCollection.TryGetValue(directionGlobalAnalogButtonType == VirtualGlobalAnalogButtonEnum.LeftTrigger ? GamepadButton.BTN_LEFT_TRIGGER : GamepadButton.BTN_RIGHT_TRIGGER)?.IsAnyActivatorRadialMenuPresent ?? false;
 
                     if (isRadialMenuButtonValid && lDirectionVirtualGlobalButton.IsValid())
                     {

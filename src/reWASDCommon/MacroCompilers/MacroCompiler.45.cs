@@ -193,11 +193,11 @@ namespace reWASDCommon.MacroCompilers
                                 // the gamepad. It gets the next controllerIndex and is analysed as
                                 // a Consumer keyboard with the gamepad's own bindings.
                                 if (controllerType.IsGamepadWithBuiltInAnyKeypad() && fullControllersList != null &&
-                                    fullControllersList.Exists(x => (x.Type == REWASD_CONTROLLER_TYPE.Keypad) && (x.ContainerId == containerId)))
+                                    fullControllersList.Exists(x => (x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard) && (x.ContainerId == containerId)))
                                 {
                                     controllerIndex++;
                                     REWASD_CONTROLLER_INFO keypadFullInfo = fullControllersList.Find(x =>
-                                        (x.Type == REWASD_CONTROLLER_TYPE.Keypad) && (x.ContainerId == containerId));
+                                        (x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard) && (x.ContainerId == containerId));
                                     ControllerProfileInfoCollection keyboardGenericCollection =
                                         new ControllerProfileInfoCollection
                                         {
@@ -244,11 +244,11 @@ namespace reWASDCommon.MacroCompilers
                                 // A built-in touchpad mouse is matched the same way and takes
                                 // another controllerIndex after the keypad, if there is one.
                                 if (controllerType.IsGamepadWithBuiltInMouse() && fullControllersList != null &&
-                                    fullControllersList.Exists(x => (x.Type == REWASD_CONTROLLER_TYPE.Touchpadmouse) && (x.ContainerId == containerId)))
+                                    fullControllersList.Exists(x => (x.Type == (uint)ControllerTypeEnum.BuiltInMouse) && (x.ContainerId == containerId)))
                                 {
                                     controllerIndex++;
                                     REWASD_CONTROLLER_INFO touchpadmouseFullInfo = fullControllersList.Find(x =>
-                                        (x.Type == REWASD_CONTROLLER_TYPE.Touchpadmouse) && (x.ContainerId == containerId));
+                                        (x.Type == (uint)ControllerTypeEnum.BuiltInMouse) && (x.ContainerId == containerId));
                                     ControllerProfileInfoCollection mouseGenericCollection =
                                         new ControllerProfileInfoCollection
                                         {

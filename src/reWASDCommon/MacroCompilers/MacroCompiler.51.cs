@@ -748,7 +748,7 @@ namespace reWASDCommon.MacroCompilers
                     var resetHoldJumpToLayerBytesList = new List<byte[]>();
 
                     //start Jump To Triggers
-                    if (modeIndex == 0 && _activator.GetCurrentShiftType() != ActivatorShiftType.Default && _activator.JumpToShift > 0)
+                    if (modeIndex == 0 && _activator.GetCurrentShiftType() != ActivatorShiftType.Hold && _activator.JumpToShift > 0)
                     {
                         if (!licenseData.IsToggleFeatureUnlocked || !licenseData.IsTurboFeatureUnlocked)
                         {
@@ -1002,7 +1002,7 @@ namespace reWASDCommon.MacroCompilers
                         // A default shift on a normal activator also clears the executed flags on
                         // release and on hold reset. This way a later press starts clean and ends
                         // in the base layer.
-                        if (_activator.GetCurrentShiftType() == ActivatorShiftType.Default && !_activator.IsStartActivator && !_activator.IsReleaseActivator)
+                        if (_activator.GetCurrentShiftType() == ActivatorShiftType.Hold && !_activator.IsStartActivator && !_activator.IsReleaseActivator)
                         {
                             foreach (var maskItemCondition in maskItemConditions)
                             {
@@ -1078,7 +1078,7 @@ namespace reWASDCommon.MacroCompilers
                         {
                             // Non-default shifts, and delays of 10 ms or less, become a plain
                             // pause. A longer default-shift delay becomes a cancellable wait loop.
-                            if (_activator.GetCurrentShiftType() != ActivatorShiftType.Default || _activator.DelayBerforeJump <= 10)
+                            if (_activator.GetCurrentShiftType() != ActivatorShiftType.Hold || _activator.DelayBerforeJump <= 10)
                             {
                                 jumpToLayerCrossCompilingList.Add(CompilePauseDuration((uint)_activator.DelayBerforeJump));
                             }

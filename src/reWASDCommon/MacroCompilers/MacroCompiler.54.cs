@@ -200,7 +200,7 @@ public static partial class MacroCompiler
             // The jump-to-layer reset bytes are used only when all four conditions hold. Otherwise
             // their length stays 0, and nothing is counted or appended for them.
             if (onlyJumpToLayer && // если не только в jump to layer - ничего не делаем
-                activator.IsJumpToShiftPresent && activator.GetCurrentShiftType() == ActivatorShiftOption.JumpToShift
+                activator.IsJumpToShiftPresent && activator.GetCurrentShiftType() == ActivatorShiftType.Hold
                 && activator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull
             )
             {
@@ -489,7 +489,7 @@ public static partial class MacroCompiler
             byte[] ActivatorCompiledResetHoldJumpToLayerMappingBytes = null;
             int ActivatorCompiledResetHoldJumpToLayerMappingBytesLength = 0;
             if (onlyJumpToLayer && // если не только в jump to layer - ничего не делаем
-                activator.IsJumpToShiftPresent && activator.GetCurrentShiftType() == ActivatorShiftOption.JumpToShift
+                activator.IsJumpToShiftPresent && activator.GetCurrentShiftType() == ActivatorShiftType.Hold
                 && activator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull
             )
             {

@@ -1294,7 +1294,7 @@ namespace reWASDCommon.MacroCompilers
             // They cover every layer through the lists of unmapped layer indexes.
             if (modeIndex == 0)
             {
-                var isSonyVirtualDs4 = controllerProfile.VirtualType == (byte)VirtualGamepadType.Ds4 ||
+                var isSonyVirtualDs4 = controllerProfile.VirtualType == (byte)VirtualGamepadType.SonyDualshock4 ||
                                        controllerProfile.VirtualType == (byte)VirtualGamepadType.DualSense;
                 var isUseTouchPadInMacroExist = false;
                 var unmappedTouchPadIndexesList = new List<int>();
@@ -1388,10 +1388,9 @@ namespace reWASDCommon.MacroCompilers
 
                 var isFlydigiApex2Controller = controllerType.IsFlydigi();
                 
-                if (controllerProfile.VirtualType == (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.Ds4 ||
+                if (controllerProfile.VirtualType == (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.SonyDualshock4 ||
                     controllerProfile.VirtualType == (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.DualSense ||
-                    controllerProfile.VirtualType == (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.SwitchPro ||
-                    controllerProfile.VirtualType == (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.NintendoSwitch)
+                    controllerProfile.VirtualType == (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.NintendoSwitchPro)
                 {
                     // DS3 is included even though it may report no gyro or accelerometer. Its
                     // blocks are then dropped unless the virtual type is SwitchPro.
@@ -1415,7 +1414,7 @@ namespace reWASDCommon.MacroCompilers
                                 }
                             }
 
-                            if (controllerType.IsSonyDS3() && controllerProfile.VirtualType != (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.SwitchPro)
+                            if (controllerType.IsSonyDS3() && controllerProfile.VirtualType != (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.NintendoSwitchPro)
                             {
                                 isUseGyroAccelInMacroExist = false;
                             }

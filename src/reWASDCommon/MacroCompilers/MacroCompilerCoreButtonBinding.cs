@@ -870,7 +870,7 @@ namespace reWASDCommon.MacroCompilers
                             // jump.
                             if (onlyJumpToLayer && licenseData.IsTurboFeatureUnlocked && licenseData.IsToggleFeatureUnlocked &&
                                 _binding.TripleActivator.IsJumpToShiftPresent && _binding.TripleActivator.IsDelayBerforeJumpChecked && 
-                                _binding.TripleActivator.DelayBerforeJump > 0 && _binding.TripleActivator.GetCurrentShiftType() != ShiftType.Left)
+                                _binding.TripleActivator.DelayBerforeJump > 0 && _binding.TripleActivator.GetCurrentShiftType() != ActivatorShiftType.Hold)
                             {
                                 resetReleaseCounterMacro.Add(CommandResetAndRet);
                             }
@@ -889,7 +889,7 @@ namespace reWASDCommon.MacroCompilers
                                 }
                             }
                             resetReleaseCounterMacro.Add(CommandStopPressMacro);
-                            if (onlyJumpToLayer && _binding.TripleActivator.IsJumpToShiftPresent && _binding.TripleActivator.GetCurrentShiftType() == ShiftType.Left && _binding.TripleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
+                            if (onlyJumpToLayer && _binding.TripleActivator.IsJumpToShiftPresent && _binding.TripleActivator.GetCurrentShiftType() == ActivatorShiftType.Hold && _binding.TripleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
                             {
                                 resetReleaseCounterMacro.Add(_binding.TripleActivator.MacroCompilerActivatorBinding.ActivatorCompiledResetHoldJumpToLayerMappingBytes);
                             }
@@ -910,7 +910,7 @@ namespace reWASDCommon.MacroCompilers
                     else if (_binding.TripleActivator.MacroSequence.IsHoldUntilRelease || tripleFlag)
                     {
                         resetReleaseCounterMacro.Add(CommandStopPressMacro);
-                        if (onlyJumpToLayer && _binding.TripleActivator.IsJumpToShiftPresent && _binding.TripleActivator.GetCurrentShiftType() == ShiftType.Left && _binding.TripleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
+                        if (onlyJumpToLayer && _binding.TripleActivator.IsJumpToShiftPresent && _binding.TripleActivator.GetCurrentShiftType() == ActivatorShiftType.Hold && _binding.TripleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
                         {
                             resetReleaseCounterMacro.Add(_binding.TripleActivator.MacroCompilerActivatorBinding.ActivatorCompiledResetHoldJumpToLayerMappingBytes);
                         }
@@ -988,7 +988,7 @@ namespace reWASDCommon.MacroCompilers
                                     // release stop, so that the jump can still fire after release.
                                     if (onlyJumpToLayer && licenseData.IsTurboFeatureUnlocked && licenseData.IsToggleFeatureUnlocked &&
                                         _binding.DoubleActivator.IsJumpToShiftPresent && _binding.DoubleActivator.IsDelayBerforeJumpChecked && 
-                                        _binding.DoubleActivator.DelayBerforeJump > 0 && _binding.DoubleActivator.GetCurrentShiftType() != ShiftType.Left)
+                                        _binding.DoubleActivator.DelayBerforeJump > 0 && _binding.DoubleActivator.GetCurrentShiftType() != ActivatorShiftType.Hold)
                                     {
                                         //don't add release stop
                                     }
@@ -1002,7 +1002,7 @@ namespace reWASDCommon.MacroCompilers
                                     else
                                     {
                                         resetReleaseCounterMacro.Add(CommandStopPressMacro);
-                                        if (onlyJumpToLayer && _binding.DoubleActivator.IsJumpToShiftPresent && _binding.DoubleActivator.GetCurrentShiftType() == ShiftType.Left && _binding.DoubleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
+                                        if (onlyJumpToLayer && _binding.DoubleActivator.IsJumpToShiftPresent && _binding.DoubleActivator.GetCurrentShiftType() == ActivatorShiftType.Hold && _binding.DoubleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
                                         {
                                             resetReleaseCounterMacro.Add(_binding.DoubleActivator.MacroCompilerActivatorBinding.ActivatorCompiledResetHoldJumpToLayerMappingBytes);
                                         }
@@ -1133,7 +1133,7 @@ namespace reWASDCommon.MacroCompilers
                                 resetReleaseCounterMacro.Add(CommandStopPressMacro);
                                 byte[] pauseOneMsDoubleMacroHoldStop = CompilePause(1);
                                 resetReleaseCounterMacro.Add(pauseOneMsDoubleMacroHoldStop);
-                                if (onlyJumpToLayer && _binding.DoubleActivator.IsJumpToShiftPresent && _binding.DoubleActivator.GetCurrentShiftType() == ShiftType.Left && _binding.DoubleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
+                                if (onlyJumpToLayer && _binding.DoubleActivator.IsJumpToShiftPresent && _binding.DoubleActivator.GetCurrentShiftType() == ActivatorShiftType.Hold && _binding.DoubleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
                                 {
                                     resetReleaseCounterMacro.Add(_binding.DoubleActivator.MacroCompilerActivatorBinding.ActivatorCompiledResetHoldJumpToLayerMappingBytes);
                                 }
@@ -1223,7 +1223,7 @@ namespace reWASDCommon.MacroCompilers
 
                     if (!anyToggleFlag)
                     {
-                        if (onlyJumpToLayer && _binding.DoubleActivator.IsJumpToShiftPresent && _binding.DoubleActivator.GetCurrentShiftType() == ShiftType.Left && _binding.DoubleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
+                        if (onlyJumpToLayer && _binding.DoubleActivator.IsJumpToShiftPresent && _binding.DoubleActivator.GetCurrentShiftType() == ActivatorShiftType.Hold && _binding.DoubleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
                         {
                             resetReleaseCounterMacro.Add(_binding.DoubleActivator.MacroCompilerActivatorBinding.ActivatorCompiledResetHoldJumpToLayerMappingBytes);
                         }
@@ -1396,7 +1396,7 @@ namespace reWASDCommon.MacroCompilers
                         if (!longToggleFlag && (_binding.LongActivator.MacroSequence.IsHoldUntilRelease || longFlag))
                         {
                             resetReleaseCounterMacro.Add(CommandStopPressMacro);
-                            if (onlyJumpToLayer && _binding.LongActivator.IsJumpToShiftPresent && _binding.LongActivator.GetCurrentShiftType() == ShiftType.Left && _binding.LongActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
+                            if (onlyJumpToLayer && _binding.LongActivator.IsJumpToShiftPresent && _binding.LongActivator.GetCurrentShiftType() == ActivatorShiftType.Hold && _binding.LongActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
                             {
                                 resetReleaseCounterMacro.Add(_binding.LongActivator.MacroCompilerActivatorBinding.ActivatorCompiledResetHoldJumpToLayerMappingBytes);
                             }
@@ -1432,7 +1432,7 @@ namespace reWASDCommon.MacroCompilers
                         resetReleaseCounterMacro.Add(CommandStopPressMacro);
                         if (onlyJumpToLayer && _binding.LongActivator.IsJumpToShiftPresent)
                         {
-                            if (_binding.LongActivator.GetCurrentShiftType() == ShiftType.Left && _binding.LongActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
+                            if (_binding.LongActivator.GetCurrentShiftType() == ActivatorShiftType.Hold && _binding.LongActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
                             {
                                 resetReleaseCounterMacro.Add(_binding.LongActivator.MacroCompilerActivatorBinding.ActivatorCompiledResetHoldJumpToLayerMappingBytes);
                             }
@@ -1472,7 +1472,7 @@ namespace reWASDCommon.MacroCompilers
                         resetReleaseCounterMacro.Add(CommandStopPressMacro);
                         if (onlyJumpToLayer && _binding.LongActivator.IsJumpToShiftPresent)
                         {
-                            if (_binding.LongActivator.GetCurrentShiftType() == ShiftType.Left && _binding.LongActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
+                            if (_binding.LongActivator.GetCurrentShiftType() == ActivatorShiftType.Hold && _binding.LongActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
                             {
                                 resetReleaseCounterMacro.Add(_binding.LongActivator.MacroCompilerActivatorBinding.ActivatorCompiledResetHoldJumpToLayerMappingBytes);
                             }
@@ -1586,7 +1586,7 @@ namespace reWASDCommon.MacroCompilers
                                     }
                                 }
                                 resetReleaseCounterMacro.Add(CommandStopPressMacro);
-                                if (onlyJumpToLayer && _binding.SingleActivator.IsJumpToShiftPresent && _binding.SingleActivator.GetCurrentShiftType() == ShiftType.Left && _binding.SingleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
+                                if (onlyJumpToLayer && _binding.SingleActivator.IsJumpToShiftPresent && _binding.SingleActivator.GetCurrentShiftType() == ActivatorShiftType.Hold && _binding.SingleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
                                 {
                                     resetReleaseCounterMacro.Add(_binding.SingleActivator.MacroCompilerActivatorBinding.ActivatorCompiledResetHoldJumpToLayerMappingBytes);
                                 }
@@ -1608,7 +1608,7 @@ namespace reWASDCommon.MacroCompilers
                             if (_binding.SingleActivator.MacroSequence.IsHoldUntilRelease)
                             {
                                 resetReleaseCounterMacro.Add(CommandStopPressMacro);
-                                if (onlyJumpToLayer && _binding.SingleActivator.IsJumpToShiftPresent && _binding.SingleActivator.GetCurrentShiftType() == ShiftType.Left && _binding.SingleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
+                                if (onlyJumpToLayer && _binding.SingleActivator.IsJumpToShiftPresent && _binding.SingleActivator.GetCurrentShiftType() == ActivatorShiftType.Hold && _binding.SingleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
                                 {
                                     resetReleaseCounterMacro.Add(_binding.SingleActivator.MacroCompilerActivatorBinding.ActivatorCompiledResetHoldJumpToLayerMappingBytes);
                                 }
@@ -1671,7 +1671,7 @@ namespace reWASDCommon.MacroCompilers
                             byte[] pauseSecondRelease_Wait = CompilePause(1);
                             resetReleaseCounterMacro.Add(pauseSecondRelease_Wait);
                             resetReleaseCounterMacro.Add(CommandStopPressMacro);
-                            if (onlyJumpToLayer && _binding.SingleActivator.IsJumpToShiftPresent &&_binding.SingleActivator.GetCurrentShiftType() == ShiftType.Left && _binding.SingleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
+                            if (onlyJumpToLayer && _binding.SingleActivator.IsJumpToShiftPresent &&_binding.SingleActivator.GetCurrentShiftType() == ActivatorShiftType.Hold && _binding.SingleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
                             {
                                 resetReleaseCounterMacro.Add(_binding.SingleActivator.MacroCompilerActivatorBinding.ActivatorCompiledResetHoldJumpToLayerMappingBytes);
                             }
@@ -1894,7 +1894,7 @@ namespace reWASDCommon.MacroCompilers
                     resetReleaseCounterMacro.Add(CommandStopPressMacro);
                     if (!anyToggleFlag)
                     {
-                        if (onlyJumpToLayer && _binding.SingleActivator.IsJumpToShiftPresent && _binding.SingleActivator.GetCurrentShiftType() == ShiftType.Left && _binding.SingleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
+                        if (onlyJumpToLayer && _binding.SingleActivator.IsJumpToShiftPresent && _binding.SingleActivator.GetCurrentShiftType() == ActivatorShiftType.Hold && _binding.SingleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
                         {
                             resetReleaseCounterMacro.Add(_binding.SingleActivator.MacroCompilerActivatorBinding.ActivatorCompiledResetHoldJumpToLayerMappingBytes);
                         }
@@ -1918,7 +1918,7 @@ namespace reWASDCommon.MacroCompilers
                         // state here, because no triple release block ends its hold.
                         if (_binding.TripleActivator != null && IsOnlyTripleActivatorExistInFirst4Activators())
                         {
-                            if (onlyJumpToLayer && _binding.TripleActivator.IsJumpToShiftPresent && _binding.TripleActivator.GetCurrentShiftType() == ShiftType.Left && _binding.TripleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
+                            if (onlyJumpToLayer && _binding.TripleActivator.IsJumpToShiftPresent && _binding.TripleActivator.GetCurrentShiftType() == ActivatorShiftType.Hold && _binding.TripleActivator.MacroCompilerActivatorBinding.IsActivatorCompiledResetHoldJumpToLayerMappingBytesNotNull)
                             {
                                 resetReleaseCounterMacro.Add(_binding.TripleActivator.MacroCompilerActivatorBinding.ActivatorCompiledResetHoldJumpToLayerMappingBytes);
                             }

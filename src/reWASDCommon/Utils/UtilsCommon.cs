@@ -550,7 +550,7 @@ namespace reWASDCommon.Utils
         {
             return shiftType switch
             {
-                ShiftType.CustomShift => string.Format(DTLocalization.GetString(12474), shiftIndex),
+                ShiftType.Common => string.Format(DTLocalization.GetString(12474), shiftIndex),
                 _ => shiftType.GetDescription(),
             };
         }

@@ -209,7 +209,7 @@ namespace XBEliteWPF.Infrastructure.ExternalDeviceRelationsModel
                     }
                 default:
                     {
-                        // This is reached only for ConsoleType.Undefined or an unlisted value. The
+                        // This is reached only for ConsoleType.Unknown or an unlisted value. The
                         // save path filters out Undefined before calling.
                         throw new Exception("Invalid ExternalDeviceType");
                     }
@@ -352,7 +352,7 @@ namespace XBEliteWPF.Infrastructure.ExternalDeviceRelationsModel
                     relation.ExternalTarget = new ExternalTarget();
                     relation.ExternalTarget.Address = item.ExternalClientMacAddress.MacAddressToString(":");
                     relation.ExternalTarget.Alias = item.ExternalClientAlias;
-                    if (item.ExternalClientConsoleType != reWASDCommon.Infrastructure.Enums.ConsoleType.Undefined)
+                    if (item.ExternalClientConsoleType != reWASDCommon.Infrastructure.Enums.ConsoleType.Unknown)
                     {
                         // The console type is written as its numeric enum value plus a readable
                         // name. Loading uses only the number, so renumbering ConsoleType changes

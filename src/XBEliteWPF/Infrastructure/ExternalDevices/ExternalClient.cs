@@ -20,7 +20,7 @@ namespace XBEliteWPF.Infrastructure.ExternalDevices
 
         public ConsoleType ConsoleType { get; set; }
 
-        public bool IsConsole => ConsoleType != ConsoleType.None;
+        public bool IsConsole => ConsoleType != ConsoleType.Unknown;
         public bool IsSonyConsole => ConsoleType == ConsoleType.PS4 || ConsoleType == ConsoleType.PS5;
         public bool IsXboxConsole => ConsoleType == ConsoleType.Xbox;
         public bool IsNintendoSwitchConsole => ConsoleType == ConsoleType.NintendoSwitch;

@@ -48,9 +48,9 @@ namespace XBEliteWPF.Utils.Extensions
 
         /// <summary>
         /// Every view is read from the same buffer, so all four overlay one block rather than
-        /// holding separate data.
+        /// holding separate data. The remap is a struct, so it is filled through ref.
         /// </summary>
-        public static void FillWithBytes(this JALRALIA_KERNEL_REMAP instance, byte[] bytes)
+        public static void FillWithBytes(this ref JALRALIA_KERNEL_REMAP instance, byte[] bytes)
         {
             instance.Gamepad = XBUtils.ByteArrayToStructure<JALRALIA_KERNEL_REMAP_Gamepad>(bytes);
             instance.Keyboard = XBUtils.ByteArrayToStructure<JALRALIA_KERNEL_REMAP_Keyboard>(bytes);

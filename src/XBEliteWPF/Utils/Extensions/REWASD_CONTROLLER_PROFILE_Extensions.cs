@@ -88,9 +88,9 @@ namespace XBEliteWPF.Utils.Extensions
         {
             int length = HID_REMAP_SIZE;
             int startByte = 0;
-            foreach (var remap in instance.Remap)
+            for (int k = 0; k < instance.Remap.Length; k++)
             {
-                remap.FillWithBytes(array.Skip(startByte).Take(length).ToArray());
+                instance.Remap[k].FillWithBytes(array.Skip(startByte).Take(length).ToArray());
                 startByte += length;
             }
         }

@@ -58,9 +58,9 @@ namespace XBEliteWPF.Utils.Extensions
 
         /// <summary>
         /// Every view is marshalled from the same bytes, so they overlap like a union. The caller
-        /// decides which view holds the data.
+        /// decides which view holds the data. The state is a struct, so it is filled through ref.
         /// </summary>
-        public static void FillWithBytes(this BelsaZo.REWASD_CONTROLLER_STATE instance, byte[] bytes)
+        public static void FillWithBytes(this ref BelsaZo.REWASD_CONTROLLER_STATE instance, byte[] bytes)
         {
             instance.Gamepad = bytes.ByteArrayToStructure<BelsaZo.REWASD_CONTROLLER_STATE_Gamepad>();
             instance.Keyboard = bytes.ByteArrayToStructure<BelsaZo.REWASD_CONTROLLER_STATE_Keyboard>();

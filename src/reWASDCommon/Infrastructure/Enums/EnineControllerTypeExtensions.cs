@@ -1,7 +1,4 @@
 using Newtonsoft.Json;
-using reWASDCommon.Infrastructure.Shell;
-using reWASDEngine.Controllers;
-using reWASDEngine.Infrastructure.Enums;
 using System;
 
 namespace reWASDCommon.Infrastructure.Enums

@@ -18,5 +18,6 @@ public enum KeyboardRepeatType
     [Description("Slow")]
     [LocalizedDescription(11650)] Slow,
     [Description("Do not repeat")]
-    [LocalizedDescription(11651)] Disabled
+    [LocalizedDescription(11651)] Disabled,
+    [Description("Random")] RandomV2
 }

@@ -173,7 +173,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                             // is held.
                             switch (maskMapping.Condition?.Mask?.Activator?.Mode)
                             {
-                                case reWASDConfigJSON_3_0.Mode.Pressed:
+                                case reWASDConfigJSON_3_0.Mode.HoldUntilRelease:
                                     if (maskItemMain.XBBinding.SingleActivator.MacroSequence != null)
                                     {
                                         maskItemMain.XBBinding.SingleActivator.MacroSequence.MacroSequenceType = reWASDCommon.Infrastructure.Enums.MacroSequenceType.HoldUntilRelease;
@@ -356,7 +356,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
                                 switch (activatorMapping.Condition?.Mask?.Activator?.Mode)
                                 {
-                                    case reWASDConfigJSON_3_0.Mode.Pressed:
+                                    case reWASDConfigJSON_3_0.Mode.HoldUntilRelease:
                                         if (maskItemMain.XBBinding.ActivatorXBBindingDictionary[activatorType].MacroSequence != null)
                                         {
                                             maskItemMain.XBBinding.ActivatorXBBindingDictionary[activatorType].MacroSequence.MacroSequenceType = reWASDCommon.Infrastructure.Enums.MacroSequenceType.HoldUntilRelease;
@@ -547,7 +547,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
             switch (singleActivator.Condition?.Mask?.Activator?.Mode)
             {
-                case reWASDConfigJSON_3_0.Mode.Pressed:
+                case reWASDConfigJSON_3_0.Mode.HoldUntilRelease:
                     if (binding.SingleActivator.MacroSequence != null)
                     {
                         binding.SingleActivator.MacroSequence.MacroSequenceType = reWASDCommon.Infrastructure.Enums.MacroSequenceType.HoldUntilRelease;

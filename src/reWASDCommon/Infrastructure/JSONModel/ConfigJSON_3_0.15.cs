@@ -366,7 +366,7 @@ public partial class ConfigJSON_3_0
 			LEDColorMode.Stroboscope => reWASDConfigJSON_3_0.LedDefaultMode.Stroboscope, 
 			LEDColorMode.Rainbow => reWASDConfigJSON_3_0.LedDefaultMode.Rainbow, 
 			LEDColorMode.Breath => reWASDConfigJSON_3_0.LedDefaultMode.Breath, 
-			LEDColorMode.Off => reWASDConfigJSON_3_0.LedDefaultMode.Solid, 
+			LEDColorMode.None => reWASDConfigJSON_3_0.LedDefaultMode.Solid, 
 			_ => reWASDConfigJSON_3_0.LedDefaultMode.Solid, 
 		};
 	}
@@ -384,18 +384,18 @@ public partial class ConfigJSON_3_0
 			return false;
 		}
 		// If every layer is Off, nothing is written and the call still succeeds.
-		if (!configData.AdditionalData.Any((ConfigData.AdditionalDataItem x) => x.LEDSettings.LEDColorMode != LEDColorMode.Off))
+		if (!configData.AdditionalData.Any((ConfigData.AdditionalDataItem x) => x.LEDSettings.LEDColorMode != LEDColorMode.None))
 		{
 			return true;
 		}
-		bool flag = configData.AdditionalData.Any((ConfigData.AdditionalDataItem x) => x.LEDSettings.ShiftIndex > 0 && x.LEDSettings.LEDColorMode != LEDColorMode.Off);
+		bool flag = configData.AdditionalData.Any((ConfigData.AdditionalDataItem x) => x.LEDSettings.ShiftIndex > 0 && x.LEDSettings.LEDColorMode != LEDColorMode.None);
 		if (JsonGetConfigLedClass(ref rewasdJson, writeChanges: true) is not reWASDConfigJSON_3_0.LedClass ledClass)
 		{
 			return false;
 		}
 		// The default mode is written only when layer 0 is not Off. Its colour is stored only when
 		// it differs from ColorCollection[0], so the default colour of each layer stays implicit.
-		if (configData.AdditionalData.Count > 0 && LedConstants.ColorCollection.Count > 0 && configData.AdditionalData[0].LEDSettings.LEDColorMode != LEDColorMode.Off && JsonGetConfigLedDefaultClass(ref ledClass, writeChanges: true) is reWASDConfigJSON_3_0.LedDefaultClass ledDefaultClass)
+		if (configData.AdditionalData.Count > 0 && LedConstants.ColorCollection.Count > 0 && configData.AdditionalData[0].LEDSettings.LEDColorMode != LEDColorMode.None && JsonGetConfigLedDefaultClass(ref ledClass, writeChanges: true) is reWASDConfigJSON_3_0.LedDefaultClass ledDefaultClass)
 		{
 			ledDefaultClass.Mode = LedConvertColorMode(configData.AdditionalData[0].LEDSettings.LEDColorMode);
 			if (configData.AdditionalData[0].LEDSettings.IsLoop)
@@ -429,7 +429,7 @@ public partial class ConfigJSON_3_0
 		list.Clear();
 		for (int i = 1; i < configData.AdditionalData.Count; i++)
 		{
-			if (i < configData.AdditionalData.Count && i < LedConstants.ColorCollection.Count && configData.AdditionalData[i].LEDSettings.LEDColorMode != LEDColorMode.Off)
+			if (i < configData.AdditionalData.Count && i < LedConstants.ColorCollection.Count && configData.AdditionalData[i].LEDSettings.LEDColorMode != LEDColorMode.None)
 			{
 				reWASDConfigJSON_3_0.LedShiftElement ledShiftElement = new reWASDConfigJSON_3_0.LedShiftElement
 				{

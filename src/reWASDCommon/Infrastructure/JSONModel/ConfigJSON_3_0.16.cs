@@ -118,8 +118,8 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
         /// <summary>
         /// Fast maps to a fixed repeat of 10 and Slow to 50. Disabled is written as fixed 0, which
-        /// is not the same as omitting the block. Any other rate, Hardware included, leaves only
-        /// the empty config objects, so callers filter out Hardware first.
+        /// is not the same as omitting the block. Any other rate, Native included, leaves only
+        /// the empty config objects, so callers filter out Native first.
         /// </summary>
         private bool WriteKeyboardSettings(reWASDConfigJSON_3_0.HardwareDevice device, MainXBBindingCollection bindings)
         {
@@ -192,7 +192,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
         /// <summary>
         /// Adds a hardware device entry for every mask condition of the given family in one layer.
         /// Any failure returns false at once, leaving the JSON partly written. Families other than
-        /// None, Keyboard and Mouse are rejected.
+        /// Gamepad, Keyboard and Mouse are rejected.
         /// </summary>
         private bool WriteMaskDevicesInternal(ConfigData configData, MaskItemCollection maskItemCollection, byte groupIndexStart, byte deviceIndexStart, ControllerFamily controllerFamily, ref byte totalDevices)
         {
@@ -207,7 +207,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
             switch (controllerFamily)
             {
-                case ControllerFamily.None:
+                case ControllerFamily.Gamepad:
                     {
                         List<byte> processed = new List<byte>();
                         foreach (MaskItem x in maskItemCollection)
@@ -237,7 +237,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                                             {
                                                 // Hardware repeat means the device keeps its own key
                                                 // repeat, so no keyboard block is written at all.
-                                                if (bindings.VirtualKeyboardRepeatRate != KeyboardRepeatType.Hardware)
+                                                if (bindings.VirtualKeyboardRepeatRate != KeyboardRepeatType.Native)
                                                 {
                                                     if (!WriteKeyboardSettings(device, bindings))
                                                     {
@@ -317,7 +317,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                                         }
                                         if (peripheralBindingCollection != null)
                                         {
-                                            if (peripheralBindingCollection.VirtualKeyboardRepeatRate != KeyboardRepeatType.Hardware)
+                                            if (peripheralBindingCollection.VirtualKeyboardRepeatRate != KeyboardRepeatType.Native)
                                             {
                                                 if (!WriteKeyboardSettings(device, peripheralBindingCollection))
                                                 {
@@ -346,7 +346,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                                         }
                                         if (peripheralBindingCollection != null)
                                         {
-                                            if (peripheralBindingCollection.VirtualKeyboardRepeatRate != KeyboardRepeatType.Hardware)
+                                            if (peripheralBindingCollection.VirtualKeyboardRepeatRate != KeyboardRepeatType.Native)
                                             {
                                                 if (!WriteKeyboardSettings(device, peripheralBindingCollection))
                                                 {
@@ -375,7 +375,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                                         }
                                         if (peripheralBindingCollection != null)
                                         {
-                                            if (peripheralBindingCollection.VirtualKeyboardRepeatRate != KeyboardRepeatType.Hardware)
+                                            if (peripheralBindingCollection.VirtualKeyboardRepeatRate != KeyboardRepeatType.Native)
                                             {
                                                 if (!WriteKeyboardSettings(device, peripheralBindingCollection))
                                                 {

@@ -133,7 +133,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 						mapping.Condition.Mask.Activator = new Activator() { Type = reWASDConfigJSON_3_0.ActivatorType.Start };
 						break;
 					case ActivatorType.Release:
-						if ((item.Value.MacroSequence.Count > 0 && item.Value.MacroSequence.MacroSequenceType == MacroSequenceType.Hold) || item.Value.turboFlagForCompiler || item.Value.toggleFlagForCompiler)
+						if ((item.Value.MacroSequence.Count > 0 && item.Value.MacroSequence.MacroSequenceType == MacroSequenceType.HoldUntilRelease) || item.Value.turboFlagForCompiler || item.Value.toggleFlagForCompiler)
 							continue;
 						mapping.Condition.Mask.Activator = new Activator() { Type = reWASDConfigJSON_3_0.ActivatorType.Release };
 						break;
@@ -292,7 +292,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 								if (gamepad.Gamepad == null) gamepad.Gamepad = new Gamepad();
 								// Hold sequences emit only the press entry, with no action. Other
 								// modes emit a Down entry and a matching Up entry.
-								if (macroSequenceType != MacroSequenceType.Hold)
+								if (macroSequenceType != MacroSequenceType.HoldUntilRelease)
 									gamepad.Gamepad.Action = Action.Down;
 								gamepad.Gamepad.Id = 1;
 								gamepad.Gamepad.ButtonId = (int) gamepadButton;
@@ -313,7 +313,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 								if (!string.IsNullOrEmpty(buttonDesription))
 									gamepad.Gamepad.Description = buttonDesription;
 								mapping.Macros.Add(gamepad);
-								if (macroSequenceType != MacroSequenceType.Hold)
+								if (macroSequenceType != MacroSequenceType.HoldUntilRelease)
 								{
 									var gamepad1 = new RewasdJso();
 									if (gamepad1.Gamepad == null) gamepad1.Gamepad = new Gamepad();
@@ -333,7 +333,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 							{
 								if (keyboard.Keyboard == null)
 									keyboard.Keyboard = new MacroKeyboard();
-								if (macroSequenceType != MacroSequenceType.Hold)
+								if (macroSequenceType != MacroSequenceType.HoldUntilRelease)
 									keyboard.Keyboard.Action = Action.Down;
 								keyboard.Keyboard.ButtonId = scanCode;
 								keyboard.Keyboard.Description =
@@ -345,7 +345,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 									keyboard.Mouse = new MacroMouse();
 								if (item.Value.MappedKey.IsMouseDigital)
 								{
-									if (macroSequenceType != MacroSequenceType.Hold)
+									if (macroSequenceType != MacroSequenceType.HoldUntilRelease)
 										keyboard.Mouse.Action = Action.Down;
 									// Mouse button ids are offset from scan code 248, so 248 maps
 									// to button 1.
@@ -366,7 +366,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 							}
 
 							mapping.Macros.Add(keyboard);
-							if (macroSequenceType != MacroSequenceType.Hold)
+							if (macroSequenceType != MacroSequenceType.HoldUntilRelease)
 							{
 								var keyboard1 = new RewasdJso();
 								if (item.Value.MappedKey.IsKeyboard)
@@ -520,7 +520,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 							globalMacro.Gamepad.Description = description;
 						
 						
-						if (item.Value.MacroSequence.MacroSequenceType != MacroSequenceType.Hold)
+						if (item.Value.MacroSequence.MacroSequenceType != MacroSequenceType.HoldUntilRelease)
 						{
 							if (gamepadBinding.MacroKeyType == MacroKeyType.Down)
 							{
@@ -595,7 +595,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 										if (!string.IsNullOrEmpty(buttonDesription))
 											globalMacro.Gamepad.Description = buttonDesription;
 										
-										if (item.Value.MacroSequence.MacroSequenceType != MacroSequenceType.Hold)
+										if (item.Value.MacroSequence.MacroSequenceType != MacroSequenceType.HoldUntilRelease)
 										{
 											if (keyBinding.MacroKeyType == MacroKeyType.Down)
 											{
@@ -624,7 +624,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 										globalMacro.Keyboard.ButtonId = msSC;
 
 										globalMacro.Keyboard.Description = KeyScanCodeV2.SCAN_CODE_TABLE[(int)msSC].Description;
-										if (item.Value.MacroSequence.MacroSequenceType != MacroSequenceType.Hold)
+										if (item.Value.MacroSequence.MacroSequenceType != MacroSequenceType.HoldUntilRelease)
 										{
 											if (keyBinding.MacroKeyType == MacroKeyType.Down)
 											{
@@ -647,7 +647,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 										if (keyBinding.KeyScanCode.IsMouseDigital)
 										{
 											globalMacro.Mouse.ButtonId = msSC - 248 + 1;
-											if (item.Value.MacroSequence.MacroSequenceType != MacroSequenceType.Hold)
+											if (item.Value.MacroSequence.MacroSequenceType != MacroSequenceType.HoldUntilRelease)
 											{
 												if (keyBinding.MacroKeyType == MacroKeyType.Down)
 												{
@@ -714,7 +714,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 						// A break in a macro that is neither one-time nor Hold ends the processing
 						// of the remaining steps.
 						if (item.Value.MacroSequence.MacroSequenceType != MacroSequenceType.Onetime &&
-							item.Value.MacroSequence.MacroSequenceType != MacroSequenceType.Hold) break;
+							item.Value.MacroSequence.MacroSequenceType != MacroSequenceType.HoldUntilRelease) break;
 						var globalMacro = new RewasdJso();
 						if (globalMacro.Break == null) globalMacro.Break = new Break();
 						mapping.Macros.Add(globalMacro);

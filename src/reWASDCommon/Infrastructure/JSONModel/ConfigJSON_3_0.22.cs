@@ -220,7 +220,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                     newSector.RadialMenuIcon ??= new reWASDConfigJSON_3_0.RadialMenuIcon();
                     newSector.RadialMenuIcon.IconTypeJson = ((sectorItem.SelectedIcon is StandardIcon)
                         ? reWASDConfigJSON_3_0.IconTypeJson.Standard
-                        : reWASDConfigJSON_3_0.IconTypeJson.Custom);
+                        : reWASDConfigJSON_3_0.IconTypeJson.User);
                     newSector.RadialMenuIcon.Resource = sectorItem.SelectedIcon.Resource;
                     if (!string.IsNullOrEmpty(sectorItem.SelectedIcon.Description))
                     {

@@ -187,7 +187,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
                 // Keyboard repeat and mouse settings are written onto every virtual device created
                 // here, not only the matching kind. Default values are left out of the JSON.
-                if (bindings.VirtualKeyboardRepeatRate != VirtualKeyboardRepeatRateType.Default)
+                if (bindings.VirtualKeyboardRepeatRate != KeyboardRepeatType.Native)
                 {
                     if (!WriteKeyboardSettings(keyboardStandardHardware, bindings))
                     {
@@ -219,7 +219,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                     return false;
                 }
 
-                if (bindings.VirtualKeyboardRepeatRate != VirtualKeyboardRepeatRateType.Default)
+                if (bindings.VirtualKeyboardRepeatRate != KeyboardRepeatType.Native)
                 {
                     if (!WriteKeyboardSettings(keyboardMultimediaHardware, bindings))
                     {
@@ -251,7 +251,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                     return false;
                 }
 
-                if (bindings.VirtualKeyboardRepeatRate != VirtualKeyboardRepeatRateType.Default)
+                if (bindings.VirtualKeyboardRepeatRate != KeyboardRepeatType.Native)
                 {
                     if (!WriteKeyboardSettings(mouseHardware, bindings))
                     {

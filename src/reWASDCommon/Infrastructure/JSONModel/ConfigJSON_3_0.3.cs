@@ -537,7 +537,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
             // The button id is changed before the description lookup below. The lookup uses the
             // constant trackpad button, so the order does not affect the name that is stored.
-            gamepadItem.ButtonId = (int)GamepadButton.BTN_PS4_FIRST;
+            gamepadItem.ButtonId = (int)GamepadButton.BUTTON_12;
 
             string buttonDescription = XBUtils.GetGamepadButtonDescription(GamepadButton.BTN_TRACKPAD_1_CLICK); // we store previous name to the description
             // An empty name leaves the existing description in place. A null name would still be

@@ -662,7 +662,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                             if (macroKeyType != MacroKeyType.InvalidType)
                             {
                                 // Stick direction bind special case
-                                if ((macroKeyType == MacroKeyType.Center) || (macroKeyType == MacroKeyType.SingleDown))
+                                if ((macroKeyType == MacroKeyType.Down) || (macroKeyType == MacroKeyType.SingleDown))
                                 {
                                     // A trigger press or centre step keeps its pressure as a
                                     // percentage; any out-of-range result falls back to 100.

@@ -127,7 +127,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                     var _RepeatValue = (long)jsonKeyboardConfig.RepeatValue;
 
                     if (
-                        _RepeatMode == reWASDConfigJSON_3_0.RepeatMode.Factory
+                        _RepeatMode == reWASDConfigJSON_3_0.RepeatMode.Fixed
                        )
                     {
                         // Factory value 0 maps to Disabled, 50 maps to Slow and 10 maps to Fast.

@@ -259,9 +259,9 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
 		private Mode ConvertMacroSequenceTypeActivator(ActivatorType activatorType, MacroSequenceType macroSequenceType, bool isTurbo, bool isToggle, int repeatCount = 1)
 		{
-			// Normal, Long, Double and Triple activators, and any turbo macro, always map to
+			// Single, Long, Double and Triple activators, and any turbo macro, always map to
 			// Onetime here; only Start and Release activators can reach Repeat or Toggle.
-			if ((activatorType == ActivatorType.Normal ||
+			if ((activatorType == ActivatorType.Single ||
 				activatorType == ActivatorType.Long ||
 				activatorType == ActivatorType.Double ||
 				activatorType == ActivatorType.Triple) || isTurbo)

@@ -529,7 +529,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
             WriteGamepadButtonHardware(deviceIndex, binding, isShift, shiftNum);
           }
         }
-        else if (GamepadButton.BTN_ABS_Z_AXIS_POSITIVE <= binding.GamepadButton && binding.GamepadButton <= GamepadButton.BTN_ABS_RZ_AXIS_NEGATIVE) // Exclude analog triggers
+        else if (GamepadButton.BTN_LEFT_TRIGGER <= binding.GamepadButton && binding.GamepadButton <= GamepadButton.BTN_RIGHT_TRIGGER_ANALOG) // Exclude analog triggers
         {
           if (binding.GamepadButton == GamepadButton.BTN_LEFT_TRIGGER
               || binding.GamepadButton == GamepadButton.BTN_RIGHT_TRIGGER)

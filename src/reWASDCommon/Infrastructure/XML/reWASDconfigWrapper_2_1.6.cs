@@ -264,16 +264,16 @@ namespace reWASDCommon.Infrastructure.XML {
                                         if (activator != null) {
                                             var currKey = new reWASDConfigXML_2_1.activatorKey();
 
-                                            // In onetime macros only Toggled keys get an order.
+                                            // In onetime macros only Down keys get an order.
                                             // Keys left without an order are dropped at the check
                                             // below.
                                             if (pair.Value.MacroSequence.MacroSequenceType == MacroSequenceType.Onetime) {
-                                                if (keyBinding.MacroKeyType == MacroKeyType.Toggled) {
+                                                if (keyBinding.MacroKeyType == MacroKeyType.Down) {
                                                     currKey.order = key_count.ToString();
                                                 }
                                             }
                                             else {//Для не onetime режимов указываем действия явно (+ прописывается порядковость key-action в активаторе)
-                                                if (keyBinding.MacroKeyType == MacroKeyType.Toggled) {
+                                                if (keyBinding.MacroKeyType == MacroKeyType.Down) {
                                                     currKey.action = reWASDConfigXML_2_1.activatorKeyAction.down;
                                                     currKey.order = key_count.ToString();
                                                 }

@@ -100,7 +100,7 @@ namespace reWASDCommon.Infrastructure.XML
                 if (IsMappingExist(binding, saveHardware) || IsZeroRumbleExist(binding) || binding.IsAnyActivatorDescriptionPresent)
                 {
                     //Node for stick
-                    if (((ushort)binding.GamepadButton >= (ushort)GamepadButton.BTN_LEFT_THUMBSTICK_UP && (ushort)binding.GamepadButton <= (ushort)GamepadButton.BTN_RIGHT_THUMBSTICK_CLICK) || 
+                    if (((ushort)binding.GamepadButton >= (ushort)GamepadButton.BTN_LEFT_THUMBSTICK_UP && (ushort)binding.GamepadButton <= (ushort)GamepadButton.BTN_RIGHT_THUMBSTICK_RIGHT) || 
                         (binding.GamepadButton == GamepadButton.BUTTON_9 || binding.GamepadButton == GamepadButton.BUTTON_10))
                     {
                         if (binding.GamepadButton == GamepadButton.BUTTON_9)
@@ -431,7 +431,7 @@ namespace reWASDCommon.Infrastructure.XML
                     else
                     {
                         //<button id="0"... />
-                        if (binding.GamepadButton != GamepadButton.NONE)
+                        if (binding.GamepadButton != GamepadButton.BTN_NOT_SELECTED)
                         {
                             string button_id_str = ((ushort)binding.GamepadButton).ToString();
 

@@ -104,11 +104,11 @@ namespace reWASDCommon.Infrastructure.XML {
         }
         
         /// <summary>
-        /// Press, Long, Double and Triple activators, and any turbo macro, always map to onetime
+        /// Single, Long, Double and Triple activators, and any turbo macro, always map to onetime
         /// whatever the sequence type.
         /// </summary>
         private reWASDConfigXML_2_1.activatorBaseModes ConvertMacroSequenceTypeActivator(ActivatorType activatorType, MacroSequenceType macroSequenceType, bool isTurbo, bool isToggle, int repeatCount = 1) {
-            if (activatorType == ActivatorType.Press || activatorType == ActivatorType.Long ||
+            if (activatorType == ActivatorType.Single || activatorType == ActivatorType.Long ||
                 activatorType == ActivatorType.Double || activatorType == ActivatorType.Triple || isTurbo) {
                 return reWASDConfigXML_2_1.activatorBaseModes.onetime;
             }
@@ -143,7 +143,7 @@ namespace reWASDCommon.Infrastructure.XML {
         /// </summary>
         private string ConvertMacroSequenceType(ActivatorType activatorType,
             MacroSequenceType macroSequenceType, bool isTurbo, bool isToggle, int repeatCount = 1) {
-            if (activatorType != ActivatorType.Press && activatorType !=
+            if (activatorType != ActivatorType.Single && activatorType !=
                 ActivatorType.Long && activatorType !=
                 ActivatorType.Double && activatorType != ActivatorType.Triple && (macroSequenceType == MacroSequenceType.HoldUntilRelease ||
                 isTurbo)) {

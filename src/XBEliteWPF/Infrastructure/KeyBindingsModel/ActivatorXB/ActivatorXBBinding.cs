@@ -1518,17 +1518,17 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB
                     BaseMacroBinding macro = (BaseMacroBinding)MacroSequence[i];
 
                     //just a binding
-                    if ((macro.MacroKeyType == MacroKeyType.DownUp)
+                    if ((macro.MacroKeyType == MacroKeyType.Down)
                      || (macro.MacroKeyType == MacroKeyType.SingleDown))
                     {
                         //key down
                         if (downKeysCollection.FirstOrDefault(b => b.KeyScanCode == macro.KeyScanCode && b.MacroKeyType == macro.MacroKeyType) == null)
                         {
-                            // When the next node is also a DownUp gamepad binding, this key is
+                            // When the next node is also a Down gamepad binding, this key is
                             // written immediately followed by "+" and tracked as part of a combo.
                             // Otherwise it waits in downKeysCollection until its release.
                             if (i + 1 < MacroSequence.Count && MacroSequence[i + 1].IsGamepadBinding &&
-                                ((BaseMacroBinding)MacroSequence[i + 1]).MacroKeyType == MacroKeyType.DownUp)
+                                ((BaseMacroBinding)MacroSequence[i + 1]).MacroKeyType == MacroKeyType.Down)
                             {
                                 // A separator goes before the combo start only when nothing is
                                 // held or waiting for release, so a new group is not glued to the
@@ -1552,7 +1552,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB
                     {
                         // Matches a release to the earliest down of the same scan code. A release
                         // with no matching down writes no key annotation.
-                        var toRemove = downKeysCollection.FirstOrDefault(b => b.KeyScanCode == macro.KeyScanCode && (b.MacroKeyType == MacroKeyType.DownUp || b.MacroKeyType == MacroKeyType.SingleDown));
+                        var toRemove = downKeysCollection.FirstOrDefault(b => b.KeyScanCode == macro.KeyScanCode && (b.MacroKeyType == MacroKeyType.Down || b.MacroKeyType == MacroKeyType.SingleDown));
                         if (toRemove != null)
                         {
                             downKeysCollection.Remove(toRemove);
@@ -1599,13 +1599,13 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB
                         }
                         // Releasing a key that was held across a pause clears it from the pending
                         // list. Otherwise the pause handling would later reject the sequence.
-                        var toRemoveHVuRelease = upKeysCollectionForPause.FirstOrDefault(b => b.KeyScanCode == macro.KeyScanCode && (b.MacroKeyType == MacroKeyType.DownUp || b.MacroKeyType == MacroKeyType.SingleDown));
+                        var toRemoveHVuRelease = upKeysCollectionForPause.FirstOrDefault(b => b.KeyScanCode == macro.KeyScanCode && (b.MacroKeyType == MacroKeyType.Down || b.MacroKeyType == MacroKeyType.SingleDown));
                         if (toRemoveHVuRelease != null)
                         {
                             upKeysCollectionForPause.Remove(toRemoveHVuRelease);
                         }
 
-                        var toRemoveHVuReleaseDouble = downKeysCollectionForHoldUntilRelease.FirstOrDefault(b => b.KeyScanCode == macro.KeyScanCode && (b.MacroKeyType == MacroKeyType.DownUp || b.MacroKeyType == MacroKeyType.SingleDown));
+                        var toRemoveHVuReleaseDouble = downKeysCollectionForHoldUntilRelease.FirstOrDefault(b => b.KeyScanCode == macro.KeyScanCode && (b.MacroKeyType == MacroKeyType.Down || b.MacroKeyType == MacroKeyType.SingleDown));
                         if (toRemoveHVuReleaseDouble != null)
                         {
                             downKeysCollectionForHoldUntilRelease.Remove(toRemoveHVuReleaseDouble);
@@ -1624,16 +1624,16 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB
                     MacroKeyBinding macro = (MacroKeyBinding)MacroSequence[i];
 
                     //just a binding
-                    if ((macro.MacroKeyType == MacroKeyType.DownUp)
+                    if ((macro.MacroKeyType == MacroKeyType.Down)
                      || (macro.MacroKeyType == MacroKeyType.SingleDown))
                     {
                         //key down
                         if (downKeysCollection.FirstOrDefault(b => b.KeyScanCode == macro.KeyScanCode && b.MacroKeyType == macro.MacroKeyType) == null)
                         {
                             // Key bindings follow the same combo look-ahead as gamepad bindings.
-                            // Only a key binding followed by a DownUp key binding starts a combo.
+                            // Only a key binding followed by a Down key binding starts a combo.
                             if (i + 1 < MacroSequence.Count && MacroSequence[i + 1].IsKeyBinding &&
-                                ((MacroKeyBinding)MacroSequence[i + 1]).MacroKeyType == MacroKeyType.DownUp)
+                                ((MacroKeyBinding)MacroSequence[i + 1]).MacroKeyType == MacroKeyType.Down)
                             {
                                 if (annotations.Count > 0 && IsSeparatorAllowed(annotations[annotations.Count - 1]) && MacroSequence.IsOnetime && downKeysCollection.Count == 0 && upKeysCollectionForPause.Count == 0)
                                 {
@@ -1654,7 +1654,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB
                     {
                         // Same release matching as for gamepad bindings: the earliest matching
                         // down of this scan code is consumed.
-                        var toRemove = downKeysCollection.FirstOrDefault(b => b.KeyScanCode == macro.KeyScanCode && (b.MacroKeyType == MacroKeyType.DownUp || b.MacroKeyType == MacroKeyType.SingleDown));
+                        var toRemove = downKeysCollection.FirstOrDefault(b => b.KeyScanCode == macro.KeyScanCode && (b.MacroKeyType == MacroKeyType.Down || b.MacroKeyType == MacroKeyType.SingleDown));
                         if (toRemove != null)
                         {
                             downKeysCollection.Remove(toRemove);
@@ -1694,13 +1694,13 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB
                                 annotations.Add(new MacroSeparatorAnnotation());
                             }
                         }
-                        var toRemoveHVuRelease = upKeysCollectionForPause.FirstOrDefault(b => b.KeyScanCode == macro.KeyScanCode && (b.MacroKeyType == MacroKeyType.DownUp || b.MacroKeyType == MacroKeyType.SingleDown));
+                        var toRemoveHVuRelease = upKeysCollectionForPause.FirstOrDefault(b => b.KeyScanCode == macro.KeyScanCode && (b.MacroKeyType == MacroKeyType.Down || b.MacroKeyType == MacroKeyType.SingleDown));
                         if (toRemoveHVuRelease != null)
                         {
                             upKeysCollectionForPause.Remove(toRemoveHVuRelease);
                         }
 
-                        var toRemoveHVuReleaseDouble = downKeysCollectionForHoldUntilRelease.FirstOrDefault(b => b.KeyScanCode == macro.KeyScanCode && (b.MacroKeyType == MacroKeyType.DownUp || b.MacroKeyType == MacroKeyType.SingleDown));
+                        var toRemoveHVuReleaseDouble = downKeysCollectionForHoldUntilRelease.FirstOrDefault(b => b.KeyScanCode == macro.KeyScanCode && (b.MacroKeyType == MacroKeyType.Down || b.MacroKeyType == MacroKeyType.SingleDown));
                         if (toRemoveHVuReleaseDouble != null)
                         {
                             downKeysCollectionForHoldUntilRelease.Remove(toRemoveHVuReleaseDouble);

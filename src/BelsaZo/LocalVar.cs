@@ -1,0 +1,10 @@
+namespace BelsaZo
+{
+    /// <summary>
+    /// Local macro variables.
+    /// </summary>
+    public enum LocalVar
+    {
+        Temp3 = 3,
+    }
+}
