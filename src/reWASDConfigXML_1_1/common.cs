@@ -1,0 +1,16 @@
+using System.Xml.Serialization;
+
+namespace reWASDConfigXML_1_1
+{
+    public class common
+    {
+        [XmlElement]
+        public List<button> button = new List<button>();
+
+        [XmlElement]
+        public List<stick> stick = new List<stick>();
+
+        [XmlElement]
+        public List<trigger> trigger = new List<trigger>();
+    }
+}

@@ -1,0 +1,10 @@
+using System.Xml.Serialization;
+
+namespace reWASDConfigXML_1_1
+{
+    public class shift : common
+    {
+        [XmlAttribute]
+        public string button_id;
+    }
+}

@@ -1,0 +1,8 @@
+namespace reWASDConfigXML_1_1
+{
+    public enum stickName
+    {
+        left,
+        right,
+    }
+}

@@ -1,0 +1,7 @@
+namespace reWASDConfigXML_1_1
+{
+    public class triggerAnalog
+    {
+        public triggerAnalogMapping mapping = new triggerAnalogMapping();
+    }
+}

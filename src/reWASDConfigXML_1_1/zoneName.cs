@@ -1,0 +1,9 @@
+namespace reWASDConfigXML_1_1
+{
+    public enum zoneName
+    {
+        low,
+        med,
+        high,
+    }
+}

@@ -1,0 +1,8 @@
+namespace reWASDConfigXML_1_2
+{
+    public enum axisName
+    {
+        x,
+        y,
+    }
+}

@@ -1,0 +1,9 @@
+namespace reWASDConfigXML_1_2
+{
+    public class curves
+    {
+        public List<point> horizontal = new List<point>();
+
+        public List<point> vertical = new List<point>();
+    }
+}

@@ -1,0 +1,12 @@
+using System.Xml.Serialization;
+
+namespace reWASDConfigXML_1_2
+{
+    public class direction
+    {
+        [XmlAttribute]
+        public directionName name;
+
+        public mapping mapping = new mapping();
+    }
+}

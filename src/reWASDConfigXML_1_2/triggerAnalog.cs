@@ -1,0 +1,7 @@
+namespace reWASDConfigXML_1_2
+{
+    public class triggerAnalog
+    {
+        public triggerAnalogMapping mapping = new triggerAnalogMapping();
+    }
+}

@@ -1,0 +1,8 @@
+namespace reWASDConfigXML_1_2
+{
+    public enum triggerName
+    {
+        left,
+        right,
+    }
+}

@@ -1,0 +1,18 @@
+using System.Xml.Serialization;
+
+namespace reWASDConfigXML_1_2
+{
+    public class zone
+    {
+        [XmlAttribute]
+        public zoneName name;
+
+        [XmlAttribute]
+        public string value;
+
+        [XmlAttribute]
+        public string y_value;
+
+        public zoneMapping mapping = new zoneMapping();
+    }
+}

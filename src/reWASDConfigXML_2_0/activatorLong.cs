@@ -1,0 +1,6 @@
+namespace reWASDConfigXML_2_0
+{
+    public class activatorLong : activator
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace reWASDConfigXML_2_0
+{
+    public enum stickName
+    {
+        left,
+        right,
+    }
+}

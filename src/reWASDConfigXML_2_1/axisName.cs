@@ -1,0 +1,8 @@
+namespace reWASDConfigXML_2_1
+{
+    public enum axisName
+    {
+        x,
+        y,
+    }
+}

@@ -1,0 +1,10 @@
+namespace reWASDConfigXML_2_1
+{
+    public enum directionName
+    {
+        up,
+        down,
+        left,
+        right,
+    }
+}

@@ -1,0 +1,12 @@
+using System.Xml.Serialization;
+
+namespace reWASDConfigXML_2_1
+{
+    public class rumble
+    {
+        public valueNode duration = new valueNode();
+
+        [XmlElement]
+        public List<rumbleAmplitude> amplitude = new List<rumbleAmplitude>();
+    }
+}

@@ -1,0 +1,16 @@
+using System.Xml.Serialization;
+
+namespace reWASDConfigXML_2_1
+{
+    public class shift : common
+    {
+        [XmlAttribute]
+        public string button_id;
+
+        [XmlAttribute]
+        public bool toggle;
+
+        [XmlAttribute]
+        public string description;
+    }
+}

@@ -1,0 +1,9 @@
+namespace reWASDConfigXML_2_1
+{
+    public enum zoneName
+    {
+        low,
+        med,
+        high,
+    }
+}
