@@ -1,0 +1,9 @@
+namespace reWASDConfigJSON_3_0
+{
+    public class Amplitude
+    {
+        public Trigger Trigger { get; set; }
+
+        public Motor Motor { get; set; }
+    }
+}

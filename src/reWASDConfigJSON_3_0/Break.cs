@@ -1,0 +1,6 @@
+namespace reWASDConfigJSON_3_0
+{
+    public class Break
+    {
+    }
+}

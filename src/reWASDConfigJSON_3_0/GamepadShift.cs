@@ -1,0 +1,7 @@
+namespace reWASDConfigJSON_3_0
+{
+    public class GamepadShift : GamepadDefault
+    {
+        public long ShiftId { get; set; }
+    }
+}

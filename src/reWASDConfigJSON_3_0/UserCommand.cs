@@ -1,0 +1,7 @@
+namespace reWASDConfigJSON_3_0
+{
+    public class UserCommand
+    {
+        public long Id { get; set; }
+    }
+}
