@@ -10,7 +10,7 @@ namespace JalraLia.NET.Common.Utils
     /// </summary>
     public static class RegistryHelper
     {
-        public const string ROOT_PATH = @"Software\JalraLia\reWASD";
+        private const string ROOT_PATH = @"Software\JalraLia\reWASD";
 
         /// <summary>
         /// Key of the "do not show again" flags of the confirmation and reminder boxes.

@@ -20,7 +20,10 @@ namespace JalraLia.NET.Common.Utils.ExtensionMethods
             return GetAttribute<DescriptionAttribute>(value)?.Description ?? value.ToString();
         }
 
-        public static string TryGetDescription(Enum value)
+        /// <summary>
+        /// As GetDescription, and an empty string for null.
+        /// </summary>
+        public static string TryGetDescription(this Enum value)
         {
             return value == null ? string.Empty : value.GetDescription();
         }
