@@ -33,28 +33,28 @@ namespace JalraLia.NET.Common.Utils
         }
 
         /// <summary>
-        /// Opens the file, trying again after delayMs while another process holds it; after the
-        /// last of the tries it returns null.
+        /// Opens the file, trying again after delayMs while another process holds it. After the
+        /// last of the tries, or at once when the file or its folder is missing, it returns null.
         /// </summary>
         public static FileStream WaitForFile(string fullPath, FileMode mode, FileAccess access, FileShare share, int tries, int delayMs)
         {
-            for (int i = 0; i < tries; i++)
+            for (int i = 1; ; i++)
             {
                 try
                 {
                     return new FileStream(fullPath, mode, access, share);
                 }
-                catch (IOException) when (i < tries - 1)
-                {
-                    Thread.Sleep(delayMs);
-                }
                 catch (IOException ex)
                 {
-                    Tracer.TraceWrite($"WaitForFile({fullPath}): {ex.Message}", false);
+                    if (ex is FileNotFoundException || ex is DirectoryNotFoundException || i >= tries)
+                    {
+                        Tracer.TraceWrite($"WaitForFile({fullPath}): {ex.Message}", false);
+                        return null;
+                    }
+
+                    Thread.Sleep(delayMs);
                 }
             }
-
-            return null;
         }
 
         /// <summary>
