@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Threading;
-using WPFToolBoilerplate.Losc;
 using XBEliteWPF.Utils.XBUtilModel;
 
 #nullable enable
