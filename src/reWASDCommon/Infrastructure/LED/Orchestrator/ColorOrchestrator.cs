@@ -49,12 +49,20 @@ namespace reWASDCommon.Infrastructure.LED.Orchestrator
             {
                 await Task.Run(async () =>
                 {
-                    // NOTE: not awaited, the color mode keeps running until durationMS elapses and the token is cancelled
-                    RunColorMode(colorMode, color, ct);
+                    // The color mode keeps running until durationMS elapses and the token is
+                    // cancelled; a mode that fails ends the run at once and its exception
+                    // reaches the catch below.
+                    var colorModeTask = RunColorMode(colorMode, color, ct);
                     // Delay, not the color mode, sets the run length; cancelling ct ends both the
                     // delay and any pending animation wait, so the mode task stops with the same
                     // token.
-                    await Task.Delay(durationMS, ct);
+                    var durationTask = Task.Delay(durationMS, ct);
+                    await Task.WhenAny(colorModeTask, durationTask);
+                    if (colorModeTask.IsFaulted)
+                    {
+                        await colorModeTask;
+                    }
+                    await durationTask;
                 },
                 ct);
             }
@@ -65,6 +73,8 @@ namespace reWASDCommon.Infrastructure.LED.Orchestrator
             catch (Exception ex)
             {
                 Tracer.TraceWriteTag(" - LEDService", "ColorOrchestrator.SetLedMode() exception - " + ex.Message, false);
+                // The failed run gives way, so the next SetColorMode is not ignored.
+                ResetCtSource();
                 return;
             }
 
@@ -152,34 +162,38 @@ namespace reWASDCommon.Infrastructure.LED.Orchestrator
                     break;
 
                 default:
-                    // Thrown inside the task, which is not awaited, so the exception goes
-                    // unobserved and does not reach the catch blocks.
                     throw new ArgumentOutOfRangeException(nameof(colorMode), colorMode, null);
             }
         }
         
         /// <summary>
-        /// Shimmer, heartbeat and breath run a single pass and then return, so the LEDs stay dark
-        /// for the rest of durationMS.
+        /// Shimmer, heartbeat and breath repeat their pass, like stroboscope and rainbow, until ct
+        /// is cancelled.
         /// </summary>
         private async Task DoShimmer(LEDDeviceInfo ledDeviceInfo, zColor color, CancellationToken ct)
         {
-            await DoGradient(ledDeviceInfo, LedTimings.Shimmer.SaturateMS, new zColor(Colors.Black), color, ct);
-            await Task.Delay(LedTimings.Shimmer.FullColorTimeMS, ct);
-            await DoGradient(ledDeviceInfo, LedTimings.Shimmer.SaturateMS, color, new zColor(Colors.Black), ct);
-            await Task.Delay(LedTimings.Shimmer.DelayMS, ct);
+            while (true)
+            {
+                await DoGradient(ledDeviceInfo, LedTimings.Shimmer.SaturateMS, new zColor(Colors.Black), color, ct);
+                await Task.Delay(LedTimings.Shimmer.FullColorTimeMS, ct);
+                await DoGradient(ledDeviceInfo, LedTimings.Shimmer.SaturateMS, color, new zColor(Colors.Black), ct);
+                await Task.Delay(LedTimings.Shimmer.DelayMS, ct);
+            }
         }
         
         private async Task DoHeartbeat(LEDDeviceInfo ledDeviceInfo, zColor color, CancellationToken ct)
         {
-            await DoGradient(ledDeviceInfo, LedTimings.Heartbeat.SaturateMS, new zColor(Colors.Black), color, ct);
-            await Task.Delay(LedTimings.Heartbeat.FullColorTimeMS, ct);
-            await DoGradient(ledDeviceInfo, LedTimings.Heartbeat.SaturateMS, color, new zColor(Colors.Black), ct);
-            await Task.Delay(LedTimings.Heartbeat.Delay1MS, ct);
-            await DoGradient(ledDeviceInfo, LedTimings.Heartbeat.SaturateMS, new zColor(Colors.Black), color, ct);
-            await Task.Delay(LedTimings.Heartbeat.FullColorTimeMS, ct);
-            await DoGradient(ledDeviceInfo, LedTimings.Heartbeat.SaturateMS, color, new zColor(Colors.Black), ct);
-            await Task.Delay(LedTimings.Heartbeat.Delay2MS, ct);
+            while (true)
+            {
+                await DoGradient(ledDeviceInfo, LedTimings.Heartbeat.SaturateMS, new zColor(Colors.Black), color, ct);
+                await Task.Delay(LedTimings.Heartbeat.FullColorTimeMS, ct);
+                await DoGradient(ledDeviceInfo, LedTimings.Heartbeat.SaturateMS, color, new zColor(Colors.Black), ct);
+                await Task.Delay(LedTimings.Heartbeat.Delay1MS, ct);
+                await DoGradient(ledDeviceInfo, LedTimings.Heartbeat.SaturateMS, new zColor(Colors.Black), color, ct);
+                await Task.Delay(LedTimings.Heartbeat.FullColorTimeMS, ct);
+                await DoGradient(ledDeviceInfo, LedTimings.Heartbeat.SaturateMS, color, new zColor(Colors.Black), ct);
+                await Task.Delay(LedTimings.Heartbeat.Delay2MS, ct);
+            }
         }
         
         private async Task DoStroboscope(LEDDeviceInfo ledDeviceInfo, zColor color, CancellationToken ct)
@@ -197,10 +211,13 @@ namespace reWASDCommon.Infrastructure.LED.Orchestrator
 
         private async Task DoBreath(LEDDeviceInfo ledDeviceInfo, zColor color, CancellationToken ct)
         {
-            await DoGradient(ledDeviceInfo, LedTimings.Breath.SaturateMS, new zColor(Colors.Black), color, ct);
-            await Task.Delay(LedTimings.Breath.FullColorTimeMS, ct);
-            await DoGradient(ledDeviceInfo, LedTimings.Breath.SaturateMS, color, new zColor(Colors.Black), ct);
-            await Task.Delay(LedTimings.Breath.DelayMS, ct);
+            while (true)
+            {
+                await DoGradient(ledDeviceInfo, LedTimings.Breath.SaturateMS, new zColor(Colors.Black), color, ct);
+                await Task.Delay(LedTimings.Breath.FullColorTimeMS, ct);
+                await DoGradient(ledDeviceInfo, LedTimings.Breath.SaturateMS, color, new zColor(Colors.Black), ct);
+                await Task.Delay(LedTimings.Breath.DelayMS, ct);
+            }
         }
         
         private async Task DoRainbow(LEDDeviceInfo ledDeviceInfo, CancellationToken ct)
