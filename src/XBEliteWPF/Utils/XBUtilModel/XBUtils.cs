@@ -4,7 +4,7 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace XBEliteWPF.Utils.XBUtilModel
 {
-    public static class XBUtils
+    public static partial class XBUtils
     {
         /// <summary>
         /// The SHA-1 thumbprint (upper-case hex) of the certificate that signed the file; empty

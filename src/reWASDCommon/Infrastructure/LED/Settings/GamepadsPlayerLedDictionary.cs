@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using JalraLia.NET.Common.Utils;
-using reWASDCommon.Infrastructure.LED.ColorRecords;
-using XboxAccessories.CommonForControlProgram.Helpers;
 
 namespace reWASDCommon.Infrastructure.LED.Settings
 {

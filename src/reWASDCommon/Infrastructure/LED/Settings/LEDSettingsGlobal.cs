@@ -5,8 +5,6 @@ using System.Runtime.Serialization;
 using JalraLia.NET.Common.Utils;
 using Newtonsoft.Json;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.UI.Framework.Services.Interfaces;
-using XBEliteWPF.DataModels.GamepadActiveProfiles;
 using XBEliteWPF.ViewModels.Base;
 
 namespace reWASDCommon.Infrastructure.LED.Settings

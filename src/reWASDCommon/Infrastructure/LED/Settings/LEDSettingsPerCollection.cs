@@ -4,6 +4,7 @@ using System.Windows.Media;
 using JalraLia.NET.Common.ColorStuff;
 using Newtonsoft.Json;
 using reWASDCommon.Infrastructure.Enums;
+using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;
 
 namespace reWASDCommon.Infrastructure.LED.Settings
@@ -23,11 +24,11 @@ namespace reWASDCommon.Infrastructure.LED.Settings
         {
             get
             {
-                // The index must fall within LedConstants.ColorCollection, so reading this, and
-                // JSON serialization, which writes it, throws for an index with no default colour.
+                // An index past the palettes (all three hold sixteen colours) has no default
+                // colour, so its settings are not the defaults.
                 if (ShiftIndex < 0 || ShiftIndex >= LedConstants.ColorCollection.Count)
-                    throw new ArgumentOutOfRangeException();
-                var defaultColor = LedConstants.ColorCollection[ShiftIndex];
+                    return false;
+                var defaultColor = GetDefaultLEDColor(ShiftIndex);
 
                 // Defaults are exactly what the constructor passes to the base: the index's colour
                 // including alpha, no colour mode, and looping on.
@@ -94,10 +95,19 @@ namespace reWASDCommon.Infrastructure.LED.Settings
         {
             CollectionBrush = XBUtils.GetBrushForShiftIndex(index);
             CollectionDrawing = XBUtils.GetDrawingShiftIndex(index);
-            LEDColor = new zColor(LedConstants.ColorCollection[index]);
+            LEDColor = new zColor(GetDefaultLEDColor(index));
             LEDColorMode = LEDColorMode.None;
             IsLoop = true;
         }
+
+        /// <summary>
+        /// The colour the constructor gives the index: the device's own palette entry, or the
+        /// device's base colour when it is monochrome.
+        /// </summary>
+        private Color GetDefaultLEDColor(int index) =>
+            Device.IsMonochromeColor()
+                ? Device.GetMonoChromeBaseColor()
+                : ILEDSettingsPerCollectionContainerExtensions.GetDefaultColor(index, Device);
 
         public void ResetToDefaults()
         {

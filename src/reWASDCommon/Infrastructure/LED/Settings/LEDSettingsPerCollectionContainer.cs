@@ -5,12 +5,8 @@ using System.Windows;
 using System.Windows.Media;
 using JalraLia.NET.Common.Utils;
 using Newtonsoft.Json;
-using reWASD;
 using reWASDCommon.Infrastructure.Enums;
 using reWASDCommon.Infrastructure.LED;
-using reWASDCommon.Infrastructure.Messaging.MB.Messages.System;
-using reWASDEngine.MB;
-using XBEliteWPF.DataModels.GamepadActiveProfiles;
 
 namespace reWASDCommon.Infrastructure.LED.Settings
 {

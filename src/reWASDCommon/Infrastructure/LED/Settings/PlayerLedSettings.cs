@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using Newtonsoft.Json;
-using reWASDCommon.Infrastructure.Colors;
 using reWASDCommon.Infrastructure.Enums;
 using reWASDCommon.Infrastructure.LED;
 using XBEliteWPF.ViewModels.Base;

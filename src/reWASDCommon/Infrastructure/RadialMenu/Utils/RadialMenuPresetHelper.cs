@@ -1,7 +1,6 @@
 using JalraLia.NET.Common.Utils;
 using reWASDCommon.Infrastructure.Enums;
 using reWASDCommon.Infrastructure.JSONModel;
-using reWASDCommon.IO;
 using reWASDCommon.Utils;
 using System;
 using System.Linq;
@@ -91,6 +90,10 @@ namespace reWASDCommon.Infrastructure.RadialMenu.Utils
                                                          fileName);
 
                 ConfigJSON_3_0 cj30 = new ConfigJSON_3_0();
+                // The writer leaves out a radial-menu layer equal to the cached preset, so while
+                // the preset itself is written no preset is cached and the layer is written whole.
+                _overlayPreset = null;
+                _loaded = true;
                 // Access is granted only after a successful write; errorException is otherwise
                 // ignored.
                 if (cj30.WriteBindingsToFile(filePath, configData, out Exception errorException)) {
@@ -104,6 +107,7 @@ namespace reWASDCommon.Infrastructure.RadialMenu.Utils
             catch (Exception ex) {
                 Tracer.TraceWrite($"RadialMenuPresetHelper: Save() got exception");
                 Tracer.TraceException(ex, $"Save");
+                _overlayPreset ??= configData;
             }
         }
 
@@ -123,8 +127,11 @@ namespace reWASDCommon.Infrastructure.RadialMenu.Utils
                     // cannot mix into the new one.
                     _overlayPreset = XBUtils.CreateConfigData(false);
                     ConfigJSON_3_0 cj30 = new ConfigJSON_3_0();
+                    // The preset is the source of CopyPresetBindingsToUserConfig, so it is read
+                    // without it (which would ask OverlayPreset again while _loaded is false).
                     cj30.ReadBindingsFromFile(filePath,
-                                              _overlayPreset);
+                                              _overlayPreset,
+                                              readRadialMenuPreset: false);
                     _loaded = true;
                 }
                 else {
@@ -189,6 +196,8 @@ namespace reWASDCommon.Infrastructure.RadialMenu.Utils
                                         shiftXBBindingCollection[binding.GamepadButton] = tempBinding;
                                     }
 
+                                    shiftXBBindingCollection.ControllerBindings ??=
+                                        new ControllerBindingsCollection(shiftXBBindingCollection, false);
                                     // Create-on-demand is forced on so indexing by an unseen scan
                                     // code adds an entry, then restored to its prior value.
                                     bool createOnDemand = shiftXBBindingCollection.ControllerBindings.CreateOnDemand;
@@ -197,8 +206,6 @@ namespace reWASDCommon.Infrastructure.RadialMenu.Utils
                                     foreach (var controllerBinding in tempShiftXBBindingCollection.ControllerBindings) {
                                         XBBinding tempBinding = controllerBinding.XBBinding.Clone();
                                         tempBinding.HostCollection = shiftXBBindingCollection;
-                                        shiftXBBindingCollection.ControllerBindings ??=
-                                            new ControllerBindingsCollection(shiftXBBindingCollection, false);
                                         shiftXBBindingCollection.ControllerBindings[controllerBinding.XBBinding.KeyScanCode] =
                                             tempBinding;
                                     }
