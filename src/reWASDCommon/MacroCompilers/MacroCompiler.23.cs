@@ -9,7 +9,7 @@ using reWASDCommon.Utils;
 
 namespace reWASDCommon.MacroCompilers
 {
-    public static class MacroCompiler
+    public static partial class MacroCompiler
     {
         /// <summary>
         /// Maps a button to its slot index for the given controller type, or returns -1 when that

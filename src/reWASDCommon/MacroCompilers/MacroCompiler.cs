@@ -4,7 +4,7 @@ namespace reWASDCommon.MacroCompilers;
 /// Fixed settings for the macro compiler. Any value here that is baked into compiled programs has
 /// to stay in step with whatever runs those programs.
 /// </summary>
-public static class MacroCompiler
+public static partial class MacroCompiler
 {
     private const ushort ModeTimerPeriod = 2;
 
