@@ -645,7 +645,7 @@ namespace reWASDCommon.MacroCompilers
         /// Global absolute-axis variable for an absolute command. Index 1 selects 15 and any other
         /// valid index selects 16. Returns 0 for an unmatched command or an invalid trigger index.
         /// </summary>
-        private static byte GetVarGlobalVirtualStickAbsoluteAxisByCommand(REWASD_MACRO_COMMAND command, int triggerIndex)
+        private static byte GetVarGlobalVirtualStickAbsoluteAxisByCommand(REWASD_MACRO_COMMAND command, int triggerIndex = 0)
         {
             if (IsTriggerCommand(command) && triggerIndex == 0)
             {
@@ -673,7 +673,7 @@ namespace reWASDCommon.MacroCompilers
         /// Local counterpart of the global absolute variables: 141–146 follow the same axis order
         /// as 11–16. Returns 0 on no match.
         /// </summary>
-        private static byte GetVarLocalVirtualStickAbsoluteAxisByCommand(REWASD_MACRO_COMMAND command, int triggerIndex)
+        private static byte GetVarLocalVirtualStickAbsoluteAxisByCommand(REWASD_MACRO_COMMAND command, int triggerIndex = 0)
         {
             if (IsTriggerCommand(command) && triggerIndex == 0)
             {
@@ -811,7 +811,7 @@ namespace reWASDCommon.MacroCompilers
         /// ResetGlobalVirtualDirectionRelativeError. Returns 0 for an unmatched command or trigger
         /// index 0.
         /// </summary>
-        public static byte GetVarGlobalVirtualStickRelativeAxisByCommand(REWASD_MACRO_COMMAND command, int triggerIndex)
+        public static byte GetVarGlobalVirtualStickRelativeAxisByCommand(REWASD_MACRO_COMMAND command, int triggerIndex = 0)
         {
             if (IsTriggerCommand(command) && triggerIndex == 0)
             {

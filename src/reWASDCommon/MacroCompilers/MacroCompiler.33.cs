@@ -18,7 +18,7 @@ namespace reWASDCommon.MacroCompilers
         /// trigger command needs triggerIndex 1 (left) or any other nonzero value (right); 0 is
         /// traced and yields 0. Non-axis commands also yield 0.
         /// </summary>
-        private static byte GetVarGlobalVirtualStickGyroRelativeAxisByCommand(REWASD_MACRO_COMMAND command, int triggerIndex)
+        private static byte GetVarGlobalVirtualStickGyroRelativeAxisByCommand(REWASD_MACRO_COMMAND command, int triggerIndex = 0)
         {
             if (IsTriggerCommand(command) && triggerIndex == 0)
             {
@@ -49,7 +49,7 @@ namespace reWASDCommon.MacroCompilers
         /// This is the local counterpart of the gyro lookup above, with the same triggerIndex rule
         /// and the same 0 result for commands that are not axes.
         /// </summary>
-        public static byte GetVarLocalVirtualStickRelativeAxisByCommand(REWASD_MACRO_COMMAND command, int triggerIndex)
+        public static byte GetVarLocalVirtualStickRelativeAxisByCommand(REWASD_MACRO_COMMAND command, int triggerIndex = 0)
         {
             if (IsTriggerCommand(command) && triggerIndex == 0)
             {
