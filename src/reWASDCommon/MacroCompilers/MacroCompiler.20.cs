@@ -104,8 +104,8 @@ public static partial class MacroCompiler
 		}
 		// Slot hotkeys are passed only when the slot feature is unlocked, and the overlay
 		// collections only when the overlay is on. Otherwise null is passed.
-		ConfigDataAnalyzer configDataAnalyzer = new ConfigDataAnalyzer(presetData, licenseData, controllerInfos, enableMapping: false, isFreeUser: false, num5, num6, presetData.VirtualDevicePerformance, userSettingsService, fullControllersList, isSlotManager: true, licenseData.IsSlotFeatureUnlocked ? hotkeyCollection : null, userSettingsService.IsOverlayEnable ? gamepadOverlayAssociatedButtonCollectionDict : null, userSettingsService.IsOverlayEnable ? mappingOverlayAssociatedButtonCollectionDict : null, userSettingsService.IsOverlayEnable ? mappingDescriptionsOverlayAssociatedButtonCollectionDict : null);
-		configDataAnalyzer.GenerateControllersDigitalButtonBitmask(ref virtualGlobalButtonIndex, ref virtualGlobalButtons, debug: false, isFullBitmask: false, " - ApplySlotManager");
+		ConfigDataAnalyzer configDataAnalyzer = new ConfigDataAnalyzer(presetData, licenseData, controllerInfos, virtualGamepadMapping: false, hideOriginalGamepad: false, num5, num6, presetData.VirtualDevicePerformance, userSettingsService, fullControllersList, isSlotManager: true, licenseData.IsSlotFeatureUnlocked ? hotkeyCollection : null, userSettingsService.IsOverlayEnable ? gamepadOverlayAssociatedButtonCollectionDict : null, userSettingsService.IsOverlayEnable ? mappingOverlayAssociatedButtonCollectionDict : null, userSettingsService.IsOverlayEnable ? mappingDescriptionsOverlayAssociatedButtonCollectionDict : null);
+		configDataAnalyzer.GenerateControllersDigitalButtonBitmask(ref virtualGlobalButtonIndex, ref virtualGlobalButtons, virtualGamepadMapping: false, hideOriginalGamepad: false, " - ApplySlotManager");
 		byte[] array3 = configDataAnalyzer.ProcessControllersDigitalButtonBitmask(" - ApplySlotManager");
 		if (array3 != null && array3.Length != 0)
 		{

@@ -26,7 +26,7 @@ namespace reWASDCommon.MacroCompilers
             return new byte[] { (byte)REWASD_MACRO_COMMAND.VIRT_X_BUTTON_DA_B_C, (byte)(controllerIndexBitmask % 256), (byte)(controllerIndexBitmask / 256), virtualButton, 0 };
         }
 
-        public static byte[] CompileVirtualGamepadTriggerButtonAbs(GamepadButton button, ushort value, bool skipValidation = false, ushort controllerIndexBitmask = 32768)
+        public static byte[] CompileVirtualGamepadTriggerButtonAbs(GamepadButton button, ushort value, bool skipValidation = false, ushort controllerIndexBitmask = 32768, bool additionalStickNativeMode = false, ushort minThreshold = 0)
         {
             if (!skipValidation && !button.IsAnyTriggerPress() && !button.IsDS3AnalogButton())
             {

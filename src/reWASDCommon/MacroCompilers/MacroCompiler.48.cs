@@ -148,7 +148,7 @@ namespace reWASDCommon.MacroCompilers
                                         {
                                             // Only the family index matching the button's own
                                             // family is passed, and the other two are zero.
-                                            var controllerInfo = MacroCompiler.GetControllerInfo(ref controllerInfos, (byte)ii, controllerIds[ii], maskItemControllerTypes[conditionIndex], buttonItem.ControllerFamily.IsGamepad() ? buttonItem.ControllerFamilyIndex : (byte)0,
+                                            var controllerInfo = GetControllerInfo(ref controllerInfos, (byte)ii, controllerIds[ii], maskItemControllerTypes[conditionIndex], buttonItem.ControllerFamily.IsGamepad() ? buttonItem.ControllerFamilyIndex : (byte)0,
                                                 buttonItem.ControllerFamily.IsKeyboard() ? buttonItem.ControllerFamilyIndex : (byte)0, buttonItem.ControllerFamily.IsMouse() ? buttonItem.ControllerFamilyIndex : (byte)0 );
 
                                             // A missing controller aborts the whole analysis with

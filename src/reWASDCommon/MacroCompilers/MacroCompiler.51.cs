@@ -2114,7 +2114,7 @@ namespace reWASDCommon.MacroCompilers
 
                                             bytesList.Add(CompileVirtualGamepadButtonDown(virtualGamepadDigitalButton, 32768));
                                             bytesList.Add(new byte[] { 20, 50, 0 });
-                                            bytesList.Add(CompileVirtualGamepadButtonUp(virtualGamepadDigitalButton, isInvertCommand: false, 32768));
+                                            bytesList.Add(CompileVirtualGamepadButtonUp(virtualGamepadDigitalButton, skipValidation: false, 32768));
                                             bytesList.Add(finalTicksByte);
 
                                             _activatorCompiledPressMacroBytes = bytesList.SelectMany(bytes => bytes).ToArray();
@@ -2154,7 +2154,7 @@ namespace reWASDCommon.MacroCompilers
 
                                         oneKeyMappingBytesList.Add(Custom20MsPauseInOneKeyMode);
 
-                                        byte[] releaseBytesForTempMapping = MacroCompiler.CompileVirtualGamepadButtonUp(virtualGamepadDigitalButton, isInvertCommand: false, 32768);
+                                        byte[] releaseBytesForTempMapping = MacroCompiler.CompileVirtualGamepadButtonUp(virtualGamepadDigitalButton, skipValidation: false, 32768);
                                         oneKeyMappingBytesList.Add(releaseBytesForTempMapping);
                                     }
                                     //we need to press no buttons in other cases
@@ -2306,7 +2306,7 @@ namespace reWASDCommon.MacroCompilers
                                     bytesList.Add(pause10);
                                     pressFirstHoldSelfRedirectDataPosition = 0;
 
-                                    byte[] releaseBytesForTempMapping = MacroCompiler.CompileVirtualGamepadButtonUp(virtualGamepadDigitalButton, isInvertCommand: false, 32768);
+                                    byte[] releaseBytesForTempMapping = MacroCompiler.CompileVirtualGamepadButtonUp(virtualGamepadDigitalButton, skipValidation: false, 32768);
                                     bytesList.Add(releaseBytesForTempMapping);
                                 }
                             }
@@ -2897,7 +2897,7 @@ namespace reWASDCommon.MacroCompilers
                                         else
                                         {
                                             //digital button mapping
-                                            virtualButtonBytes = MacroCompiler.CompileVirtualGamepadButtonUp(gamepadDigitalButton, isInvertCommand: false, 32768);
+                                            virtualButtonBytes = MacroCompiler.CompileVirtualGamepadButtonUp(gamepadDigitalButton, skipValidation: false, 32768);
                                         }
                                     }
 

@@ -1129,8 +1129,8 @@ namespace reWASDCommon.MacroCompilers
                             ref indexExceptionsList,
                             virtualButton,
                             performance,
-                            linkAtEnd: false,
-                            isGamepad: false,
+                            isMaskItem: false,
+                            breakOnShiftChange: false,
                             0);
 
                         // The release is a one-byte block of zeros.
