@@ -641,6 +641,9 @@ namespace reWASDCommon.MacroCompilers
             return bytes_list.SelectMany(x => x).ToArray();
         }
 
+        public static byte[] ResetVirtualGamepadStickRelativeDirection(VirtualGlobalStickDirectionEnum direction)
+            => ResetVirtualGamepadStickRelativeDirection((ushort)direction);
+
         /// <summary>
         /// Global absolute-axis variable for an absolute command. Index 1 selects 15 and any other
         /// valid index selects 16. Returns 0 for an unmatched command or an invalid trigger index.

@@ -380,7 +380,7 @@ namespace reWASDCommon.MacroCompilers
                 if (_controller.ControllerType.IsAnyKeyboardTypesOrMouse())
                 {
                     _serviceButtonIndex = _controllerButton.KeyScanCode.IsMouse
-                        ? KeyScanCodeV2.FindMouseServiceButtonIndexByKeyScanCode(_controllerButton.KeyScanCode)
+                        ? (int)KeyScanCodeV2.FindMouseServiceButtonIndexByKeyScanCode(_controllerButton.KeyScanCode)
                         : KeyScanCodeV2.GetIndex(_controllerButton.KeyScanCode);
                 }
             }

@@ -430,13 +430,12 @@ namespace reWASDCommon.MacroCompilers
                 // the KeyScanCodeV2 index. Both indexes are truncated to one byte.
                 if (macroKey.KeyScanCode.IsMouseDigital)
                 {
-                    // .Value throws if the lookup returns null.
-                    var firstByte = KeyScanCodeV2.FindMouseServiceButtonIndexByKeyScanCode(macroKey.KeyScanCode).Value;
+                    var firstByte = KeyScanCodeV2.FindMouseServiceButtonIndexByKeyScanCode(macroKey.KeyScanCode);
                     return new byte[] { (byte)JALRALIA_GAMEPAD_MACRO_COMMAND.JALRALIA_GAMEPAD_COMMAND_MOUSE_SEND_DOWN, (byte)firstByte };
                 }
                 else
                 {
-                    var firstByte = KeyScanCodeV2.GetIndex(macroKey.KeyScanCode).Value;
+                    var firstByte = KeyScanCodeV2.GetIndex(macroKey.KeyScanCode);
                     return new byte[] { (byte)JALRALIA_GAMEPAD_MACRO_COMMAND.JALRALIA_GAMEPAD_COMMAND_SEND_DOWN, (byte)firstByte };
                 }
             }
@@ -457,12 +456,12 @@ namespace reWASDCommon.MacroCompilers
                 {
                     // Must mirror CompileKeyDown so that every press has a matching release opcode
                     // and index.
-                    var firstByte = KeyScanCodeV2.FindMouseServiceButtonIndexByKeyScanCode(macroKey.KeyScanCode).Value;
+                    var firstByte = KeyScanCodeV2.FindMouseServiceButtonIndexByKeyScanCode(macroKey.KeyScanCode);
                     return new byte[] { (byte)JALRALIA_GAMEPAD_MACRO_COMMAND.JALRALIA_GAMEPAD_COMMAND_MOUSE_SEND_UP, (byte)firstByte };
                 }
                 else
                 {
-                    var firstByte = KeyScanCodeV2.GetIndex(macroKey.KeyScanCode).Value;
+                    var firstByte = KeyScanCodeV2.GetIndex(macroKey.KeyScanCode);
                     return new byte[] { (byte)JALRALIA_GAMEPAD_MACRO_COMMAND.JALRALIA_GAMEPAD_COMMAND_SEND_UP, (byte)firstByte };
                 }
             }
