@@ -292,7 +292,7 @@ namespace reWASDCommon.MacroCompilers
                 controllerIndexBitmask,
                 resultGlobalAnalogButtonType,
                 (byte)modeIndex,
-                isProcessForFirstTime: true);
+                createVirtualGlobalButtonOnDemand: true);
 
             if (resultVirtualGlobalButton == null || resultVirtualGlobalButton.IsValid() == false)
             {
@@ -314,7 +314,7 @@ namespace reWASDCommon.MacroCompilers
                     controllerIndexBitmask,
                     sourceGlobalButtonType,
                     (byte)modeIndex,
-                    isProcessForFirstTime: true);
+                    createVirtualGlobalButtonOnDemand: true);
 
                 if (sourceVirtualGlobalButton == null || sourceVirtualGlobalButton.IsValid() == false)
                 {
@@ -365,7 +365,7 @@ namespace reWASDCommon.MacroCompilers
                 controllerIndexBitmask,
                 resultGlobalAnalogButtonType,
                 (byte)modeIndex,
-                isProcessForFirstTime: true);
+                createVirtualGlobalButtonOnDemand: true);
 
             if (resultVirtualGlobalButton == null || resultVirtualGlobalButton.IsValid() == false)
             {
@@ -385,7 +385,7 @@ namespace reWASDCommon.MacroCompilers
                     controllerIndexBitmask,
                     sourceGlobalButtonType,
                     (byte)modeIndex,
-                    isProcessForFirstTime: true);
+                    createVirtualGlobalButtonOnDemand: true);
 
                 if (sourceVirtualGlobalButton == null || sourceVirtualGlobalButton.IsValid() == false)
                 {
@@ -435,7 +435,7 @@ namespace reWASDCommon.MacroCompilers
                 controllerIndexBitmask,
                 sourceGlobalAnalogButtonType,
                 (byte)specialMode,
-                isProcessForFirstTime: true);
+                createVirtualGlobalButtonOnDemand: true);
 
             if (resultVirtualGlobalButton == null || resultVirtualGlobalButton.IsValid() == false)
             {
@@ -457,7 +457,7 @@ namespace reWASDCommon.MacroCompilers
                     controllerIndexBitmask,
                     sourceGlobalAnalogButtonType,
                     (byte)modeIndex,
-                    isProcessForFirstTime: true);
+                    createVirtualGlobalButtonOnDemand: true);
 
                 if (sourceVirtualGlobalButton == null || sourceVirtualGlobalButton.IsValid() == false)
                 {

@@ -441,7 +441,7 @@ public static partial class MacroCompiler
 			// The button is keyed by mask, group and layer. In special mode the layer is layerType
 			// rather than modeIndex. Flick sticks therefore share one button across modes, and a
 			// caller-passed specialMode puts a virtual stick on LayerMainWithShiftInherits.
-			VirtualGlobalAnalogButton virtualGlobalButton = virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, num, virtualGlobalAnalogButtonEnum, specialMode ? ((byte)layerType) : ((byte)modeIndex), addIfNotPresent: true);
+			VirtualGlobalAnalogButton virtualGlobalButton = virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, num, virtualGlobalAnalogButtonEnum, specialMode ? ((byte)layerType) : ((byte)modeIndex), createVirtualGlobalButtonOnDemand: true);
 			if (virtualGlobalButton == null || !virtualGlobalButton.IsValid())
 			{
 				Tracer.TraceWrite("CompileBaseAnalogGroupToVirtualStickOrFlickStick: invalid VirtualGlobalAnalogButton!");
