@@ -183,7 +183,7 @@ namespace reWASDCommon.MacroCompilers
                     string configPathWithoutExtension = Path.Combine(configDirectory, Path.GetFileNameWithoutExtension(configPath));
                     if (!string.IsNullOrEmpty(configPathWithoutExtension))
                     {
-                        string[] pathParts = configPathWithoutExtension.Split('\\', StringSplitOptions.None);
+                        string[] pathParts = configPathWithoutExtension.Split(new[] { '\\' }, StringSplitOptions.None);
                         if (pathParts.Length > 3 &&
                             !string.IsNullOrEmpty(pathParts[pathParts.Length - 1]) &&
                             !string.IsNullOrEmpty(pathParts[pathParts.Length - 3]) &&
@@ -303,7 +303,7 @@ namespace reWASDCommon.MacroCompilers
                         ButtonAction = EnableRemapButtonAction.ConfigIsEmpty
 
                     };
-                    enableRemapResponseDialog.AddButton(buttonOk, isUI: enableRemapBundle.IsUI);
+                    enableRemapResponseDialog.AddButton(buttonOk, isDefault: enableRemapBundle.IsUI);
 
                     enableRemapResponse.AddDialog(enableRemapResponseDialog);
                 }
@@ -366,7 +366,7 @@ namespace reWASDCommon.MacroCompilers
                     // Only the confirm button is flagged as UI. Choosing it adds
                     // JumpToLayerDeadEnd to UserActions, and the check above then passes on the
                     // next call.
-                    enableRemapResponseDialog.AddButton(buttonOk, isUI: true);
+                    enableRemapResponseDialog.AddButton(buttonOk, isDefault: true);
 
                     var buttonNo = new EnableRemapResponseButton()
                     {
@@ -374,7 +374,7 @@ namespace reWASDCommon.MacroCompilers
                         ButtonAction = EnableRemapButtonAction.NoAction
 
                     };
-                    enableRemapResponseDialog.AddButton(buttonNo, isUI: false);
+                    enableRemapResponseDialog.AddButton(buttonNo, isDefault: false);
 
                     enableRemapResponse.AddDialog(enableRemapResponseDialog);
 
@@ -616,7 +616,7 @@ namespace reWASDCommon.MacroCompilers
                                         ButtonAction = EnableRemapButtonAction.ExternalDeviceError
 
                                     };
-                                    enableRemapResponseDialog.AddButton(buttonOk, isUI: enableRemapBundle.IsUI);
+                                    enableRemapResponseDialog.AddButton(buttonOk, isDefault: enableRemapBundle.IsUI);
 
                                     enableRemapResponse.AddDialog(enableRemapResponseDialog);
                                 }
@@ -896,7 +896,7 @@ namespace reWASDCommon.MacroCompilers
                                             ButtonAction = EnableRemapButtonAction.VirtualUsbHubError
                                         };
 
-                                        enableRemapResponseDialog.AddButton(buttonYes, isUI: true);
+                                        enableRemapResponseDialog.AddButton(buttonYes, isDefault: true);
 
 
                                         var buttonNo = new EnableRemapResponseButton
@@ -905,7 +905,7 @@ namespace reWASDCommon.MacroCompilers
                                             ButtonAction = EnableRemapButtonAction.NoAction
                                         };
 
-                                        enableRemapResponseDialog.AddButton(buttonNo, isUI: false);
+                                        enableRemapResponseDialog.AddButton(buttonNo, isDefault: false);
 
                                         enableRemapResponse.AddDialog(enableRemapResponseDialog);
 
@@ -1223,7 +1223,7 @@ namespace reWASDCommon.MacroCompilers
                                 Text = DTLocalization.GetString(11824),
                                 ButtonAction = EnableRemapButtonAction.SteamExtended
                             };
-                            enableRemapResponseDialog.AddButton(buttonYes, isUI: true);
+                            enableRemapResponseDialog.AddButton(buttonYes, isDefault: true);
 
                             var buttonNo = new EnableRemapResponseButton
                             {
@@ -1231,7 +1231,7 @@ namespace reWASDCommon.MacroCompilers
                                 ButtonAction = EnableRemapButtonAction.NoAction
                             };
 
-                            enableRemapResponseDialog.AddButton(buttonNo, isUI: false);
+                            enableRemapResponseDialog.AddButton(buttonNo, isDefault: false);
 
                             enableRemapResponse.AddDialog(enableRemapResponseDialog);
 

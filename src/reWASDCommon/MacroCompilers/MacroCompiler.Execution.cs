@@ -663,7 +663,7 @@ namespace reWASDCommon.MacroCompilers
                                 virtualGamepadStickSettings,
                                 CombinedButtonX,
                                 performance,
-                                linkAtEnd: false,
+                                breakOnShiftChange: false,
                                 (byte)modeIndex);
 
                             var relativeStickDistanceBaseXTmp = GetVirtualStickAbsoluteCommand(CombinedButtonX, out var relativeStickDistanceLocalXTmp);
@@ -927,7 +927,7 @@ namespace reWASDCommon.MacroCompilers
                                     virtualGamepadStickSettings,
                                     CombinedButtonX,
                                     performance,
-                                    linkAtEnd: false,
+                                    breakOnShiftChange: false,
                                     (byte)modeIndex);
 
                                 var relativeStickDistanceBaseXTmp = GetVirtualStickAbsoluteCommand(CombinedButtonX, out var relativeStickDistanceLocalXTmp);
