@@ -1297,9 +1297,9 @@ namespace reWASDCommon.MacroCompilers
             // exclusive mask are requested only together with virtual gamepad mapping, and
             // exclusive hiding also needs hideOriginalGamepad.
             controllerProfile = controllerProfile.FillControllerInfos(controllerInfos, userSettingsService, duplicateGamepadCollection,
-                                                                      false, fullControllersList, hideControllersMask: isVirtualGamepadMappingPresentLocal && hideOriginalGamepad,
-                                                                      exclusiveControllersMask: isVirtualGamepadMappingPresentLocal && hideOriginalGamepad && exclusiveHideXboxOrEliteGamepad,
-                                                                      remapStorage: remapStorage, simpleDeviceInfoList: simpleDeviceInfoList);
+                                                                      false, fullControllersList, hideGamepad: isVirtualGamepadMappingPresentLocal && hideOriginalGamepad,
+                                                                      exclusiveHideXboxOrEliteGamepad: isVirtualGamepadMappingPresentLocal && hideOriginalGamepad && exclusiveHideXboxOrEliteGamepad,
+                                                                      remap: remapStorage, simpleDeviceInfoList: simpleDeviceInfoList);
 
             // The analyzer gets the tail routine positions computed above, so the global-button
             // code it generates can jump to them.

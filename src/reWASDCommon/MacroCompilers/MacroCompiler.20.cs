@@ -66,7 +66,7 @@ public static partial class MacroCompiler
 		// example, wrapper id 5 gives 0x0000000500000001.
 		ulong num2 = (ulong)controllerProfileEx.SlotsWrapperId << 32 & 0xFFFFFFFF00000000uL;
 		controllerProfileEx.SlotManagerProfile = REWASD_CONTROLLER_PROFILE.CreateBlankInstance();
-		controllerProfileEx.SlotManagerProfile = controllerProfileEx.SlotManagerProfile.FillControllerInfos(controllerInfos, userSettingsService, duplicateGamepadCollection, isNeedMergeSrc: true, fullControllersList, updateDeviceConfigPaths: false, isDeleteNotConnectedProfile: false, null, simpleDeviceInfoList);
+		controllerProfileEx.SlotManagerProfile = controllerProfileEx.SlotManagerProfile.FillControllerInfos(controllerInfos, userSettingsService, duplicateGamepadCollection, isSlotManager: true, fullControllersList, hideGamepad: false, exclusiveHideXboxOrEliteGamepad: false, null, simpleDeviceInfoList);
 		controllerProfileEx.SlotManagerProfile.Enabled = true;
 		controllerProfileEx.SlotManagerProfile.GuiContext = num2;
 		controllerProfileEx.SlotManagerProfile.GuiContext |= 1uL;
