@@ -249,10 +249,10 @@ namespace reWASDCommon.MacroCompilers
                                           0,
                                           0,
                                           0, //bActivatorsListMask
-                                          ActivatorCondition.CONDITION_NONE,//activatorCondition
+                                          (ushort)ActivatorCondition.CONDITION_NONE,//activatorCondition
                                           0,
                                           0,
-                                          BANKEDMASKDATAFEATURE.MSK_DFT_NONE,
+                                          (uint)BANKEDMASKDATAFEATURE.MSK_DFT_NONE,
                                           true,
                                           "skip"))
                 {
@@ -561,7 +561,7 @@ namespace reWASDCommon.MacroCompilers
                                              ref totalMacroSizeError,
                                              virtGlobalButtonsIndexes,
                                              virtGlobalAnalogButtonsStrengths,
-                                             ActivatorCondition.CONDITION_NONE,
+                                             (ushort)ActivatorCondition.CONDITION_NONE,
                                              0,
                                              0,
                                              featureFlags,

@@ -401,6 +401,10 @@ namespace reWASDCommon.MacroCompilers
 
         private static void PrintStatistics(REWASD_BUTTON_MACRO buttonMacro, uint macroCounter, int modeIndex, string sourceResult)
         {
+            string buttons = string.Join(" ", buttonMacro.Buttons.Select(x => $"0x{x.ButtonAndFlags:X4}/0x{x.ControllerMask:X4}"));
+            Tracer.TraceWrite($"Macro {macroCounter} [Layer {modeIndex}] {sourceResult}: press {buttonMacro.PressMacro}, " +
+                              $"release {buttonMacro.ReleaseMacro}, buttons {buttons}, flags 0x{buttonMacro.Flags:X2}, " +
+                              $"vars {buttonMacro.MaxVarNumber}, delay {buttonMacro.MacroDelay}, features{GetFeatureFlags(buttonMacro.FeatureFlags)}", false);
         }
 
         private static void SetFeatureFlags(ref uint featureFlags, uint newFlag)
