@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using JalraLia.NET.Common.Localization;
 using System.Windows;
-using Application = System.Windows.Application;
 using JalraLia.NET.Common.Utils;
 using JalraLia.NET.Common.View.SecondaryWindows;
 using reWASDCommon.Infrastructure.Enums;
