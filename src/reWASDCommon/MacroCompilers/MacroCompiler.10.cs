@@ -611,5 +611,36 @@ namespace reWASDCommon.MacroCompilers
                 }
             }
         }
+
+        /// <summary>
+        /// True when the Sony touchpad is unmapped on the layer: on the main layer by the main
+        /// collection, on a shift layer by that layer's collection.
+        /// </summary>
+        private static bool IsSonyTouchpadUnmapped(MainXBBindingCollection bindings, bool isShift, int layerIndex)
+        {
+            BaseXBBindingCollection layer = GetLayerCollection(bindings, isShift, layerIndex);
+            return layer != null && layer.Touchpad1DirectionalGroup.IsUnmapped;
+        }
+
+        /// <summary>
+        /// True when the gyro is unmapped on the layer. Unmapping is an advanced mapping, so it
+        /// counts only with that feature unlocked.
+        /// </summary>
+        private static bool IsGyroAccelUnmapped(ControllerTypeEnum controllerType, MainXBBindingCollection bindings,
+            bool isAdvancedMappingFeatureUnlocked, bool isShift, int layerIndex)
+        {
+            BaseXBBindingCollection layer = GetLayerCollection(bindings, isShift, layerIndex);
+            return isAdvancedMappingFeatureUnlocked && controllerType.IsGyroAvailiable() && layer != null &&
+                   layer.GyroTiltDirectionalGroup.IsUnmapped;
+        }
+
+        private static BaseXBBindingCollection GetLayerCollection(MainXBBindingCollection bindings, bool isShift, int layerIndex)
+        {
+            if (!isShift)
+                return bindings;
+            return layerIndex > 0 && layerIndex - 1 < bindings.ShiftXBBindingCollections.Count
+                ? bindings.ShiftXBBindingCollections[layerIndex - 1]
+                : null;
+        }
     }
 }

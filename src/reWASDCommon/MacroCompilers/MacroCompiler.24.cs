@@ -434,6 +434,15 @@ namespace reWASDCommon.MacroCompilers
             return controllerType.IsAnySteam();
         }
 
+        /// <summary>
+        /// Controllers that Steam's extended controller support takes over: Xbox, PlayStation and
+        /// Switch Pro pads.
+        /// </summary>
+        private static bool IsProfileCareAboutSteam(ControllerTypeEnum controllerType)
+        {
+            return controllerType.IsXBOX() || controllerType.IsSony() || controllerType.IsNintendoSwitchPro();
+        }
+
         private static ExternalDeviceRelation GetExternalDeviceRelation(
             ObservableCollection<ExternalDeviceRelation> externalDeviceRelationsCollection, string gameName, string configName, ulong[] controllerIds)
         {

@@ -796,5 +796,43 @@ namespace reWASDCommon.MacroCompilers
 
             return true;
         }
+
+        /// <summary>
+        /// The stick counterpart of IsSteamTrackpadInheritVirtualStickFromMainToShift: on the main
+        /// layer whether the stick is a virtual stick or a flick stick; on a shift layer whether
+        /// the shift layer keeps the main layer's virtual stick because it maps none of the
+        /// stick's directions and does not unmap it.
+        /// </summary>
+        private static bool IsVirtualStickInheritFromMainToShift(DSEnums.ControllerTypeEnum controllerType, int modeIndex,
+            XBBindingDirectionalGroups.BaseDirectionalAnalogGroup mainStickGroup, XBBindingDirectionalGroups.BaseDirectionalAnalogGroup shiftStickGroup = null)
+        {
+            if (!controllerType.IsGamepad())
+                return false;
+
+            bool isMainVirtualStick = mainStickGroup.IsBoundToVirtualLeftStick || mainStickGroup.IsBoundToVirtualRightStick ||
+                                      mainStickGroup.IsBoundToFlickStick;
+            if (modeIndex == 0)
+                return isMainVirtualStick;
+
+            return isMainVirtualStick && IsStickShiftGroupFree(shiftStickGroup);
+        }
+
+        /// <summary>
+        /// Like IsVirtualStickInheritFromMainToShift, limited to a flick stick.
+        /// </summary>
+        private static bool IsFlickStickInheritFromMainToShift(DSEnums.ControllerTypeEnum controllerType, int modeIndex,
+            XBBindingDirectionalGroups.BaseDirectionalAnalogGroup mainStickGroup, XBBindingDirectionalGroups.BaseDirectionalAnalogGroup shiftStickGroup = null)
+        {
+            if (!controllerType.IsGamepad() || !mainStickGroup.IsBoundToFlickStick)
+                return false;
+
+            return modeIndex == 0 || IsStickShiftGroupFree(shiftStickGroup);
+        }
+
+        private static bool IsStickShiftGroupFree(XBBindingDirectionalGroups.BaseDirectionalAnalogGroup shiftStickGroup)
+        {
+            return shiftStickGroup != null && !shiftStickGroup.IsAnyDirectionVirtualMappingPresent && !shiftStickGroup.IsUnmapped &&
+                   !shiftStickGroup.IsBoundToVirtualLeftStick && !shiftStickGroup.IsBoundToVirtualRightStick && !shiftStickGroup.IsBoundToFlickStick;
+        }
     }
 }
