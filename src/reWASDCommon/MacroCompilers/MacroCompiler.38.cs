@@ -403,5 +403,24 @@ namespace reWASDCommon.MacroCompilers
             }
             return byteArrays.SelectMany(x => x).ToArray();
         }
+
+        /// <summary>
+        /// Presses the zone's virtual button while the zone variable holds this zone's number (1
+        /// low, 2 medium, 3 high) and releases it otherwise: 19 bytes, laid out like
+        /// lHighMedLowBytesListClearUp with an equality test (the taken branch jumps over the
+        /// release and the GOTO to the press).
+        /// </summary>
+        private static byte[] CompileSingleAxisZones(byte varZone, byte zone, VirtualGlobalAnalogButton zoneGlobalAnalogButton)
+        {
+            byte indexLow = (byte)(zoneGlobalAnalogButton.VirtualGlobalButtonIndex % 256);
+            byte indexHigh = (byte)(zoneGlobalAnalogButton.VirtualGlobalButtonIndex / 256);
+            return new byte[]
+            {
+                174, varZone, zone, 0, 8, 0,
+                91, 0, 0, indexLow, indexHigh,
+                6, 5, 0,
+                90, 0, 0, indexLow, indexHigh,
+            };
+        }
     }
 }

@@ -7,6 +7,7 @@ using reWASDCommon.Infrastructure.Enums;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups;
+using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;
 
@@ -692,6 +693,80 @@ namespace reWASDCommon.MacroCompilers
 			commandSet.Add(CompileDirection(directionResult, GetFirstNonZeroBit(8), directionRightGlobalAnalogButton));
 
 			return commandSet.SelectMany(x => x).ToArray();
+		}
+
+		/// <summary>
+		/// Zone block of an analog group: while the zone variable holds this zone's number the
+		/// zone button is pressed and its four direction buttons follow the direction bits of the
+		/// direction variable; in any other zone all five are released. The zone and direction
+		/// variables are what the stick-zone command fills from the thresholds loaded in 165 to
+		/// 170, so the X/Y variables, the zone thresholds and the lower borders the callers pass
+		/// describe the same zone and are not read again here.
+		/// </summary>
+		private static byte[] CompileGroupZones(byte directionResult, byte zoneResult, byte zone,
+			VirtualGlobalAnalogButton zoneGlobalAnalogButton,
+			VirtualGlobalAnalogButton zoneUpGlobalAnalogButton,
+			VirtualGlobalAnalogButton zoneDownGlobalAnalogButton,
+			VirtualGlobalAnalogButton zoneLeftGlobalAnalogButton,
+			VirtualGlobalAnalogButton zoneRightGlobalAnalogButton,
+			byte varX, byte varY, ushort xThreshold, ushort yThreshold, ushort xLowBorder, ushort yLowBorder)
+		{
+			var zoneButtons = new List<VirtualGlobalAnalogButton>
+			{
+				zoneGlobalAnalogButton, zoneUpGlobalAnalogButton, zoneDownGlobalAnalogButton,
+				zoneLeftGlobalAnalogButton, zoneRightGlobalAnalogButton
+			};
+
+			var inZone = new List<byte[]>
+			{
+				new byte[]
+				{
+					0x5A, 0x00, 0x00, (byte) (zoneGlobalAnalogButton.VirtualGlobalButtonIndex & 0xFF),
+					(byte) ((zoneGlobalAnalogButton.VirtualGlobalButtonIndex >> 8) & 0xFF), // Press zone virtual global analog button
+				},
+				CompileDirections(directionResult, zoneUpGlobalAnalogButton, zoneDownGlobalAnalogButton,
+					zoneLeftGlobalAnalogButton, zoneRightGlobalAnalogButton),
+			}.SelectMany(x => x).ToArray();
+
+			var outOfZone = new List<byte[]>
+			{
+				CompileVirtualGlobalAnalogButtonReset(ref zoneButtons),
+				new byte[] { 0x06, (byte) (inZone.Length % 256), (byte) (inZone.Length / 256) }, // GOTO over the zone block
+			}.SelectMany(x => x).ToArray();
+
+			return new List<byte[]>
+			{
+				new byte[] { 0xAE, zoneResult, zone, 0x00, (byte) (outOfZone.Length % 256), (byte) (outOfZone.Length / 256) }, // IF zone == this zone
+				outOfZone,
+				inZone,
+			}.SelectMany(x => x).ToArray();
+		}
+
+		/// <summary>
+		/// A stick that jumps from the deadzone straight into a higher zone never passes the lower
+		/// zone, so a mapping on the lower zone would not fire. When the lower zone is mapped, this
+		/// presses its button on the pass where the stick has just left the deadzone: neither the
+		/// upper nor the lower button is pressed yet (they still hold the previous pass) and the
+		/// zone variable is not 0. The zone blocks that follow release it again unless the stick
+		/// is in that zone.
+		/// </summary>
+		private static void TriggerSkippedZoneFromDeadzone(ref List<byte[]> commandSet, byte zoneResult,
+			VirtualGlobalAnalogButton upperZoneGlobalAnalogButton, VirtualGlobalAnalogButton lowerZoneGlobalAnalogButton,
+			XBBinding lowerZoneBinding)
+		{
+			if (lowerZoneBinding == null || !lowerZoneBinding.IsAnyActivatorVirtualMappingPresent)
+				return;
+
+			byte lowerLow = (byte) (lowerZoneGlobalAnalogButton.VirtualGlobalButtonIndex & 0xFF);
+			byte lowerHigh = (byte) ((lowerZoneGlobalAnalogButton.VirtualGlobalButtonIndex >> 8) & 0xFF);
+			commandSet.Add(new byte[]
+			{
+				0x1E, 0x00, 0x00, (byte) (upperZoneGlobalAnalogButton.VirtualGlobalButtonIndex & 0xFF),
+				(byte) ((upperZoneGlobalAnalogButton.VirtualGlobalButtonIndex >> 8) & 0xFF), 18, 0x00, // IF upper pressed: skip
+				0x1E, 0x00, 0x00, lowerLow, lowerHigh, 11, 0x00, // IF lower pressed: skip
+				0xAE, zoneResult, 0x00, 0x00, 5, 0x00, // IF still in the deadzone: skip
+				0x5A, 0x00, 0x00, lowerLow, lowerHigh, // Press lower zone virtual global analog button
+			});
 		}
 	}
 }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using BelsaZo;
 using JalraLia.NET.Common.Utils;
-using XBEliteWPF.Infrastructure.KeyBindingsModel;
+using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
 
 namespace reWASDCommon.MacroCompilers
 {
