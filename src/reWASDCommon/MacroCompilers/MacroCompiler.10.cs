@@ -5,6 +5,7 @@ using reWASDCommon.Infrastructure.Enums;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
+using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;
 #endregion
@@ -641,6 +642,96 @@ namespace reWASDCommon.MacroCompilers
             return layerIndex > 0 && layerIndex - 1 < bindings.ShiftXBBindingCollections.Count
                 ? bindings.ShiftXBBindingCollections[layerIndex - 1]
                 : null;
+        }
+
+        /// <summary>
+        /// The code a kernel remap entry stores for a target button: its hardware index plus one
+        /// (0 means unmapped). False when the controller type has no hardware slot for it.
+        /// </summary>
+        private static bool GetGamepadHardwareRemap(GamepadButton targetButton, ref int hwButtonCode, ControllerTypeEnum controllerType)
+        {
+            int index = GetGamepadButtonIndex(targetButton, controllerType, false, true);
+            if (index < 0)
+                return false;
+
+            hwButtonCode = index + 1;
+            return true;
+        }
+
+        /// <summary>
+        /// Writes hwButtonCode into the source button's slot of the kernel remap table. False when
+        /// the controller type has no hardware slot for the source button.
+        /// </summary>
+        private static bool ApplyGamepadHardwareRemap(ref BelsaZo.JALRALIA_KERNEL_REMAP kernelRemap, GamepadButton sourceButton, byte hwButtonCode, ControllerTypeEnum controllerType)
+        {
+            int index = GetGamepadButtonIndex(sourceButton, controllerType, false, true);
+            if (index < 0)
+                return false;
+
+            kernelRemap.Gamepad.Buttons[index] = hwButtonCode;
+            return true;
+        }
+
+        /// <summary>
+        /// The gamepad counterpart of PreparePeripheralHardwareProfileMap: builds the main layer's
+        /// kernel remap table and copies it into every layer; radial menu layers also unmap the
+        /// controls that drive the menu. A table that holds hardware mapping the licence does not
+        /// cover is not applied: needAdvancedMappingFeature and skippedAdvancedMapping report it.
+        /// Exclusive LED access of a DualShock 4 / DualSense sets the LED flag in every layer.
+        /// </summary>
+        private static void PrepareGamepadHardwareProfileMap(int layerTotal, MainXBBindingCollection bindingCollection,
+            ref BelsaZo.JALRALIA_KERNEL_REMAP[,] remap, ref BelsaZo.REWASD_CONTROLLER_PROFILE controllerProfile,
+            ControllerTypeEnum controllerType, byte controllerIndex, ref bool needAdvancedMappingFeature,
+            ref bool skippedAdvancedMapping, ref bool hwMappingWithoutUnmappingPresent, ref bool unmappingPresent,
+            LicenseData licenseData, IUserSettingsService userSettingsService, bool triggersHdRumblePresent,
+            bool auxHgDsKernelRemapNotInit, string traceWriteTag)
+        {
+            if (bindingCollection == null || controllerIndex >= 15 || !controllerType.IsGamepad())
+            {
+                Tracer.TraceWrite("PrepareGamepadHardwareProfileMap: invalid parameters");
+                return;
+            }
+
+            if (controllerProfile.IsSlotManagerProfile())
+                return;
+
+            var newKernelRemap = BelsaZo.JALRALIA_KERNEL_REMAP.CreateBlankInstance();
+            PrepareGamepadKernelRemap(ref newKernelRemap, bindingCollection, controllerType, controllerIndex,
+                ref hwMappingWithoutUnmappingPresent, ref unmappingPresent, ref skippedAdvancedMapping,
+                ref controllerProfile.FeatureFlags, triggersHdRumblePresent, auxHgDsKernelRemapNotInit,
+                licenseData.IsAdvancedMappingFeatureUnlocked, traceWriteTag);
+
+            if (IsGamepadHardwareMappingPresent(ref newKernelRemap) && !licenseData.IsAdvancedMappingFeatureUnlocked &&
+                !controllerType.IsAllowedHardwareMappingWithoutAdvancedFeature())
+            {
+                needAdvancedMappingFeature = true;
+                skippedAdvancedMapping = true;
+                newKernelRemap = BelsaZo.JALRALIA_KERNEL_REMAP.CreateBlankInstance();
+            }
+
+            bool isLedExclusiveAccess = false;
+            LEDSupportedDevice? ledSupportedDevice = controllerType.ConvertEnumToLEDSupportedType();
+            if (controllerType.IsSonyDS4OrDualSense() && ledSupportedDevice != null && userSettingsService != null)
+            {
+                isLedExclusiveAccess = userSettingsService.PerDeviceGlobalLedSettings[ledSupportedDevice.Value].IsExclusiveAccess;
+            }
+
+            for (int layerIndex = 0; layerIndex < layerTotal; layerIndex++)
+            {
+                var layerRemap = newKernelRemap.DeepClone(controllerType);
+                if (layerIndex > 0 && layerIndex - 1 < bindingCollection.ShiftXBBindingCollections.Count &&
+                    bindingCollection.ShiftXBBindingCollections[layerIndex - 1].IsRadialMenuCollection)
+                {
+                    PrepareGamepadRadialMenuShiftKernelRemap(ref layerRemap, bindingCollection.ShiftXBBindingCollections[layerIndex - 1], controllerType);
+                }
+
+                if (isLedExclusiveAccess)
+                {
+                    SetRemapFlagLeds(ref layerRemap.Gamepad.Flags);
+                }
+
+                remap[controllerIndex, layerIndex] = layerRemap;
+            }
         }
     }
 }
