@@ -305,6 +305,17 @@ namespace reWASDCommon.MacroCompilers
                 get => _controller;
             }
 
+            /// <summary>
+            /// Trace text of the button's per-layer state, one digit per layer: virtual mapping,
+            /// mask virtual mapping, hardware unmap, hardware remap, jump to layer.
+            /// </summary>
+            public string GetBitmaskInfo()
+            {
+                static string Layers(bool[] values) => values == null ? "-" : string.Concat(values.Select(x => x ? '1' : '0'));
+                return $"service {_serviceButtonIndex}, virtual {Layers(VirtualMappingPresent)}, mask {Layers(MaskVirtualMappingPresent)}, " +
+                       $"unmap {Layers(HwUnmapped)}, remap {Layers(HwRemapped)}, jump {Layers(JumpToLayerPresent)}, slot manager {CompileSlotManager}";
+            }
+
             public bool IsServiceButtonValid => _serviceButtonIndex != -1;
             public int ServiceButtonIndex => _serviceButtonIndex;
 

@@ -575,6 +575,17 @@ namespace reWASDCommon.MacroCompilers
                 return false;
             }
 
+            /// <summary>
+            /// The button's name for traces: a gamepad button as the controller type labels it, a
+            /// key by its scan code description.
+            /// </summary>
+            public string GetButtonDescription(ControllerTypeEnum controllerType)
+            {
+                if (IsGamepad)
+                    return GetGamepadButtonDescriptionForTrace(GamepadButton, controllerType, false);
+                return IsKeyScanCode ? KeyScanCode.Description : "";
+            }
+
             public AssociatedControllerButtonCompiler Clone()
             {
                 // A shallow copy: the KeyScanCode instance is shared, which keeps the reference
