@@ -736,5 +736,43 @@ namespace reWASDCommon.MacroCompilers
             return macroList.SelectMany(x => x).ToArray();
         }
 
+
+        /// <summary>
+        /// Forwards the wheel of the controller's mouse to the virtual mouse wheel: one looping
+        /// macro per wheel direction, built by the emitter above, skipping the layers whose remap
+        /// table unmaps the wheel (bits 9 to 12 of the mouse's unmapped buttons).
+        /// </summary>
+        private static bool MouseScrollToVirtualMouseScroll(byte controllerIndex, ref JALRALIA_KERNEL_REMAP[,] remapStorage,
+            ref REWASD_CONTROLLER_PROFILE controllerProfile, ConfigDataAnalyzer configDataAnalyzer, ref uint macroCounter,
+            ref uint totalMacroSizeError, ref List<byte[]> slotMacroList, ref uint currentMacroIndex)
+        {
+            const ushort wheelButtons = 0x1E00;
+            ushort controllerIndexBitmask = (ushort)(1 << controllerIndex);
+            int layerTotal = configDataAnalyzer.LayerTotal;
+            var unmappedWheelLayers = Enumerable.Range(0, layerTotal)
+                .Where(layer => (remapStorage[controllerIndex, layer].Mouse.UnmappedButtons & wheelButtons) != 0).ToList();
+
+            var directions = new[]
+            {
+                (Source: REWASD_MACRO_COMMAND.m_get_wheel_y_delta, Destination: REWASD_MACRO_COMMAND.m_wheel_up),
+                (Source: REWASD_MACRO_COMMAND.m_get_wheel_y_delta, Destination: REWASD_MACRO_COMMAND.m_wheel_down),
+                (Source: REWASD_MACRO_COMMAND.m_get_wheel_x_delta, Destination: REWASD_MACRO_COMMAND.m_wheel_right),
+                (Source: REWASD_MACRO_COMMAND.m_get_wheel_x_delta, Destination: REWASD_MACRO_COMMAND.m_wheel_left),
+            };
+            foreach (var direction in directions)
+            {
+                byte[] macro = MouseScrollToVirtualMouseScroll(controllerIndexBitmask, layerTotal, unmappedWheelLayers,
+                    (byte)direction.Source, (byte)direction.Destination);
+                byte[] release = new byte[1];
+                if (!AddCustomMacrosToList(ref controllerProfile, ref macroCounter, 0, ref macro, ref release, ref slotMacroList,
+                        ref currentMacroIndex, ref totalMacroSizeError, 0, 0, 0, 0, 0, 0, 0, 0, 0xCA, 0, 0, 0, true, "skip"))
+                {
+                    Tracer.TraceWrite("MouseScrollToVirtualMouseScroll: TotalMacroSizeError!", false);
+                    return false;
+                }
+            }
+
+            return true;
+        }
     }
 }

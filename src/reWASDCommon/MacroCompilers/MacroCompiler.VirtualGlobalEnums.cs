@@ -6,7 +6,9 @@ namespace reWASDCommon.MacroCompilers
         /// The virtual global analog buttons: states the compiler derives from analog inputs
         /// (stick and trackpad directions and zones, trigger and pressure zones, gyro directions)
         /// and keeps in virtual global buttons. The numbers stay inside the compiler: the driver
-        /// only sees the button indexes that VirtualGlobalButtons assigns.
+        /// only sees the button indexes that VirtualGlobalButtons assigns. Each group below stays
+        /// contiguous, because CompileGamepadVirtualGlobalButtonManager tests group membership by
+        /// range.
         /// </summary>
         public enum VirtualGlobalAnalogButtonEnum
         {
