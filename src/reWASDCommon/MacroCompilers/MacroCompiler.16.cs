@@ -749,8 +749,12 @@ namespace reWASDCommon.MacroCompilers
             const ushort wheelButtons = 0x1E00;
             ushort controllerIndexBitmask = (ushort)(1 << controllerIndex);
             int layerTotal = configDataAnalyzer.LayerTotal;
-            var unmappedWheelLayers = Enumerable.Range(0, layerTotal)
-                .Where(layer => (remapStorage[controllerIndex, layer].Mouse.UnmappedButtons & wheelButtons) != 0).ToList();
+            var unmappedWheelLayers = new List<int>();
+            for (int layer = 0; layer < layerTotal; layer++)
+            {
+                if ((remapStorage[controllerIndex, layer].Mouse.UnmappedButtons & wheelButtons) != 0)
+                    unmappedWheelLayers.Add(layer);
+            }
 
             var directions = new[]
             {

@@ -55,7 +55,7 @@ namespace reWASDCommon.MacroCompilers
                 // macroList for earlier layers are discarded because nothing is handed to
                 // AddCustomMacrosToList.
                 if (virtualGlobalLeftStick is null || !virtualGlobalLeftStick.IsValid() || virtualGlobalRightStick is null || !virtualGlobalRightStick.IsValid()) {
-                    Tracer.TraceWrite("CompileGamepadVirtualGlobalButtonManager: GetVirtualGlobalButton failed", telemetryAnonymousData: false);
+                    Tracer.TraceWrite("CompileGamepadVirtualGlobalButtonManager: GetVirtualGlobalButton failed", false);
                     return false;
                 }
                 virtualGlobalAnalogButtonsInParallelProcess.Add(virtualGlobalLeftStick);
@@ -65,7 +65,7 @@ namespace reWASDCommon.MacroCompilers
                 if (isFlydigiApex2) {
                     virtualGlobalAdditionalStick = virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, controllerIndexBitmask, VirtualGlobalAnalogButtonEnum.AdditionalStick, (byte)layerIndex, true);
                     if (virtualGlobalAdditionalStick is null || !virtualGlobalAdditionalStick.IsValid()) {
-                        Tracer.TraceWrite("CompileGamepadVirtualGlobalButtonManager: GetVirtualGlobalButton failed", telemetryAnonymousData: false);
+                        Tracer.TraceWrite("CompileGamepadVirtualGlobalButtonManager: GetVirtualGlobalButton failed", false);
                         return false;
                     }
                     virtualGlobalAnalogButtonsInParallelProcess.Add(virtualGlobalAdditionalStick);
@@ -75,7 +75,7 @@ namespace reWASDCommon.MacroCompilers
                 if (isGyroOrTilt) {
                     virtualGlobalGyroCentered = isTiltMode ? virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, controllerIndexBitmask, VirtualGlobalAnalogButtonEnum.Tilt, (byte)layerIndex, true) : virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, controllerIndexBitmask, VirtualGlobalAnalogButtonEnum.Gyro, (byte)layerIndex, true);
                     if (virtualGlobalGyroCentered is null || !virtualGlobalGyroCentered.IsValid()) {
-                        Tracer.TraceWrite("CompileGamepadVirtualGlobalButtonManager: GetVirtualGlobalButton failed", telemetryAnonymousData: false);
+                        Tracer.TraceWrite("CompileGamepadVirtualGlobalButtonManager: GetVirtualGlobalButton failed", false);
                         return false;
                     }
                     virtualGlobalAnalogButtonsInParallelProcess.Add(virtualGlobalGyroCentered);
@@ -278,7 +278,7 @@ namespace reWASDCommon.MacroCompilers
                 // On failure totalMacroSizeError carries the error back to the caller, and this
                 // method returns false.
                 if (!AddCustomMacrosToList(ref controllerProfile, ref macroCounter, (byte)0, ref macroArray, ref maxGotoDistanceLocalBuffered, ref slotMacroList, ref currentMacroIndex, ref totalMacroSizeError, 0, 0, 0, 0, 0, 0, 0, 0, 202, 0, 0, 0u, true, "skip")) {
-                    Tracer.TraceWrite("CompileGamepadVirtualGlobalButtonManager: TotalMacroSizeError!", telemetryAnonymousData: false);
+                    Tracer.TraceWrite("CompileGamepadVirtualGlobalButtonManager: TotalMacroSizeError!", false);
                     return false;
                 }
             }
@@ -320,7 +320,7 @@ namespace reWASDCommon.MacroCompilers
             if (macroArray.Length > 0) {
                 var maxGotoDistanceLocalBuffered = new byte[1];
                 if (!AddCustomMacrosToList(ref controllerProfile, ref macroCounter, (byte)0, ref macroArray, ref maxGotoDistanceLocalBuffered, ref slotMacroList, ref currentMacroIndex, ref totalMacroSizeError, 0, 0, 0, 0, 0, 0, 0, 0, 202, 0, 0, 0u, true, "skip")) {
-                    Tracer.TraceWrite("CompileGamepadAnalogTriggerZonesVirtualGlobalButtonManager: TotalMacroSizeError!", telemetryAnonymousData: false);
+                    Tracer.TraceWrite("CompileGamepadAnalogTriggerZonesVirtualGlobalButtonManager: TotalMacroSizeError!", false);
                     return false;
                 }
             }
@@ -373,7 +373,7 @@ namespace reWASDCommon.MacroCompilers
             if (macroArray.Length > 0) {
                 var maxGotoDistanceLocalBuffered = new byte[1];
                 if (!AddCustomMacrosToList(ref controllerProfile, ref macroCounter, (byte)0, ref macroArray, ref maxGotoDistanceLocalBuffered, ref slotMacroList, ref currentMacroIndex, ref totalMacroSizeError, 0, 0, 0, 0, 0, 0, 0, 0, 202, 0, 0, 0u, true, "skip")) {
-                    Tracer.TraceWrite("CompileDS3AnalogButtonsZonesVirtualGlobalButtonManager: TotalMacroSizeError!", telemetryAnonymousData: false);
+                    Tracer.TraceWrite("CompileDS3AnalogButtonsZonesVirtualGlobalButtonManager: TotalMacroSizeError!", false);
                     return false;
                 }
             }
