@@ -526,7 +526,7 @@ namespace reWASDCommon.MacroCompilers
                         // Each touchpad direction is first converted to a paddle and then given
                         // that paddle's non-engine index, 12 to 15. A direction that converts to
                         // anything else stays unassigned and returns -1.
-                        switch (button.ConvertTrackPadDirectionToPaddle())
+                        switch (UtilsCommon.ConvertTrackPadDirectionToPaddle(button))
                         {
                             case GamepadButton.BTN_LEFT_LOWER_PADDLE:
                                 mask = 14;
