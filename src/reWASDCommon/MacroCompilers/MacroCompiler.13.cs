@@ -1,13 +1,7 @@
 using System.Collections.Generic;
 using JalraLia.NET.Common.Utils;
-using JalraLia.NET.Common.Xml;
 using BelsaZo;
-using reWASDCommon.Infrastructure.DeviceDatabase;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.MacroCompilers.MacroTreeNode;
-using reWASDCommon.PadExpert.Structures;
-using reWASDCommon.RemapMenu;
-using reWASDCommon.RemapMenu.ModMenuData;
 using reWASDCommon.Utils;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;

@@ -1,7 +1,6 @@
 using JalraLia.NET.Common.Utils;
 using BelsaZo;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.Infrastructure.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,9 +12,7 @@ using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Extensions;
-using XBEliteWPF.Utils.PresetUtils;
 using XBEliteWPF.Utils.XBUtilModel;
-using XBEliteWPF.Utils.XManager;
 
 
 namespace reWASDCommon.MacroCompilers;

@@ -2,14 +2,11 @@ using BelsaZo;
 using JalraLia.NET.Common.Utils;
 using reWASDCommon.Infrastructure;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.Utils.DeviceInfo;
-using reWASDCommon.Utils.HelperServiceLib;
 using System.Collections.Generic;
 using System;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
-using RemapKeysXBEliteWPF.Utils;
 using System.Linq;
 using XBEliteWPF.Infrastructure;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JalraLia.NET.Common.Utils;
-using JalraLia.NET.Common.Utils.Extensions;
 using BelsaZo;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups;
@@ -11,9 +10,6 @@ using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;
 using reWASDCommon.Infrastructure;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.Infrastructure.ProcessService;
-using reWASDCommon.Infrastructure.Utils;
-using reWASDCommon.Serialization;
 
 namespace reWASDCommon.MacroCompilers;
 

@@ -6,8 +6,6 @@ using JalraLia.NET.Common.Utils;
 using BelsaZo;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
-using XBEliteWPF.Infrastructure.RuntimeProfileModel;
-using XBEliteWPF.Models;
 using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;

@@ -9,7 +9,6 @@ using reWASDCommon.Infrastructure.Enums;
 using XBEliteWPF.DataModels;
 using XBEliteWPF.DataModels.ControllerProfileInfo;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.Enums;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.Utils;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.InjectionModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding;
 using XBEliteWPF.Infrastructure.reWASDMapping;
@@ -545,7 +544,7 @@ namespace reWASDCommon.MacroCompilers
 
                                     if (maskItemConditions.Count > 0)
                                     {
-                                        if (maskItemConditions.IsMaskItemConditionsValid(controllerTypeList, controllerBitmaskList))
+                                        if (XBUtils.IsMaskItemConditionsValid(maskItemConditions, controllerTypeList, controllerBitmaskList))
                                         {
                                             int maskLoopCount = 0;
 
@@ -3490,7 +3489,7 @@ namespace reWASDCommon.MacroCompilers
 
                     if (maskItemConditions.Count > 0)
                     {
-                        if (maskItemConditions.IsMaskItemConditionsValid(
+                        if (XBUtils.IsMaskItemConditionsValid(maskItemConditions,
                                 controllerTypeList, controllerBitmaskList))
                         {
                             int maskLoopCount = 0;

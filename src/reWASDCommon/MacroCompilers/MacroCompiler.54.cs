@@ -5,9 +5,6 @@ using JalraLia.NET.Common;
 using reWASDCommon.Infrastructure.Enums;
 using reWASDCommon.Infrastructure.KeyBindingsModel;
 using reWASDCommon.Infrastructure.KeyBindingsModel.ActivatorXB;
-using reWASDCommon.MacroEngine.ByteCodeEntities.ByteCodes;
-using reWASDCommon.MacroEngine.ByteCodeEntities.Enums;
-using reWASDCommon.Tools;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB;
 
 namespace reWASDCommon.MacroCompilers;

@@ -5,7 +5,6 @@ using JalraLia.NET.Common.Utils;
 using BelsaZo;
 using reWASDCommon.Infrastructure;
 using reWASDCommon.Infrastructure.Enums;
-using Utils.Native;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Utils.XBUtilModel;
 

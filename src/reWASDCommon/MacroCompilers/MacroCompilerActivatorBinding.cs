@@ -3,15 +3,11 @@ using System.Linq;
 using JalraLia.NET.Common;
 using BelsaZo;
 using reWASDCommon.Infrastructure.Enums;
-using XBEliteData;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorJoystick;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBindingJoystick;
 using XBEliteWPF.Infrastructure.reWASDMapping;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
-using XBEliteWPF.Infrastructure.reWASDMapping.MappingSections;
 using XBEliteWPF.Utils.Extensions;
 
 namespace reWASDCommon.MacroCompilers

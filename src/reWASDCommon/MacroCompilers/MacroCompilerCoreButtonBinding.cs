@@ -3,7 +3,6 @@ using JalraLia.NET.Common.Utils;
 using Newtonsoft.Json;
 using reWASDCommon.Infrastructure;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.Infrastructure.KeyScanCodes.KeyScanCodeCompilers;
 using reWASDCommon.Utils;
 using System;
 using System.Collections.Generic;
@@ -14,7 +13,6 @@ using static XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes.KeyScanCodeV2;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding;
-using XBEliteWPF.Infrastructure.GamepadButtonDataContainer;
 using XBEliteWPF.Utils;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 
