@@ -541,7 +541,7 @@ namespace reWASDCommon.MacroCompilers
                             // Controller_BT entry.
                             if (authId > 0 && simpleDeviceInfoList != null)
                             {
-                                if (!simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.Isoffline))
+                                if (!simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.InvalidDevice))
                                 {
                                     Tracer.TraceWrite("CompileConfigToControllerProfileSlot: Error! GamepadAuth is offline now", false);
                                     applyToExternal = false;
@@ -550,9 +550,9 @@ namespace reWASDCommon.MacroCompilers
 
                                 if (authId > 0 && configData.VirtualGamepadType == VirtualGamepadType.XboxOneBT)
                                 {
-                                    if (simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.Isoffline && x.Item2.ExclusiveAccess))
+                                    if (simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.InvalidDevice && x.Item2.ExclusiveAccessSupport))
                                     {
-                                        if (!simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.Isoffline && x.Item2.ControllerType == ControllerTypeEnum.Controller_BT))
+                                        if (!simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.InvalidDevice && (ControllerTypeEnum)x.Item2.Type == ControllerTypeEnum.Controller_BT))
                                         {
                                             Tracer.TraceWrite("CompileConfigToControllerProfileSlot: Error! Xbox GamepadAuth without ExclusiveAccess flag", false);
                                             applyToExternal = false;
