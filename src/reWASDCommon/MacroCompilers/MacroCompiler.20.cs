@@ -29,7 +29,7 @@ public static partial class MacroCompiler
 	public static bool CompileSlotManagerProfile(
 		ref REWASD_CONTROLLER_PROFILE_EX controllerProfileEx,
 		LicenseData licenseData,
-		ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos,
+		XBEliteWPF.DataModels.ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos,
 		List<Tuple<ulong, uint>> duplicateGamepadCollection,
 		SlotsHotkeyCollection hotkeyCollection,
 		Dictionary<string, List<AssociatedControllerButton>> gamepadOverlayAssociatedButtonCollectionDict,

@@ -471,7 +471,7 @@ namespace reWASDCommon.MacroCompilers
         /// Passes false as the final argument to GetGamepadButtonIndex, and -1 from it means
         /// invalid.
         /// </summary>
-        public static bool IsGamepadButtonIndexValid(GamepadButton button, ControllerTypeEnum controllerType, bool isTiltMode, bool onlyHardware = false)
+        public static bool IsGamepadButtonIndexValid(GamepadButton button, ControllerTypeEnum controllerType, bool isTiltMode = false, bool onlyHardware = false)
         {
             return (GetGamepadButtonIndex(button, controllerType, isTiltMode, onlyHardware, false) != -1);
         }

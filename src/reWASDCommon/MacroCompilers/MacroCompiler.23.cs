@@ -17,7 +17,7 @@ namespace reWASDCommon.MacroCompilers
         /// order of the if blocks sets which family wins when a type matches several of them.
         /// </summary>
         public static int GetGamepadButtonIndex(GamepadButton button,
-            ControllerTypeEnum controllerType, bool isTiltMode,
+            ControllerTypeEnum controllerType, bool isTiltMode = false,
             bool onlyHardware = false, bool anyEngineControllerType = false)
         {
             bool isCheked = false;

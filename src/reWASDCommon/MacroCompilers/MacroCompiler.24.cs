@@ -22,7 +22,7 @@ namespace reWASDCommon.MacroCompilers
         /// Returns a new list and never writes back through deflectionPoints, although it is passed
         /// by ref. Only HorizontalPoint is read, and it must hold at least four entries.
         /// </summary>
-        public static List<JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT> PrepareDeflectionPointsForCompiler(ref JALRALIA_GAMEPAD_STICK_DEFLECTION deflectionPoints, bool applyDeadzone, ushort deadZone)
+        public static List<JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT> PrepareDeflectionPointsForCompiler(ref JALRALIA_GAMEPAD_STICK_DEFLECTION deflectionPoints, bool applyDeadzone = false, ushort deadZone = 0)
         {
             var localDeflectionPoints = new List<JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT>();
             JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT deflectionPoint;
@@ -333,7 +333,7 @@ namespace reWASDCommon.MacroCompilers
             return EnumExtensions.TryGetDescription(analogButton);
         }
 
-        private static string GetGamepadButtonDescriptionForTrace(GamepadButton button, ControllerTypeEnum controllerType, bool isTiltMode)
+        private static string GetGamepadButtonDescriptionForTrace(GamepadButton button, ControllerTypeEnum controllerType, bool isTiltMode = false)
         {
             // The analog virtual mapping is tried before the physical button index; a button valid
             // for neither yields an empty string.

@@ -635,7 +635,7 @@ namespace reWASDCommon.MacroCompilers
             /// </summary>
             public ControllerInfo GetControllerInfo(ref ControllerProfileInfoCollection[] controllerInfos,
                 byte controllerIndex, UInt64 id, ControllerTypeEnum controllerType, byte gamepadIndex,
-                byte keyboardIndex, byte mouseIndex)
+                byte keyboardIndex = 0, byte mouseIndex = 0)
             {
                 ControllerInfo controllerInfo;
 

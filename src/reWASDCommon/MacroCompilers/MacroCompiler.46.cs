@@ -167,7 +167,7 @@ namespace reWASDCommon.MacroCompilers
                 return true;
             }
 
-            private bool AnalyzeGamepad(ref ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos, byte controllerIndex, ulong id, ControllerTypeEnum controllerType, MainXBBindingCollection bindingCollection, LicenseData licenseData,
+            private bool AnalyzeGamepad(ref XBEliteWPF.DataModels.ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos, byte controllerIndex, ulong id, ControllerTypeEnum controllerType, MainXBBindingCollection bindingCollection, LicenseData licenseData,
                 bool controllerAnalogTriggersPresent, bool controllerGyroPresent, bool joyconPair, byte gamepadIndex, bool virtualGamepadMapping, bool hideOriginalGamepad, bool isClone)
             {
                 bool IsGyroTiltDirectionalMode = bindingCollection.GyroTiltDirectionalGroup.IsTiltMode;
@@ -225,7 +225,7 @@ namespace reWASDCommon.MacroCompilers
                 return true;
             }
 
-            private bool AnalyzeGamepadShift(ref ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos, byte controllerIndex, ulong id, ControllerTypeEnum controllerType, MainXBBindingCollection bindingCollection, LicenseData licenseData,
+            private bool AnalyzeGamepadShift(ref XBEliteWPF.DataModels.ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos, byte controllerIndex, ulong id, ControllerTypeEnum controllerType, MainXBBindingCollection bindingCollection, LicenseData licenseData,
                 int shiftIndex, bool controllerAnalogTriggersPresent, bool controllerGyroPresent, bool joyconPair, byte gamepadIndex, bool virtualGamepadMapping, bool hideOriginalGamepad, bool isClone)
             {
                 bool IsGyroTiltDirectionalMode = bindingCollection.GyroTiltDirectionalGroup.IsTiltMode;

@@ -4,7 +4,6 @@ using System.Linq;
 using JalraLia.NET.Common;
 using reWASDCommon.Infrastructure.Enums;
 using reWASDCommon.Infrastructure.KeyBindingsModel;
-using reWASDCommon.Infrastructure.KeyBindingsModel.ActivatorXB;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB;
 
 namespace reWASDCommon.MacroCompilers;

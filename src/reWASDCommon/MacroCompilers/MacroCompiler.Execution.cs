@@ -27,7 +27,7 @@ namespace reWASDCommon.MacroCompilers
         /// </summary>
         private static bool CompileGamepadHardwareToVirtualGamepad(
             int layerTotal,
-            ref ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos,
+            ref XBEliteWPF.DataModels.ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos,
             ref JALRALIA_KERNEL_REMAP[,] remap,
             ref REWASD_CONTROLLER_PROFILE controllerProfile,
             MainXBBindingCollection bindingCollection,

@@ -45,7 +45,7 @@ namespace XBEliteWPF.Utils.XBUtilModel
         /// not needed for the lookup, the index table depends on the type alone.
         /// </summary>
         public static GamepadButtonDescription GetGamepadButton(JALRALIA_GAMEPAD_BUTTON button, ControllerTypeEnum controllerType,
-            bool isTiltMode, bool anyEngineControllerType, ulong controllerId)
+            bool isTiltMode = false, bool anyEngineControllerType = false, ulong controllerId = 0)
         {
             foreach (GamepadButtonDescription description in GamepadButtonDescription.GAMEPAD_BUTTON_DESCRIPTIONS)
             {
