@@ -1,7 +1,6 @@
 using JalraLia.NET.Common.Utils;
 using BelsaZo;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.Infrastructure.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,9 +12,7 @@ using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Extensions;
-using XBEliteWPF.Utils.PresetUtils;
 using XBEliteWPF.Utils.XBUtilModel;
-using XBEliteWPF.Utils.XManager;
 
 
 namespace reWASDCommon.MacroCompilers;
@@ -32,7 +29,7 @@ public static partial class MacroCompiler
 	public static bool CompileSlotManagerProfile(
 		ref REWASD_CONTROLLER_PROFILE_EX controllerProfileEx,
 		LicenseData licenseData,
-		ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos,
+		XBEliteWPF.DataModels.ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos,
 		List<Tuple<ulong, uint>> duplicateGamepadCollection,
 		SlotsHotkeyCollection hotkeyCollection,
 		Dictionary<string, List<AssociatedControllerButton>> gamepadOverlayAssociatedButtonCollectionDict,
@@ -66,7 +63,7 @@ public static partial class MacroCompiler
 		// example, wrapper id 5 gives 0x0000000500000001.
 		ulong num2 = (ulong)controllerProfileEx.SlotsWrapperId << 32 & 0xFFFFFFFF00000000uL;
 		controllerProfileEx.SlotManagerProfile = REWASD_CONTROLLER_PROFILE.CreateBlankInstance();
-		controllerProfileEx.SlotManagerProfile = controllerProfileEx.SlotManagerProfile.FillControllerInfos(controllerInfos, userSettingsService, duplicateGamepadCollection, isNeedMergeSrc: true, fullControllersList, updateDeviceConfigPaths: false, isDeleteNotConnectedProfile: false, null, simpleDeviceInfoList);
+		controllerProfileEx.SlotManagerProfile = controllerProfileEx.SlotManagerProfile.FillControllerInfos(controllerInfos, userSettingsService, duplicateGamepadCollection, isSlotManager: true, fullControllersList, hideGamepad: false, exclusiveHideXboxOrEliteGamepad: false, null, simpleDeviceInfoList);
 		controllerProfileEx.SlotManagerProfile.Enabled = true;
 		controllerProfileEx.SlotManagerProfile.GuiContext = num2;
 		controllerProfileEx.SlotManagerProfile.GuiContext |= 1uL;
@@ -104,8 +101,8 @@ public static partial class MacroCompiler
 		}
 		// Slot hotkeys are passed only when the slot feature is unlocked, and the overlay
 		// collections only when the overlay is on. Otherwise null is passed.
-		ConfigDataAnalyzer configDataAnalyzer = new ConfigDataAnalyzer(presetData, licenseData, controllerInfos, enableMapping: false, isFreeUser: false, num5, num6, presetData.VirtualDevicePerformance, userSettingsService, fullControllersList, isSlotManager: true, licenseData.IsSlotFeatureUnlocked ? hotkeyCollection : null, userSettingsService.IsOverlayEnable ? gamepadOverlayAssociatedButtonCollectionDict : null, userSettingsService.IsOverlayEnable ? mappingOverlayAssociatedButtonCollectionDict : null, userSettingsService.IsOverlayEnable ? mappingDescriptionsOverlayAssociatedButtonCollectionDict : null);
-		configDataAnalyzer.GenerateControllersDigitalButtonBitmask(ref virtualGlobalButtonIndex, ref virtualGlobalButtons, debug: false, isFullBitmask: false, " - ApplySlotManager");
+		ConfigDataAnalyzer configDataAnalyzer = new ConfigDataAnalyzer(presetData, licenseData, controllerInfos, virtualGamepadMapping: false, hideOriginalGamepad: false, num5, num6, presetData.VirtualDevicePerformance, userSettingsService, fullControllersList, isSlotManager: true, licenseData.IsSlotFeatureUnlocked ? hotkeyCollection : null, userSettingsService.IsOverlayEnable ? gamepadOverlayAssociatedButtonCollectionDict : null, userSettingsService.IsOverlayEnable ? mappingOverlayAssociatedButtonCollectionDict : null, userSettingsService.IsOverlayEnable ? mappingDescriptionsOverlayAssociatedButtonCollectionDict : null);
+		configDataAnalyzer.GenerateControllersDigitalButtonBitmask(ref virtualGlobalButtonIndex, ref virtualGlobalButtons, virtualGamepadMapping: false, hideOriginalGamepad: false, " - ApplySlotManager");
 		byte[] array3 = configDataAnalyzer.ProcessControllersDigitalButtonBitmask(" - ApplySlotManager");
 		if (array3 != null && array3.Length != 0)
 		{

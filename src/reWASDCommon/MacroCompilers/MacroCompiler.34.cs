@@ -292,7 +292,7 @@ namespace reWASDCommon.MacroCompilers
                 controllerIndexBitmask,
                 resultGlobalAnalogButtonType,
                 (byte)modeIndex,
-                isProcessForFirstTime: true);
+                createVirtualGlobalButtonOnDemand: true);
 
             if (resultVirtualGlobalButton == null || resultVirtualGlobalButton.IsValid() == false)
             {
@@ -314,7 +314,7 @@ namespace reWASDCommon.MacroCompilers
                     controllerIndexBitmask,
                     sourceGlobalButtonType,
                     (byte)modeIndex,
-                    isProcessForFirstTime: true);
+                    createVirtualGlobalButtonOnDemand: true);
 
                 if (sourceVirtualGlobalButton == null || sourceVirtualGlobalButton.IsValid() == false)
                 {
@@ -365,7 +365,7 @@ namespace reWASDCommon.MacroCompilers
                 controllerIndexBitmask,
                 resultGlobalAnalogButtonType,
                 (byte)modeIndex,
-                isProcessForFirstTime: true);
+                createVirtualGlobalButtonOnDemand: true);
 
             if (resultVirtualGlobalButton == null || resultVirtualGlobalButton.IsValid() == false)
             {
@@ -385,7 +385,7 @@ namespace reWASDCommon.MacroCompilers
                     controllerIndexBitmask,
                     sourceGlobalButtonType,
                     (byte)modeIndex,
-                    isProcessForFirstTime: true);
+                    createVirtualGlobalButtonOnDemand: true);
 
                 if (sourceVirtualGlobalButton == null || sourceVirtualGlobalButton.IsValid() == false)
                 {
@@ -435,7 +435,7 @@ namespace reWASDCommon.MacroCompilers
                 controllerIndexBitmask,
                 sourceGlobalAnalogButtonType,
                 (byte)specialMode,
-                isProcessForFirstTime: true);
+                createVirtualGlobalButtonOnDemand: true);
 
             if (resultVirtualGlobalButton == null || resultVirtualGlobalButton.IsValid() == false)
             {
@@ -457,7 +457,7 @@ namespace reWASDCommon.MacroCompilers
                     controllerIndexBitmask,
                     sourceGlobalAnalogButtonType,
                     (byte)modeIndex,
-                    isProcessForFirstTime: true);
+                    createVirtualGlobalButtonOnDemand: true);
 
                 if (sourceVirtualGlobalButton == null || sourceVirtualGlobalButton.IsValid() == false)
                 {
@@ -486,5 +486,193 @@ namespace reWASDCommon.MacroCompilers
 
         public static bool IsVirtualGlobalAnalogEnumValid(GamepadButton button, bool isTiltMode)
                         => GetVirtualGlobalAnalogEnum(button, isTiltMode) != VirtualGlobalAnalogButtonEnum.Invalid;
+
+        /// <summary>
+        /// The virtual global analog button that stands for a gamepad button whose state the
+        /// compiler derives from an analog input, or Invalid for a button with no analog source
+        /// (it then has a hardware index, see GetGamepadButtonIndex). Gyro buttons resolve to the
+        /// tilt buttons in tilt mode and to the gyro axes otherwise.
+        /// </summary>
+        public static VirtualGlobalAnalogButtonEnum GetVirtualGlobalAnalogEnum(GamepadButton button, bool isTiltMode = false)
+        {
+            return button switch
+            {
+                GamepadButton.BTN_LEFT_THUMBSTICK_UP => VirtualGlobalAnalogButtonEnum.LeftStickUp,
+                GamepadButton.BTN_LEFT_THUMBSTICK_DOWN => VirtualGlobalAnalogButtonEnum.LeftStickDown,
+                GamepadButton.BTN_LEFT_THUMBSTICK_LEFT => VirtualGlobalAnalogButtonEnum.LeftStickLeft,
+                GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT => VirtualGlobalAnalogButtonEnum.LeftStickRight,
+                GamepadButton.BTN_LEFT_THUMBSTICK_UP_LEFT => VirtualGlobalAnalogButtonEnum.LeftStickUpLeft,
+                GamepadButton.BTN_LEFT_THUMBSTICK_UP_RIGHT => VirtualGlobalAnalogButtonEnum.LeftStickUpRight,
+                GamepadButton.BTN_LEFT_THUMBSTICK_DOWN_LEFT => VirtualGlobalAnalogButtonEnum.LeftStickDownLeft,
+                GamepadButton.BTN_LEFT_THUMBSTICK_DOWN_RIGHT => VirtualGlobalAnalogButtonEnum.LeftStickDownRight,
+                GamepadButton.BTN_LEFT_THUMBSTICK_LOW => VirtualGlobalAnalogButtonEnum.LeftStickLow,
+                GamepadButton.BTN_LEFT_THUMBSTICK_LOW_UP => VirtualGlobalAnalogButtonEnum.LeftStickLowUp,
+                GamepadButton.BTN_LEFT_THUMBSTICK_LOW_DOWN => VirtualGlobalAnalogButtonEnum.LeftStickLowDown,
+                GamepadButton.BTN_LEFT_THUMBSTICK_LOW_LEFT => VirtualGlobalAnalogButtonEnum.LeftStickLowLeft,
+                GamepadButton.BTN_LEFT_THUMBSTICK_LOW_RIGHT => VirtualGlobalAnalogButtonEnum.LeftStickLowRight,
+                GamepadButton.BTN_LEFT_THUMBSTICK_MED => VirtualGlobalAnalogButtonEnum.LeftStickMed,
+                GamepadButton.BTN_LEFT_THUMBSTICK_MED_UP => VirtualGlobalAnalogButtonEnum.LeftStickMedUp,
+                GamepadButton.BTN_LEFT_THUMBSTICK_MED_DOWN => VirtualGlobalAnalogButtonEnum.LeftStickMedDown,
+                GamepadButton.BTN_LEFT_THUMBSTICK_MED_LEFT => VirtualGlobalAnalogButtonEnum.LeftStickMedLeft,
+                GamepadButton.BTN_LEFT_THUMBSTICK_MED_RIGHT => VirtualGlobalAnalogButtonEnum.LeftStickMedRight,
+                GamepadButton.BTN_LEFT_THUMBSTICK_HIGH => VirtualGlobalAnalogButtonEnum.LeftStickHigh,
+                GamepadButton.BTN_LEFT_THUMBSTICK_HIGH_UP => VirtualGlobalAnalogButtonEnum.LeftStickHighUp,
+                GamepadButton.BTN_LEFT_THUMBSTICK_HIGH_DOWN => VirtualGlobalAnalogButtonEnum.LeftStickHighDown,
+                GamepadButton.BTN_LEFT_THUMBSTICK_HIGH_LEFT => VirtualGlobalAnalogButtonEnum.LeftStickHighLeft,
+                GamepadButton.BTN_LEFT_THUMBSTICK_HIGH_RIGHT => VirtualGlobalAnalogButtonEnum.LeftStickHighRight,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_UP => VirtualGlobalAnalogButtonEnum.RightStickUp,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_DOWN => VirtualGlobalAnalogButtonEnum.RightStickDown,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_LEFT => VirtualGlobalAnalogButtonEnum.RightStickLeft,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_RIGHT => VirtualGlobalAnalogButtonEnum.RightStickRight,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_UP_LEFT => VirtualGlobalAnalogButtonEnum.RightStickUpLeft,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_UP_RIGHT => VirtualGlobalAnalogButtonEnum.RightStickUpRight,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_DOWN_LEFT => VirtualGlobalAnalogButtonEnum.RightStickDownLeft,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_DOWN_RIGHT => VirtualGlobalAnalogButtonEnum.RightStickDownRight,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_LOW => VirtualGlobalAnalogButtonEnum.RightStickLow,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_LOW_UP => VirtualGlobalAnalogButtonEnum.RightStickLowUp,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_LOW_DOWN => VirtualGlobalAnalogButtonEnum.RightStickLowDown,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_LOW_LEFT => VirtualGlobalAnalogButtonEnum.RightStickLowLeft,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_LOW_RIGHT => VirtualGlobalAnalogButtonEnum.RightStickLowRight,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_MED => VirtualGlobalAnalogButtonEnum.RightStickMed,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_MED_UP => VirtualGlobalAnalogButtonEnum.RightStickMedUp,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_MED_DOWN => VirtualGlobalAnalogButtonEnum.RightStickMedDown,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_MED_LEFT => VirtualGlobalAnalogButtonEnum.RightStickMedLeft,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_MED_RIGHT => VirtualGlobalAnalogButtonEnum.RightStickMedRight,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_HIGH => VirtualGlobalAnalogButtonEnum.RightStickHigh,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_HIGH_UP => VirtualGlobalAnalogButtonEnum.RightStickHighUp,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_HIGH_DOWN => VirtualGlobalAnalogButtonEnum.RightStickHighDown,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_HIGH_LEFT => VirtualGlobalAnalogButtonEnum.RightStickHighLeft,
+                GamepadButton.BTN_RIGHT_THUMBSTICK_HIGH_RIGHT => VirtualGlobalAnalogButtonEnum.RightStickHighRight,
+                GamepadButton.BTN_THUMBSTICK_3_UP => VirtualGlobalAnalogButtonEnum.AdditionalStickUp,
+                GamepadButton.BTN_THUMBSTICK_3_DOWN => VirtualGlobalAnalogButtonEnum.AdditionalStickDown,
+                GamepadButton.BTN_THUMBSTICK_3_LEFT => VirtualGlobalAnalogButtonEnum.AdditionalStickLeft,
+                GamepadButton.BTN_THUMBSTICK_3_RIGHT => VirtualGlobalAnalogButtonEnum.AdditionalStickRight,
+                GamepadButton.BTN_THUMBSTICK_3_UP_LEFT => VirtualGlobalAnalogButtonEnum.AdditionalStickUpLeft,
+                GamepadButton.BTN_THUMBSTICK_3_UP_RIGHT => VirtualGlobalAnalogButtonEnum.AdditionalStickUpRight,
+                GamepadButton.BTN_THUMBSTICK_3_DOWN_LEFT => VirtualGlobalAnalogButtonEnum.AdditionalStickDownLeft,
+                GamepadButton.BTN_THUMBSTICK_3_DOWN_RIGHT => VirtualGlobalAnalogButtonEnum.AdditionalStickDownRight,
+                GamepadButton.BTN_THUMBSTICK_3_LOW => VirtualGlobalAnalogButtonEnum.AdditionalStickLow,
+                GamepadButton.BTN_THUMBSTICK_3_LOW_UP => VirtualGlobalAnalogButtonEnum.AdditionalStickLowUp,
+                GamepadButton.BTN_THUMBSTICK_3_LOW_DOWN => VirtualGlobalAnalogButtonEnum.AdditionalStickLowDown,
+                GamepadButton.BTN_THUMBSTICK_3_LOW_LEFT => VirtualGlobalAnalogButtonEnum.AdditionalStickLowLeft,
+                GamepadButton.BTN_THUMBSTICK_3_LOW_RIGHT => VirtualGlobalAnalogButtonEnum.AdditionalStickLowRight,
+                GamepadButton.BTN_THUMBSTICK_3_MED => VirtualGlobalAnalogButtonEnum.AdditionalStickMed,
+                GamepadButton.BTN_THUMBSTICK_3_MED_UP => VirtualGlobalAnalogButtonEnum.AdditionalStickMedUp,
+                GamepadButton.BTN_THUMBSTICK_3_MED_DOWN => VirtualGlobalAnalogButtonEnum.AdditionalStickMedDown,
+                GamepadButton.BTN_THUMBSTICK_3_MED_LEFT => VirtualGlobalAnalogButtonEnum.AdditionalStickMedLeft,
+                GamepadButton.BTN_THUMBSTICK_3_MED_RIGHT => VirtualGlobalAnalogButtonEnum.AdditionalStickMedRight,
+                GamepadButton.BTN_THUMBSTICK_3_HIGH => VirtualGlobalAnalogButtonEnum.AdditionalStickHigh,
+                GamepadButton.BTN_THUMBSTICK_3_HIGH_UP => VirtualGlobalAnalogButtonEnum.AdditionalStickHighUp,
+                GamepadButton.BTN_THUMBSTICK_3_HIGH_DOWN => VirtualGlobalAnalogButtonEnum.AdditionalStickHighDown,
+                GamepadButton.BTN_THUMBSTICK_3_HIGH_LEFT => VirtualGlobalAnalogButtonEnum.AdditionalStickHighLeft,
+                GamepadButton.BTN_THUMBSTICK_3_HIGH_RIGHT => VirtualGlobalAnalogButtonEnum.AdditionalStickHighRight,
+                GamepadButton.BTN_LEFT_TRIGGER_ANALOG => VirtualGlobalAnalogButtonEnum.LeftTrigger,
+                GamepadButton.BTN_LEFT_TRIGGER_LOW => VirtualGlobalAnalogButtonEnum.LeftTriggerLow,
+                GamepadButton.BTN_LEFT_TRIGGER_MED => VirtualGlobalAnalogButtonEnum.LeftTriggerMed,
+                GamepadButton.BTN_LEFT_TRIGGER_HIGH => VirtualGlobalAnalogButtonEnum.LeftTriggerHigh,
+                GamepadButton.BTN_RIGHT_TRIGGER_ANALOG => VirtualGlobalAnalogButtonEnum.RightTrigger,
+                GamepadButton.BTN_RIGHT_TRIGGER_LOW => VirtualGlobalAnalogButtonEnum.RightTriggerLow,
+                GamepadButton.BTN_RIGHT_TRIGGER_MED => VirtualGlobalAnalogButtonEnum.RightTriggerMed,
+                GamepadButton.BTN_RIGHT_TRIGGER_HIGH => VirtualGlobalAnalogButtonEnum.RightTriggerHigh,
+                GamepadButton.BTN_CROSS_LOW => VirtualGlobalAnalogButtonEnum.Button1Low,
+                GamepadButton.BTN_CROSS_MED => VirtualGlobalAnalogButtonEnum.Button1Med,
+                GamepadButton.BTN_CROSS_HIGH => VirtualGlobalAnalogButtonEnum.Button1High,
+                GamepadButton.BTN_CIRCLE_LOW => VirtualGlobalAnalogButtonEnum.Button2Low,
+                GamepadButton.BTN_CIRCLE_MED => VirtualGlobalAnalogButtonEnum.Button2Med,
+                GamepadButton.BTN_CIRCLE_HIGH => VirtualGlobalAnalogButtonEnum.Button2High,
+                GamepadButton.BTN_SQUARE_LOW => VirtualGlobalAnalogButtonEnum.Button3Low,
+                GamepadButton.BTN_SQUARE_MED => VirtualGlobalAnalogButtonEnum.Button3Med,
+                GamepadButton.BTN_SQUARE_HIGH => VirtualGlobalAnalogButtonEnum.Button3High,
+                GamepadButton.BTN_TRIANGLE_LOW => VirtualGlobalAnalogButtonEnum.Button4Low,
+                GamepadButton.BTN_TRIANGLE_MED => VirtualGlobalAnalogButtonEnum.Button4Med,
+                GamepadButton.BTN_TRIANGLE_HIGH => VirtualGlobalAnalogButtonEnum.Button4High,
+                GamepadButton.BTN_LEFT_BUMPER_LOW => VirtualGlobalAnalogButtonEnum.Button5Low,
+                GamepadButton.BTN_LEFT_BUMPER_MED => VirtualGlobalAnalogButtonEnum.Button5Med,
+                GamepadButton.BTN_LEFT_BUMPER_HIGH => VirtualGlobalAnalogButtonEnum.Button5High,
+                GamepadButton.BTN_RIGHT_BUMPER_LOW => VirtualGlobalAnalogButtonEnum.Button6Low,
+                GamepadButton.BTN_RIGHT_BUMPER_MED => VirtualGlobalAnalogButtonEnum.Button6Med,
+                GamepadButton.BTN_RIGHT_BUMPER_HIGH => VirtualGlobalAnalogButtonEnum.Button6High,
+                GamepadButton.BTN_DPAD_UP_LOW => VirtualGlobalAnalogButtonEnum.DpadUpLow,
+                GamepadButton.BTN_DPAD_UP_MED => VirtualGlobalAnalogButtonEnum.DpadUpMed,
+                GamepadButton.BTN_DPAD_UP_HIGH => VirtualGlobalAnalogButtonEnum.DpadUpHigh,
+                GamepadButton.BTN_DPAD_DOWN_LOW => VirtualGlobalAnalogButtonEnum.DpadDownLow,
+                GamepadButton.BTN_DPAD_DOWN_MED => VirtualGlobalAnalogButtonEnum.DpadDownMed,
+                GamepadButton.BTN_DPAD_DOWN_HIGH => VirtualGlobalAnalogButtonEnum.DpadDownHigh,
+                GamepadButton.BTN_DPAD_LEFT_LOW => VirtualGlobalAnalogButtonEnum.DpadLeftLow,
+                GamepadButton.BTN_DPAD_LEFT_MED => VirtualGlobalAnalogButtonEnum.DpadLeftMed,
+                GamepadButton.BTN_DPAD_LEFT_HIGH => VirtualGlobalAnalogButtonEnum.DpadLeftHigh,
+                GamepadButton.BTN_DPAD_RIGHT_LOW => VirtualGlobalAnalogButtonEnum.DpadRightLow,
+                GamepadButton.BTN_DPAD_RIGHT_MED => VirtualGlobalAnalogButtonEnum.DpadRightMed,
+                GamepadButton.BTN_DPAD_RIGHT_HIGH => VirtualGlobalAnalogButtonEnum.DpadRightHigh,
+                GamepadButton.BTN_TILT_UP => VirtualGlobalAnalogButtonEnum.TiltUp,
+                GamepadButton.BTN_TILT_DOWN => VirtualGlobalAnalogButtonEnum.TiltDown,
+                GamepadButton.BTN_TILT_LEFT => VirtualGlobalAnalogButtonEnum.TiltLeft,
+                GamepadButton.BTN_TILT_RIGHT => VirtualGlobalAnalogButtonEnum.TiltRight,
+                GamepadButton.BTN_GYRO_TILT_UP => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltUp : VirtualGlobalAnalogButtonEnum.Invalid,
+                GamepadButton.BTN_GYRO_TILT_DOWN => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltDown : VirtualGlobalAnalogButtonEnum.Invalid,
+                GamepadButton.BTN_GYRO_TILT_LEFT => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltLeft : VirtualGlobalAnalogButtonEnum.GyroYMinus,
+                GamepadButton.BTN_GYRO_TILT_RIGHT => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltRight : VirtualGlobalAnalogButtonEnum.GyroYPlus,
+                GamepadButton.BTN_GYRO_TILT_LOW => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltLow : VirtualGlobalAnalogButtonEnum.GyroLow,
+                GamepadButton.BTN_GYRO_TILT_LOW_UP => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltLowUp : VirtualGlobalAnalogButtonEnum.GyroLowXPlus,
+                GamepadButton.BTN_GYRO_TILT_LOW_DOWN => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltLowDown : VirtualGlobalAnalogButtonEnum.GyroLowXMinus,
+                GamepadButton.BTN_GYRO_TILT_LOW_LEFT => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltLowLeft : VirtualGlobalAnalogButtonEnum.GyroLowYMinus,
+                GamepadButton.BTN_GYRO_TILT_LOW_RIGHT => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltLowRight : VirtualGlobalAnalogButtonEnum.GyroLowYPlus,
+                GamepadButton.BTN_GYRO_TILT_MED => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltMed : VirtualGlobalAnalogButtonEnum.GyroMed,
+                GamepadButton.BTN_GYRO_TILT_MED_UP => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltMedUp : VirtualGlobalAnalogButtonEnum.GyroMedXPlus,
+                GamepadButton.BTN_GYRO_TILT_MED_DOWN => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltMedDown : VirtualGlobalAnalogButtonEnum.GyroMedXMinus,
+                GamepadButton.BTN_GYRO_TILT_MED_LEFT => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltMedLeft : VirtualGlobalAnalogButtonEnum.GyroMedYMinus,
+                GamepadButton.BTN_GYRO_TILT_MED_RIGHT => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltMedRight : VirtualGlobalAnalogButtonEnum.GyroMedYPlus,
+                GamepadButton.BTN_GYRO_TILT_HIGH => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltHigh : VirtualGlobalAnalogButtonEnum.GyroHigh,
+                GamepadButton.BTN_GYRO_TILT_HIGH_UP => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltHighUp : VirtualGlobalAnalogButtonEnum.GyroHighXPlus,
+                GamepadButton.BTN_GYRO_TILT_HIGH_DOWN => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltHighDown : VirtualGlobalAnalogButtonEnum.GyroHighXMinus,
+                GamepadButton.BTN_GYRO_TILT_HIGH_LEFT => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltHighLeft : VirtualGlobalAnalogButtonEnum.GyroHighYMinus,
+                GamepadButton.BTN_GYRO_TILT_HIGH_RIGHT => isTiltMode ? VirtualGlobalAnalogButtonEnum.TiltHighRight : VirtualGlobalAnalogButtonEnum.GyroHighYPlus,
+                GamepadButton.BTN_GYRO_TILT_LEAN_LEFT => isTiltMode ? VirtualGlobalAnalogButtonEnum.Invalid : VirtualGlobalAnalogButtonEnum.GyroZMinus,
+                GamepadButton.BTN_GYRO_TILT_LEAN_RIGHT => isTiltMode ? VirtualGlobalAnalogButtonEnum.Invalid : VirtualGlobalAnalogButtonEnum.GyroZPlus,
+                GamepadButton.BTN_GYRO_TILT_LEAN_LOW_LEFT => isTiltMode ? VirtualGlobalAnalogButtonEnum.Invalid : VirtualGlobalAnalogButtonEnum.GyroLowZMinus,
+                GamepadButton.BTN_GYRO_TILT_LEAN_LOW_RIGHT => isTiltMode ? VirtualGlobalAnalogButtonEnum.Invalid : VirtualGlobalAnalogButtonEnum.GyroLowZPlus,
+                GamepadButton.BTN_GYRO_TILT_LEAN_MED_LEFT => isTiltMode ? VirtualGlobalAnalogButtonEnum.Invalid : VirtualGlobalAnalogButtonEnum.GyroMedZMinus,
+                GamepadButton.BTN_GYRO_TILT_LEAN_MED_RIGHT => isTiltMode ? VirtualGlobalAnalogButtonEnum.Invalid : VirtualGlobalAnalogButtonEnum.GyroMedZPlus,
+                GamepadButton.BTN_GYRO_TILT_LEAN_HIGH_LEFT => isTiltMode ? VirtualGlobalAnalogButtonEnum.Invalid : VirtualGlobalAnalogButtonEnum.GyroHighZMinus,
+                GamepadButton.BTN_GYRO_TILT_LEAN_HIGH_RIGHT => isTiltMode ? VirtualGlobalAnalogButtonEnum.Invalid : VirtualGlobalAnalogButtonEnum.GyroHighZPlus,
+                GamepadButton.BTN_MOUSE_HIGH => VirtualGlobalAnalogButtonEnum.MouseHigh,
+                GamepadButton.BTN_MOUSE_HIGH_UP => VirtualGlobalAnalogButtonEnum.MouseHighUp,
+                GamepadButton.BTN_MOUSE_HIGH_DOWN => VirtualGlobalAnalogButtonEnum.MouseHighDown,
+                GamepadButton.BTN_MOUSE_HIGH_LEFT => VirtualGlobalAnalogButtonEnum.MouseHighLeft,
+                GamepadButton.BTN_MOUSE_HIGH_RIGHT => VirtualGlobalAnalogButtonEnum.MouseHighRight,
+                GamepadButton.BTN_MOUSE_SCROLL_UP => VirtualGlobalAnalogButtonEnum.MouseScrollUp,
+                GamepadButton.BTN_MOUSE_SCROLL_DOWN => VirtualGlobalAnalogButtonEnum.MouseScrollDown,
+                GamepadButton.BTN_MOUSE_SCROLL_LEFT => VirtualGlobalAnalogButtonEnum.MouseScrollLeft,
+                GamepadButton.BTN_MOUSE_SCROLL_RIGHT => VirtualGlobalAnalogButtonEnum.MouseScrollRight,
+                GamepadButton.BTN_TRACKPAD_1_UP => VirtualGlobalAnalogButtonEnum.TrackPad1Up,
+                GamepadButton.BTN_TRACKPAD_1_DOWN => VirtualGlobalAnalogButtonEnum.TrackPad1Down,
+                GamepadButton.BTN_TRACKPAD_1_LEFT => VirtualGlobalAnalogButtonEnum.TrackPad1Left,
+                GamepadButton.BTN_TRACKPAD_1_RIGHT => VirtualGlobalAnalogButtonEnum.TrackPad1Right,
+                GamepadButton.BTN_TRACKPAD_1_UP_LEFT => VirtualGlobalAnalogButtonEnum.TrackPad1UpLeft,
+                GamepadButton.BTN_TRACKPAD_1_UP_RIGHT => VirtualGlobalAnalogButtonEnum.TrackPad1UpRight,
+                GamepadButton.BTN_TRACKPAD_1_DOWN_LEFT => VirtualGlobalAnalogButtonEnum.TrackPad1DownLeft,
+                GamepadButton.BTN_TRACKPAD_1_DOWN_RIGHT => VirtualGlobalAnalogButtonEnum.TrackPad1DownRight,
+                GamepadButton.BTN_TRACKPAD_1_TAP => VirtualGlobalAnalogButtonEnum.TrackPad1Tap,
+                GamepadButton.BTN_TRACKPAD_1_PRESSURE => VirtualGlobalAnalogButtonEnum.TrackPad1Pressure,
+                GamepadButton.BTN_TRACKPAD_1_PRESSURE_LOW => VirtualGlobalAnalogButtonEnum.TrackPad1PressureLow,
+                GamepadButton.BTN_TRACKPAD_1_PRESSURE_MED => VirtualGlobalAnalogButtonEnum.TrackPad1PressureMed,
+                GamepadButton.BTN_TRACKPAD_1_PRESSURE_HIGH => VirtualGlobalAnalogButtonEnum.TrackPad1PressureHigh,
+                GamepadButton.BTN_TRACKPAD_2_UP => VirtualGlobalAnalogButtonEnum.TrackPad2Up,
+                GamepadButton.BTN_TRACKPAD_2_DOWN => VirtualGlobalAnalogButtonEnum.TrackPad2Down,
+                GamepadButton.BTN_TRACKPAD_2_LEFT => VirtualGlobalAnalogButtonEnum.TrackPad2Left,
+                GamepadButton.BTN_TRACKPAD_2_RIGHT => VirtualGlobalAnalogButtonEnum.TrackPad2Right,
+                GamepadButton.BTN_TRACKPAD_2_UP_LEFT => VirtualGlobalAnalogButtonEnum.TrackPad2UpLeft,
+                GamepadButton.BTN_TRACKPAD_2_UP_RIGHT => VirtualGlobalAnalogButtonEnum.TrackPad2UpRight,
+                GamepadButton.BTN_TRACKPAD_2_DOWN_LEFT => VirtualGlobalAnalogButtonEnum.TrackPad2DownLeft,
+                GamepadButton.BTN_TRACKPAD_2_DOWN_RIGHT => VirtualGlobalAnalogButtonEnum.TrackPad2DownRight,
+                GamepadButton.BTN_TRACKPAD_2_TAP => VirtualGlobalAnalogButtonEnum.TrackPad2Tap,
+                GamepadButton.BTN_TRACKPAD_2_PRESSURE => VirtualGlobalAnalogButtonEnum.TrackPad2Pressure,
+                GamepadButton.BTN_TRACKPAD_2_PRESSURE_LOW => VirtualGlobalAnalogButtonEnum.TrackPad2PressureLow,
+                GamepadButton.BTN_TRACKPAD_2_PRESSURE_MED => VirtualGlobalAnalogButtonEnum.TrackPad2PressureMed,
+                GamepadButton.BTN_TRACKPAD_2_PRESSURE_HIGH => VirtualGlobalAnalogButtonEnum.TrackPad2PressureHigh,
+                GamepadButton.BTN_TRACKPAD_2_CLICK => VirtualGlobalAnalogButtonEnum.TrackPad2Click,
+                _ => VirtualGlobalAnalogButtonEnum.Invalid,
+            };
+        }
     }
 }
