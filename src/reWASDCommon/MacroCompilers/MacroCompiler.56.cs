@@ -5,13 +5,9 @@ using JalraLia.NET.Common.Properties;
 using JalraLia.NET.Common.Utils;
 using reWASDCommon.Infrastructure.Enums;
 using reWASDCommon.Interfaces;
-using reWASDCommon.Models;
 using reWASDCommon.Utils;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.Action;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.Action.Keyboard;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.Action.KeyboardMapping;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.OverlayMenu;
 using XBEliteWPF.Infrastructure.reWASDMapping;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
@@ -573,6 +569,17 @@ namespace reWASDCommon.MacroCompilers
                     return ReferenceEquals(KeyScanCode, anotherButton.KeyScanCode);
 
                 return false;
+            }
+
+            /// <summary>
+            /// The button's name for traces: a gamepad button as the controller type labels it, a
+            /// key by its scan code description.
+            /// </summary>
+            public string GetButtonDescription(ControllerTypeEnum controllerType)
+            {
+                if (IsGamepad)
+                    return GetGamepadButtonDescriptionForTrace(GamepadButton, controllerType, false);
+                return IsKeyScanCode ? KeyScanCode.Description : "";
             }
 
             public AssociatedControllerButtonCompiler Clone()
