@@ -3,6 +3,9 @@ using System.IO;
 
 namespace XBEliteWPF.Utils.XBUtilModel
 {
+    /// <summary>
+    /// This piece holds the member the radial-menu preset helper calls.
+    /// </summary>
     public static partial class XBUtils
     {
         /// <summary>
