@@ -12,6 +12,7 @@ using reWASDCommon.JsonConverters;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Infrastructure.reWASDMapping.RewasduserCommands;
 using XBEliteWPF.Infrastructure.reWASDMapping.RewasduserCommands.RewasdCommands;
+using Application = System.Windows.Application;
 
 namespace XBEliteWPF.Infrastructure.reWASDMapping
 {

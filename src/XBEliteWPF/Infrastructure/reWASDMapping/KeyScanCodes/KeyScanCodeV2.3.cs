@@ -5,7 +5,7 @@ namespace XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 
 public partial class KeyScanCodeV2 : BaseRewasdMapping
 {
-	protected static readonly KeyScanCodeV2[] SCAN_CODE_TABLE = new KeyScanCodeV2[310]
+	public static readonly KeyScanCodeV2[] SCAN_CODE_TABLE = new KeyScanCodeV2[310]
 	{
 		new KeyScanCodeV2("", "", KeyScanCodeCategory.Empty, null, 4403, null, PCKeyCategory.Normal)
 		{
@@ -1244,7 +1244,7 @@ public partial class KeyScanCodeV2 : BaseRewasdMapping
 		new KeyScanCodeV2("BTN_LEFT_THUMB", "BUTTON_9", KeyScanCodeCategory.Gamepad, "Click", 11683, "", PCKeyCategory.Gamepad),
 		new KeyScanCodeV2("BTN_RIGHT_THUMB", "BUTTON_10", KeyScanCodeCategory.Gamepad, "Click", 11683, "", PCKeyCategory.Gamepad),
 		new KeyScanCodeV2("BTN_XBOX", "BUTTON_11", KeyScanCodeCategory.Gamepad, "Home", 11684, "", PCKeyCategory.Gamepad),
-		new KeyScanCodeV2("BTN_СAPTURE", "BUTTON_12", KeyScanCodeCategory.Gamepad, "Capture", 11687, "", PCKeyCategory.Gamepad),
+		new KeyScanCodeV2("BTN_CAPTURE", "BUTTON_12", KeyScanCodeCategory.Gamepad, "Capture", 11687, "", PCKeyCategory.Gamepad),
 		new KeyScanCodeV2("", "", KeyScanCodeCategory.Empty, null, null, PCKeyCategory.Normal),
 		new KeyScanCodeV2("BTN_DPAD_UP", "BTN_DPAD_UP", KeyScanCodeCategory.Gamepad, "Up", 11047, "", PCKeyCategory.Gamepad),
 		new KeyScanCodeV2("BTN_DPAD_DOWN", "BTN_DPAD_DOWN", KeyScanCodeCategory.Gamepad, "Down", 11048, "", PCKeyCategory.Gamepad),

@@ -14,6 +14,7 @@ namespace XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes {
     [Serializable]
     [JsonObject(MemberSerialization.OptIn)]
     public partial class KeyScanCodeV2 : BaseRewasdMapping {
+#if KEYSCANCODE_NAMED_TABLE
         /// <summary>
         /// Each entry's index is its position in this array. GetIndex, GetKeyScanCodeByIndex and
         /// all the index-based checks work from that position, so new entries must only be
@@ -37,6 +38,7 @@ namespace XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes {
                 GamepadTouchpadMultiTap, GamepadTouchpadZoomIn, GamepadTouchpadZoomOut, GamepadTouchpadSwipeOneFingerUp, GamepadTouchpadSwipeOneFingerDown, GamepadTouchpadSwipeOneFingerLeft, 
                 GamepadTouchpadSwipeOneFingerRight, GamepadTouchpadSwipeTwoFingersUp, GamepadTouchpadSwipeTwoFingersDown, GamepadTouchpadSwipeTwoFingersLeft, GamepadTouchpadSwipeTwoFingersRight, 
                 VirtualGyroPitchPlus, VirtualGyroPitchMinus, VirtualGyroRollPlus, VirtualGyroRollMinus, VirtualGyroYawPlus, VirtualGyroYawMinus, KeyMuteF12, KeyVolUp, KeyVolDown, LockComps};
+#endif
         
         [JsonProperty("KeyScanCodeCategory")]
         [JsonConverter(typeof(StringEnumConverter))]

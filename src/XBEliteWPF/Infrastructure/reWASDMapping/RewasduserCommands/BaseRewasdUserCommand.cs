@@ -6,11 +6,11 @@ namespace XBEliteWPF.Infrastructure.reWASDMapping.RewasduserCommands
 {
     [Serializable]
     [JsonObject(MemberSerialization.OptIn)]
-    public class BaseRewasdUserCommand : BaseRewasdMapping
+    public partial class BaseRewasdUserCommand : BaseRewasdMapping
     {
         /// <summary>
-        /// Must be filled before the static shortcuts below are used; indices are positions in this
-        /// table.
+        /// Filled by the static constructor (BaseRewasdUserCommand.2.cs); indices are positions in
+        /// this table.
         /// </summary>
         public static BaseRewasdUserCommand[] REWASD_USER_COMMAND_TABLE;
 
@@ -47,7 +47,7 @@ namespace XBEliteWPF.Infrastructure.reWASDMapping.RewasduserCommands
         }
 
         /// <summary>
-        /// Throws if the table is not set or has fewer than 4 entries.
+        /// Positions 3 and 4 hold GyroSwitch and TiltReset (ids 4 and 5).
         /// </summary>
         public static BaseRewasdUserCommand SwitchGyroAxis => REWASD_USER_COMMAND_TABLE[3];
         public static BaseRewasdUserCommand ResetTilt => REWASD_USER_COMMAND_TABLE[4];
