@@ -12,7 +12,6 @@ using reWASDCommon.JsonConverters;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Infrastructure.reWASDMapping.RewasduserCommands;
 using XBEliteWPF.Infrastructure.reWASDMapping.RewasduserCommands.RewasdCommands;
-using Application = System.Windows.Application;
 
 namespace XBEliteWPF.Infrastructure.reWASDMapping
 {

@@ -1,7 +1,7 @@
+using System.Windows;
 using System.Windows.Media;
 using XBEliteWPF.Infrastructure.reWASDMapping;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
-using Application = System.Windows.Application;
 
 namespace XBEliteWPF.Utils.XBUtilModel
 {
