@@ -24,8 +24,8 @@ namespace XBEliteWPF.Infrastructure.reWASDMapping.RewasduserCommands
                 new SimpleServiceUserCommand(RewasdUserCommand.GyroSwitch, RewasdUserServiceCommand.GyroSwitch),
                 new SimpleServiceUserCommand(RewasdUserCommand.TiltReset, RewasdUserServiceCommand.TiltReset),
                 new SimpleServiceUserCommand(RewasdUserCommand.GyroTiltToggleOnOff, RewasdUserServiceCommand.GyroTiltToggleOnOff),
-                Command(RewasdUserCommand.Logout, RewasdUserCommandType.CMDUserCommand),
-                Command(RewasdUserCommand.Shutdown, RewasdUserCommandType.CMDUserCommand),
+                Command(RewasdUserCommand.Logout, RewasdUserCommandType.Common),
+                Command(RewasdUserCommand.Shutdown, RewasdUserCommandType.Common),
                 Command(RewasdUserCommand.Sleep, RewasdUserCommandType.SendComputerToSleepCommand),
                 Command(RewasdUserCommand.AntibossMode, RewasdUserCommandType.Common),
                 Command(RewasdUserCommand.Screenshot, RewasdUserCommandType.TakeScreenshotCommand),
@@ -34,7 +34,7 @@ namespace XBEliteWPF.Infrastructure.reWASDMapping.RewasduserCommands
                 new SimpleServiceUserCommand(RewasdUserCommand.ReconnectToExternalTarget, RewasdUserServiceCommand.ReconnectToExternalTarget),
                 new SimpleServiceUserCommand(RewasdUserCommand.GyroTiltTurnOn, RewasdUserServiceCommand.GyroTiltTurnOn),
                 new SimpleServiceUserCommand(RewasdUserCommand.GyroTiltTurnOff, RewasdUserServiceCommand.GyroTiltTurnOff),
-                Command(RewasdUserCommand.RestartPC, RewasdUserCommandType.CMDUserCommand),
+                Command(RewasdUserCommand.RestartPC, RewasdUserCommandType.Common),
                 new SimpleServiceUserCommand(RewasdUserCommand.VirtualGyroReset, RewasdUserServiceCommand.VirtualGyroReset)
             };
 
@@ -48,7 +48,7 @@ namespace XBEliteWPF.Infrastructure.reWASDMapping.RewasduserCommands
         }
 
         protected BaseRewasdUserCommand(int commandId, string desc, RewasdUserCommandType rewasdUserCommandType)
-            : base(desc, rewasdUserCommandType: rewasdUserCommandType)
+            : base(desc, keyCategory: PCKeyCategory.RewasdUserCommand, rewasdUserCommandType: rewasdUserCommandType)
         {
             CommandId = commandId;
         }
