@@ -22,7 +22,7 @@ namespace reWASDCommon.MacroCompilers
         /// Returns a new list and never writes back through deflectionPoints, although it is passed
         /// by ref. Only HorizontalPoint is read, and it must hold at least four entries.
         /// </summary>
-        public static List<JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT> PrepareDeflectionPointsForCompiler(ref JALRALIA_GAMEPAD_STICK_DEFLECTION deflectionPoints, bool applyDeadzone, ushort deadZone)
+        public static List<JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT> PrepareDeflectionPointsForCompiler(ref JALRALIA_GAMEPAD_STICK_DEFLECTION deflectionPoints, bool applyDeadzone = false, ushort deadZone = 0)
         {
             var localDeflectionPoints = new List<JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT>();
             JALRALIA_GAMEPAD_STICK_DEFLECTION_POINT deflectionPoint;
@@ -333,7 +333,7 @@ namespace reWASDCommon.MacroCompilers
             return EnumExtensions.TryGetDescription(analogButton);
         }
 
-        private static string GetGamepadButtonDescriptionForTrace(GamepadButton button, ControllerTypeEnum controllerType, bool isTiltMode)
+        private static string GetGamepadButtonDescriptionForTrace(GamepadButton button, ControllerTypeEnum controllerType, bool isTiltMode = false)
         {
             // The analog virtual mapping is tried before the physical button index; a button valid
             // for neither yields an empty string.
@@ -401,6 +401,10 @@ namespace reWASDCommon.MacroCompilers
 
         private static void PrintStatistics(REWASD_BUTTON_MACRO buttonMacro, uint macroCounter, int modeIndex, string sourceResult)
         {
+            string buttons = string.Join(" ", buttonMacro.Buttons.Select(x => $"0x{x.ButtonAndFlags:X4}/0x{x.ControllerMask:X4}"));
+            Tracer.TraceWrite($"Macro {macroCounter} [Layer {modeIndex}] {sourceResult}: press {buttonMacro.PressMacro}, " +
+                              $"release {buttonMacro.ReleaseMacro}, buttons {buttons}, flags 0x{buttonMacro.Flags:X2}, " +
+                              $"vars {buttonMacro.MaxVarNumber}, delay {buttonMacro.MacroDelay}, features{GetFeatureFlags(buttonMacro.FeatureFlags)}", false);
         }
 
         private static void SetFeatureFlags(ref uint featureFlags, uint newFlag)
@@ -428,6 +432,15 @@ namespace reWASDCommon.MacroCompilers
         private static bool IsTrackPad2Allowed(ControllerTypeEnum controllerType)
         {
             return controllerType.IsAnySteam();
+        }
+
+        /// <summary>
+        /// Controllers that Steam's extended controller support takes over: Xbox, PlayStation and
+        /// Switch Pro pads.
+        /// </summary>
+        private static bool IsProfileCareAboutSteam(ControllerTypeEnum controllerType)
+        {
+            return controllerType.IsXBOX() || controllerType.IsSony() || controllerType.IsNintendoSwitchPro();
         }
 
         private static ExternalDeviceRelation GetExternalDeviceRelation(

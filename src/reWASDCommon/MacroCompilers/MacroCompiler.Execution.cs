@@ -27,7 +27,7 @@ namespace reWASDCommon.MacroCompilers
         /// </summary>
         private static bool CompileGamepadHardwareToVirtualGamepad(
             int layerTotal,
-            ref ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos,
+            ref XBEliteWPF.DataModels.ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos,
             ref JALRALIA_KERNEL_REMAP[,] remap,
             ref REWASD_CONTROLLER_PROFILE controllerProfile,
             MainXBBindingCollection bindingCollection,
@@ -663,7 +663,7 @@ namespace reWASDCommon.MacroCompilers
                                 virtualGamepadStickSettings,
                                 CombinedButtonX,
                                 performance,
-                                linkAtEnd: false,
+                                breakOnShiftChange: false,
                                 (byte)modeIndex);
 
                             var relativeStickDistanceBaseXTmp = GetVirtualStickAbsoluteCommand(CombinedButtonX, out var relativeStickDistanceLocalXTmp);
@@ -927,7 +927,7 @@ namespace reWASDCommon.MacroCompilers
                                     virtualGamepadStickSettings,
                                     CombinedButtonX,
                                     performance,
-                                    linkAtEnd: false,
+                                    breakOnShiftChange: false,
                                     (byte)modeIndex);
 
                                 var relativeStickDistanceBaseXTmp = GetVirtualStickAbsoluteCommand(CombinedButtonX, out var relativeStickDistanceLocalXTmp);
@@ -1129,8 +1129,8 @@ namespace reWASDCommon.MacroCompilers
                             ref indexExceptionsList,
                             virtualButton,
                             performance,
-                            linkAtEnd: false,
-                            isGamepad: false,
+                            isMaskItem: false,
+                            breakOnShiftChange: false,
                             0);
 
                         // The release is a one-byte block of zeros.
