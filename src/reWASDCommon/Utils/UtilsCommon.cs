@@ -102,7 +102,7 @@ namespace reWASDCommon.Utils
             // (6 chars), so Substring(6) leaves the 6 address bytes. Example: 0x001A2B3C4D5E
             // becomes "1A:2B:3C:4D:5E" with a leading "00:" pair kept only if the address has a
             // zero top byte.
-            return string.Join(separator, BitConverter.GetBytes(macAddress).Reverse().Select(b => b.ToString("X2"))).Substring(6);
+            return string.Join(separator, Enumerable.Reverse(BitConverter.GetBytes(macAddress)).Select(b => b.ToString("X2"))).Substring(6);
         }
 
         public static ulong MacAddressToUlong(string macAddress)

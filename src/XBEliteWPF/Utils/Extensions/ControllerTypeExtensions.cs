@@ -1183,14 +1183,14 @@ namespace XBEliteWPF.Utils.Extensions
         }
 
         /// <summary>
-        /// Returns the first element that IsGamepad accepts, or Unknown if there is none or the
+        /// Returns the first element of the given family, or Unknown if there is none or the
         /// sequence is empty. A null sequence throws.
         /// </summary>
         public static ControllerTypeEnum GetFirstOfFamily(this IEnumerable<ControllerTypeEnum> array, ControllerFamily family)
         {
             foreach (var item in array)
             {
-                if (item.IsGamepad())
+                if (item.GetControllerFamily() == family)
                     return item;
             }
             return ControllerTypeEnum.Unknown;

@@ -1,7 +1,7 @@
 namespace reWASDCommon.Infrastructure.SupportedControllers
 {
-	using System.Collections.Generic;
-	using System.Linq;
+	using global::System.Collections.Generic;
+	using global::System.Linq;
 
 	using reWASDCommon.Infrastructure.Enums;
 	using reWASDCommon.Infrastructure.SupportedControllers.Base;

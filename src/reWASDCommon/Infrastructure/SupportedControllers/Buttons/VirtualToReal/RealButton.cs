@@ -8,6 +8,10 @@ namespace reWASDCommon.Infrastructure.SupportedControllers.Buttons.VirtualToReal
         public GamepadButton? DigitalModeButton { get; private set; }
         public bool NullIfUnmapped { get; private set; }
         /// <summary>
+        /// No real button stands behind it, as with RealButton(null).
+        /// </summary>
+        public RealButton() : this(null) { }
+        /// <summary>
         /// With one button given, the digital-mode button is the same button and NullIfUnmapped is
         /// false.
         /// </summary>
