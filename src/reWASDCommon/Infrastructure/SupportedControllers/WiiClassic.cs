@@ -45,11 +45,11 @@ class WiiClassic : SupportedGamepad
   /// dictionary. Cache the result if it is read often, and never expect edits to it to persist. The
   /// trigger zone entries (LOW, MED, HIGH) carry a second icon naming the trigger side (LT or RT).
   /// Union compares whole key/value pairs, not keys, so a stick entry whose key repeats one listed
-  /// here is not removed. The Dictionary constructor or ToDictionary would then throw
+  /// here is not removed. ToDictionary would then throw
   /// ArgumentException. Keys in this array must therefore stay distinct from those of LeftStick and
   /// RightStick. Resulting order is the array entries first, then left stick, then right stick.
   /// </summary>
-  public override Dictionary<GamepadButton, SupportedGamepadButton> Buttons => new Dictionary<GamepadButton, SupportedGamepadButton>(new KeyValuePair<GamepadButton, SupportedGamepadButton>[]
+  public override Dictionary<GamepadButton, SupportedGamepadButton> Buttons => (new KeyValuePair<GamepadButton, SupportedGamepadButton>[]
 		{
 			new KeyValuePair<GamepadButton, SupportedGamepadButton>(GamepadButton.BUTTON_1, new SupportedGamepadButton("A", "IcoXbBtnA", null, false, null)),
 			new KeyValuePair<GamepadButton, SupportedGamepadButton>(GamepadButton.BUTTON_2, new SupportedGamepadButton("B", "IcoXbBtnB", null, false, null)),

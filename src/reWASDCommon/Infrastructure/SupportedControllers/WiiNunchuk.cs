@@ -38,7 +38,7 @@ class WiiNunchuk : SupportedGamepad
   /// groups keeps any pair whose value object differs, so a key shared with LeftStick or RightStick
   /// would make the dictionary build throw instead of being dropped.
   /// </summary>
-  public override Dictionary<GamepadButton, SupportedGamepadButton> Buttons => new Dictionary<GamepadButton, SupportedGamepadButton>(new KeyValuePair<GamepadButton, SupportedGamepadButton>[]
+  public override Dictionary<GamepadButton, SupportedGamepadButton> Buttons => (new KeyValuePair<GamepadButton, SupportedGamepadButton>[]
 		{
 			new KeyValuePair<GamepadButton, SupportedGamepadButton>(GamepadButton.BUTTON_1, new SupportedGamepadButton("A", "IcoXbBtnA", null, false, null)),
 			new KeyValuePair<GamepadButton, SupportedGamepadButton>(GamepadButton.BUTTON_2, new SupportedGamepadButton("B", "IcoXbBtnB", null, false, null)),

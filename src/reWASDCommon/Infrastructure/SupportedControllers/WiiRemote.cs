@@ -41,7 +41,7 @@ class WiiRemote : SupportedGamepad
   /// constructor or ToDictionary and throws ArgumentException. Stick entries follow the listed ones
   /// in enumeration order.
   /// </summary>
-  public override Dictionary<GamepadButton, SupportedGamepadButton> Buttons => new Dictionary<GamepadButton, SupportedGamepadButton>(new KeyValuePair<GamepadButton, SupportedGamepadButton>[]
+  public override Dictionary<GamepadButton, SupportedGamepadButton> Buttons => (new KeyValuePair<GamepadButton, SupportedGamepadButton>[]
 		{
 			new KeyValuePair<GamepadButton, SupportedGamepadButton>(GamepadButton.BUTTON_1, new SupportedGamepadButton("A", "IcoXbBtnA", null, false, null)),
 			new KeyValuePair<GamepadButton, SupportedGamepadButton>(GamepadButton.BUTTON_2, new SupportedGamepadButton("B", "IcoWRBtn2", null, false, null)),
