@@ -449,6 +449,20 @@ namespace XBEliteWPF.Utils.Extensions
 
             switch (ct)
             {
+                case ControllerTypeEnum.EngineController:
+                case ControllerTypeEnum.EngineController_Touchpad:
+                case ControllerTypeEnum.EngineController_ControlPad:
+                    type = HIDGCSrvPhysicalDevice_VirtualEngineController;
+                    break;
+
+                case ControllerTypeEnum.Xbox360:
+                    type = HIDGCSrvPhysicalDevice_VirtualGamepadXbox360;
+                    break;
+
+                case ControllerTypeEnum.SonyDualshock4USB:
+                    type = HIDGCSrvPhysicalDevice_VirtualGamepadDS4;
+                    break;
+
                 case ControllerTypeEnum.EngineController_Keyboard:
                     type = HIDGCSrvPhysicalDevice_VirtualEngineKeyboard;
                     break;
