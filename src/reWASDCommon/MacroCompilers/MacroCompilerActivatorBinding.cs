@@ -3,15 +3,11 @@ using System.Linq;
 using JalraLia.NET.Common;
 using BelsaZo;
 using reWASDCommon.Infrastructure.Enums;
-using XBEliteData;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorJoystick;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBindingJoystick;
 using XBEliteWPF.Infrastructure.reWASDMapping;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
-using XBEliteWPF.Infrastructure.reWASDMapping.MappingSections;
 using XBEliteWPF.Utils.Extensions;
 
 namespace reWASDCommon.MacroCompilers
@@ -430,13 +426,12 @@ namespace reWASDCommon.MacroCompilers
                 // the KeyScanCodeV2 index. Both indexes are truncated to one byte.
                 if (macroKey.KeyScanCode.IsMouseDigital)
                 {
-                    // .Value throws if the lookup returns null.
-                    var firstByte = KeyScanCodeV2.FindMouseServiceButtonIndexByKeyScanCode(macroKey.KeyScanCode).Value;
+                    var firstByte = KeyScanCodeV2.FindMouseServiceButtonIndexByKeyScanCode(macroKey.KeyScanCode);
                     return new byte[] { (byte)JALRALIA_GAMEPAD_MACRO_COMMAND.JALRALIA_GAMEPAD_COMMAND_MOUSE_SEND_DOWN, (byte)firstByte };
                 }
                 else
                 {
-                    var firstByte = KeyScanCodeV2.GetIndex(macroKey.KeyScanCode).Value;
+                    var firstByte = KeyScanCodeV2.GetIndex(macroKey.KeyScanCode);
                     return new byte[] { (byte)JALRALIA_GAMEPAD_MACRO_COMMAND.JALRALIA_GAMEPAD_COMMAND_SEND_DOWN, (byte)firstByte };
                 }
             }
@@ -457,12 +452,12 @@ namespace reWASDCommon.MacroCompilers
                 {
                     // Must mirror CompileKeyDown so that every press has a matching release opcode
                     // and index.
-                    var firstByte = KeyScanCodeV2.FindMouseServiceButtonIndexByKeyScanCode(macroKey.KeyScanCode).Value;
+                    var firstByte = KeyScanCodeV2.FindMouseServiceButtonIndexByKeyScanCode(macroKey.KeyScanCode);
                     return new byte[] { (byte)JALRALIA_GAMEPAD_MACRO_COMMAND.JALRALIA_GAMEPAD_COMMAND_MOUSE_SEND_UP, (byte)firstByte };
                 }
                 else
                 {
-                    var firstByte = KeyScanCodeV2.GetIndex(macroKey.KeyScanCode).Value;
+                    var firstByte = KeyScanCodeV2.GetIndex(macroKey.KeyScanCode);
                     return new byte[] { (byte)JALRALIA_GAMEPAD_MACRO_COMMAND.JALRALIA_GAMEPAD_COMMAND_SEND_UP, (byte)firstByte };
                 }
             }
