@@ -1,0 +1,89 @@
+using JalraLia.NET.Common.Utils;
+using Microsoft.Win32;
+using reWASDCommon.Infrastructure.Enums;
+using reWASDCommon.Infrastructure.SupportedControllers;
+using reWASDCommon.Infrastructure.SupportedControllers.Base;
+using reWASDCommon.Infrastructure.SupportedControllers.interfaces;
+using XBEliteWPF.Utils.Extensions;
+using Xunit;
+
+namespace reWASDCommon.Tests
+{
+    /// <summary>
+    /// The keys of keyboards and mice are built from KeyScanCodeV2, a BaseRewasdMapping with WPF
+    /// Drawing and ImageSource fields, so they cannot load under Mono: only their buttons and
+    /// kinds are checked here.
+    /// </summary>
+    public class ControllersTests
+    {
+        private static SupportedControllerInfo Info(ControllerTypeEnum type) => ControllersHelper.SupportedControllersDictionary[type];
+
+        [Fact]
+        public void ControllersHelperGivesEachControllersButtons()
+        {
+            var elite = (SupportedGamepad)Info(ControllerTypeEnum.XboxElite);
+            Assert.Equal("A", elite.Buttons[GamepadButton.BUTTON_1].UiRes.FriendlyName);
+            Assert.Equal("LB", elite.Buttons[GamepadButton.BUTTON_5].UiRes.FriendlyName);
+            Assert.Contains(GamepadButton.BTN_LEFT_UPPER_PADDLE, elite.Buttons.Keys);
+            Assert.Contains(GamepadButton.BTN_RIGHT_THUMBSTICK_HIGH_RIGHT, elite.Buttons.Keys);
+            Assert.DoesNotContain(GamepadButton.BTN_LEFT_UPPER_PADDLE, ((SupportedGamepad)Info(ControllerTypeEnum.XboxOne)).Buttons.Keys);
+
+            var edge = ((SupportedGamepad)Info(ControllerTypeEnum.SonyDualSenseEdgeBT)).Buttons;
+            Assert.Contains(GamepadButton.BUTTON_16, edge.Keys);
+            Assert.Contains(GamepadButton.BTN_GYRO_TILT_UP, edge.Keys);
+            Assert.DoesNotContain(GamepadButton.BUTTON_16, ((SupportedGamepad)Info(ControllerTypeEnum.SonyDualSenseBT)).Buttons.Keys);
+
+            var sensor = ((SupportedGamepad)Info(ControllerTypeEnum.Sensor)).Buttons;
+            Assert.Null(sensor[GamepadButton.BUTTON_8].RealButton.Button);
+            Assert.Contains(GamepadButton.BTN_GYRO_TILT_LEAN_HIGH_RIGHT, sensor.Keys);
+
+            var mouse = Info(ControllerTypeEnum.EngineController_Mouse);
+            Assert.Equal(SupportedControllerType.GamepadAndPeripheral, mouse.InfoType);
+            Assert.Equal("Scroll Up", ((ISupportedGamepad)mouse).Buttons[GamepadButton.BTN_MOUSE_SCROLL_UP].UiRes.FriendlyName);
+
+            var keyboard = Info(ControllerTypeEnum.EngineController_Keyboard);
+            Assert.Equal(SupportedControllerType.Peripheral, keyboard.InfoType);
+            Assert.False(keyboard is ISupportedGamepad);
+        }
+
+        [Theory]
+        [InlineData(ControllerTypeEnum.XboxElite, 3u)]
+        [InlineData(ControllerTypeEnum.Keyboard, 0x80000000u)]
+        [InlineData(ControllerTypeEnum.EngineController, 0x0FFFFFFFu)]
+        public void PhysicalCodeMapsToItsTypeAndBack(ControllerTypeEnum type, uint code)
+        {
+            Assert.Equal(code, type.ConvertEnumToPhysicalType());
+            Assert.Equal(type, ControllerTypeEnum.Unknown.ConvertPhysicalTypeToEnum(code));
+        }
+
+        [Fact]
+        public void SharedVirtualCodeReadsTheStoredTypeBack()
+        {
+            const ulong id = 0x7E57C0DE00000011;
+            Assert.Equal(5u, ControllerTypeEnum.RazerWolverine2.ConvertEnumToPhysicalType());
+            Assert.Equal(ControllerTypeEnum.XboxOneX, ControllerTypeEnum.Unknown.ConvertPhysicalTypeToEnum(5, id));
+            Assert.Equal(ControllerTypeEnum.Unknown, ControllerTypeEnum.Unknown.ConvertPhysicalTypeToEnum(12345));
+
+            RegistryHelper.SetValue($"Controllers\\{id}", "ControllerTypeEnum", (int)ControllerTypeEnum.RazerWolverine2);
+            RegistryHelper.SetValue($"Controllers\\{id}", "EngineControllerType", (int)EngineControllerType.MouseTouchpad);
+            try
+            {
+                Assert.Equal(ControllerTypeEnum.RazerWolverine2, ControllerTypeEnum.Unknown.ConvertPhysicalTypeToEnum(5, id));
+                Assert.Equal(ControllerTypeEnum.EngineController_MouseTouchpad, ControllerTypeEnum.Unknown.ConvertPhysicalTypeToEnum(0x0FFFFFFE, id));
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree($"Software\\JalraLia\\reWASD\\Controllers\\{id}", false);
+            }
+        }
+
+        [Fact]
+        public void GetFirstOfFamilyPicksTheFamilyAskedFor()
+        {
+            var types = new[] { ControllerTypeEnum.Keyboard, ControllerTypeEnum.EngineController_Mouse, ControllerTypeEnum.XboxOne };
+            Assert.Equal(ControllerTypeEnum.EngineController_Mouse, types.GetFirstOfFamily(ControllerFamily.Mouse));
+            Assert.Equal(ControllerTypeEnum.XboxOne, types.GetFirstOfFamily(ControllerFamily.Gamepad));
+            Assert.Equal(ControllerTypeEnum.Unknown, new[] { ControllerTypeEnum.Keyboard }.GetFirstOfFamily(ControllerFamily.Mouse));
+        }
+    }
+}
