@@ -449,6 +449,20 @@ namespace XBEliteWPF.Utils.Extensions
 
             switch (ct)
             {
+                case ControllerTypeEnum.EngineController:
+                case ControllerTypeEnum.EngineController_Touchpad:
+                case ControllerTypeEnum.EngineController_ControlPad:
+                    type = HIDGCSrvPhysicalDevice_VirtualEngineController;
+                    break;
+
+                case ControllerTypeEnum.Xbox360:
+                    type = HIDGCSrvPhysicalDevice_VirtualGamepadXbox360;
+                    break;
+
+                case ControllerTypeEnum.SonyDualshock4USB:
+                    type = HIDGCSrvPhysicalDevice_VirtualGamepadDS4;
+                    break;
+
                 case ControllerTypeEnum.EngineController_Keyboard:
                     type = HIDGCSrvPhysicalDevice_VirtualEngineKeyboard;
                     break;
@@ -1183,14 +1197,14 @@ namespace XBEliteWPF.Utils.Extensions
         }
 
         /// <summary>
-        /// Returns the first element that IsGamepad accepts, or Unknown if there is none or the
+        /// Returns the first element of the given family, or Unknown if there is none or the
         /// sequence is empty. A null sequence throws.
         /// </summary>
         public static ControllerTypeEnum GetFirstOfFamily(this IEnumerable<ControllerTypeEnum> array, ControllerFamily family)
         {
             foreach (var item in array)
             {
-                if (item.IsGamepad())
+                if (item.GetControllerFamily() == family)
                     return item;
             }
             return ControllerTypeEnum.Unknown;
