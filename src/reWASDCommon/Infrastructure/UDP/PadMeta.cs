@@ -3,14 +3,15 @@ using Newtonsoft.Json;
 namespace reWASDCommon.Infrastructure.UDP
 {
     /// <summary>
-    /// With opt-in serialization Json.NET writes only members marked JsonProperty, and none here
-    /// are.
+    /// With opt-in serialization Json.NET writes only the members marked JsonProperty: the pad
+    /// number, its service profile and its pad ids.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
     public struct PadMeta
     {
         private byte _padNum;
 
+        [JsonProperty]
         public byte PadNum
         {
             // A readonly getter can be called on readonly instances without a defensive copy of
@@ -21,6 +22,7 @@ namespace reWASDCommon.Infrastructure.UDP
 
         private ushort _serviceProfileId;
 
+        [JsonProperty]
         public ushort ServiceProfileId
         {
             readonly get { return _serviceProfileId; }
@@ -34,6 +36,7 @@ namespace reWASDCommon.Infrastructure.UDP
         public ulong totalMicroSec;
         private ulong[] _padIds;
 
+        [JsonProperty]
         public ulong[] PadIds
         {
             readonly get { return _padIds; }

@@ -129,12 +129,12 @@ public class HttpUtils
     }
 
     /// <summary>
-    /// The v1.8 path segment has to match HttpVersion.Version.
+    /// The version path segment is HttpConstants.VERSION, the same value HttpVersion.Version holds.
     /// </summary>
     private static string GetServerAddress()
     {
         var port = HttpServerSettings.GetPort();
         var host = HttpServerSettings.GetActualLocalRoute();
-        return $"http://{host}:{port:D}/v1.8/";
+        return $"http://{host}:{port:D}/{HttpConstants.VERSION}/";
     }
 }

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 public class HttpVersion
 {
     /// <summary>
-    /// This has to match the v1.8 segment in HttpUtils.GetServerAddress.
+    /// The same value as the version segment in HttpUtils.GetServerAddress.
     /// </summary>
-    public string Version = "v1.8";
+    public string Version = HttpConstants.VERSION;
 }
