@@ -6,7 +6,7 @@ namespace reWASDCommon.Network.HTTP.DataTransferObjects.Events.Emulator;
 public class EmulatorEvent
 {
     /// <summary>
-    /// With no converter, this is written as a number, unlike BaseEvent.Type.
+    /// Written as the member's name, by the StringEnumConverter on EmulatorEventType.
     /// </summary>
     public EmulatorEventType Type { get; set; }
 

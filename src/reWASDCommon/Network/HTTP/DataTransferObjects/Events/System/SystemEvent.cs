@@ -6,7 +6,7 @@ namespace reWASDCommon.Network.HTTP.DataTransferObjects.Events.System;
 public abstract class SystemEvent
 {
     /// <summary>
-    /// With no converter, this kind is written as its numeric value.
+    /// Written as the member's name, by the StringEnumConverter on SystemEventType.
     /// </summary>
     public SystemEventType Type { get; set; }
 
