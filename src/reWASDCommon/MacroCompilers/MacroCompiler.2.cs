@@ -183,7 +183,7 @@ namespace reWASDCommon.MacroCompilers
                     string configPathWithoutExtension = Path.Combine(configDirectory, Path.GetFileNameWithoutExtension(configPath));
                     if (!string.IsNullOrEmpty(configPathWithoutExtension))
                     {
-                        string[] pathParts = configPathWithoutExtension.Split('\\', StringSplitOptions.None);
+                        string[] pathParts = configPathWithoutExtension.Split(new[] { '\\' }, StringSplitOptions.None);
                         if (pathParts.Length > 3 &&
                             !string.IsNullOrEmpty(pathParts[pathParts.Length - 1]) &&
                             !string.IsNullOrEmpty(pathParts[pathParts.Length - 3]) &&
@@ -303,7 +303,7 @@ namespace reWASDCommon.MacroCompilers
                         ButtonAction = EnableRemapButtonAction.ConfigIsEmpty
 
                     };
-                    enableRemapResponseDialog.AddButton(buttonOk, isUI: enableRemapBundle.IsUI);
+                    enableRemapResponseDialog.AddButton(buttonOk, isDefault: enableRemapBundle.IsUI);
 
                     enableRemapResponse.AddDialog(enableRemapResponseDialog);
                 }
@@ -366,7 +366,7 @@ namespace reWASDCommon.MacroCompilers
                     // Only the confirm button is flagged as UI. Choosing it adds
                     // JumpToLayerDeadEnd to UserActions, and the check above then passes on the
                     // next call.
-                    enableRemapResponseDialog.AddButton(buttonOk, isUI: true);
+                    enableRemapResponseDialog.AddButton(buttonOk, isDefault: true);
 
                     var buttonNo = new EnableRemapResponseButton()
                     {
@@ -374,7 +374,7 @@ namespace reWASDCommon.MacroCompilers
                         ButtonAction = EnableRemapButtonAction.NoAction
 
                     };
-                    enableRemapResponseDialog.AddButton(buttonNo, isUI: false);
+                    enableRemapResponseDialog.AddButton(buttonNo, isDefault: false);
 
                     enableRemapResponse.AddDialog(enableRemapResponseDialog);
 
@@ -389,8 +389,7 @@ namespace reWASDCommon.MacroCompilers
             {
                 if (controllerInfos.Any(c => c.ControllerFamily == ControllerFamily.Mouse))
                 {
-                    if (controllerInfos.Any(c => c.ControllerFamily == ControllerFamily.Consumer ||
-                                                 c.ControllerFamily == ControllerFamily.Keyboard ||
+                    if (controllerInfos.Any(c => c.ControllerFamily == ControllerFamily.Keyboard ||
                                                  c.ControllerFamily == ControllerFamily.Gamepad))
                     {
                         TryShowUnmappedMouseWarning(configPath, configData, licenseData, debugPrefix, out shouldCancelApply, out shouldReloadConfig, showGuiMessages, enableRemapBundle, enableRemapResponse);
@@ -541,7 +540,7 @@ namespace reWASDCommon.MacroCompilers
                             // Controller_BT entry.
                             if (authId > 0 && simpleDeviceInfoList != null)
                             {
-                                if (!simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.Isoffline))
+                                if (!simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.InvalidDevice))
                                 {
                                     Tracer.TraceWrite("CompileConfigToControllerProfileSlot: Error! GamepadAuth is offline now", false);
                                     applyToExternal = false;
@@ -550,9 +549,9 @@ namespace reWASDCommon.MacroCompilers
 
                                 if (authId > 0 && configData.VirtualGamepadType == VirtualGamepadType.XboxOneBT)
                                 {
-                                    if (simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.Isoffline && x.Item2.ExclusiveAccess))
+                                    if (simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.InvalidDevice && x.Item2.ExclusiveAccessSupport))
                                     {
-                                        if (!simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.Isoffline && x.Item2.ControllerType == ControllerTypeEnum.Controller_BT))
+                                        if (!simpleDeviceInfoList.Exists(x => x.Item1 == authId && !x.Item2.InvalidDevice && x.Item2.Type == (uint)ControllerTypeEnum.Controller_BT))
                                         {
                                             Tracer.TraceWrite("CompileConfigToControllerProfileSlot: Error! Xbox GamepadAuth without ExclusiveAccess flag", false);
                                             applyToExternal = false;
@@ -616,7 +615,7 @@ namespace reWASDCommon.MacroCompilers
                                         ButtonAction = EnableRemapButtonAction.ExternalDeviceError
 
                                     };
-                                    enableRemapResponseDialog.AddButton(buttonOk, isUI: enableRemapBundle.IsUI);
+                                    enableRemapResponseDialog.AddButton(buttonOk, isDefault: enableRemapBundle.IsUI);
 
                                     enableRemapResponse.AddDialog(enableRemapResponseDialog);
                                 }
@@ -896,7 +895,7 @@ namespace reWASDCommon.MacroCompilers
                                             ButtonAction = EnableRemapButtonAction.VirtualUsbHubError
                                         };
 
-                                        enableRemapResponseDialog.AddButton(buttonYes, isUI: true);
+                                        enableRemapResponseDialog.AddButton(buttonYes, isDefault: true);
 
 
                                         var buttonNo = new EnableRemapResponseButton
@@ -905,7 +904,7 @@ namespace reWASDCommon.MacroCompilers
                                             ButtonAction = EnableRemapButtonAction.NoAction
                                         };
 
-                                        enableRemapResponseDialog.AddButton(buttonNo, isUI: false);
+                                        enableRemapResponseDialog.AddButton(buttonNo, isDefault: false);
 
                                         enableRemapResponse.AddDialog(enableRemapResponseDialog);
 
@@ -1223,7 +1222,7 @@ namespace reWASDCommon.MacroCompilers
                                 Text = DTLocalization.GetString(11824),
                                 ButtonAction = EnableRemapButtonAction.SteamExtended
                             };
-                            enableRemapResponseDialog.AddButton(buttonYes, isUI: true);
+                            enableRemapResponseDialog.AddButton(buttonYes, isDefault: true);
 
                             var buttonNo = new EnableRemapResponseButton
                             {
@@ -1231,7 +1230,7 @@ namespace reWASDCommon.MacroCompilers
                                 ButtonAction = EnableRemapButtonAction.NoAction
                             };
 
-                            enableRemapResponseDialog.AddButton(buttonNo, isUI: false);
+                            enableRemapResponseDialog.AddButton(buttonNo, isDefault: false);
 
                             enableRemapResponse.AddDialog(enableRemapResponseDialog);
 
@@ -1297,9 +1296,9 @@ namespace reWASDCommon.MacroCompilers
             // exclusive mask are requested only together with virtual gamepad mapping, and
             // exclusive hiding also needs hideOriginalGamepad.
             controllerProfile = controllerProfile.FillControllerInfos(controllerInfos, userSettingsService, duplicateGamepadCollection,
-                                                                      false, fullControllersList, hideControllersMask: isVirtualGamepadMappingPresentLocal && hideOriginalGamepad,
-                                                                      exclusiveControllersMask: isVirtualGamepadMappingPresentLocal && hideOriginalGamepad && exclusiveHideXboxOrEliteGamepad,
-                                                                      remapStorage: remapStorage, simpleDeviceInfoList: simpleDeviceInfoList);
+                                                                      false, fullControllersList, hideGamepad: isVirtualGamepadMappingPresentLocal && hideOriginalGamepad,
+                                                                      exclusiveHideXboxOrEliteGamepad: isVirtualGamepadMappingPresentLocal && hideOriginalGamepad && exclusiveHideXboxOrEliteGamepad,
+                                                                      remap: remapStorage, simpleDeviceInfoList: simpleDeviceInfoList);
 
             // The analyzer gets the tail routine positions computed above, so the global-button
             // code it generates can jump to them.
@@ -1494,7 +1493,7 @@ namespace reWASDCommon.MacroCompilers
                                         {
                                             if (controllerType.IsGamepad())
                                             {
-                                                if (!string.IsNullOrEmpty(debugPrefix) && mainXbBindingCollection.VirtualKeyboardRepeatRate != KeyboardRepeatType.Disable)
+                                                if (!string.IsNullOrEmpty(debugPrefix) && mainXbBindingCollection.VirtualKeyboardRepeatRate != KeyboardRepeatType.Disabled)
                                                 {
                                                     Tracer.TraceWriteTag(debugPrefix, "Virtual keyboard repeat rate: " + $"{mainXbBindingCollection.VirtualKeyboardRepeatRate.GetDescription()}", false);
                                                 }
@@ -1725,7 +1724,7 @@ namespace reWASDCommon.MacroCompilers
                                                 {
                                                     if (fullControllersList != null &&
                                                         fullControllersList.Exists(x => x.ContainerId == containerId &&
-                                                                                        x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Consumer))
+                                                                                        x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard))
                                                     {
                                                         // A built-in consumer or mouse part of the same
                                                         // container takes the next controller index. It is
@@ -1734,7 +1733,7 @@ namespace reWASDCommon.MacroCompilers
                                                         controllerIndex++;
 
                                                         var consumerRewasdControllerInfo = fullControllersList.Find(x => x.ContainerId == containerId &&
-                                                                                                          x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Consumer);
+                                                                                                          x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard);
 
                                                         if (!string.IsNullOrEmpty(debugPrefix))
                                                         {
@@ -1774,12 +1773,12 @@ namespace reWASDCommon.MacroCompilers
                                                 {
                                                     if (fullControllersList != null &&
                                                         fullControllersList.Exists(x => x.ContainerId == containerId &&
-                                                                                        x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Mouse))
+                                                                                        x.Type == (uint)ControllerTypeEnum.BuiltInMouse))
                                                     {
                                                         controllerIndex++;
 
                                                         var mouseRewasdControllerInfo = fullControllersList.Find(x => x.ContainerId == containerId &&
-                                                                                                  x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Mouse);
+                                                                                                  x.Type == (uint)ControllerTypeEnum.BuiltInMouse);
 
                                                         if (!string.IsNullOrEmpty(debugPrefix))
                                                         {
@@ -1904,7 +1903,7 @@ namespace reWASDCommon.MacroCompilers
                                         {
                                             if (!string.IsNullOrEmpty(debugPrefix))
                                             {
-                                                if (mainXbBindingCollection.VirtualKeyboardRepeatRate != KeyboardRepeatType.Disable)
+                                                if (mainXbBindingCollection.VirtualKeyboardRepeatRate != KeyboardRepeatType.Disabled)
                                                 {
                                                     Tracer.TraceWriteTag(debugPrefix, "Virtual keyboard repeat rate: " + $"{mainXbBindingCollection.VirtualKeyboardRepeatRate.GetDescription()}", false);
                                                 }
@@ -2205,12 +2204,12 @@ namespace reWASDCommon.MacroCompilers
                                                     {
                                                         if (fullControllersList != null &&
                                                             fullControllersList.Exists(x => x.ContainerId == containerId &&
-                                                                                            x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Consumer))
+                                                                                            x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard))
                                                         {
                                                             controllerIndex++;
 
                                                             var consumerRewasdControllerInfo = fullControllersList.Find(x => x.ContainerId == containerId &&
-                                                                                                              x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Consumer);
+                                                                                                              x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard);
 
                                                             if (!string.IsNullOrEmpty(debugPrefix))
                                                             {
@@ -2252,12 +2251,12 @@ namespace reWASDCommon.MacroCompilers
                                                     {
                                                         if (fullControllersList != null &&
                                                             fullControllersList.Exists(x => x.ContainerId == containerId &&
-                                                                                            x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Mouse))
+                                                                                            x.Type == (uint)ControllerTypeEnum.BuiltInMouse))
                                                         {
                                                             controllerIndex++;
 
                                                             var mouseRewasdControllerInfo = fullControllersList.Find(x => x.ContainerId == containerId &&
-                                                                                                      x.Type == (uint)ControllerTypeEnum.IG720XX_Device_Mouse);
+                                                                                                      x.Type == (uint)ControllerTypeEnum.BuiltInMouse);
 
                                                             if (!string.IsNullOrEmpty(debugPrefix))
                                                             {

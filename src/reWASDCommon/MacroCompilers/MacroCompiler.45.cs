@@ -9,7 +9,6 @@ using reWASDCommon.Infrastructure.Enums;
 using XBEliteWPF.DataModels;
 using XBEliteWPF.DataModels.ControllerProfileInfo;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.Enums;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.Utils;
@@ -193,11 +192,11 @@ namespace reWASDCommon.MacroCompilers
                                 // the gamepad. It gets the next controllerIndex and is analysed as
                                 // a Consumer keyboard with the gamepad's own bindings.
                                 if (controllerType.IsGamepadWithBuiltInAnyKeypad() && fullControllersList != null &&
-                                    fullControllersList.Exists(x => (x.Type == REWASD_CONTROLLER_TYPE.Keypad) && (x.ContainerId == containerId)))
+                                    fullControllersList.Exists(x => (x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard) && (x.ContainerId == containerId)))
                                 {
                                     controllerIndex++;
                                     REWASD_CONTROLLER_INFO keypadFullInfo = fullControllersList.Find(x =>
-                                        (x.Type == REWASD_CONTROLLER_TYPE.Keypad) && (x.ContainerId == containerId));
+                                        (x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard) && (x.ContainerId == containerId));
                                     ControllerProfileInfoCollection keyboardGenericCollection =
                                         new ControllerProfileInfoCollection
                                         {
@@ -244,11 +243,11 @@ namespace reWASDCommon.MacroCompilers
                                 // A built-in touchpad mouse is matched the same way and takes
                                 // another controllerIndex after the keypad, if there is one.
                                 if (controllerType.IsGamepadWithBuiltInMouse() && fullControllersList != null &&
-                                    fullControllersList.Exists(x => (x.Type == REWASD_CONTROLLER_TYPE.Touchpadmouse) && (x.ContainerId == containerId)))
+                                    fullControllersList.Exists(x => (x.Type == (uint)ControllerTypeEnum.BuiltInMouse) && (x.ContainerId == containerId)))
                                 {
                                     controllerIndex++;
                                     REWASD_CONTROLLER_INFO touchpadmouseFullInfo = fullControllersList.Find(x =>
-                                        (x.Type == REWASD_CONTROLLER_TYPE.Touchpadmouse) && (x.ContainerId == containerId));
+                                        (x.Type == (uint)ControllerTypeEnum.BuiltInMouse) && (x.ContainerId == containerId));
                                     ControllerProfileInfoCollection mouseGenericCollection =
                                         new ControllerProfileInfoCollection
                                         {
@@ -636,7 +635,7 @@ namespace reWASDCommon.MacroCompilers
             /// </summary>
             public ControllerInfo GetControllerInfo(ref ControllerProfileInfoCollection[] controllerInfos,
                 byte controllerIndex, UInt64 id, ControllerTypeEnum controllerType, byte gamepadIndex,
-                byte keyboardIndex, byte mouseIndex)
+                byte keyboardIndex = 0, byte mouseIndex = 0)
             {
                 ControllerInfo controllerInfo;
 
