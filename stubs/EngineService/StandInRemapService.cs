@@ -1,8 +1,8 @@
 // Stand-in for the remap service, a Windows service that is not part of this library.
 // A plain pipe server for the tests: it listens on NativeNamedPipeClient.PIPE_NAME, reads each
 // request by its header's command, keeps the ADD_ENGINE_CONTROLLER and SET_CONTROLLER_STATE
-// requests it got and answers each with its response struct (a header with status 0). Any other
-// command closes the connection.
+// requests it got and answers each with its response struct (a header with status 0). A header
+// whose size is not the command's request size, or any other command, closes the connection.
 using System.IO.Pipes;
 using System.Threading.Tasks;
 using BelsaZo;
@@ -64,9 +64,11 @@ namespace Stubs.EngineService
                 var header = new byte[ServiceStructSizes.REWASD_REQUEST_HEADER_SIZE];
                 while (await ReadAll(pipe, header, 0))
                 {
-                    var command = (RemapCommand)header.ByteArrayToStructure<REWASD_REQUEST_HEADER>().Command;
+                    var requestHeader = header.ByteArrayToStructure<REWASD_REQUEST_HEADER>();
+                    var command = (RemapCommand)requestHeader.Command;
                     byte[] reply;
-                    if (command == RemapCommand.REWASD_CMD_ADD_ENGINE_CONTROLLER)
+                    if (command == RemapCommand.REWASD_CMD_ADD_ENGINE_CONTROLLER &&
+                        requestHeader.Size == ServiceStructSizes.REWASD_ADD_ENGINE_CONTROLLER_REQUEST_SIZE)
                     {
                         var request = await ReadRequest(pipe, header, ServiceStructSizes.REWASD_ADD_ENGINE_CONTROLLER_REQUEST_SIZE);
                         lock (AddedControllers)
@@ -76,7 +78,8 @@ namespace Stubs.EngineService
 
                         reply = new REWASD_ADD_ENGINE_CONTROLLER_RESPONSE { Header = Answer(ServiceStructSizes.REWASD_ADD_ENGINE_CONTROLLER_RESPONSE_SIZE) }.ObjectToByteArray();
                     }
-                    else if (command == RemapCommand.REWASD_CMD_SET_CONTROLLER_STATE)
+                    else if (command == RemapCommand.REWASD_CMD_SET_CONTROLLER_STATE &&
+                             requestHeader.Size == ServiceStructSizes.REWASD_SET_CONTROLLER_STATE_REQUEST_SIZE)
                     {
                         var request = await ReadRequest(pipe, header, ServiceStructSizes.REWASD_SET_CONTROLLER_STATE_REQUEST_SIZE);
                         lock (States)

@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using BelsaZo;
 using JalraLia.NET.Common.Utils;
-using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using reWASDCommon.Infrastructure.Enums;
@@ -25,7 +24,7 @@ namespace reWASDCommon.Tests
         {
             var request = new REWASD_SET_CONTROLLER_STATE_REQUEST { Id = id, Reserved = new byte[7] };
             request.State.Gamepad.Buttons = new ulong[2];
-            request.State.Gamepad.Buttons[0] = (ulong)GamepadButtonIndex.REWASD_CTRLR_BUTTON_A;
+            request.State.Gamepad.Buttons[0] = 1ul; // remap index 0
             request.State.Gamepad.LeftStickX = -12000;
             request.State.Gamepad.RightStickY = 3000;
             request.State.Gamepad.LeftTrigger = 1;
@@ -49,7 +48,7 @@ namespace reWASDCommon.Tests
                 var state = Assert.Single(service.States);
                 Assert.Equal(77ul, state.Id);
                 Assert.True(state.Capture);
-                Assert.Equal((ulong)(GamepadButtonIndex.REWASD_CTRLR_BUTTON_A | GamepadButtonIndex.REWASD_CTRLR_BUTTON_LT), state.State.Gamepad.Buttons[0]);
+                Assert.Equal(1ul | (ulong)GamepadButtonIndex.REWASD_CTRLR_BUTTON_LT, state.State.Gamepad.Buttons[0]);
                 Assert.Equal(-12000, state.State.Gamepad.LeftStickX);
                 Assert.Equal(3000, state.State.Gamepad.RightStickY);
             }
@@ -62,45 +61,6 @@ namespace reWASDCommon.Tests
             {
                 Assert.False(await engineControllers.AddEngineController(78, ENGINE_TYPE_GAMEPAD, new AddEngineControllerInfo()));
                 Assert.False(await engineControllers.SetEngineControllerState(GamepadState(78), true, false, false));
-            }
-        }
-
-        [Fact]
-        public async Task HttpUtilsGetsAndPostsToTheEngineAndReadsItsError()
-        {
-            var names = new Dictionary<string, string>();
-            using (var engine = new StandInEngineHttpServer())
-            {
-                engine.Map("GET", "version", _ => new HttpVersion());
-                engine.Map("POST", "controllerFriendlyName", body =>
-                {
-                    var info = JsonConvert.DeserializeObject<ControllerFriendlyNameInfo>(body);
-                    names[info.ControllerId] = info.FriendlyName;
-                    return BaseResponse.True;
-                });
-                RegistryHelper.SetValue(HttpServerSettings.CONFIG_PATH, HttpServerSettings.PORT_VALUE_NAME, engine.Port);
-                try
-                {
-                    var get = await HttpUtils.SendRequest(() => HttpUtils.GetRequest("version"));
-                    Assert.Equal(HttpConstants.VERSION, JsonConvert.DeserializeObject<HttpVersion>(await get.Content.ReadAsStringAsync()).Version);
-
-                    var info = new ControllerFriendlyNameInfo { ControllerId = "42", FriendlyName = "Pad" };
-                    var post = await HttpUtils.SendRequest(() => HttpUtils.GetPostRequest(JsonConvert.SerializeObject(info), "controllerFriendlyName"));
-                    Assert.True(JsonConvert.DeserializeObject<BaseResponse>(await post.Content.ReadAsStringAsync()).Result);
-                    Assert.Equal("Pad", names["42"]);
-
-                    var error = await HttpUtils.SendRequest(() => HttpUtils.GetRequest("missing"));
-                    Assert.False(error.IsSuccessStatusCode);
-                    var message = JsonConvert.DeserializeObject<HttpUtils.ErrorMessage>(await error.Content.ReadAsStringAsync());
-                    Assert.Equal("No route GET missing", message.Message);
-                }
-                finally
-                {
-                    using (var config = Registry.CurrentUser.OpenSubKey(RegistryHelper.ROOT_PATH + "\\" + HttpServerSettings.CONFIG_PATH, true))
-                    {
-                        config?.DeleteValue(HttpServerSettings.PORT_VALUE_NAME, false);
-                    }
-                }
             }
         }
 

@@ -301,7 +301,9 @@ public class EngineServiceCommunicator : IDisposable
                 return result;
             }
 
-            newRequest.Header.Size = (uint)System.Runtime.InteropServices.Marshal.SizeOf(newRequest);
+            // The bytes sent are the fixed part and one 128-byte state view (GetBytes below), not
+            // the marshaled struct, which holds every view.
+            newRequest.Header.Size = (uint)XBEliteWPF.Infrastructure.XBEliteService.ServiceStructSizes.REWASD_SET_CONTROLLER_STATE_REQUEST_SIZE;
             newRequest.Header.Command = (uint)RemapCommand.REWASD_CMD_SET_CONTROLLER_STATE;
             // Capture is always set for requests sent from here.
             newRequest.Capture = true;
@@ -445,7 +447,9 @@ public class EngineServiceCommunicator : IDisposable
             // The id is replaced only for the bytes being sent and restored right after
             // serializing.
             var requestId = newRequest.Id;
-            newRequest.Header.Size = (uint)System.Runtime.InteropServices.Marshal.SizeOf(newRequest);
+            // The bytes sent are the fixed part and one 128-byte state view (GetBytes below), not
+            // the marshaled struct, which holds every view.
+            newRequest.Header.Size = (uint)XBEliteWPF.Infrastructure.XBEliteService.ServiceStructSizes.REWASD_SET_CONTROLLER_STATE_REQUEST_SIZE;
             newRequest.Header.Command = (uint)RemapCommand.REWASD_CMD_SET_CONTROLLER_STATE;
             newRequest.Capture = true;
             // This communicator's own type decides which internal id is used, not the type in the
