@@ -65,6 +65,43 @@ namespace reWASDCommon.Tests
         }
 
         [Fact]
+        public async Task HttpUtilsGetsAndPostsToTheEngineAndReadsItsError()
+        {
+            var names = new Dictionary<string, string>();
+            using (var engine = new StandInEngineHttpServer())
+            {
+                engine.Map("GET", "version", _ => new HttpVersion());
+                engine.Map("POST", "controllerFriendlyName", body =>
+                {
+                    var info = JsonConvert.DeserializeObject<ControllerFriendlyNameInfo>(body);
+                    names[info.ControllerId] = info.FriendlyName;
+                    return BaseResponse.True;
+                });
+                var port = HttpServerSettings.GetPort();
+                RegistryHelper.SetValue(HttpServerSettings.CONFIG_PATH, HttpServerSettings.PORT_VALUE_NAME, engine.Port);
+                try
+                {
+                    var get = await HttpUtils.SendRequest(() => HttpUtils.GetRequest("version"));
+                    Assert.Equal(HttpConstants.VERSION, JsonConvert.DeserializeObject<HttpVersion>(await get.Content.ReadAsStringAsync()).Version);
+
+                    var info = new ControllerFriendlyNameInfo { ControllerId = "42", FriendlyName = "Pad" };
+                    var post = await HttpUtils.SendRequest(() => HttpUtils.GetPostRequest(JsonConvert.SerializeObject(info), "controllerFriendlyName"));
+                    Assert.True(JsonConvert.DeserializeObject<BaseResponse>(await post.Content.ReadAsStringAsync()).Result);
+                    Assert.Equal("Pad", names["42"]);
+
+                    var error = await HttpUtils.SendRequest(() => HttpUtils.GetRequest("missing"));
+                    Assert.False(error.IsSuccessStatusCode);
+                    var message = JsonConvert.DeserializeObject<HttpUtils.ErrorMessage>(await error.Content.ReadAsStringAsync());
+                    Assert.Equal("No route GET missing", message.Message);
+                }
+                finally
+                {
+                    RegistryHelper.SetValue(HttpServerSettings.CONFIG_PATH, HttpServerSettings.PORT_VALUE_NAME, port);
+                }
+            }
+        }
+
+        [Fact]
         public void EventsWriteTheirTypesAndSlotsByName()
         {
             var desktop = JObject.Parse(JsonConvert.SerializeObject(new ConfigAppliedEvent("12345", "Pad", "Game", "Config", Slot.Slot2)));
