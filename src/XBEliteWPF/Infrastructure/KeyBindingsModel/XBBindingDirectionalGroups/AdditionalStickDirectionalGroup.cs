@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using reWASDCommon.Infrastructure.Enums;
 using XBEliteWPF.Infrastructure.Enums;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingCollections;
 
 namespace XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups
 {

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+namespace XBEliteWPF.Infrastructure.KeyBindingsModel
+{
+    /// <summary>
+    /// The button combinations that switch to each of the four slots, and whether each is on.
+    /// </summary>
+    public class SlotsHotkeyCollection
+    {
+        public bool IsSlot1Enabled { get; set; }
+        public bool IsSlot2Enabled { get; set; }
+        public bool IsSlot3Enabled { get; set; }
+        public bool IsSlot4Enabled { get; set; }
+
+        public List<AssociatedControllerButton> Slot1AssociatedButtonCollection { get; set; } = new List<AssociatedControllerButton>();
+        public List<AssociatedControllerButton> Slot2AssociatedButtonCollection { get; set; } = new List<AssociatedControllerButton>();
+        public List<AssociatedControllerButton> Slot3AssociatedButtonCollection { get; set; } = new List<AssociatedControllerButton>();
+        public List<AssociatedControllerButton> Slot4AssociatedButtonCollection { get; set; } = new List<AssociatedControllerButton>();
+    }
+}
