@@ -8,6 +8,7 @@ using reWASDCommon.Utils;
 using reWASDRelationsJSON_1_0;
 using Newtonsoft.Json.Converters;
 using XBEliteWPF.Infrastructure.ExternalDevices;
+using XBEliteWPF.Infrastructure.ExternalDeviceRelations;
 using XBEliteWPF.Utils.Extensions;
 using System.Linq;
 using reWASDCommon.Services;
