@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows.Media;
 using BelsaZo;
 using reWASDCommon.Infrastructure.Enums;
@@ -13,6 +16,22 @@ namespace XBEliteWPF.Utils.XBUtilModel
 {
     public static class XBUtils
     {
+        /// <summary>
+        /// The SHA-1 thumbprint (upper-case hex) of the certificate that signed the file; empty
+        /// when the file carries no Authenticode signature.
+        /// </summary>
+        public static string GetCertThumbprint(string filePath)
+        {
+            try
+            {
+                return X509Certificate.CreateFromSignedFile(filePath).GetCertHashString();
+            }
+            catch (CryptographicException)
+            {
+                return string.Empty;
+            }
+        }
+
         #region Config data
 
         /// <summary>
