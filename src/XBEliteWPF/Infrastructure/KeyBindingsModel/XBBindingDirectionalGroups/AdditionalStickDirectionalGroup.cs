@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using reWASDCommon.Infrastructure.Enums;
-using XBEliteWPF.Infrastructure.Enums;
 
 namespace XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups
 {
