@@ -9,7 +9,6 @@ using reWASDCommon.Infrastructure.Enums;
 using XBEliteWPF.DataModels;
 using XBEliteWPF.DataModels.ControllerProfileInfo;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.Enums;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.Utils;
@@ -636,7 +635,7 @@ namespace reWASDCommon.MacroCompilers
             /// </summary>
             public ControllerInfo GetControllerInfo(ref ControllerProfileInfoCollection[] controllerInfos,
                 byte controllerIndex, UInt64 id, ControllerTypeEnum controllerType, byte gamepadIndex,
-                byte keyboardIndex, byte mouseIndex)
+                byte keyboardIndex = 0, byte mouseIndex = 0)
             {
                 ControllerInfo controllerInfo;
 

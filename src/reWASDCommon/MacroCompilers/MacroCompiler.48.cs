@@ -1,27 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JalraLia.NET.Common.DTO;
-using JalraLia.NET.Common.Sys;
 using JalraLia.NET.Common.Utils;
 using BelsaZo;
-using reWASDCommon.Data.Models;
-using reWASDCommon.Data.Models.BindingEngine;
-using reWASDCommon.Extensions.MacroEngineTemplates;
 using reWASDCommon.Infrastructure;
-using reWASDCommon.Infrastructure.CoreWcfGeneratedReferences;
 using reWASDCommon.Infrastructure.Enums;
-using XBEliteData.ExtensionMethods;
-using XBEliteSharedDataModels.ExtensionMethods;
-using XBEliteWPF.Core;
 using XBEliteWPF.DataModels;
 using XBEliteWPF.DataModels.ControllerProfileInfo;
-using XBEliteWPF.DataModels.Dto;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
 using XBEliteWPF.Services.Interfaces;
-using reWASDCommon.Infrastructure.Enums.KeyCodes;
 using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;
@@ -148,7 +137,7 @@ namespace reWASDCommon.MacroCompilers
                                         {
                                             // Only the family index matching the button's own
                                             // family is passed, and the other two are zero.
-                                            var controllerInfo = MacroCompiler.GetControllerInfo(ref controllerInfos, (byte)ii, controllerIds[ii], maskItemControllerTypes[conditionIndex], buttonItem.ControllerFamily.IsGamepad() ? buttonItem.ControllerFamilyIndex : (byte)0,
+                                            var controllerInfo = GetControllerInfo(ref controllerInfos, (byte)ii, controllerIds[ii], maskItemControllerTypes[conditionIndex], buttonItem.ControllerFamily.IsGamepad() ? buttonItem.ControllerFamilyIndex : (byte)0,
                                                 buttonItem.ControllerFamily.IsKeyboard() ? buttonItem.ControllerFamilyIndex : (byte)0, buttonItem.ControllerFamily.IsMouse() ? buttonItem.ControllerFamilyIndex : (byte)0 );
 
                                             // A missing controller aborts the whole analysis with
