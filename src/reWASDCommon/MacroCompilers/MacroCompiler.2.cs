@@ -1166,8 +1166,8 @@ namespace reWASDCommon.MacroCompilers
                 if (controllerTypes.Where((type, index) => controllerIds[index] != 0 && IsProfileCareAboutSteam(type)).Any())
                 {
                     // Hiding the physical pad behind a virtual one is already a conflict.
-                    // Otherwise, a gamepad sub-config with hardware mapping, or a shift layer
-                    // whose virtual-gamepad button has modifiers, is a conflict too.
+                    // Otherwise, a gamepad sub-config with hardware mapping in its main layer or
+                    // in a shift layer is a conflict too.
                     if (isVirtualGamepadMappingPresentLocal && hideOriginalGamepad)
                     {
                         isSteamConflict = true;
@@ -1187,7 +1187,7 @@ namespace reWASDCommon.MacroCompilers
                             }
 
                             if (gamepadCollection.ShiftXBBindingCollections
-                                .Any(shift => shift.VirtualGamepadMappingButton.Modifiers > 0))
+                                .Any(shift => shift.HasHardwareMapping))
                             {
                                 isSteamConflict = true;
                                 break;
@@ -2610,7 +2610,7 @@ namespace reWASDCommon.MacroCompilers
                         {
                             var subConfigData = configData.FindSubConfigKeyboard(keyboardIndex, false).MainXBBindingCollection;
 
-                            virtualMapping = virtualMapping || subConfigData.ControllerBindings.Any(m => m.VirtualGamepadMappingButton.Modifiers != ModifierFlag.None);
+                            virtualMapping = virtualMapping || subConfigData.HasControllerBindingsVirtualMapping;
 
                             keyboardIndex++;
                         }
@@ -2623,7 +2623,7 @@ namespace reWASDCommon.MacroCompilers
                             var subConfigData = configData.FindSubConfigMouse(mouseIndex, false).MainXBBindingCollection;
 
                             virtualMapping = virtualMapping || subConfigData.HasVirtualMapping;
-                            virtualMapping = virtualMapping || subConfigData.ControllerBindings.Any(m => m.VirtualGamepadMappingButton.Modifiers != ModifierFlag.None);
+                            virtualMapping = virtualMapping || subConfigData.HasControllerBindingsVirtualMapping;
 
                             mouseToStickMapping = mouseToStickMapping || subConfigData.HasMouseToStick;
 

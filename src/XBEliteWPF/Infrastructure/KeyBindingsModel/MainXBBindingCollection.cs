@@ -2,7 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using reWASDCommon.Infrastructure.Enums;
 using reWASDCommon.Infrastructure.KeyBindingsModel;
+using XBEliteWPF.Infrastructure.KeyBindingsModel.ControllerBindings;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.Mask;
+using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
+using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 
 namespace XBEliteWPF.Infrastructure.KeyBindingsModel
 {
@@ -56,6 +59,40 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel
                 ShiftXBBindingCollections[ShiftXBBindingCollections.Count - 1].Dispose();
                 ShiftXBBindingCollections.RemoveAt(ShiftXBBindingCollections.Count - 1);
             }
+        }
+
+        /// <summary>
+        /// Makes the left Windows key a hold key for the layer: pressing it in the main layer jumps
+        /// to the layer, releasing it there jumps back to the main layer.
+        /// </summary>
+        public void CreateLWinJumpToLayer(int layer)
+        {
+            XBBinding mainBinding = GetOrCreateControllerBinding(ControllerBindings, KeyScanCodeV2.LWin);
+            if (mainBinding.ActivatorXBBindingDictionary[ActivatorType.Single] == null)
+            {
+                mainBinding.ActivatorXBBindingDictionary.FillEmpty(ActivatorType.Single);
+            }
+            mainBinding.ActivatorXBBindingDictionary[ActivatorType.Single].JumpToShift = layer;
+
+            ShiftXBBindingCollection shift = GetShiftXBBindingCollections(layer);
+            if (shift == null)
+                return;
+
+            XBBinding shiftBinding = GetOrCreateControllerBinding(shift.ControllerBindings, KeyScanCodeV2.LWin);
+            if (shiftBinding.ActivatorXBBindingDictionary[ActivatorType.Release] == null)
+            {
+                shiftBinding.ActivatorXBBindingDictionary.FillEmpty(ActivatorType.Release);
+            }
+            shiftBinding.ActivatorXBBindingDictionary[ActivatorType.Release].JumpToShift = 0;
+        }
+
+        private static XBBinding GetOrCreateControllerBinding(ControllerBindingsCollection controllerBindings, KeyScanCodeV2 keyScanCode)
+        {
+            bool createOnDemand = controllerBindings.CreateOnDemand;
+            controllerBindings.CreateOnDemand = true;
+            XBBinding binding = controllerBindings[keyScanCode];
+            controllerBindings.CreateOnDemand = createOnDemand;
+            return binding;
         }
 
         public override void Dispose()
