@@ -38,7 +38,7 @@ namespace reWASDCommon.MacroCompilers
             // A positive modeIndex + 1 means a shift layer, which takes its own virtual sticks.
             // The main layer takes them from the first AdditionalData entry.
             var virtualDeviceSettings = modeIndex + 1 > 0
-            ? configData.GetShiftVirtualSticks(modeIndex)
+            ? configData.GetShiftVirtualSticks(modeIndex + 1)
             : configData.AdditionalData[0].VirtualDeviceSettings;
 
             // Bitmask wrappers of masks already compiled. Equal masks met later are skipped, so
