@@ -12,6 +12,8 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel
         public bool IsSlot3Enabled { get; set; }
         public bool IsSlot4Enabled { get; set; }
 
+        public bool IsAnySlotEnabled => IsSlot1Enabled || IsSlot2Enabled || IsSlot3Enabled || IsSlot4Enabled;
+
         public List<AssociatedControllerButton> Slot1AssociatedButtonCollection { get; set; } = new List<AssociatedControllerButton>();
         public List<AssociatedControllerButton> Slot2AssociatedButtonCollection { get; set; } = new List<AssociatedControllerButton>();
         public List<AssociatedControllerButton> Slot3AssociatedButtonCollection { get; set; } = new List<AssociatedControllerButton>();

@@ -1,3 +1,5 @@
+using System.Linq;
+using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 
@@ -25,5 +27,20 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel.ControllerBindings
         public ControllerBindingsCollection HostCollection { get; set; }
 
         public KeyScanCodeV2 KeyScanCode => XBBinding?.KeyScanCode;
+
+        /// <summary>
+        /// The readers build a key's activators with an empty gamepad button; this points each of
+        /// them at the key, which their key-based rules (turbo, toggle) read.
+        /// </summary>
+        public void Validate()
+        {
+            foreach (ActivatorXBBinding activator in XBBinding.ActivatorXBBindingDictionary.Values.Where(x => x != null))
+            {
+                if (activator.ControllerButton?.IsKeyScanCode != true || !Equals(activator.KeyScanCode, KeyScanCode))
+                {
+                    activator.ControllerButton = new AssociatedControllerButton { KeyScanCode = KeyScanCode };
+                }
+            }
+        }
     }
 }

@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace XBEliteWPF.Infrastructure.KeyBindingsModel.OverlayMenu
 {
     /// <summary>
@@ -8,5 +10,11 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel.OverlayMenu
         public OverlayMenuCircle Menu { get; set; }
 
         public bool IsNonDefalut() => Menu?.IsNonDefault() == true;
+
+        /// <summary>
+        /// A sector of the root circle or of one of its submenus has a virtual mapping.
+        /// </summary>
+        public bool IsAnySectorVirtualMappingPresent() =>
+            Menu?.Sectors?.Any(x => x.IsVirtualMappingPresent() || x.Submenu?.IsAnySectorVirtualMappingPresent() == true) == true;
     }
 }

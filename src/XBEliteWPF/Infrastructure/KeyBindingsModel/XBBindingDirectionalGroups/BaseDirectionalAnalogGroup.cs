@@ -27,15 +27,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups
             Sensitivity = new JALRALIA_GAMEPAD_STICK_DEFLECTION_NPROPCHANGE(deflection);
         }
 
-        #region Group kind
-
-        public bool IsLeftStickGroup => this is LeftStickDirectionalGroup;
-        public bool IsRightStickGroup => this is RightStickDirectionalGroup;
-        public bool IsAdditionalStickGroup => this is AdditionalStickDirectionalGroup;
-        public bool IsGyroTiltGroup => this is GyroTiltDirectionalGroup;
-        public bool IsTrackPad1Group => this is Touchpad1DirectionalGroup;
-        public bool IsTrackPad2Group => this is Touchpad2DirectionalGroup;
-        public bool IsAnyTrackPadGroup => IsTrackPad1Group || IsTrackPad2Group;
+        #region Capabilities
 
         /// <summary>
         /// Sticks and touchpads have diagonal buttons; mouse and gyro have none.

@@ -34,6 +34,14 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups
 
         public BaseXBBindingCollection HostCollection { get; set; }
 
+        public bool IsLeftStickGroup => this is LeftStickDirectionalGroup;
+        public bool IsRightStickGroup => this is RightStickDirectionalGroup;
+        public bool IsAdditionalStickGroup => this is AdditionalStickDirectionalGroup;
+        public bool IsGyroTiltGroup => this is GyroTiltDirectionalGroup;
+        public bool IsTrackPad1Group => this is Touchpad1DirectionalGroup;
+        public bool IsTrackPad2Group => this is Touchpad2DirectionalGroup;
+        public bool IsAnyTrackPadGroup => IsTrackPad1Group || IsTrackPad2Group;
+
         public abstract string GroupLabel { get; }
 
         public abstract GamepadButton LeftDirection { get; }
