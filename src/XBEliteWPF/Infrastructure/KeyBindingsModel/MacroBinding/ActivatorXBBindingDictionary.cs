@@ -3,6 +3,7 @@ using System.Linq;
 using reWASDCommon.Infrastructure.Enums;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
+using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 
 namespace XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding
 {
@@ -25,6 +26,11 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding
         public ActivatorXBBindingDictionary(GamepadButton gamepadButton)
         {
             _controllerButton = new AssociatedControllerButton { GamepadButton = gamepadButton };
+        }
+
+        public ActivatorXBBindingDictionary(KeyScanCodeV2 keyScanCode)
+        {
+            _controllerButton = new AssociatedControllerButton { KeyScanCode = keyScanCode };
         }
 
         public new ActivatorXBBinding this[ActivatorType activatorType]
