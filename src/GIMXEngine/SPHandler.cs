@@ -493,7 +493,7 @@ namespace GIMXEngine
             return
                 String.Join(":",
                 BitConverter.GetBytes(macAddress)
-                .Reverse()
+                .AsEnumerable().Reverse()
                 .Select(b => b.ToString("X2")))
                 .Substring(6);
         }
