@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Windows;
+using System.Windows.Media;
 using reWASDCommon.Infrastructure.Enums;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB;
@@ -45,6 +47,24 @@ namespace XBEliteWPF.Utils.XBUtilModel
         public static bool IsPaddleRemaped(GamepadButton paddle, GamepadButton remapedTo)
         {
             return new GamepadButtonDescription(paddle).IsPaddleRemaped(new GamepadButtonDescription(remapedTo));
+        }
+
+        /// <summary>
+        /// The host application's drawing of a gamepad button as the given controller shows it,
+        /// keyed like the key drawings ("Uri" + the button's scan code name) with the controller
+        /// type appended, e.g. "UriBTN_ASonyDualshock4USB"; without one the plain drawing
+        /// ("UriBTN_A") is used. Null when there is neither.
+        /// </summary>
+        public static Drawing GetAnnotationDrawingForGamepadButton(GamepadButton gamepadButton, ControllerTypeEnum? controllerType, bool isAnnotation)
+        {
+            var keyScanCode = KeyScanCodeV2.FindKeyScanCodeByGamepadButton(gamepadButton);
+            if (keyScanCode == KeyScanCodeV2.NoMap)
+                return null;
+
+            var drawing = controllerType.HasValue
+                ? Application.Current?.TryFindResource("Uri" + keyScanCode.Description + controllerType.Value) as Drawing
+                : null;
+            return drawing ?? GetAnnotationDrawingForBaseRewasdMapping(keyScanCode, isAnnotation);
         }
 
         #endregion
