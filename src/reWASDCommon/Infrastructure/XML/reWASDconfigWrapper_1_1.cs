@@ -8,7 +8,7 @@ using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
 using XBEliteWPF.Infrastructure.reWASDMapping;
 using XBEliteWPF.Utils.XBUtilModel;
 using XBEliteWPF.Utils.Extensions;
-using Utils = JalraLia.NET.Common.Utils;
+using JalraLia.NET.Common.Utils;
 using ActivatorXB = XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB;
 using MacroBinding = XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding;
 using BelsaZo;
@@ -1254,7 +1254,7 @@ namespace reWASDCommon.Infrastructure.XML
             {
                 exception = ex;
 
-                Utils.Tracer.TraceWrite("reWASDconfigWrapper_1_1: ReadBindingsFromXmlContent: Exception: " + ex.Message, false);
+                Tracer.TraceWrite("reWASDconfigWrapper_1_1: ReadBindingsFromXmlContent: Exception: " + ex.Message, false);
             }
 
             return false;

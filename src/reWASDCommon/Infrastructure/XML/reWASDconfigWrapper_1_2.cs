@@ -14,6 +14,7 @@ using XBEliteWPF.Utils.Wrappers;
 using reWASDCommon.Infrastructure.Enums;
 using BelsaZo;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
+using MacroBinding = XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding;
 
 namespace reWASDCommon.Infrastructure.XML
 {

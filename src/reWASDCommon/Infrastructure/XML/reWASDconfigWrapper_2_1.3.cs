@@ -3,21 +3,13 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.IO.Compression;
 using System.Xml.Serialization;
-using reWASDCommon.ConfigSupport;
-using BindingsExportFormat_2_0;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.Infrastructure.Settings;
-using XBEliteWPF.Annotations;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.Devices;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB;
-using XBEliteWPF.Infrastructure.Log;
-using XBEliteWPF.Infrastructure.LogicalDevices;
-using XBEliteWPF.Infrastructure.Misc;
 using XBEliteWPF.Infrastructure.reWASDMapping;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
-using static reWASDCommon.Infrastructure.Settings.UserPreferencesData;
+using MacroBinding = XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding;
 using Action = System.Action;
 
 namespace reWASDCommon.Infrastructure.XML

@@ -1,20 +1,12 @@
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.reWASDMappingPresets;
 using XBEliteWPF.Infrastructure.reWASDMapping;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding;
-using XBEliteWPF.Infrastructure.DebugMode;
-using XBEliteWPF.Infrastructure.Notifications;
-using XBEliteWPF.Core;
 using XBEliteWPF.Utils.XBUtilModel;
 using XBEliteWPF.Utils.Wrappers;
-using XBEliteWPF.Utils.Wrappers.PowerMode;
-using XBEliteWPF.POCOSerializableModel;
-using XBEliteWPF.POCOSerializableModel.XB;
-using XBEliteWPF.POCOSerializableModel.ShiftXB;
 using BelsaZo;
 
 using System;
@@ -159,7 +151,7 @@ namespace reWASDCommon.Infrastructure.XML
                                         isPrimaryMappingPresent = true;
 
                                         ReadButtonSingleActivator(ref bindings, left_stick.button, button, curButtonDescription, currentButtonDescription, newButtonDescription);
-                                        ReadButtonOtherActivators(ref bindings, left_stick.button, button, curButtonDescription);
+                                        ReadButtonOtherActivators(ref bindings, left_stick.button, button, curButtonDescription, "");
                                     }
 
                                     // Only the first rumble entry of the single activator is read;
@@ -190,7 +182,7 @@ namespace reWASDCommon.Infrastructure.XML
                                         isPrimaryMappingPresent = true;
 
                                         ReadButtonSingleActivator(ref bindings, right_stick.button, button, curButtonDescription, currentButtonDescription, newButtonDescription);
-                                        ReadButtonOtherActivators(ref bindings, right_stick.button, button, curButtonDescription);
+                                        ReadButtonOtherActivators(ref bindings, right_stick.button, button, curButtonDescription, "");
                                     }
 
                                     if (right_stick.button.mapping.activators?.single?.rumble?.Count > 0)
@@ -572,7 +564,7 @@ namespace reWASDCommon.Infrastructure.XML
                                             isPrimaryMappingPresent = true;
 
                                             ReadButtonSingleActivator(ref bindings, left_trigger.button, button, curButtonDescription, currentButtonDescription, newButtonDescription);
-                                            ReadButtonOtherActivators(ref bindings, left_trigger.button, button, curButtonDescription);
+                                            ReadButtonOtherActivators(ref bindings, left_trigger.button, button, curButtonDescription, "");
                                         }
                                     }
                                 }
@@ -603,7 +595,7 @@ namespace reWASDCommon.Infrastructure.XML
                                             isPrimaryMappingPresent = true;
 
                                             ReadButtonSingleActivator(ref bindings, right_trigger.button, button, curButtonDescription, currentButtonDescription, newButtonDescription);
-                                            ReadButtonOtherActivators(ref bindings, right_trigger.button, button, curButtonDescription);
+                                            ReadButtonOtherActivators(ref bindings, right_trigger.button, button, curButtonDescription, "");
                                         }
                                     }
                                 }
@@ -778,7 +770,7 @@ namespace reWASDCommon.Infrastructure.XML
                                     isPrimaryMappingPresent = true;
 
                                     ReadButtonSingleActivator(ref bindings, xmlButtonModel, button, curButtonDescription, currentButtonDescription, newButtonDescription);
-                                    ReadButtonOtherActivators(ref bindings, xmlButtonModel, button, curButtonDescription);
+                                    ReadButtonOtherActivators(ref bindings, xmlButtonModel, button, curButtonDescription, "");
                                 }
                             }
                             else if (currNode.button.Exists(item => item.id == ((ushort)curButtonDescription.Button).ToString()))
@@ -802,7 +794,7 @@ namespace reWASDCommon.Infrastructure.XML
                                     isPrimaryMappingPresent = true;
 
                                     ReadButtonSingleActivator(ref bindings, xmlButtonModel, button, curButtonDescription, currentButtonDescription, newButtonDescription);
-                                    ReadButtonOtherActivators(ref bindings, xmlButtonModel, button, curButtonDescription);
+                                    ReadButtonOtherActivators(ref bindings, xmlButtonModel, button, curButtonDescription, "");
                                 }
                             }
                         }

@@ -13,7 +13,6 @@ using Microsoft.Win32;
 using reWASDCommon.Utils;
 using BelsaZo;
 using JalraLia.NET.Common.Utils;
-using KeyboardKey = XBEliteWPF.Infrastructure.KeyboardKey;
 
 namespace reWASDCommon.Infrastructure.XML
 {

@@ -1,26 +1,8 @@
-using JalraLia.NET.Common.Enums;
 using BelsaZo;
-using BelsaZo.Utils.ConsoleModel;
-using reWASDCommon.Data.VersionWrapper;
-using reWASDCommon.Data.VersionWrapper.XB;
-using reWASDCommon.Infrastructure.DS.Gamepad;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.Infrastructure.Gamepads.base_;
-using reWASDCommon.Infrastructure.Keyboard.Base;
-using reWASDCommon.Infrastructure.Mouse.Base;
-using reWASDCommon.Infrastructure.Presets.Enums;
-using reWASDCommon.Infrastructure.Rumble;
-using reWASDCommon.Infrastructure.Utils;
-using reWASDCommon.Infrastructure.Utils.ConsoleModel;
-using reWASDCommon.Infrastructure.Virtual;
-using reWASDCommon.Infrastructure.XML.PresetFileConvertor;
-using reWASDConfigXML_2_1.classes;
 using System;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.Key;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
-using XBEliteWPF.Interfaces;
-using XBEliteWPF.Utils.PresetFile.XB;
 
 namespace reWASDCommon.Infrastructure.XML {
     public partial class reWASDconfigWrapper_2_1 {
