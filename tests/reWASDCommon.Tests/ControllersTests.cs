@@ -1,9 +1,12 @@
+using System.Collections.Generic;
+using BelsaZo;
 using JalraLia.NET.Common.Utils;
 using Microsoft.Win32;
 using reWASDCommon.Infrastructure.Enums;
 using reWASDCommon.Infrastructure.SupportedControllers;
 using reWASDCommon.Infrastructure.SupportedControllers.Base;
 using reWASDCommon.Infrastructure.SupportedControllers.interfaces;
+using reWASDCommon.Utils;
 using XBEliteWPF.Utils.Extensions;
 using Xunit;
 
@@ -84,6 +87,55 @@ namespace reWASDCommon.Tests
             Assert.Equal(ControllerTypeEnum.EngineController_Mouse, types.GetFirstOfFamily(ControllerFamily.Mouse));
             Assert.Equal(ControllerTypeEnum.XboxOne, types.GetFirstOfFamily(ControllerFamily.Gamepad));
             Assert.Equal(ControllerTypeEnum.Unknown, new[] { ControllerTypeEnum.Keyboard }.GetFirstOfFamily(ControllerFamily.Mouse));
+        }
+
+        [Fact]
+        public void VidPidChecksKnowTheirIdsOnly()
+        {
+            Assert.True(UtilsCommon.IsVidPidXboxElite(0x045E, 0x02E3));
+            Assert.False(UtilsCommon.IsVidPidXboxElite(0x045E, 0x02E0));
+            Assert.True(UtilsCommon.IsVidPidXboxOne(0x045E, 0x02E0));
+            Assert.False(UtilsCommon.IsVidPidXboxOne(0x054C, 0x02E0));
+            Assert.True(UtilsCommon.IsVidPidSonyDualshock4(0x054C, 0x0BA0));
+            Assert.True(UtilsCommon.IsVidPidNintendoSwitchWired(0x20D6, 0xA711));
+            Assert.False(UtilsCommon.IsVidPidSteam(0x28DE, 0x1234));
+        }
+
+        [Fact]
+        public void PhysicalTypeChecksSortTheServiceCodes()
+        {
+            Assert.True(UtilsCommon.IsPeripheral(ControllerTypeEnum.Consumer.ConvertEnumToPhysicalType()));
+            Assert.True(UtilsCommon.IsPeripheral(0x0FFFFFFE));
+            Assert.False(UtilsCommon.IsPeripheral(0x0FFFFFFF));
+            Assert.False(UtilsCommon.IsPeripheral(ControllerTypeEnum.XboxElite.ConvertEnumToPhysicalType()));
+            Assert.True(UtilsCommon.IsAnyEngineController(0x0FFFFFFF));
+            Assert.False(UtilsCommon.IsAnyEnginePeripheral(0x0FFFFFFF));
+            Assert.True(UtilsCommon.IsTouchpadOrTouchscreen(0x80000005));
+            Assert.False(UtilsCommon.IsTouchpadOrTouchscreen(0x80000003));
+            Assert.True(UtilsCommon.IsExclusiveCaptureControllerPhysicalType(0x8C));
+            Assert.False(UtilsCommon.IsExclusiveCaptureControllerPhysicalType(0x8E));
+        }
+
+        [Fact]
+        public void HiddenControllersLeaveTheIdListWithTheirSlotsClosedUp()
+        {
+            var hidden = new List<REWASD_CONTROLLER_INFO> { new REWASD_CONTROLLER_INFO { Id = 2, Type = 0x80000001 } };
+            var ids = UtilsCommon.FilterControllersIdsWithHiddenControllers(
+                new ulong[] { 1, 2, 3 },
+                new[] { ControllerTypeEnum.XboxElite, ControllerTypeEnum.Mouse, ControllerTypeEnum.Keyboard },
+                hidden);
+
+            Assert.Equal(15, ids.Length);
+            Assert.Equal(new ulong[] { 1, 3, 0 }, new[] { ids[0], ids[1], ids[2] });
+        }
+
+        [Fact]
+        public void MacAddressTextAndNumberMeet()
+        {
+            Assert.Equal("0A:1B:2C:3D:4E:5F", UtilsCommon.MacAddressToString(0x0A1B2C3D4E5F));
+            Assert.Equal(0x0A1B2C3D4E5FUL, UtilsCommon.MacAddressToUlong("0a-1b-2c-3d-4e-5f"));
+            Assert.True(UtilsCommon.IsValidMacAddress("0a:1b-2c:3d:4e:5f"));
+            Assert.False(UtilsCommon.IsValidMacAddress("0a:1b:2c:3d:4e"));
         }
     }
 }
