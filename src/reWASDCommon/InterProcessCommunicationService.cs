@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using JalraLia.NET.Common.ColorStuff;
 using JalraLia.NET.Common.Interfaces;
 using JalraLia.NET.Common.Utils;
-using reWASDCommon.Infrastructure.Utils;
 
 namespace reWASDCommon
 {

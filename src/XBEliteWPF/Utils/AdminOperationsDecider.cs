@@ -12,7 +12,7 @@ namespace XBEliteWPF.Utils;
 public class AdminOperationsDecider : BaseAdminOperationsDecider<IAdminOperations, AdminOperationsService>,
     IAdminOperations
 {
-  private AdminOperationsDecider _instance;
+  private static AdminOperationsDecider _instance;
 
   /// <summary>
   /// The base class uses these four values to locate, start and reach the elevated helper process.
@@ -26,7 +26,7 @@ public class AdminOperationsDecider : BaseAdminOperationsDecider<IAdminOperation
   /// </summary>
   protected override string RunVerb => "runas";
 
-  public AdminOperationsDecider Instance
+  public static AdminOperationsDecider Instance
   {
     get
     {

@@ -80,7 +80,7 @@ public class JalraLiaReWASDLogman
             if (!IsDriverServiceLogging)
                 StartLogging();
             else
-                StopLog(isBootLogging, showFileLocation);
+                StopLog(false, showFileLocation);
         }
 
         if (isBootLogging)
