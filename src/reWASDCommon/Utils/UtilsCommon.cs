@@ -96,7 +96,7 @@ namespace reWASDCommon.Utils
                 return isMacAddressRegex.IsMatch(macAddress);
             }
         }
-        public static string MacAddressToString(ulong macAddress, string separator = ":")
+        public static string MacAddressToString(this ulong macAddress, string separator = ":")
         {
             // GetBytes gives 8 bytes; after reversing, the two high bytes come first as "00:00:"
             // (6 chars), so Substring(6) leaves the 6 address bytes. Example: 0x001A2B3C4D5E
@@ -105,7 +105,7 @@ namespace reWASDCommon.Utils
             return string.Join(separator, BitConverter.GetBytes(macAddress).Reverse().Select(b => b.ToString("X2"))).Substring(6);
         }
 
-        public static ulong MacAddressToUlong(string macAddress)
+        public static ulong MacAddressToUlong(this string macAddress)
         {
             ulong value = 0;
             try

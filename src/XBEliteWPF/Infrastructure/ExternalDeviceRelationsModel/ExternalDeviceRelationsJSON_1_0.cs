@@ -230,8 +230,8 @@ namespace XBEliteWPF.Infrastructure.ExternalDeviceRelationsModel
                 return false;
             }
 
-            // The root object is created once and kept on the instance, so each save fills this
-            // same object.
+            // The root object is created once and kept on the instance; each save empties its
+            // lists and fills them again.
             var jsonRoot = JsonGet(true);
             if (jsonRoot == null)
             {
@@ -252,6 +252,9 @@ namespace XBEliteWPF.Infrastructure.ExternalDeviceRelationsModel
                 Tracer.TraceWrite($"ExternalDeviceRelationsJSON_1.0_write: jsonRelations object is NULL (error, skip saving relation file)", false);
                 return false;
             }
+
+            jsonExternalAdapters.Clear();
+            jsonRelations.Clear();
 
             // The written schema and app version are fixed constants, independent of the running
             // build.
@@ -630,7 +633,7 @@ namespace XBEliteWPF.Infrastructure.ExternalDeviceRelationsModel
             return result;
         }
 
-        private async void SaveToFile(string fileName, string jsonString)
+        private async Task SaveToFile(string fileName, string jsonString)
         {
             StreamWriter sw = null;
             FileStream file = null;
@@ -668,7 +671,7 @@ namespace XBEliteWPF.Infrastructure.ExternalDeviceRelationsModel
             exception = null;
             try
             {
-                SaveToFile(fileName, jsonString);
+                Task.Run(() => SaveToFile(fileName, jsonString)).GetAwaiter().GetResult();
                 return true;
             }
             catch (Exception ex)

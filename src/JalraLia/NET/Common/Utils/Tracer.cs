@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using JalraLia.NET.Common.Utils.Tracing.LogmanTracing;
 using reWASDCommon.Infrastructure;
 
@@ -43,7 +44,7 @@ namespace JalraLia.NET.Common.Utils
             TraceWrite($"[{tag}] {message}", logOnlyToLogFile);
         }
 
-        public static void TraceException(Exception exception, string source)
+        public static void TraceException(Exception exception, [CallerMemberName] string source = "")
         {
             TraceWrite($"{source}: exception: {exception}", false);
         }
