@@ -249,10 +249,10 @@ namespace reWASDCommon.MacroCompilers
                                           0,
                                           0,
                                           0, //bActivatorsListMask
-                                          ActivatorCondition.CONDITION_NONE,//activatorCondition
+                                          (ushort)ActivatorCondition.CONDITION_NONE,//activatorCondition
                                           0,
                                           0,
-                                          BANKEDMASKDATAFEATURE.MSK_DFT_NONE,
+                                          (uint)BANKEDMASKDATAFEATURE.MSK_DFT_NONE,
                                           true,
                                           "skip"))
                 {
@@ -521,7 +521,7 @@ namespace reWASDCommon.MacroCompilers
             {
                 // The macro limit is checked before the button validity check. Reaching
                 // REWASD_MAX_MACROS fails the whole compile even if the button turns out invalid.
-                if (macroCounter < REWASD_MAX_MACROS)
+                if (macroCounter < 2048)
                 {
                     // An invalid or null virtual button adds no macro and is not treated as an
                     // error.
@@ -561,7 +561,7 @@ namespace reWASDCommon.MacroCompilers
                                              ref totalMacroSizeError,
                                              virtGlobalButtonsIndexes,
                                              virtGlobalAnalogButtonsStrengths,
-                                             ActivatorCondition.CONDITION_NONE,
+                                             (ushort)ActivatorCondition.CONDITION_NONE,
                                              0,
                                              0,
                                              featureFlags,

@@ -9,7 +9,7 @@ using reWASDCommon.Utils;
 
 namespace reWASDCommon.MacroCompilers
 {
-    public static class MacroCompiler
+    public static partial class MacroCompiler
     {
         /// <summary>
         /// Maps a button to its slot index for the given controller type, or returns -1 when that
@@ -17,7 +17,7 @@ namespace reWASDCommon.MacroCompilers
         /// order of the if blocks sets which family wins when a type matches several of them.
         /// </summary>
         public static int GetGamepadButtonIndex(GamepadButton button,
-            ControllerTypeEnum controllerType, bool isTiltMode,
+            ControllerTypeEnum controllerType, bool isTiltMode = false,
             bool onlyHardware = false, bool anyEngineControllerType = false)
         {
             bool isCheked = false;
@@ -526,7 +526,7 @@ namespace reWASDCommon.MacroCompilers
                         // Each touchpad direction is first converted to a paddle and then given
                         // that paddle's non-engine index, 12 to 15. A direction that converts to
                         // anything else stays unassigned and returns -1.
-                        switch (button.ConvertTrackPadDirectionToPaddle())
+                        switch (UtilsCommon.ConvertTrackPadDirectionToPaddle(button))
                         {
                             case GamepadButton.BTN_LEFT_LOWER_PADDLE:
                                 mask = 14;

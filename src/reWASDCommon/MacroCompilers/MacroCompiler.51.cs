@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.InjectionModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding;
 using XBEliteWPF.Infrastructure.reWASDMapping;
@@ -545,7 +544,7 @@ namespace reWASDCommon.MacroCompilers
 
                                     if (maskItemConditions.Count > 0)
                                     {
-                                        if (maskItemConditions.IsMaskItemConditionsValid(controllerTypeList, controllerBitmaskList))
+                                        if (XBUtils.IsMaskItemConditionsValid(maskItemConditions, controllerTypeList, controllerBitmaskList))
                                         {
                                             int maskLoopCount = 0;
 
@@ -748,7 +747,7 @@ namespace reWASDCommon.MacroCompilers
                     var resetHoldJumpToLayerBytesList = new List<byte[]>();
 
                     //start Jump To Triggers
-                    if (modeIndex == 0 && _activator.GetCurrentShiftType() != ActivatorShiftType.Default && _activator.JumpToShift > 0)
+                    if (modeIndex == 0 && _activator.GetCurrentShiftType() != ActivatorShiftType.Hold && _activator.JumpToShift > 0)
                     {
                         if (!licenseData.IsToggleFeatureUnlocked || !licenseData.IsTurboFeatureUnlocked)
                         {
@@ -1002,7 +1001,7 @@ namespace reWASDCommon.MacroCompilers
                         // A default shift on a normal activator also clears the executed flags on
                         // release and on hold reset. This way a later press starts clean and ends
                         // in the base layer.
-                        if (_activator.GetCurrentShiftType() == ActivatorShiftType.Default && !_activator.IsStartActivator && !_activator.IsReleaseActivator)
+                        if (_activator.GetCurrentShiftType() == ActivatorShiftType.Hold && !_activator.IsStartActivator && !_activator.IsReleaseActivator)
                         {
                             foreach (var maskItemCondition in maskItemConditions)
                             {
@@ -1078,7 +1077,7 @@ namespace reWASDCommon.MacroCompilers
                         {
                             // Non-default shifts, and delays of 10 ms or less, become a plain
                             // pause. A longer default-shift delay becomes a cancellable wait loop.
-                            if (_activator.GetCurrentShiftType() != ActivatorShiftType.Default || _activator.DelayBerforeJump <= 10)
+                            if (_activator.GetCurrentShiftType() != ActivatorShiftType.Hold || _activator.DelayBerforeJump <= 10)
                             {
                                 jumpToLayerCrossCompilingList.Add(CompilePauseDuration((uint)_activator.DelayBerforeJump));
                             }
@@ -2114,7 +2113,7 @@ namespace reWASDCommon.MacroCompilers
 
                                             bytesList.Add(CompileVirtualGamepadButtonDown(virtualGamepadDigitalButton, 32768));
                                             bytesList.Add(new byte[] { 20, 50, 0 });
-                                            bytesList.Add(CompileVirtualGamepadButtonUp(virtualGamepadDigitalButton, isInvertCommand: false, 32768));
+                                            bytesList.Add(CompileVirtualGamepadButtonUp(virtualGamepadDigitalButton, skipValidation: false, 32768));
                                             bytesList.Add(finalTicksByte);
 
                                             _activatorCompiledPressMacroBytes = bytesList.SelectMany(bytes => bytes).ToArray();
@@ -2154,7 +2153,7 @@ namespace reWASDCommon.MacroCompilers
 
                                         oneKeyMappingBytesList.Add(Custom20MsPauseInOneKeyMode);
 
-                                        byte[] releaseBytesForTempMapping = MacroCompiler.CompileVirtualGamepadButtonUp(virtualGamepadDigitalButton, isInvertCommand: false, 32768);
+                                        byte[] releaseBytesForTempMapping = MacroCompiler.CompileVirtualGamepadButtonUp(virtualGamepadDigitalButton, skipValidation: false, 32768);
                                         oneKeyMappingBytesList.Add(releaseBytesForTempMapping);
                                     }
                                     //we need to press no buttons in other cases
@@ -2306,7 +2305,7 @@ namespace reWASDCommon.MacroCompilers
                                     bytesList.Add(pause10);
                                     pressFirstHoldSelfRedirectDataPosition = 0;
 
-                                    byte[] releaseBytesForTempMapping = MacroCompiler.CompileVirtualGamepadButtonUp(virtualGamepadDigitalButton, isInvertCommand: false, 32768);
+                                    byte[] releaseBytesForTempMapping = MacroCompiler.CompileVirtualGamepadButtonUp(virtualGamepadDigitalButton, skipValidation: false, 32768);
                                     bytesList.Add(releaseBytesForTempMapping);
                                 }
                             }
@@ -2897,7 +2896,7 @@ namespace reWASDCommon.MacroCompilers
                                         else
                                         {
                                             //digital button mapping
-                                            virtualButtonBytes = MacroCompiler.CompileVirtualGamepadButtonUp(gamepadDigitalButton, isInvertCommand: false, 32768);
+                                            virtualButtonBytes = MacroCompiler.CompileVirtualGamepadButtonUp(gamepadDigitalButton, skipValidation: false, 32768);
                                         }
                                     }
 
@@ -3490,7 +3489,7 @@ namespace reWASDCommon.MacroCompilers
 
                     if (maskItemConditions.Count > 0)
                     {
-                        if (maskItemConditions.IsMaskItemConditionsValid(
+                        if (XBUtils.IsMaskItemConditionsValid(maskItemConditions,
                                 controllerTypeList, controllerBitmaskList))
                         {
                             int maskLoopCount = 0;

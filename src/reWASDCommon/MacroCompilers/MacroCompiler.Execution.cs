@@ -27,7 +27,7 @@ namespace reWASDCommon.MacroCompilers
         /// </summary>
         private static bool CompileGamepadHardwareToVirtualGamepad(
             int layerTotal,
-            ref ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos,
+            ref XBEliteWPF.DataModels.ControllerProfileInfo.ControllerProfileInfoCollection[] controllerInfos,
             ref JALRALIA_KERNEL_REMAP[,] remap,
             ref REWASD_CONTROLLER_PROFILE controllerProfile,
             MainXBBindingCollection bindingCollection,
@@ -663,7 +663,7 @@ namespace reWASDCommon.MacroCompilers
                                 virtualGamepadStickSettings,
                                 CombinedButtonX,
                                 performance,
-                                linkAtEnd: false,
+                                breakOnShiftChange: false,
                                 (byte)modeIndex);
 
                             var relativeStickDistanceBaseXTmp = GetVirtualStickAbsoluteCommand(CombinedButtonX, out var relativeStickDistanceLocalXTmp);
@@ -927,7 +927,7 @@ namespace reWASDCommon.MacroCompilers
                                     virtualGamepadStickSettings,
                                     CombinedButtonX,
                                     performance,
-                                    linkAtEnd: false,
+                                    breakOnShiftChange: false,
                                     (byte)modeIndex);
 
                                 var relativeStickDistanceBaseXTmp = GetVirtualStickAbsoluteCommand(CombinedButtonX, out var relativeStickDistanceLocalXTmp);
@@ -1129,8 +1129,8 @@ namespace reWASDCommon.MacroCompilers
                             ref indexExceptionsList,
                             virtualButton,
                             performance,
-                            linkAtEnd: false,
-                            isGamepad: false,
+                            isMaskItem: false,
+                            breakOnShiftChange: false,
                             0);
 
                         // The release is a one-byte block of zeros.
@@ -1294,7 +1294,7 @@ namespace reWASDCommon.MacroCompilers
             // They cover every layer through the lists of unmapped layer indexes.
             if (modeIndex == 0)
             {
-                var isSonyVirtualDs4 = controllerProfile.VirtualType == (byte)VirtualGamepadType.Ds4 ||
+                var isSonyVirtualDs4 = controllerProfile.VirtualType == (byte)VirtualGamepadType.SonyDualshock4 ||
                                        controllerProfile.VirtualType == (byte)VirtualGamepadType.DualSense;
                 var isUseTouchPadInMacroExist = false;
                 var unmappedTouchPadIndexesList = new List<int>();
@@ -1388,10 +1388,9 @@ namespace reWASDCommon.MacroCompilers
 
                 var isFlydigiApex2Controller = controllerType.IsFlydigi();
                 
-                if (controllerProfile.VirtualType == (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.Ds4 ||
+                if (controllerProfile.VirtualType == (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.SonyDualshock4 ||
                     controllerProfile.VirtualType == (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.DualSense ||
-                    controllerProfile.VirtualType == (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.SwitchPro ||
-                    controllerProfile.VirtualType == (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.NintendoSwitch)
+                    controllerProfile.VirtualType == (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.NintendoSwitchPro)
                 {
                     // DS3 is included even though it may report no gyro or accelerometer. Its
                     // blocks are then dropped unless the virtual type is SwitchPro.
@@ -1415,7 +1414,7 @@ namespace reWASDCommon.MacroCompilers
                                 }
                             }
 
-                            if (controllerType.IsSonyDS3() && controllerProfile.VirtualType != (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.SwitchPro)
+                            if (controllerType.IsSonyDS3() && controllerProfile.VirtualType != (byte)reWASDCommon.Infrastructure.Enums.VirtualGamepadType.NintendoSwitchPro)
                             {
                                 isUseGyroAccelInMacroExist = false;
                             }
