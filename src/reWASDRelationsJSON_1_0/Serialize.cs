@@ -1,22 +1,14 @@
 using Newtonsoft.Json;
-using Newtonsoft.Json.Converters;
-using Newtonsoft.Json.Serialization;
 
 namespace reWASDRelationsJSON_1_0
 {
     /// <summary>
-    /// Writes a relations file as JSON: camelCase names, enums as camelCase strings, unset values
-    /// left out.
+    /// Writes a relations file as JSON, in the same form as a config file (camelCase names, enums
+    /// as camelCase strings, unset values left out).
     /// </summary>
     public static class Serialize
     {
-        internal static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
-        {
-            ContractResolver = new CamelCasePropertyNamesContractResolver(),
-            NullValueHandling = NullValueHandling.Ignore,
-            Formatting = Formatting.Indented,
-            Converters = { new StringEnumConverter(new CamelCaseNamingStrategy()) }
-        };
+        internal static JsonSerializerSettings Settings => reWASDConfigJSON_3_0.Serialize.Settings;
 
         public static string ToJson(this reWASDRelationsJson self)
         {
