@@ -8,7 +8,6 @@ using BelsaZo;
 using Newtonsoft.Json;
 using reWASDCommon.Infrastructure.Enums;
 using reWASDCommon.Infrastructure.KeyBindingsModel;
-using reWASDCommon.Infrastructure.reWASDConfigJSON_3_0;
 using reWASDConfigJSON_3_0;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
@@ -126,16 +125,16 @@ namespace reWASDCommon.Infrastructure.JSONModel
 							BaseRewasdMapping baseRewasdMapping = null;
 							if (mappingList != null && mappingList.Count > 0)
 							{
-								// mapping2 is the mapping keyed directly by the button name and is
-								// only used for hardware remaps; activator mappings are found
-								// through the mask instead.
-								mapping2 = mappingList.Find((Mapping x) => x.Source == button.ToString());
+								// mapping2 is the mapping whose hardware condition names this
+								// button of this device and is only used for hardware remaps;
+								// activator mappings are found through the mask instead.
+								mapping2 = mappingList.Find((Mapping x) => x.Condition?.Hardware?.DeviceId == deviceIndex + 1 && x.Condition.Hardware.ButtonId == (long)button);
 							}
 							if (maskList.Count > 0)
 							{
 								// maskList is dereferenced without a null test, so callers must
 								// pass a list, possibly empty.
-								mask = maskList.Find((Mask x) => x.Condition.Source == button.ToString())?.MaskMask;
+								mask = maskList.Find((Mask x) => x.MaskMask.Set?.Count == 1 && x.MaskMask.Set[0].DeviceId == deviceIndex + 1 && x.MaskMask.Set[0].ButtonId == (long)button)?.MaskMask;
 								if (mask != null)
 								{
 									if (mappingList != null && mappingList.Count > 0)
@@ -474,105 +473,105 @@ namespace reWASDCommon.Infrastructure.JSONModel
 			// any per-direction remap set there.
 			if (mappingList != null && mappingList.Count > 0)
 			{
-				// When both the left and the right direction of a stick are mapped, the whole
-				// stick group is unmapped before the specific swaps below are applied.
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_LEFT_THUMBSTICK_LEFT") && mappingList.Exists((Mapping x) => x.Source == "BTN_LEFT_THUMBSTICK_RIGHT"))
+				// When both axes of a stick are unmapped, the whole stick group is unmapped
+				// before the specific swaps below are applied.
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Left, reWASDConfigJSON_3_0.Axis.X)) && mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Left, reWASDConfigJSON_3_0.Axis.Y)))
 				{
 					bindings.LeftStickDirectionalGroup.Unmap();
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_RIGHT_THUMBSTICK_LEFT") && mappingList.Exists((Mapping x) => x.Source == "BTN_RIGHT_THUMBSTICK_RIGHT"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Right, reWASDConfigJSON_3_0.Axis.X)) && mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Right, reWASDConfigJSON_3_0.Axis.Y)))
 				{
 					bindings.RightStickDirectionalGroup.Unmap();
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_ADDITIONAL_THUMBSTICK_LEFT") && mappingList.Exists((Mapping x) => x.Source == "BTN_ADDITIONAL_THUMBSTICK_RIGHT"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Additional, reWASDConfigJSON_3_0.Axis.X)) && mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Additional, reWASDConfigJSON_3_0.Axis.Y)))
 				{
 					bindings.AdditionalStickDirectionalGroup.Unmap();
 					result = true;
 				}
-				// Each source and target pair stands for one preset swap of stick axes. Checks run
-				// in order, so when several pairs are present the later one wins on the same
-				// direction values.
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_LEFT_THUMBSTICK_LEFT" && x.Target == "BTN_LEFT_THUMBSTICK_DOWN"))
+				// Each axis remap (onto which stick, inverted or not) stands for one preset swap of
+				// stick directions. Checks run in order, so when several are present the later one
+				// wins on the same direction values.
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Left, reWASDConfigJSON_3_0.Axis.Y, StickEnum.Left, true)))
 				{
 					bindings.LeftStickDirectionalGroup.UpDirectionValue.RemapedTo = GamepadButtonDescription.LeftStickDown;
 					bindings.LeftStickDirectionalGroup.DownDirectionValue.RemapedTo = GamepadButtonDescription.LeftStickUp;
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_LEFT_THUMBSTICK_LEFT" && x.Target == "BTN_LEFT_THUMBSTICK_UP"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Left, reWASDConfigJSON_3_0.Axis.Y, StickEnum.Right, false)))
 				{
 					bindings.LeftStickDirectionalGroup.UpDirectionValue.RemapedTo = GamepadButtonDescription.RightStickUp;
 					bindings.LeftStickDirectionalGroup.DownDirectionValue.RemapedTo = GamepadButtonDescription.RightStickDown;
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_LEFT_THUMBSTICK_RIGHT" && x.Target == "BTN_LEFT_THUMBSTICK_DOWN"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Left, reWASDConfigJSON_3_0.Axis.Y, StickEnum.Right, true)))
 				{
 					bindings.LeftStickDirectionalGroup.UpDirectionValue.RemapedTo = GamepadButtonDescription.RightStickDown;
 					bindings.LeftStickDirectionalGroup.DownDirectionValue.RemapedTo = GamepadButtonDescription.RightStickUp;
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_LEFT_THUMBSTICK_RIGHT" && x.Target == "BTN_LEFT_THUMBSTICK_UP"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Left, reWASDConfigJSON_3_0.Axis.X, StickEnum.Left, true)))
 				{
 					bindings.LeftStickDirectionalGroup.LeftDirectionValue.RemapedTo = GamepadButtonDescription.LeftStickRight;
 					bindings.LeftStickDirectionalGroup.RightDirectionValue.RemapedTo = GamepadButtonDescription.LeftStickLeft;
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_LEFT_THUMBSTICK_LEFT" && x.Target == "BTN_LEFT_THUMBSTICK_RIGHT"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Left, reWASDConfigJSON_3_0.Axis.X, StickEnum.Right, false)))
 				{
 					bindings.LeftStickDirectionalGroup.LeftDirectionValue.RemapedTo = GamepadButtonDescription.RightStickLeft;
 					bindings.LeftStickDirectionalGroup.RightDirectionValue.RemapedTo = GamepadButtonDescription.RightStickRight;
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_LEFT_THUMBSTICK_RIGHT" && x.Target == "BTN_LEFT_THUMBSTICK_LEFT"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Left, reWASDConfigJSON_3_0.Axis.X, StickEnum.Right, true)))
 				{
 					bindings.LeftStickDirectionalGroup.LeftDirectionValue.RemapedTo = GamepadButtonDescription.RightStickRight;
 					bindings.LeftStickDirectionalGroup.RightDirectionValue.RemapedTo = GamepadButtonDescription.RightStickLeft;
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_RIGHT_THUMBSTICK_LEFT" && x.Target == "BTN_RIGHT_THUMBSTICK_DOWN"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Right, reWASDConfigJSON_3_0.Axis.Y, StickEnum.Right, true)))
 				{
 					bindings.RightStickDirectionalGroup.UpDirectionValue.RemapedTo = GamepadButtonDescription.RightStickDown;
 					bindings.RightStickDirectionalGroup.DownDirectionValue.RemapedTo = GamepadButtonDescription.RightStickUp;
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_RIGHT_THUMBSTICK_LEFT" && x.Target == "BTN_RIGHT_THUMBSTICK_UP"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Right, reWASDConfigJSON_3_0.Axis.Y, StickEnum.Left, false)))
 				{
 					bindings.RightStickDirectionalGroup.UpDirectionValue.RemapedTo = GamepadButtonDescription.LeftStickUp;
 					bindings.RightStickDirectionalGroup.DownDirectionValue.RemapedTo = GamepadButtonDescription.LeftStickDown;
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_RIGHT_THUMBSTICK_RIGHT" && x.Target == "BTN_RIGHT_THUMBSTICK_DOWN"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Right, reWASDConfigJSON_3_0.Axis.Y, StickEnum.Left, true)))
 				{
 					bindings.RightStickDirectionalGroup.UpDirectionValue.RemapedTo = GamepadButtonDescription.LeftStickDown;
 					bindings.RightStickDirectionalGroup.DownDirectionValue.RemapedTo = GamepadButtonDescription.LeftStickUp;
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_RIGHT_THUMBSTICK_RIGHT" && x.Target == "BTN_RIGHT_THUMBSTICK_UP"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Right, reWASDConfigJSON_3_0.Axis.X, StickEnum.Right, true)))
 				{
 					bindings.RightStickDirectionalGroup.LeftDirectionValue.RemapedTo = GamepadButtonDescription.RightStickRight;
 					bindings.RightStickDirectionalGroup.RightDirectionValue.RemapedTo = GamepadButtonDescription.RightStickLeft;
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_RIGHT_THUMBSTICK_LEFT" && x.Target == "BTN_RIGHT_THUMBSTICK_RIGHT"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Right, reWASDConfigJSON_3_0.Axis.X, StickEnum.Left, false)))
 				{
 					bindings.RightStickDirectionalGroup.LeftDirectionValue.RemapedTo = GamepadButtonDescription.LeftStickLeft;
 					bindings.RightStickDirectionalGroup.RightDirectionValue.RemapedTo = GamepadButtonDescription.LeftStickRight;
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_RIGHT_THUMBSTICK_RIGHT" && x.Target == "BTN_RIGHT_THUMBSTICK_LEFT"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Right, reWASDConfigJSON_3_0.Axis.X, StickEnum.Left, true)))
 				{
 					bindings.RightStickDirectionalGroup.LeftDirectionValue.RemapedTo = GamepadButtonDescription.LeftStickRight;
 					bindings.RightStickDirectionalGroup.RightDirectionValue.RemapedTo = GamepadButtonDescription.LeftStickLeft;
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_ADDITIONAL_THUMBSTICK_LEFT" && x.Target == "BTN_ADDITIONAL_THUMBSTICK_DOWN"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Additional, reWASDConfigJSON_3_0.Axis.Y, StickEnum.Additional, true)))
 				{
 					bindings.AdditionalStickDirectionalGroup.UpDirectionValue.RemapedTo = GamepadButtonDescription.AdditionalStickDown;
 					bindings.AdditionalStickDirectionalGroup.DownDirectionValue.RemapedTo = GamepadButtonDescription.AdditionalStickUp;
 					result = true;
 				}
-				if (mappingList.Exists((Mapping x) => x.Source == "BTN_ADDITIONAL_THUMBSTICK_LEFT" && x.Target == "BTN_ADDITIONAL_THUMBSTICK_RIGHT"))
+				if (mappingList.Exists((Mapping x) => this.IsStickAxisMapping(x, deviceIndex, StickEnum.Additional, reWASDConfigJSON_3_0.Axis.X, StickEnum.Additional, true)))
 				{
 					bindings.AdditionalStickDirectionalGroup.LeftDirectionValue.RemapedTo = GamepadButtonDescription.AdditionalStickRight;
 					bindings.AdditionalStickDirectionalGroup.RightDirectionValue.RemapedTo = GamepadButtonDescription.AdditionalStickLeft;

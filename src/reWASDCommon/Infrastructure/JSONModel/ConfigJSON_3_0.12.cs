@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace reWASDCommon.Infrastructure.JSONModel
 {
-    public class ConfigJSON_3_0
+    public partial class ConfigJSON_3_0
     {
         /// <summary>
         /// Rebuilds the multi-button combination bindings of one layer into maskItemCollection. It

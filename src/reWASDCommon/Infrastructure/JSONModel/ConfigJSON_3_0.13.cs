@@ -8,46 +8,20 @@ using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingTouchpadGroups;
 using XBEliteWPF.Infrastructure.reWASDMapping;
-using XBEliteWPF.Infrastructure.ControllerWatcher;
-using JalraLia.NET.Common.Helpers;
 using BelsaZo;
 using reWASDConfigJSON_3_0;
 using XBEliteWPF;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.OverlayMenu;
-using XBEliteWPF.Infrastructure.Misc.LED;
-using XBEliteWPF.Infrastructure.Misc.Lightbar;
-using XBEliteWPF.Infrastructure.Misc.Lightbar.Ranges;
-using XBEliteWPF.Infrastructure.Misc.Rumble;
-using XBEliteWPF.Infrastructure.Misc.RumbleIntensity;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using RadialMenuSector = XBEliteWPF.Infrastructure.KeyBindingsModel.OverlayMenu.SectorItem;
 using Point = System.Windows.Point;
-using XBEliteWPF.Infrastructure.Misc.LED.Colors;
-using static XBEliteWPF.Infrastructure.Misc.LED.Colors.ColorConverter;
 using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Wrappers;
-using XBEliteWPF.Infrastructure.Misc.DS5AdaptiveTriggers;
-using XBEliteWPF.Infrastructure.Misc.DS5.Adaptive;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups.Pads.Touchpad;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups.Pads;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups.Motion;
-using XBEliteWPF.Infrastructure.Misc;
-using XBEliteWPF.Infrastructure.Misc.CircleEvents;
-using XBEliteWPF.Infrastructure.Misc.CircleEvents.XBCircleStages;
-using XBEliteWPF.Infrastructure.Misc.DivStuff;
-using XBEliteWPF.Infrastructure.Misc.MotionInputModes;
-using XBEliteWPF.Infrastructure.reWASDMapping.DS5;
-using XBEliteWPF.Infrastructure.Misc.MotionModes;
 using Newtonsoft.Json;
-using XBEliteWPF.Infrastructure.ControllerWatcher.Logger;
 using System.Security.Cryptography;
-using XBEliteWPF.Infrastructure.Misc.ClosedCaptioning;
 using JsonSubTypes;
 using JalraLia.NET.Common.ColorStuff;
-using XBEliteWPF.JinxCore;
-using XBEliteWPF.Infrastructure.reWASDMapping.UseFulMaps;
 
 namespace reWASDCommon.Infrastructure.JSONModel
 {
@@ -179,7 +153,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                     {
                         switch (jsonSector.RadialMenuIcon.IconTypeJson)
                         {
-                            case XBEliteWPF.Infrastructure.KeyBindingsModel.OverlayMenu.IconType.Standard:
+                            case IconTypeJson.Standard:
                                 {
                                     // Standard icons are matched by Resource string against the
                                     // known icon list. An unknown resource leaves SelectedIcon
@@ -196,8 +170,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                                     }
                                 }
                                 break;
-                            case XBEliteWPF.Infrastructure.KeyBindingsModel.OverlayMenu.IconType.Custom: break;
-                            case XBEliteWPF.Infrastructure.KeyBindingsModel.OverlayMenu.IconType.Disabled: break;
+                            case IconTypeJson.User: break;
                         }
                     }
                 }
@@ -323,22 +296,8 @@ namespace reWASDCommon.Infrastructure.JSONModel
                 // Shift index 0 collects no mappings, so no sector in the menu gets a binding.
                 if (radialMenuShiftIndex > 0)
                 {
-                    radialMenuShiftMappingList = jsonMappingListFull.FindAll(x =>
-                   {
-                       var rewasdShiftingConditionTypes = new reWASDConfigJSON_3_0.ShiftingConditionType?[] {
-                                reWASDConfigJSON_3_0.ShiftingConditionType.ShiftAnd,
-                                reWASDConfigJSON_3_0.ShiftingConditionType.ShiftOr,
-                                reWASDConfigJSON_3_0.ShiftingConditionType.ShiftNot,
-                                null
-                            };
-
-                       // A mapping counts when it sits on the radial-menu shift and its ShiftMode
-                       // is And, Or, Not or absent. A null ShiftMode is already in the array, so
-                       // the second test adds no further cases.
-                       return x?.Condition?.Mask?.Shift == radialMenuShiftIndex &&
-                              (rewasdShiftingConditionTypes.Contains(x?.Condition?.Mask?.ShiftMode) ||
-                              (x.Condition?.Mask?.Shift != null && x.Condition?.Mask?.ShiftMode == null));
-                   });
+                    // The radial-menu layer's mappings are the ones written with its shift id.
+                    radialMenuShiftMappingList = jsonMappingListFull.FindAll(x => x?.Condition?.ShiftId == radialMenuShiftIndex);
                 }
             }
 

@@ -47,11 +47,14 @@ namespace reWASDCommon.Infrastructure.JSONModel
                 }
             }
 
+            // Only the keys this device reports are read: its slot (standard, multimedia or mouse)
+            // decides the category, as CalculatePeripheralDeviceIndex gave it when writing.
             foreach (var keyScanCode in KeyScanCodeV2.SCAN_CODE_TABLE.Where(ksc => {
-                return ksc.KeyScanCodeCategory == KeyScanCodeCategory.KeyboardStandart
+                return (ksc.KeyScanCodeCategory == KeyScanCodeCategory.KeyboardStandart
                 || ksc.KeyScanCodeCategory == KeyScanCodeCategory.KeyboardConsumer
                 || ksc.KeyScanCodeCategory == KeyScanCodeCategory.KeyboardSystem
-                || ksc.KeyScanCodeCategory == KeyScanCodeCategory.MouseDigital;
+                || ksc.KeyScanCodeCategory == KeyScanCodeCategory.MouseDigital)
+                && CalculatePeripheralDeviceIndex((byte)(deviceIndex / 10), ksc.KeyScanCodeCategory) == deviceIndex;
             }).ToList())
             {
                 bool isThisKeyScanAdded = false;
@@ -84,12 +87,10 @@ namespace reWASDCommon.Infrastructure.JSONModel
                 //chosing suitable keyboard scan-code/mouse button mapping
                 if (mappingList?.Count > 0)//Rule #4
                 {
-                    //checking - if there is mask, emulation of which we want to get
+                    //checking - if there is a hardware mapping of this key on this device
                     baseKeyScanMapping = mappingList.Find(x =>
-                        x.IsKeyScanCodeMapping &&
-                        x.Hardware.Keys == keyScanCode.KeyScanCode &&
-                        x.Target.IsGamepadButton &&
-                        x.Target.ButtonType == XBEliteWPF.Infrastructure.reWASDMapping.ActivatorType.Single
+                        x.Condition?.Hardware?.DeviceId == deviceIndex + 1 &&
+                        x.Condition.Hardware.ButtonId == button
                     );
                 }
 
@@ -97,26 +98,20 @@ namespace reWASDCommon.Infrastructure.JSONModel
                 //chosing suitable mask
                 if (maskList?.Count > 0)
                 {
-                    // Only the first button of each mask's set is compared; masks whose set is
-                    // null never match.
-                    currMask = maskList.Find(x => x.MaskMask.Set?[0].ButtonId == button).MaskMask;
+                    // Only single-button masks count; masks whose set is null (radial menu) or
+                    // holds a combination never match.
+                    currMask = maskList.Find(x => x.MaskMask.Set?.Count == 1 && x.MaskMask.Set[0].ButtonId == button)?.MaskMask;
                     if (currMask != default)
                     {
                         //checking - if there is emulation of keyboard button from mask
                         if (mappingList?.Count > 0)//Rule #3
                         {
                             maskMappingList = mappingList.FindAll(x =>
-                                    x.IsKeyScanCodeMapping &&
-                                    x.Condition.Mask?.Id == currMask.Id &&
-                                    x.Target.IsGamepadButton &&
-                                    x.Target.ButtonType == XBEliteWPF.Infrastructure.reWASDMapping.ActivatorType.Single
+                                    x.Condition?.Mask?.Id == currMask.Id
                             );
                             //mask single activator mapping
                             maskMapping = mappingList.Find(x =>
-                                x.IsKeyScanCodeMapping &&
-                                x.Condition.Mask?.Id == currMask.Id &&
-                                x.Target.IsGamepadButton &&
-                                x.Target.ButtonType == XBEliteWPF.Infrastructure.reWASDMapping.ActivatorType.Single &&
+                                x.Condition?.Mask?.Id == currMask.Id &&
                                 x.Condition.Mask.Activator?.Type == reWASDConfigJSON_3_0.ActivatorType.Single
                             );
                         }
@@ -221,7 +216,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
             if (isMouse)
             {
-                var hardwareDevice = GetPeripheralHardware(ref rewasdJson, groupIndex, deviceIndex, "mouse", default, false);
+                var hardwareDevice = GetPeripheralHardware(ref rewasdJson, groupIndex, (byte)(deviceIndex + 1), "mouse", default, false);
                 reWASDConfigJSON_3_0.HardwareDeviceDefault? hardwareDefault = default;
 
                 //reWASD 6.0: mouse hardware are the same
@@ -286,19 +281,17 @@ namespace reWASDCommon.Infrastructure.JSONModel
                             //Rule #4
                             if (mappingList?.Count > 0)
                             {
-                                //checking - if there is mask, emulation of which we want to get
+                                //checking - if there is a hardware mapping of this button on this device
                                 baseButtonMapping = mappingList.Find(x =>
-                                    x.IsGamepadMapping &&
-                                    x.Hardware.Button == gamepadButtonDescription.ButtonId &&
-                                    x.Target.IsGamepadButton &&
-                                    x.Target.ButtonType == XBEliteWPF.Infrastructure.reWASDMapping.ActivatorType.Single
+                                    x.Condition?.Hardware?.DeviceId == deviceIndex + 1 &&
+                                    x.Condition.Hardware.ButtonId == gamepadButtonDescription.ButtonId
                                 );
                             }
 
                             //chosing suitable mask
                             if (maskList?.Count > 0)
                             {
-                                currMask = maskList.Find(x => x.MaskMask.Set?[0].ButtonId == gamepadButtonDescription.ButtonId).MaskMask;
+                                currMask = maskList.Find(x => x.MaskMask.Set?.Count == 1 && x.MaskMask.Set[0].ButtonId == gamepadButtonDescription.ButtonId)?.MaskMask;
                                 if (currMask != default)
                                 {
                                     //checking - if there is emulation of mouse stick/scroll from mask
@@ -415,7 +408,9 @@ namespace reWASDCommon.Infrastructure.JSONModel
                 }
 
                 // Does the target banding have the mouse direcitonal binded to something. Delete banding if so - to prevent vibing.
-                if (mappingList?.Count > 0 && mappingList.Exists(x => x.IsMouseXMapping) && mappingList.Exists(x => x.IsMouseYMapping) && bindings.MouseDirectionalGroup != null)
+                // (a hardware mapping of this mouse's X and of its Y direction)
+                if (mappingList?.Count > 0 && mappingList.Exists(x => x.Condition?.Hardware?.DeviceId == deviceIndex + 1 && ((GamepadButton)(x.Condition.Hardware.ButtonId ?? 0)).IsMouseStickXAxis())
+                    && mappingList.Exists(x => x.Condition?.Hardware?.DeviceId == deviceIndex + 1 && ((GamepadButton)(x.Condition.Hardware.ButtonId ?? 0)).IsMouseStickYAxis()) && bindings.MouseDirectionalGroup != null)
                 {
                     bindings.MouseDirectionalGroup.Unmap();
 

@@ -5,17 +5,15 @@ using System.Collections.Generic;
 using JalraLia.NET.Common.Utils;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.Bindings;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.Mask;
 using reWASDCommon.Infrastructure.Enums;
 using XBEliteWPF.Services;
-using XBEliteWPF.Services.Localization;
 
 #endregion
 
 namespace reWASDCommon.Infrastructure.JSONModel
 {
-    public class ConfigJSON_3_0
+    public partial class ConfigJSON_3_0
     {
         private bool WriteVirtualDeviceSettings(ConfigData configData)
         {

@@ -5,16 +5,7 @@ using System.Runtime.CompilerServices;
 using JalraLia.NET.Common.Utils;
 using reWASDCommon.Infrastructure.Enums;
 using reWASDCommon.Infrastructure.RadialMenu.Utils;
-using reWASDCommon.Infrastructure.States;
 using reWASDCommon.Utils;
-using reWASDUI.Config;
-using XBEliteWPF.Core;
-using XBEliteWPF.DeviceDatabase;
-using XBEliteWPF.Infrastructure.States;
-using XBEliteWPF.Infrastructure.XBConfig.Export;
-using XBEliteWPF.Infrastructure.XBConfig.Import;
-using XBEliteWPF.Infrastructure.XBConfig.Import.Helpers;
-using XBEliteWPF.ModelsEditing;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;
 using XBEliteWPF.Infrastructure;
@@ -50,7 +41,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
             catch (Exception exc)
             {
                 Tracer.TraceWrite("reWASDconfigWrapperJSON_3.0_write: IsPresetBindingsEqualToUserConfig return exception",
-                    isPopupVisible: false);
+                    false);
                 Tracer.TraceException(exc, nameof(WriteBindingsToFile));
             }
 
@@ -77,7 +68,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
             {
                 Tracer.TraceWrite(
                     "reWASDconfigWrapperJSON_3.0_write: json object is NULL (error, skip saving config file)",
-                    isPopupVisible: false);
+                    false);
                 return false;
             }
 
@@ -85,7 +76,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
             if (configJsonShiftList == null)
             {
                 Tracer.TraceWrite("reWASDconfigWrapperJSON_3.0_write: writing shifts failed",
-                    isPopupVisible: false);
+                    false);
                 return false;
             }
 
@@ -93,7 +84,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
             if (configJsonMaskList == null)
             {
                 Tracer.TraceWrite("reWASDconfigWrapperJSON_3.0_write: writing masks failed",
-                    isPopupVisible: false);
+                    false);
                 return false;
             }
 
@@ -106,7 +97,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
             if (config == null)
             {
                 Tracer.TraceWrite("reWASDconfigWrapperJSON_3.0_write: json config is NULL (error, skip saving config file)",
-                    isPopupVisible: false);
+                    false);
                 return false;
             }
 
@@ -158,7 +149,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                     if (configProcessNames == null)
                     {
                         Tracer.TraceWrite("reWASDconfigWrapperJSON_3.0_write: json process names is NULL (error, skip saving config file)",
-                            isPopupVisible: false);
+                            false);
                         return false;
                     }
 
@@ -182,7 +173,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
             if (configJsonDevices == null)
             {
                 Tracer.TraceWrite("reWASDconfigWrapperJSON_3.0_write: json devices is NULL (error, skip saving config file)",
-                    isPopupVisible: false);
+                    false);
                 return false;
             }
 
@@ -190,7 +181,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
             if (configJsonDevicesHardwareGroupsList == null)
             {
                 Tracer.TraceWrite("reWASDconfigWrapperJSON_3.0_write: json peripheral groups hardware is NULL (error, skip saving config file)",
-                    isPopupVisible: false);
+                    false);
                 return false;
             }
 
@@ -199,7 +190,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
             if (configJsonDevicesHardwareList == null)
             {
                 Tracer.TraceWrite("reWASDconfigWrapperJSON_3.0_write: json hardware is NULL (error, skip saving config file)",
-                    isPopupVisible: false);
+                    false);
                 return false;
             }
             // The device list is emptied so devices from an earlier write are not carried into
@@ -267,14 +258,14 @@ namespace reWASDCommon.Infrastructure.JSONModel
                 if (!WriteVirtualDeviceSettings(configData))
                 {
                     Tracer.TraceWrite("reWASDconfigWrapperJSON_3.0_write: writing virtual gamepad settings failed",
-                        isPopupVisible: false);
+                        false);
                 }
             }
             catch (Exception exc)
             {
                 Tracer.TraceException(exc, nameof(WriteBindingsToFile));
                 Tracer.TraceWrite("reWASDconfigWrapperJSON_3.0_write: writing virtual gamepad settings failed",
-                    isPopupVisible: false);
+                    false);
             }
 
             try
@@ -282,14 +273,14 @@ namespace reWASDCommon.Infrastructure.JSONModel
                 if (!WriteLedSettings(configData))
                 {
                     Tracer.TraceWrite("reWASDconfigWrapperJSON_3.0_write: writing LED settings failed",
-                        isPopupVisible: false);
+                        false);
                 }
             }
             catch (Exception exc)
             {
                 Tracer.TraceException(exc, nameof(WriteBindingsToFile));
                 Tracer.TraceWrite("reWASDconfigWrapperJSON_3.0_write: writing LED settings failed",
-                    isPopupVisible: false);
+                    false);
             }
 
             // Cleared before devices and masks are written, so conditions left by an earlier call
@@ -344,7 +335,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                     {
                         Tracer.TraceWrite(
                             "reWASDconfigWrapperJSON_3.0_write: write gamepad failed",
-                            isPopupVisible: false);
+                            false);
                         return false;
                     }
 
@@ -368,13 +359,13 @@ namespace reWASDCommon.Infrastructure.JSONModel
                         if (isGamepadControllerBindingsKeyboardConsumerPresent)
                         {
                             if (!WritePeripheralBindingsToFile(hardwareGamepadIncludeIndex,
-                                    hardwareGamepadIndex, isMouseDev: false, ref joystickScale,
+                                    hardwareGamepadIndex, isMouse: false, ref joystickScale,
                                     ControllerFamily.Keyboard,
                                     item.MainXBBindingCollection, shiftModificatorDictionary, createRadialMenuShift))
                             {
                                 Tracer.TraceWrite(
                                     "reWASDconfigWrapperJSON_3.0_write: write keyboard (gamepad subconfig) failed",
-                                    isPopupVisible: false);
+                                    false);
                                 return false;
                             }
 
@@ -385,13 +376,13 @@ namespace reWASDCommon.Infrastructure.JSONModel
                         if (isGamepadControllerMouseDirectionGroupsUnmapped)
                         {
                             if (!WritePeripheralBindingsToFile(hardwareGamepadIncludeIndex,
-                                    hardwareGamepadIndex, isMouseDev: true, ref joystickScale,
+                                    hardwareGamepadIndex, isMouse: true, ref joystickScale,
                                     ControllerFamily.Mouse,
                                     item.MainXBBindingCollection, shiftModificatorDictionary, createRadialMenuShift))
                             {
                                 Tracer.TraceWrite(
                                     "reWASDconfigWrapperJSON_3.0_write: write mouse (gamepad subconfig) failed",
-                                    isPopupVisible: false);
+                                    false);
                                 return false;
                             }
 
@@ -412,7 +403,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
             {
                 Tracer.TraceWrite(
                     "reWASDconfigWrapperJSON_3.0_write: write gamepad mask devices failed",
-                    isPopupVisible: false);
+                    false);
                 return false;
             }
 
@@ -435,12 +426,12 @@ namespace reWASDCommon.Infrastructure.JSONModel
                     };
                     configJsonDevicesHardwareGroupsList.Add(jsonHardwareGroup);
                     if (!WritePeripheralBindingsToFile(hardwareGamepadIncludeIndex, hardwareGamepadIndex,
-                            isMouseDev: false, ref joystickScale, item.ControllerFamily, item.MainXBBindingCollection,
+                            isMouse: false, ref joystickScale, item.ControllerFamily, item.MainXBBindingCollection,
                             shiftModificatorDictionary, createRadialMenuShift))
                     {
                         Tracer.TraceWrite(
                             "reWASDconfigWrapperJSON_3.0_write: write keyboard failed",
-                            isPopupVisible: false);
+                            false);
                         return false;
                     }
 
@@ -460,7 +451,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
             {
                 Tracer.TraceWrite(
                     "reWASDconfigWrapperJSON_3.0_write: write keyboard mask devices failed",
-                    isPopupVisible: false);
+                    false);
                 return false;
             }
 
@@ -484,12 +475,12 @@ namespace reWASDCommon.Infrastructure.JSONModel
                     };
                     configJsonDevicesHardwareGroupsList.Add(jsonHardwareGroup);
                     if (!WritePeripheralBindingsToFile(hardwareGamepadIncludeIndex, hardwareGamepadIndex,
-                            isMouseDev: true, ref joystickScale, item.ControllerFamily, item.MainXBBindingCollection,
+                            isMouse: true, ref joystickScale, item.ControllerFamily, item.MainXBBindingCollection,
                             shiftModificatorDictionary, createRadialMenuShift))
                     {
                         Tracer.TraceWrite(
                             "reWASDconfigWrapperJSON_3.0_write: write mouse failed",
-                            isPopupVisible: false);
+                            false);
                         return false;
                     }
 
@@ -507,7 +498,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
             {
                 Tracer.TraceWrite(
                     "reWASDconfigWrapperJSON_3.0_write: write mouse mask devices failed",
-                    isPopupVisible: false);
+                    false);
                 return false;
             }
 
@@ -518,7 +509,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
             {
                 Tracer.TraceWrite(
                     "reWASDconfigWrapperJSON_3.0_write: write masks failed",
-                    isPopupVisible: false);
+                    false);
                 return false;
             }
 
@@ -565,9 +556,9 @@ namespace reWASDCommon.Infrastructure.JSONModel
                 foreach (KeyValuePair<int, ShiftModificator> shiftModificator in shiftModificatorDictionary.Where(x =>
                              x.Key > 0))
                 {
-                    // The shift list is indexed directly by shift key here. Keys at or past the
-                    // list count get no trigger set.
-                    if (shiftModificator.Key < configJsonShiftList.Count)
+                    // Shifts 1..19 were added in order at list indexes 0..18, so shift key k sits
+                    // at index k - 1. Keys past the list count get no trigger set.
+                    if (shiftModificator.Key <= configJsonShiftList.Count)
                     {
                         if (shiftModificator.Value.IsGamepad && !shiftModificator.Value.IsMouseButton)
                         {
@@ -594,11 +585,11 @@ namespace reWASDCommon.Infrastructure.JSONModel
                                     shiftSet.Description = gamepadButtonDescription;
                                 }
 
-                                configJsonShiftList[shiftModificator.Key].ShiftShift.Set =
+                                configJsonShiftList[shiftModificator.Key - 1].ShiftShift.Set =
                                     new List<reWASDConfigJSON_3_0.Set>() { shiftSet };
                                 if (shiftModificator.Value.IsToggle)
                                 {
-                                    configJsonShiftList[shiftModificator.Key].ShiftShift.Type =
+                                    configJsonShiftList[shiftModificator.Key - 1].ShiftShift.Type =
                                         reWASDConfigJSON_3_0.ShiftTypeJson.Toggle;
                                 }
                             }
@@ -629,11 +620,11 @@ namespace reWASDCommon.Infrastructure.JSONModel
                                         shiftSet.Description = desc;
                                     }
 
-                                    configJsonShiftList[shiftModificator.Key].ShiftShift.Set =
+                                    configJsonShiftList[shiftModificator.Key - 1].ShiftShift.Set =
                                         new List<reWASDConfigJSON_3_0.Set>() { shiftSet };
                                     if (shiftModificator.Value.IsToggle)
                                     {
-                                        configJsonShiftList[shiftModificator.Key].ShiftShift.Type =
+                                        configJsonShiftList[shiftModificator.Key - 1].ShiftShift.Type =
                                             reWASDConfigJSON_3_0.ShiftTypeJson.Toggle;
                                     }
                                 }
@@ -654,11 +645,11 @@ namespace reWASDCommon.Infrastructure.JSONModel
                                         shiftSet.Description = desc;
                                     }
 
-                                    configJsonShiftList[shiftModificator.Key].ShiftShift.Set =
+                                    configJsonShiftList[shiftModificator.Key - 1].ShiftShift.Set =
                                         new List<reWASDConfigJSON_3_0.Set>() { shiftSet };
                                     if (shiftModificator.Value.IsToggle)
                                     {
-                                        configJsonShiftList[shiftModificator.Key].ShiftShift.Type =
+                                        configJsonShiftList[shiftModificator.Key - 1].ShiftShift.Type =
                                             reWASDConfigJSON_3_0.ShiftTypeJson.Toggle;
                                     }
                                 }
@@ -685,11 +676,11 @@ namespace reWASDCommon.Infrastructure.JSONModel
                                         shiftSet.Description = desc;
                                     }
 
-                                    configJsonShiftList[shiftModificator.Key].ShiftShift.Set =
+                                    configJsonShiftList[shiftModificator.Key - 1].ShiftShift.Set =
                                         new List<reWASDConfigJSON_3_0.Set>() { shiftSet };
                                     if (shiftModificator.Value.IsToggle)
                                     {
-                                        configJsonShiftList[shiftModificator.Key].ShiftShift.Type =
+                                        configJsonShiftList[shiftModificator.Key - 1].ShiftShift.Type =
                                             reWASDConfigJSON_3_0.ShiftTypeJson.Toggle;
                                     }
                                 }
@@ -714,7 +705,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                 {
                     Tracer.TraceWrite(
                         "reWASDconfigWrapperJSON_3.0_write: write RadialMenu failed",
-                        isPopupVisible: false);
+                        false);
                 }
             }
             #endregion
@@ -744,7 +735,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                     // result simply means no mapping refers to the shift.
                     List<reWASDConfigJSON_3_0.Mapping> configJsonMappingList = JsonGetMappingList(ref configJson, false);
                     if (configJsonMappingList?.Exists(x =>
-                            x.Condition.Binding != null && x.Condition.Binding.ShiftId == shiftIndex) ?? false)
+                            x.Condition?.ShiftId == shiftIndex) ?? false)
                     {
                         hasLuaContent = true;
                     }

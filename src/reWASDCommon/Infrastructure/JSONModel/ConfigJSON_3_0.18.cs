@@ -2,7 +2,6 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
-using ReWASDEngine;
 using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;
@@ -13,22 +12,16 @@ using System.Runtime.Versioning;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using System.Windows;
-using reWASDCommon.Infrastructure.Constants;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.Infrastructure.GamepadTemplatesPath;
-using reWASDCommon.Infrastructure.GamepadTemplatesPath.Interfaces;
-using reWASDCommon.Infrastructure.Helpers;
 using XBEliteWPF.Utils.Extensions;
-using XBEliteWPF.Utils.Other.HttpRequest;
 using XBEliteWPF.Utils.XBUtilModel;
 
 namespace reWASDCommon.Infrastructure.JSONModel
 {
     public partial class ConfigJSON_3_0
     {
-        private async void SaveToFile(string fileName, string jsonString)
+        private async Task SaveToFile(string fileName, string jsonString)
         {
-            // Runs on a worker thread so the caller is not blocked while the file is written.
             await Task.Run(delegate
             {
                 using StreamWriter streamWriter = new StreamWriter(fileName);
@@ -38,15 +31,15 @@ namespace reWASDCommon.Infrastructure.JSONModel
         }
 
         /// <summary>
-        /// Returns true once the background write has been started, not when it has finished; only
-        /// exceptions thrown before the write is handed off are returned in exception.
+        /// Returns once the file is written, so callers may read it back at once; a failed write
+        /// is returned in exception.
         /// </summary>
         private bool SaveToFile(string fileName, string jsonString, out Exception exception)
         {
             exception = null;
             try
             {
-                SaveToFile(fileName, jsonString);
+                Task.Run(() => SaveToFile(fileName, jsonString)).GetAwaiter().GetResult();
                 return true;
             }
             catch (Exception ex)

@@ -5,7 +5,7 @@ using System.Linq;
 namespace reWASDCommon.Infrastructure.JSONModel
 {
     using reWASDCommon.Infrastructure.Enums;
-    using reWASDCommon.Infrastructure.JSONModel.reWASDConfigJSON_3_0;
+    using reWASDConfigJSON_3_0;
     using XBEliteWPF.Infrastructure;
     using XBEliteWPF.Infrastructure.KeyBindingsModel;
     using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB;
@@ -356,11 +356,11 @@ namespace reWASDCommon.Infrastructure.JSONModel
 								// parses to a direction.
 								if (item.Value.MappedKey.IsMouseDirection &&
 								    GetMouseDirection(item.Value.MappedKey.Description,
-									    out Infrastructure.JSONModel.reWASDConfigJSON_3_0.Direction direction))
+									    out global::reWASDConfigJSON_3_0.Direction direction))
 									keyboard.Mouse.Direction = direction;
 								if (item.Value.MappedKey.IsMouseWheel &&
 								    GetMouseWheelDirection(item.Value.MappedKey.Description,
-									    out Infrastructure.JSONModel.reWASDConfigJSON_3_0.Direction
+									    out global::reWASDConfigJSON_3_0.Direction
 										    wheelDirection))
 									keyboard.Mouse.Wheel = wheelDirection;
 							}
@@ -387,12 +387,12 @@ namespace reWASDCommon.Infrastructure.JSONModel
 									}
 									if (item.Value.MappedKey.IsMouseDirection)
 									{
-										if (GetMouseDirection(item.Value.MappedKey.Description, out Infrastructure.JSONModel.reWASDConfigJSON_3_0.Direction direction))
+										if (GetMouseDirection(item.Value.MappedKey.Description, out global::reWASDConfigJSON_3_0.Direction direction))
 											keyboard1.Mouse.Direction = direction;
 									}
 									if (item.Value.MappedKey.IsMouseWheel)
 									{
-										if (GetMouseWheelDirection(item.Value.MappedKey.Description, out Infrastructure.JSONModel.reWASDConfigJSON_3_0.Direction direction))
+										if (GetMouseWheelDirection(item.Value.MappedKey.Description, out global::reWASDConfigJSON_3_0.Direction direction))
 											keyboard1.Mouse.Wheel = direction;
 									}
 								}
@@ -663,11 +663,11 @@ namespace reWASDCommon.Infrastructure.JSONModel
 										}
 										if (keyBinding.KeyScanCode.IsMouseDirection &&
 										    GetMouseDirection(keyBinding.KeyScanCode.Description,
-											    out Infrastructure.JSONModel.reWASDConfigJSON_3_0.Direction direction))
+											    out global::reWASDConfigJSON_3_0.Direction direction))
 											globalMacro.Mouse.Direction = direction;
 										if (keyBinding.KeyScanCode.IsMouseWheel &&
 										    GetMouseWheelDirection(keyBinding.KeyScanCode.Description,
-											    out Infrastructure.JSONModel.reWASDConfigJSON_3_0.Direction
+											    out global::reWASDConfigJSON_3_0.Direction
 												    wheelDirection))
 											globalMacro.Mouse.Wheel = wheelDirection;
 									}

@@ -959,7 +959,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
             // The mapping is only stored when it carries output. A binding whose only content was
             // unwritable steps leaves no entry.
-            if (map.Macros != null || map.Hardware != null || map.MouseRegion != null || map.JumpToLayer != null || !string.IsNullOrEmpty(map.Description))
+            if (map.Macros != null || map.Hardware != null || map.JumpToLayer != null || !string.IsNullOrEmpty(map.Description))
             {
                 mappings?.Add(map);
             }

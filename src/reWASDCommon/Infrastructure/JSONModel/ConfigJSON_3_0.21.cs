@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using JsonSubTypes;
 using Newtonsoft.Json;
-using reWASDCommon.Infrastructure.JSONModel.Converters;
-using reWASDCommon.Infrastructure.JSONModel.Migration.Keyboard;
 using reWASDConfigJSON_3_0;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.Enums;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups;
-using XBEliteWPF.Models.HID;
 
 namespace reWASDCommon.Infrastructure.JSONModel;
 

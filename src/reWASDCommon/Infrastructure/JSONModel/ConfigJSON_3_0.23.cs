@@ -9,12 +9,10 @@ using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.ControllerBindings;
-using reWASDCommon.Infrastructure.Enums.UserCommandEnums;
 
-using Activator = reWASDCommon.Infrastructure.JSONModel.reWASDConfigJSON_3_0.Activator;
-using Action = reWASDCommon.Infrastructure.JSONModel.reWASDConfigJSON_3_0.Action;
-using Mode = reWASDCommon.Infrastructure.JSONModel.reWASDConfigJSON_3_0.Mode;
-using Stick = XBEliteWPF.Infrastructure.KeyBindingsModel.ControllerBindings.Stick;
+using Activator = reWASDConfigJSON_3_0.Activator;
+using Action = reWASDConfigJSON_3_0.Action;
+using Mode = reWASDConfigJSON_3_0.Mode;
 
 namespace reWASDCommon.Infrastructure.JSONModel
 {
@@ -46,10 +44,8 @@ namespace reWASDCommon.Infrastructure.JSONModel
                 {
                     return;
                 }
-                // Find returns null when no shift has this id, so reading ShiftShift off the
-                // result would throw before the null check below. The check only covers a matching
-                // shift whose ShiftShift is null.
-                parentShift = shifts.Find(x => x.ShiftShift.Id == shiftNum).ShiftShift;
+                // No shift with this id gives null, and nothing is written.
+                parentShift = shifts.Find(x => x.ShiftShift.Id == shiftNum)?.ShiftShift;
                 if (parentShift == null)
                 {
                     return;

@@ -5,27 +5,15 @@ using System.Windows;
 using JalraLia.NET.Common.Utils;
 using reWASDCommon.Infrastructure;
 using reWASDCommon.Infrastructure.Enums;
-using JalraLia.NET.Common.Enums;
-using reWASDCommon.Infrastructure.ApplicationStorage;
-using reWASDCommon.Infrastructure.ApplicationStorage.LED;
 using reWASDCommon.Utils;
 using reWASDEngine;
 using reWASDConfigJSON_3_0;
-using reWASD.PhysicalDevice.MouseHardware.MouseDpiParameters;
 using reWASDCommon.Infrastructure.JSONModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.ControllerBindings;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.DynamicBlock;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.Effect;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.Effect.BindingEffect;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.Mask;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.Properties.ConvertedAndLayeredSetup;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.Properties.Fakes;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.Properties.Settings;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
-using XBEliteWPF.Infrastructure.MouseModel;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
-using XBEliteWPF.Infrastructure.TriggerAction.Modifiers;
 using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Extensions;
 
@@ -66,8 +54,6 @@ namespace reWASDCommon.Infrastructure.JSONModel
                 LayerNum = layerNum;
             }
         }
-
-        private JalraLia.NET.Common.Utils.ObservableDictionary<uint, MaskItemCondition> _maskItemConditionDictionary;
 
         /// <summary>
         /// Writes the keyboard and mouse part of one peripheral into the JSON. It returns false on

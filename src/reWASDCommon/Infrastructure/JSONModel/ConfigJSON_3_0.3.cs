@@ -530,7 +530,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
             // Only the virtual gamepad with id 1 is checked.
             reWASDConfigJSON_3_0.GamepadElement ds4GamepadElement = gamepadElementList.Find(x => x.Id == 1);
 
-            if (ds4GamepadElement == null || ds4GamepadElement.Type != reWASDConfigJSON_3_0.GamepadElement.TypeEnum.DualShock4)
+            if (ds4GamepadElement == null || ds4GamepadElement.Type != reWASDConfigJSON_3_0.GamepadType.Ds4)
             {
                 return;
             }

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.Infrastructure.KeyUtils;
-using reWASDCommon.Utils.DriverUtils;
 using reWASDCommon.Utils.Extensions;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding;

@@ -12,11 +12,6 @@ using XBEliteWPF.Utils.Wrappers;
 using reWASDCommon.Infrastructure.Enums;
 using System.Xml.Serialization;
 using System.Windows.Media;
-using reWASDCommon.KeyBindings.Types.EliteBindings;
-using reWASDCommon.KeyBindings.Types;
-using XBEliteWPF.Infrastructure.BindingTypes;
-using reWASDCommon.HelperClasses;
-using reWASDCommon.ServiceHelpers;
 using System.IO.Compression;
 
 namespace reWASDCommon.Infrastructure.JSONModel

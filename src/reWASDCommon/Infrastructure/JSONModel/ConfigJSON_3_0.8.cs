@@ -1,21 +1,14 @@
 using JalraLia.NET.Common.Utils;
-using reWASDCommon.Data.Models;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.Infrastructure.MacroRecord;
-using reWASDCommon.Infrastructure.RadialMenu.Json;
 using reWASDCommon.Infrastructure.RadialMenu.Utils;
-using reWASDCommon.JSONModel.ConfigJSON.Old;
 using reWASDCommon.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using XBEliteWPF.Data.Models;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.Modifier;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.RecordMacroBinding;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
 using XBEliteWPF.Infrastructure.reWASDMapping;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
@@ -185,7 +178,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                 }
             }
 
-            reWASDConfigJSON_3_0.HardwareDevice[] devicesGeneric = JsonGetDevices(ref rewasdJson, false);
+            reWASDConfigJSON_3_0.Devices devicesGeneric = JsonGetDevices(ref rewasdJson, false);
             if (devicesGeneric != null)
             {
                 //read devices settings
@@ -603,17 +596,19 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
                     // A previous corrupted backup is replaced, so only the latest broken copy is
                     // kept. The move makes room for the default to be written at the original
-                    // path.
+                    // path; a file that is missing has nothing to move.
                     string bakFile = fileName + "_corrupted.bak";
 
-
-                    if (System.IO.File.Exists(bakFile))
+                    if (System.IO.File.Exists(fileName))
                     {
-                        System.IO.File.Delete(bakFile);
-                    }
+                        if (System.IO.File.Exists(bakFile))
+                        {
+                            System.IO.File.Delete(bakFile);
+                        }
 
-                    System.IO.File.Move(fileName, bakFile);
-                    System.IO.File.SetAttributes(bakFile, System.IO.FileAttributes.Normal);
+                        System.IO.File.Move(fileName, bakFile);
+                        System.IO.File.SetAttributes(bakFile, System.IO.FileAttributes.Normal);
+                    }
                     Tracer.TraceWrite("reWASDconfigWrapper_3.0_read: revert JSON config to default.");
 
                     //restore profile with default contents - and try to read it from string

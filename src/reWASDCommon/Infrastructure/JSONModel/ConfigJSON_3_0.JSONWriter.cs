@@ -1,23 +1,16 @@
-using Jitex;
 using reWASDCommon.Infrastructure.Enums;
 using reWASDCommon.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using XBEliteWPF.Infrastructure;
-using XBEliteWPF.Infrastructure.GyroTilt;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB.UniversalActivators;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.AppFilterKeyBindingModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.ControllerBindings;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.MacroBinding;
-using XBEliteWPF.Infrastructure.PeripheralsInfrastructure;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Infrastructure.reWASDMapping.RewasduserCommands;
-using XBEliteWPF.Models;
 using XBEliteWPF.Utils.Extensions;
-using XBEliteWPF.Utils.XBProfiles;
 using XBEliteWPF.Utils.XBUtilModel;
 
 namespace reWASDCommon.Infrastructure.JSONModel
@@ -50,9 +43,8 @@ namespace reWASDCommon.Infrastructure.JSONModel
             {
                 var shifts = JsonGetShiftList(ref jsonConfig, true);
                 if (shifts == null) return;
-                // Find returns the element type's default when no layer has this Id, so the layer
-                // must exist before this call or the member access fails.
-                jsonShift = shifts.Find(x => x.ShiftShift.Id == shiftNum).ShiftShift;
+                // A layer with no entry for this Id gives null, and nothing is written.
+                jsonShift = shifts.Find(x => x.ShiftShift.Id == shiftNum)?.ShiftShift;
                 if (jsonShift == null) return;
             }
 
@@ -291,7 +283,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                                 // A touchpad swipe or zoom remap uses a fixed value of 25.
                                 if (gamepadButton.IsTouchpadSwipeOrZoom()) jso.Gamepad.Value = 25;
 
-                                var description = gamepadButton.GetGamepadButtonDescription();
+                                var description = XBUtils.GetGamepadButtonDescription(gamepadButton);
                                 if (!string.IsNullOrEmpty(description)) jso.Gamepad.Description = description;
                                 jsonMapping.Macros!.Add(jso);
                             }
@@ -363,7 +355,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                             var value = macroTouchSwipe.Duration / 10;
                             jso.Gamepad.Value = (int) value;
 
-                            var description = button.GetGamepadButtonDescription();
+                            var description = XBUtils.GetGamepadButtonDescription(button);
                             if (description != "") jso.Gamepad.Description = description;
 
                             jsonMapping.Macros!.Add(jso);
@@ -385,7 +377,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                             var value = macroTouchZoom.Duration / 10;
                             jso.Gamepad.Value = (int) value;
 
-                            var description = button.GetGamepadButtonDescription();
+                            var description = XBUtils.GetGamepadButtonDescription(button);
                             if (description != "") jso.Gamepad.Description = description;
 
                             jsonMapping.Macros!.Add(jso);
@@ -421,7 +413,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                             if (macroGamepadStick.Relative)
                                 jso.Gamepad.Absolute = false;
 
-                            var description = button.GetGamepadButtonDescription();
+                            var description = XBUtils.GetGamepadButtonDescription(button);
                             if (description != "") jso.Gamepad.Description = description;
 
                             jsonMapping.Macros!.Add(jso);
@@ -469,7 +461,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                         jso.Gamepad.ButtonId = (int) macroGamepadBinding.GamepadButtonDescription.Button;
 
                         var description =
-                            macroGamepadBinding.GamepadButtonDescription.Button.GetGamepadButtonDescription();
+                            XBUtils.GetGamepadButtonDescription(macroGamepadBinding.GamepadButtonDescription.Button);
                         if (description != "") jso.Gamepad.Description = description;
 
                         // In hold-until-release mode each step follows the physical button, so no
@@ -561,7 +553,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                                         if (gamepadButton.IsTouchpadSwipeOrZoom())
                                             jso.Gamepad.Value = 25;
 
-                                        var description = gamepadButton.GetGamepadButtonDescription();
+                                        var description = XBUtils.GetGamepadButtonDescription(gamepadButton);
                                         if (!string.IsNullOrEmpty(description)) jso.Gamepad.Description = description;
 
                                         if (activator.MacroSequence.MacroSequenceType != MacroSequenceType.HoldUntilRelease)
@@ -749,7 +741,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
             // The mapping is added only when it carries at least one kind of output or a
             // description. A mapping that only set activator fields is dropped.
-            if (jsonMapping.Macros != null || jsonMapping.Hardware != null || jsonMapping.MouseRegion != null || jsonMapping.JumpToLayer != null || !string.IsNullOrEmpty(jsonMapping.Description))
+            if (jsonMapping.Macros != null || jsonMapping.Hardware != null || jsonMapping.JumpToLayer != null || !string.IsNullOrEmpty(jsonMapping.Description))
                 mappingList?.Add(jsonMapping);
         }
     }

@@ -1,39 +1,24 @@
 using JalraLia.NET.Common.Utils;
 using Manatee.Json;
-using Manatee.Json.Pointer;
 using Manatee.Json.Schema;
 using Newtonsoft.Json.Serialization;
-using reWASDCommon.Infrastructure.JSONModel.ConfigSerializationV3.BitmapsConverter;
 using reWASDCommon.Infrastructure.KeyBindingsModel;
-using reWASDCommon.Infrastructure.KeyBindingsModel.ExtraSettings;
-using reWASDCommon.MacroInterpreter;
-using reWASDCommon.WindowsPower;
 using reWASDConfigJSON_3_0;
-using ServiceTypes.ReClientApi.v1.req;
-using ServiceTypes.ReservedKeyApi.v1.resp;
-using ServiceTypes.ReWasdControllerService.v1.base_;
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Input;
-using UnityConfigScript = reWASDCommon.Infrastructure.UnityConfiguration.UnityConfigScript;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.ControllerBindings;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.Mask;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XB;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups;
-using XBEliteWPF.TrayInformer;
 using XBEliteWPF.Infrastructure.reWASDMapping;
 using XBEliteWPF.Utils.XBUtilModel;
 using Action = reWASDConfigJSON_3_0.Action;
+using ActivatorType = reWASDCommon.Infrastructure.Enums.ActivatorType;
 using reWASDCommon.Infrastructure.Enums;
-using XBEliteWPF.Infrastructure.ModeSpecific;
-using XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingGroup;
-using KeyInput = reWASDCommon.Infrastructure.KeyBindingsModel.ExtraSettings.KeyInput;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
-using XBEliteWPF.Infrastructure.Generics;
-using reWASDCommon.Utils.JsonMenuItem;
-using reWASDCommon.Infrastructure.JSONModel.ConfigSerializationV3;
 
 namespace reWASDCommon.Infrastructure.JSONModel
 {
