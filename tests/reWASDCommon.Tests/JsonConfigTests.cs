@@ -112,5 +112,28 @@ namespace reWASDCommon.Tests
             Assert.True(schema.Validate(JsonValue.Parse(Sample)).IsValid);
             Assert.False(schema.Validate(JsonValue.Parse(misshapen.ToString())).IsValid);
         }
+
+        // The shipped default profiles are valid configs of the writer's shape.
+        [Fact]
+        public void ShippedDefaultProfilesMatchTheSchemaAndTheModel()
+        {
+            JsonSchema schema = new JsonSerializer().Deserialize<JsonSchema>(JsonValue.Parse(Resource("reWASDCommon.Infrastructure.JSONModel.configjsonschema.ConfigJSONSchema_3.0.json")));
+            foreach (string name in new[] { "Default", "LizardMode", "SteamDeckLizardMode", "DefaultRadialMenu" })
+            {
+                string profile = Resource($"reWASDCommon.Profiles.{name}.rewasd");
+
+                Assert.True(schema.Validate(JsonValue.Parse(profile)).IsValid, name);
+                Assert.True(JToken.DeepEquals(JToken.Parse(profile), JToken.Parse(RewasdJson.FromJson(profile).ToJson())), name);
+            }
+        }
+
+        private static string Resource(string name)
+        {
+            using (var stream = typeof(RewasdJson).Assembly.GetManifestResourceStream(name))
+            using (var reader = new StreamReader(stream))
+            {
+                return reader.ReadToEnd();
+            }
+        }
     }
 }
