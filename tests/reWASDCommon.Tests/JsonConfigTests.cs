@@ -99,13 +99,7 @@ namespace reWASDCommon.Tests
         [Fact]
         public void ShippedSchemaAcceptsAConfigAndRejectsAMisshapenOne()
         {
-            string schemaText;
-            using (var stream = typeof(RewasdJson).Assembly.GetManifestResourceStream("reWASDCommon.Infrastructure.JSONModel.configjsonschema.ConfigJSONSchema_3.0.json"))
-            using (var reader = new StreamReader(stream))
-            {
-                schemaText = reader.ReadToEnd();
-            }
-            JsonSchema schema = new JsonSerializer().Deserialize<JsonSchema>(JsonValue.Parse(schemaText));
+            JsonSchema schema = new JsonSerializer().Deserialize<JsonSchema>(JsonValue.Parse(Resource("reWASDCommon.Infrastructure.JSONModel.configjsonschema.ConfigJSONSchema_3.0.json")));
             JObject misshapen = JObject.Parse(Sample);
             misshapen["masks"][1]["set"][0]["deviceId"] = "first";
 
@@ -126,6 +120,55 @@ namespace reWASDCommon.Tests
                 Assert.True(JToken.DeepEquals(JToken.Parse(profile), JToken.Parse(RewasdJson.FromJson(profile).ToJson())), name);
             }
         }
+
+#if CONFIGJSON_3_0_IN_BUILD
+        // J3 through ConfigJSON_3_0 itself. It needs the binding model and the compiler in the
+        // build; until then this block stays out, and the lead drops the #if after integration.
+        [Fact]
+        public void ConfigIsCheckedBySchemaAndGivesVersionAndAppName()
+        {
+            var configJson = new reWASDCommon.Infrastructure.JSONModel.ConfigJSON_3_0();
+            JObject misshapen = JObject.Parse(Sample);
+            misshapen["devices"]["hardware"][0]["id"] = "one";
+            string valid = TempFile(Sample);
+            string invalid = TempFile(misshapen.ToString());
+            string broken = TempFile("{ \"schemaVersion\": 3.0, \"config\": ");
+
+            Assert.True(configJson.SchemaValidateConfig(valid));
+            Assert.False(configJson.SchemaValidateConfig(invalid));
+            Assert.Equal(3.0, configJson.GetVersionFromFile(valid));
+            Assert.Equal("game.exe", configJson.GetAppNameFromFile(valid));
+            Assert.Equal(0.0, configJson.GetVersionFromFile(broken));
+            Assert.Equal("", configJson.GetAppNameFromFile(broken));
+            Assert.Equal(0.0, configJson.GetVersionFromFile(Path.Combine(Path.GetTempPath(), "missing.rewasd")));
+        }
+
+        // The default profiles: as files, and by the names LoadFromFile takes from the resources.
+        [Fact]
+        public void ShippedDefaultProfilesAreValidConfigs()
+        {
+            var configJson = new reWASDCommon.Infrastructure.JSONModel.ConfigJSON_3_0();
+            foreach (string name in new[] { "Default", "LizardMode", "SteamDeckLizardMode", "DefaultRadialMenu" })
+            {
+                string file = TempFile(Resource($"reWASDCommon.Profiles.{name}.rewasd"));
+
+                Assert.True(configJson.SchemaValidateConfig(file), name);
+                Assert.Equal(3.0, configJson.GetVersionFromFile(file));
+                Assert.Equal("", configJson.GetAppNameFromFile(file));
+            }
+
+            Assert.Equal(3.0, configJson.GetVersionFromFile("Default.rewasd"));
+            Assert.Equal(3.0, configJson.GetVersionFromFile("LizardMode.rewasd"));
+            Assert.Equal(3.0, configJson.GetVersionFromFile("SteamDeckLizardMode.rewasd"));
+        }
+
+        private static string TempFile(string content)
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, content);
+            return file;
+        }
+#endif
 
         private static string Resource(string name)
         {
