@@ -552,10 +552,11 @@ namespace reWASDCommon.MacroCompilers
                         // carries a non-zero flag set.
                         uint featureFlags = sectorItem.XBBinding.FeatureFlags == 0 ? 0x20 : sectorItem.XBBinding.FeatureFlags;
 
+                        var sectorBinding = sectorItem.XBBinding;
                         if (!AddMacrosToList(ref controllerProfile,
                                              ref macroCounter,
                                              modeIndex,
-                                             ref sectorItem.XBBinding,
+                                             ref sectorBinding,
                                              ref slotMacroList,
                                              ref currentMacroIndex,
                                              ref totalMacroSizeError,

@@ -333,6 +333,12 @@ namespace reWASDCommon.MacroCompilers
             return EnumExtensions.TryGetDescription(analogButton);
         }
 
+        // Without a controller type the button's own description is used.
+        private static string GetGamepadButtonDescriptionForTrace(GamepadButton button)
+        {
+            return XBUtils.GetGamepadButtonDescription(button);
+        }
+
         private static string GetGamepadButtonDescriptionForTrace(GamepadButton button, ControllerTypeEnum controllerType, bool isTiltMode = false)
         {
             // The analog virtual mapping is tried before the physical button index; a button valid

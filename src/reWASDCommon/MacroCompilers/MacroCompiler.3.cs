@@ -714,8 +714,8 @@ public static partial class MacroCompiler
                                 varGlobIndexRelativeAxisX, varLocalIndexRelativeAxisX, varGlobIndexRelativeAxisY,
                                 varLocalIndexRelativeAxisY, ref maxDeflectionPointsList, isLeftSource, isUpSource,
                                 gamepadStickIndex, configDataAnalyzer.Performance, 0, 0, 0,
-                                smoothStickLocal: true,
-                                virtualStickRotation: bindingCollection.LeftStickDirectionalGroup.Rotation
+                                specialMode: true,
+                                rotation: bindingCollection.LeftStickDirectionalGroup.Rotation
                             );
                             var resultRelease = VirtualStickRelease(sourceLocalAbsX, sourceLocalAbsY, varGlobIndexRelativeAxisX,
                                 varLocalIndexRelativeAxisX, varGlobIndexRelativeAxisY, varLocalIndexRelativeAxisY,
@@ -834,7 +834,7 @@ public static partial class MacroCompiler
                                 varGlobIndexRelativeAxisX, varLocalIndexRelativeAxisX, varGlobIndexRelativeAxisY,
                                 varLocalIndexRelativeAxisY, ref maxDeflectionPointsList,
                                 isLeftSource, isUpSource, gamepadStickIndex, configDataAnalyzer.Performance, 0, 0, 0,
-                                smoothStickLocal: true, virtualStickRotation: bindingCollection.RightStickDirectionalGroup.Rotation, isFlydigiApex2: isFlydigiApex2
+                                specialMode: true, rotation: bindingCollection.RightStickDirectionalGroup.Rotation, additionalStickNativeMode: isFlydigiApex2
                             );
                             var resultRelease = VirtualStickRelease(sourceLocalAbsX, sourceLocalAbsY, varGlobIndexRelativeAxisX,
                                 varLocalIndexRelativeAxisX, varGlobIndexRelativeAxisY, varLocalIndexRelativeAxisY,
@@ -949,8 +949,8 @@ public static partial class MacroCompiler
                                 varGlobIndexRelativeAxisX, varLocalIndexRelativeAxisX, varGlobIndexRelativeAxisY,
                                 varLocalIndexRelativeAxisY, ref maxDeflectionPointsList,
                                 isLeftSource, isUpSource, gamepadStickIndex, configDataAnalyzer.Performance, 0, 0, 0,
-                                smoothStickLocal: true, virtualStickRotation: bindingCollection.AdditionalStickDirectionalGroup.Rotation,
-                                triggerMode: true
+                                specialMode: true, rotation: bindingCollection.AdditionalStickDirectionalGroup.Rotation,
+                                additionalStick: true
                             );
                             var resultRelease = VirtualStickRelease(sourceLocalAbsX, sourceLocalAbsY, varGlobIndexRelativeAxisX,
                                 varLocalIndexRelativeAxisX, varGlobIndexRelativeAxisY, varLocalIndexRelativeAxisY,
@@ -1429,7 +1429,7 @@ public static partial class MacroCompiler
                                     gamepadBit, 
                                     isNegative, 
                                     virtualGyroCommand, 
-                                    isAccumulativeStick: false,
+                                    dstDirectionNegavite: false,
                                     ref maxDeflectionPointsList, 
                                     maxDeflectionData,
                                     gamepadStickIndex, 

@@ -8,6 +8,7 @@ using System.Linq;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;
+using XBBindingDirectionalGroups = XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups;
 
 namespace reWASDCommon.MacroCompilers
 {

@@ -10,6 +10,7 @@ using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;
 using DSEnums = reWASDCommon.Infrastructure.Enums;
+using XBBindingDirectionalGroups = XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups;
 
 namespace reWASDCommon.MacroCompilers
 {

@@ -14,7 +14,6 @@ using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;
-using KeyScanCodes = XBEliteWPF.Infrastructure.KeyBindingsModel.KeyScanCodes;
 
 namespace reWASDCommon.MacroCompilers
 {

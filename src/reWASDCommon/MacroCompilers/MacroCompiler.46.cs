@@ -15,7 +15,7 @@ namespace reWASDCommon.MacroCompilers
     {
         public partial class ConfigDataAnalyzer
         {
-            private bool ProcessBinding(ControllerTypeEnum controllerType, MainXBBindingCollection bindingCollection, LicenseData licenseData, ControllerInfo controllerInfo, byte modeIndex, XBBinding binding, bool virtualGamepadMapping, bool hideOriginalGamepad)
+            private bool ProcessBinding(ControllerTypeEnum controllerType, MainXBBindingCollection bindingCollection, LicenseData licenseData, ControllerInfo controllerInfo, byte modeIndex, XBBinding binding, bool virtualGamepadMapping = false, bool hideOriginalGamepad = false)
             {
                 // Tilt mode counts here only for gamepad controller types. The Analyze methods
                 // read IsTiltMode without this check, so the same binding collection can give

@@ -14,6 +14,7 @@ using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;
+using Mask = XBEliteWPF.Infrastructure.KeyBindingsModel.Mask;
 
 namespace reWASDCommon.MacroCompilers
 {

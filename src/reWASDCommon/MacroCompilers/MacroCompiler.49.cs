@@ -14,6 +14,7 @@ using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;
 using BelsaZo;
 using reWASDCommon.Infrastructure.Enums;
+using ControllerBindings = XBEliteWPF.Infrastructure.KeyBindingsModel.ControllerBindings;
 
 namespace reWASDCommon.MacroCompilers
 {

@@ -84,7 +84,7 @@ namespace reWASDCommon.MacroCompilers
                 // Lock handling is done by the surrounding bytes, so isAxisLocked is always passed
                 // as false here. The deflection gap is kept only when the source control is a
                 // gamepad mouse-zone button.
-                resultPressMacro.Add(CompileVirtualGamepadStickRelativeDirection(virtualStickAnalogConstant, valForStickAxis, compensation: true, isAxisLocked:false, keepStickDeflectionGap:_activator.ControllerButton.IsGamepad && _activator.ControllerButton.GamepadButton.IsMouseZone()));
+                resultPressMacro.Add(CompileVirtualGamepadStickRelativeDirection(virtualStickAnalogConstant, valForStickAxis, skipCutStickDirectionValue: true, skipValidation:false, isMouseZone:_activator.ControllerButton.IsGamepad && _activator.ControllerButton.GamepadButton.IsMouseZone()));
 
                 //if we toggle stick direction - not to lock it on next toggle - restore axis lock
                 if (isAxisLocked)

@@ -7,6 +7,7 @@ using reWASDCommon.Infrastructure;
 using reWASDCommon.Infrastructure.Enums;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Utils.XBUtilModel;
+using XBBindingDirectionalGroups = XBEliteWPF.Infrastructure.KeyBindingsModel.XBBindingDirectionalGroups;
 
 namespace reWASDCommon.MacroCompilers
 {

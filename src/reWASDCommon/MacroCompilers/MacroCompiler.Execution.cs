@@ -1235,13 +1235,13 @@ namespace reWASDCommon.MacroCompilers
                             MAX_INPUTS_PER_DOUBLE_TAP, 
                             performance, 
                             (byte)modeIndex, 
-                            horizontalMaxDeflectionRequested: 100, 
-                            verticalMaxDeflectionRequested: 100,
-                            isTrackPad: true,
-                            rotate90Degree: bindingCollection.Touchpad2DirectionalGroup.Rotation,
-                            randomize: false,
-                            autoMapFlag: false, 
-                            isTrackballMode: isTrackballMode);
+                            scaleFactorX: 100, 
+                            scaleFactorY: 100,
+                            specialMode: true,
+                            rotation: bindingCollection.Touchpad2DirectionalGroup.Rotation,
+                            additionalStick: false,
+                            additionalStickNativeMode: false, 
+                            trackballFrictionPresent: isTrackballMode);
                     var releaseCommands = !isTrackballMode
                         ? VirtualStickRelease(
                             VIRTUAL_RIGHT_STICK_X,

@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System.Collections.ObjectModel;
 
 namespace XBEliteWPF.Infrastructure.KeyBindingsModel
 {
@@ -14,9 +14,9 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel
 
         public bool IsAnySlotEnabled => IsSlot1Enabled || IsSlot2Enabled || IsSlot3Enabled || IsSlot4Enabled;
 
-        public List<AssociatedControllerButton> Slot1AssociatedButtonCollection { get; set; } = new List<AssociatedControllerButton>();
-        public List<AssociatedControllerButton> Slot2AssociatedButtonCollection { get; set; } = new List<AssociatedControllerButton>();
-        public List<AssociatedControllerButton> Slot3AssociatedButtonCollection { get; set; } = new List<AssociatedControllerButton>();
-        public List<AssociatedControllerButton> Slot4AssociatedButtonCollection { get; set; } = new List<AssociatedControllerButton>();
+        public ObservableCollection<AssociatedControllerButton> Slot1AssociatedButtonCollection { get; set; } = new ObservableCollection<AssociatedControllerButton>();
+        public ObservableCollection<AssociatedControllerButton> Slot2AssociatedButtonCollection { get; set; } = new ObservableCollection<AssociatedControllerButton>();
+        public ObservableCollection<AssociatedControllerButton> Slot3AssociatedButtonCollection { get; set; } = new ObservableCollection<AssociatedControllerButton>();
+        public ObservableCollection<AssociatedControllerButton> Slot4AssociatedButtonCollection { get; set; } = new ObservableCollection<AssociatedControllerButton>();
     }
 }

@@ -125,7 +125,7 @@ namespace XBEliteWPF.Infrastructure.KeyBindingsModel.XB
         /// <summary>
         /// Feature bits the compiler collects for this binding while analysing the config.
         /// </summary>
-        public uint FeatureFlags { get; set; }
+        public uint FeatureFlags;
 
         public MacroCompiler.MacroCompilerButtonBinding MacroCompilerButtonBinding { get; set; }
 
