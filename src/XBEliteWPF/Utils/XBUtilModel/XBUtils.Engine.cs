@@ -23,6 +23,14 @@ namespace XBEliteWPF.Utils.XBUtilModel
         }
 
         /// <summary>
+        /// A random 32-bit id (the slots wrapper id of a new REWASD_CONTROLLER_PROFILE_EX).
+        /// </summary>
+        public static uint RNGRandomUInt32()
+        {
+            return (uint)RNGRandomULong();
+        }
+
+        /// <summary>
         /// Stores the name shown for a controller under its Controllers\{id} key.
         /// </summary>
         public static void SetControllerSavedFriendlyName(string controllerId, string friendlyName)
