@@ -84,30 +84,30 @@ namespace reWASDCommon.Tests
         }
 
         /// <summary>
-        /// Each button-table entry points at its press and release bytes in the slot's macro
-        /// bytes; a bare return is bound to the fixed entry when binding is asked for; bytes that
-        /// would pass the table's size add to the error count and add no entry.
+        /// Each button-table entry points at its press and release bytes, laid one after another
+        /// in the slot's macro bytes from the caller's start index; bytes that would pass the
+        /// table's size add to the error count and add no entry.
         /// </summary>
         [Fact]
         public void ButtonTableEntriesPointIntoTheMacroBytes()
         {
             var profile = REWASD_CONTROLLER_PROFILE.CreateBlankInstance();
             var macros = new List<byte[]>();
-            uint counter = 0, index = 0, sizeError = 0;
+            uint counter = 0, index = 55, sizeError = 0;
             byte[] press = { 1, 2, 3 }, release = { 9 }, ret = { (byte)REWASD_MACRO_COMMAND.m_ret };
 
             Assert.True(MacroCompiler.AddCustomMacrosToList(ref profile, ref counter, 0, ref press, ref release, ref macros,
                 ref index, ref sizeError, button0: 7, controllerMask0: 1));
             Assert.True(MacroCompiler.AddCustomMacrosToList(ref profile, ref counter, 0, ref press, ref ret, ref macros,
-                ref index, ref sizeError, dontBindMacro: false));
+                ref index, ref sizeError));
 
             Assert.Equal(2u, counter);
             Assert.Equal(2, profile.NumMacroButtons);
-            Assert.Equal(new uint[] { 0, 3, 4 }, new[] { profile.Buttons[0].PressMacro, profile.Buttons[0].ReleaseMacro, profile.Buttons[1].PressMacro });
-            Assert.Equal(MacroCompiler.MacroRetIndex, profile.Buttons[1].ReleaseMacro);
+            Assert.Equal(new uint[] { 55, 58, 59, 62 }, new[] { profile.Buttons[0].PressMacro, profile.Buttons[0].ReleaseMacro,
+                profile.Buttons[1].PressMacro, profile.Buttons[1].ReleaseMacro });
             Assert.Equal(7, profile.Buttons[0].Buttons[0].ButtonAndFlags);
-            Assert.Equal(new byte[] { 1, 2, 3, 9, 1, 2, 3 }, macros.SelectMany(x => x));
-            Assert.Equal(7u, index);
+            Assert.Equal(new byte[] { 1, 2, 3, 9, 1, 2, 3, 0 }, macros.SelectMany(x => x));
+            Assert.Equal(63u, index);
 
             index = (uint)MacroCompiler.MaxRewasdMacroTableSize - 2;
             Assert.False(MacroCompiler.AddCustomMacrosToList(ref profile, ref counter, 0, ref press, ref release, ref macros,

@@ -11,9 +11,8 @@ namespace reWASDCommon.MacroCompilers
         /// Adds one entry to the profile's button table: the press and release bodies are appended
         /// to the slot's macro bytes at currentMacroIndex, and the entry records their offsets, up
         /// to four button conditions (button with controller mask), the highest variable the
-        /// bodies use, the delay, flags and feature flags. Unless dontBindMacro is set, a body
-        /// that is one of the one-byte endings (return, reset and return, stop press...) is bound
-        /// to the fixed entry at the start of the macro table instead of being copied. Returns
+        /// bodies use, the delay, flags and feature flags. dontBindMacro marks a code block that no
+        /// button starts (its callers pass no button); the entry is written the same way. Returns
         /// false, adding the size to totalMacroSizeError, when the bytes do not fit below
         /// MaxRewasdMacroTableSize, and false when the button table is full.
         /// </summary>
@@ -29,7 +28,7 @@ namespace reWASDCommon.MacroCompilers
                 ref slotMacroList, ref currentMacroIndex, ref totalMacroSizeError,
                 new[] { button0, button1, button2, button3 },
                 new[] { controllerMask0, controllerMask1, controllerMask2, controllerMask3 },
-                maxVarNumber, macroDelay, flags, featureFlags, !dontBindMacro, sourceTrace);
+                maxVarNumber, macroDelay, flags, featureFlags, sourceTrace);
         }
 
         /// <summary>
@@ -53,7 +52,7 @@ namespace reWASDCommon.MacroCompilers
 
         /// <summary>
         /// Adds the press and release bodies that the binding's MacroCompilerButtonBinding has just
-        /// compiled, with their one-byte endings bound to the fixed entries. On the main layer the
+        /// compiled. On the main layer the
         /// entry's index is kept in the binding counter of its kind (zero rumble, jump to layer,
         /// lock mapping, start activator, gamepad button to virtual gamepad, or the activator
         /// itself), so the shift layers can copy it with CopyMainMacrosToShift.
@@ -69,7 +68,7 @@ namespace reWASDCommon.MacroCompilers
             if (!AddMacroToButtonTable(ref controllerProfile, ref macroCounter, modeIndex,
                     compiler.CompiledPressMacroBytes, compiler.CompiledReleaseMacroBytes, ref slotMacroList,
                     ref currentMacroIndex, ref totalMacroSizeError, buttons, controllerMasks, maxVarNumber, macroDelay,
-                    flags, featureFlags, true, sourceTrace))
+                    flags, featureFlags, sourceTrace))
                 return false;
 
             if (modeIndex == 0)
@@ -94,8 +93,7 @@ namespace reWASDCommon.MacroCompilers
         private static bool AddMacroToButtonTable(ref REWASD_CONTROLLER_PROFILE controllerProfile, ref uint macroCounter,
             int modeIndex, byte[] pressMacro, byte[] releaseMacro, ref List<byte[]> slotMacroList,
             ref uint currentMacroIndex, ref uint totalMacroSizeError, ushort[] buttons, ushort[] controllerMasks,
-            ushort maxVarNumber, byte macroDelay, byte flags, uint featureFlags, bool bindFixedEntries,
-            string sourceTrace)
+            ushort maxVarNumber, byte macroDelay, byte flags, uint featureFlags, string sourceTrace)
         {
             // The button table holds 2048 entries (REWASD_MAX_MACROS).
             if (macroCounter >= 2048u)
@@ -107,10 +105,8 @@ namespace reWASDCommon.MacroCompilers
             // An empty body is a bare return.
             byte[] press = pressMacro is { Length: > 0 } ? pressMacro : new byte[] { (byte)REWASD_MACRO_COMMAND.m_ret };
             byte[] release = releaseMacro is { Length: > 0 } ? releaseMacro : new byte[] { (byte)REWASD_MACRO_COMMAND.m_ret };
-            int pressEntry = bindFixedEntries ? GetFixedMacroEntry(press) : -1;
-            int releaseEntry = bindFixedEntries ? GetFixedMacroEntry(release) : -1;
 
-            uint newBytes = (uint)((pressEntry < 0 ? press.Length : 0) + (releaseEntry < 0 ? release.Length : 0));
+            uint newBytes = (uint)(press.Length + release.Length);
             if (currentMacroIndex + newBytes >= MaxRewasdMacroTableSize)
             {
                 totalMacroSizeError += newBytes;
@@ -119,8 +115,8 @@ namespace reWASDCommon.MacroCompilers
             }
 
             ref REWASD_BUTTON_MACRO buttonMacro = ref controllerProfile.Buttons[macroCounter];
-            buttonMacro.PressMacro = pressEntry < 0 ? AppendMacroBody(press, ref slotMacroList, ref currentMacroIndex) : (uint)pressEntry;
-            buttonMacro.ReleaseMacro = releaseEntry < 0 ? AppendMacroBody(release, ref slotMacroList, ref currentMacroIndex) : (uint)releaseEntry;
+            buttonMacro.PressMacro = AppendMacroBody(press, ref slotMacroList, ref currentMacroIndex);
+            buttonMacro.ReleaseMacro = AppendMacroBody(release, ref slotMacroList, ref currentMacroIndex);
             for (int i = 0; i < 4; i++)
             {
                 buttonMacro.Buttons[i].ButtonAndFlags = buttons[i];
@@ -146,27 +142,6 @@ namespace reWASDCommon.MacroCompilers
             slotMacroList.Add(body);
             currentMacroIndex += (uint)body.Length;
             return offset;
-        }
-
-        /// <summary>
-        /// The fixed entry at the start of the macro table that holds the same one-byte body, or
-        /// -1. CompileSlotManagerProfile writes them: 0 return, 1 reset and return, 3 stop press
-        /// macro, 5 stop press macro and return, 7 stop press macro, reset and return.
-        /// </summary>
-        private static int GetFixedMacroEntry(byte[] body)
-        {
-            if (body.Length != 1)
-                return -1;
-
-            return (REWASD_MACRO_COMMAND)body[0] switch
-            {
-                REWASD_MACRO_COMMAND.m_ret => MacroRetIndex,
-                REWASD_MACRO_COMMAND.m_reset_and_ret => MacroResetAndRetIndex,
-                REWASD_MACRO_COMMAND.m_stop_press_macro => MacroStopPressMacroIndex,
-                REWASD_MACRO_COMMAND.m_stop_press_macro_and_ret => MacroStopPressMacroAndRetIndex,
-                REWASD_MACRO_COMMAND.m_stop_press_macro_reset_and_ret => MacroStopPressMacroResetAndRetIndex,
-                _ => -1,
-            };
         }
     }
 }
