@@ -1,12 +1,5 @@
-using Common;
 using JalraLia.NET.Common.View.RecolorableImages;
-using reWASDCommon.Common.Executer;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.Infrastructure.Localization;
-using reWASDCommon.Infrastructure.Localization.Localizers;
-using reWASDCommon.Infrastructure.UAC.Common.Enums;
-using reWASDCommon.UserSession;
-using reWASDCommon.UserSession.Executer;
 using System;
 using System.Linq;
 using System.Windows;
@@ -20,7 +13,6 @@ using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
 using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;
-using static Common.InteropValues;
 
 namespace reWASDEngine.Services.OverlayAPI
 {
@@ -171,8 +163,8 @@ namespace reWASDEngine.Services.OverlayAPI
 
         private void CreateGamepadFakeGlobalVirtualAnnotation(XBBinding xbBinding, ref WrapPanel WrapPanel)
         {
-            bool isVirutalGamepad = xbBinding.HostCollection.SubConfigData.ConfigData.IsVirtualGamepad;
-            bool isGamepad = xbBinding.HostCollection.SubConfigData.IsGamepad;
+            bool isVirutalGamepad = xbBinding.HostCollection?.SubConfigData.ConfigData.IsVirtualGamepad == true;
+            bool isGamepad = xbBinding.HostCollection?.SubConfigData.IsGamepad == true;
             var IsAnyNonSingleActivatorHasMapping = xbBinding.ActivatorXBBindingDictionary.IsAnyNonSingleActivatorHasMapping;
             // In label mode the description rule decides visibility. Otherwise a remap or unmap
             // counts, and so does a virtual mapping on the single activator, with rumble-only
@@ -551,7 +543,7 @@ namespace reWASDEngine.Services.OverlayAPI
                 #region [BasicRemap]
                 // The basic remap icon appears only outside label mode. The remap check is made
                 // against the control's ControllerType.
-                if (xbBinding is not null && XBBinding.GetIsRemapedOrUnmappedShouldBeShown(ControllerType))
+                if (xbBinding is not null && xbBinding.GetIsRemapedOrUnmappedShouldBeShown(ControllerType))
                 {
                     GamepadButton? gamepadButton = null;
                     KeyScanCodeV2 key = null;
@@ -645,6 +637,17 @@ namespace reWASDEngine.Services.OverlayAPI
         #endregion [Methods]
 
         #region [Constructor]
+        static XBBindingView()
+        {
+            // The view, the macro annotations and XBUtils' drawing helpers look their brushes,
+            // drawings and styles up in the application's resources. The library's dictionary goes
+            // first among the merged ones, so the host's own resources of the same keys win.
+            Application.Current?.Resources.MergedDictionaries.Insert(0, new ResourceDictionary
+            {
+                Source = new Uri("/reWASDCommon;component/reWASDEngine/Services/OverlayAPI/OverlayResources.xaml", UriKind.Relative)
+            });
+        }
+
         public XBBindingView()
         {
             InitializeComponent();
