@@ -5,9 +5,10 @@ using System.Windows.Media;
 namespace JalraLia.NET.Common.View.RecolorableImages
 {
     /// <summary>
-    /// Shows a Drawing, sized by Stretch like an Image. With IsColorShift and a ColorShiftBrush the
-    /// drawing is painted in that brush: the drawing's shape masks a fill of the brush. Content is
-    /// kept for callers that tag the element with it; it is never shown.
+    /// Shows a Drawing, sized by Stretch like an Image but never above the drawing's own size (an
+    /// icon in a row bounded only in width stays an icon). With IsColorShift and a
+    /// ColorShiftBrush the drawing is painted in that brush: the drawing's shape masks a fill of
+    /// the brush. Content is kept for callers that tag the element with it; it is never shown.
     /// </summary>
     public class RecolorableSVG : ContentControl
     {
@@ -35,6 +36,7 @@ namespace JalraLia.NET.Common.View.RecolorableImages
         public RecolorableSVG()
         {
             _image.Stretch = Stretch;
+            _image.StretchDirection = StretchDirection.DownOnly;
             AddVisualChild(_image);
         }
 
