@@ -11,23 +11,11 @@ namespace XBEliteWPF.Utils.XBUtilModel
 {
     /// <summary>
     /// This piece holds the drawing helpers of the overlay binding view. Drawings are the host
-    /// application's resources, named by the controller descriptions (SupportedGamepadButton's
-    /// icon names) or, for the activator badges, "Activator" + the activator type.
+    /// application's resources; buttons are drawn by GetAnnotationDrawingForGamepadButton, the
+    /// activator badges are "Activator" + the activator type.
     /// </summary>
     public static partial class XBUtils
     {
-        /// <summary>
-        /// The button's icon on the given controller type; when that controller declares no icon
-        /// for it (or the host has none), the drawing of the key-table entry of the button, and
-        /// null when there is neither.
-        /// </summary>
-        public static Drawing GetAnnotationDrawingForGamepadButton(GamepadButton gamepadButton, ControllerTypeEnum? controllerType, bool isExtended)
-        {
-            UIButtonRes uiRes = FindSupportedGamepadButton(gamepadButton, controllerType)?.UiRes;
-            Drawing drawing = FindDrawing(isExtended ? uiRes?.ExtendedIconResourceName : uiRes?.IconResourceName);
-            return drawing ?? GetAnnotationDrawingForBaseRewasdMapping(KeyScanCodeV2.FindKeyScanCodeByGamepadButton(gamepadButton), true);
-        }
-
         /// <summary>
         /// The button of the virtual gamepad that a button of the physical controller type stands
         /// for, drawn for the virtual gamepad's controller type. A button with a RealButton goes to
@@ -54,7 +42,7 @@ namespace XBEliteWPF.Utils.XBUtilModel
         /// </summary>
         public static Drawing GetDrawingForActivatorType(ActivatorType activatorType)
         {
-            return FindDrawing("Activator" + activatorType);
+            return Application.Current?.TryFindResource("Activator" + activatorType) as Drawing;
         }
 
         /// <summary>
@@ -79,7 +67,8 @@ namespace XBEliteWPF.Utils.XBUtilModel
         }
 
         /// <summary>
-        /// Keeps the button only when the controller type declares it, so has an icon of its own.
+        /// Keeps the button only when the controller type declares it; the others are drawn by
+        /// their key.
         /// </summary>
         public static void ExtractGamepadButton(ControllerTypeEnum controllerType, ref GamepadButton? gamepadButton)
         {
@@ -88,7 +77,7 @@ namespace XBEliteWPF.Utils.XBUtilModel
         }
 
         /// <summary>
-        /// A button the controller type draws itself needs no key; the key stays for the others.
+        /// A button the controller type declares is drawn for that type and needs no key.
         /// </summary>
         public static void ExtractGamepadButtonAndKeyScanCode(ControllerTypeEnum controllerType, ref GamepadButton? gamepadButton, ref KeyScanCodeV2 key)
         {
@@ -96,26 +85,13 @@ namespace XBEliteWPF.Utils.XBUtilModel
                 key = null;
         }
 
-        private static SupportedGamepadButton FindSupportedGamepadButton(GamepadButton gamepadButton, ControllerTypeEnum? controllerType)
+        private static SupportedGamepadButton FindSupportedGamepadButton(GamepadButton gamepadButton, ControllerTypeEnum controllerType)
         {
-            if (controllerType.HasValue &&
-                ControllersHelper.SupportedControllersDictionary.TryGetValue(controllerType.Value, out var supportedControllerInfo) &&
+            if (ControllersHelper.SupportedControllersDictionary.TryGetValue(controllerType, out var supportedControllerInfo) &&
                 supportedControllerInfo is ISupportedGamepad supportedGamepad &&
                 supportedGamepad.Buttons.TryGetValue(gamepadButton, out var supportedGamepadButton))
                 return supportedGamepadButton;
             return null;
-        }
-
-        /// <summary>
-        /// The host's drawing of that name, also when it is held as a DrawingImage; null when the
-        /// name is empty or the host has none.
-        /// </summary>
-        private static Drawing FindDrawing(string resourceName)
-        {
-            if (string.IsNullOrEmpty(resourceName))
-                return null;
-            object resource = Application.Current?.TryFindResource(resourceName);
-            return resource as Drawing ?? (resource as DrawingImage)?.Drawing;
         }
     }
 }
