@@ -2,6 +2,9 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using BelsaZo;
+using reWASDCommon.Infrastructure.Enums;
+using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Infrastructure.XBEliteService;
 using Xunit;
 
@@ -29,6 +32,35 @@ namespace reWASDCommon.Tests
             {
                 Assert.True(ServiceStructSizes.GetServiceStructSize(type.Name) == DriverSize(type), type.Name);
             }
+        }
+
+        /// <summary>J9: a profile, a kernel remap and a controller state survive GetBytes and the read back.</summary>
+        [Fact]
+        public void DriverStructsRoundTripThroughBytes()
+        {
+            var remap = JALRALIA_KERNEL_REMAP.CreateBlankInstance();
+            remap.Gamepad.Buttons[3] = 7;
+            remap.Gamepad.LeftStickX = 9;
+            var remapBack = new JALRALIA_KERNEL_REMAP(remap.GetBytes(ControllerTypeEnum.XboxOne));
+            Assert.Equal(7, remapBack.Gamepad.Buttons[3]);
+            Assert.Equal(9, remapBack.Gamepad.LeftStickX);
+
+            var profile = REWASD_CONTROLLER_PROFILE.CreateBlankInstance();
+            profile.Id[1] = 42;
+            profile.GuiContext = 0x0000000500000300;
+            profile.Remap[1] = remap;
+            var types = Enumerable.Repeat(ControllerTypeEnum.XboxOne, profile.Remap.Length).ToArray();
+            var profileBack = REWASD_CONTROLLER_PROFILE.CreateBlankInstance().FillWithBytes(profile.GetBytes(types));
+            Assert.Equal(42ul, profileBack.Id[1]);
+            Assert.Equal(5u, profileBack.GetSlotsWrapperId());
+            Assert.Equal(7, profileBack.Remap[1].Gamepad.Buttons[3]);
+
+            var state = new REWASD_CONTROLLER_STATE();
+            state.FillWithBytes(new byte[128]);
+            state.Gamepad.LeftStickX = 1234;
+            var stateBack = new REWASD_CONTROLLER_STATE();
+            stateBack.FillWithBytes(state.GetBytes((uint)ControllerTypeEnum.XboxOne));
+            Assert.Equal(1234, stateBack.Gamepad.LeftStickX);
         }
 
         private static bool IsUnion(Type type)

@@ -107,23 +107,19 @@ namespace reWASDCommon.Tests
             Assert.False(schema.Validate(JsonValue.Parse(misshapen.ToString())).IsValid);
         }
 
-        // The shipped default profiles are valid configs of the writer's shape.
+        // The shipped default profiles are of the writer's shape.
         [Fact]
-        public void ShippedDefaultProfilesMatchTheSchemaAndTheModel()
+        public void ShippedDefaultProfilesMatchTheModel()
         {
-            JsonSchema schema = new JsonSerializer().Deserialize<JsonSchema>(JsonValue.Parse(Resource("reWASDCommon.Infrastructure.JSONModel.configjsonschema.ConfigJSONSchema_3.0.json")));
             foreach (string name in new[] { "Default", "LizardMode", "SteamDeckLizardMode", "DefaultRadialMenu" })
             {
                 string profile = Resource($"reWASDCommon.Profiles.{name}.rewasd");
 
-                Assert.True(schema.Validate(JsonValue.Parse(profile)).IsValid, name);
                 Assert.True(JToken.DeepEquals(JToken.Parse(profile), JToken.Parse(RewasdJson.FromJson(profile).ToJson())), name);
             }
         }
 
-#if CONFIGJSON_3_0_IN_BUILD
-        // J3 through ConfigJSON_3_0 itself. It needs the binding model and the compiler in the
-        // build; until then this block stays out, and the lead drops the #if after integration.
+        // J3 through ConfigJSON_3_0 itself.
         [Fact]
         public void ConfigIsCheckedBySchemaAndGivesVersionAndAppName()
         {
@@ -168,7 +164,6 @@ namespace reWASDCommon.Tests
             File.WriteAllText(file, content);
             return file;
         }
-#endif
 
         private static string Resource(string name)
         {

@@ -8,13 +8,16 @@ namespace XBEliteWPF.Utils.XBUtilModel
     {
         /// <summary>
         /// Whether the file's text starts with the given character (leading white space skipped),
-        /// e.g. '{' for a JSON file. A file that cannot be read gives false.
+        /// e.g. '{' for a JSON file. A built-in profile name (Default.rewasd, LizardMode.rewasd,
+        /// ...) with no such file is read from the shipped profile. A file that cannot be read
+        /// gives false.
         /// </summary>
         public static bool CheckProfileFirstChar(string filePath, char firstChar)
         {
             try
             {
-                using (var reader = new StreamReader(filePath))
+                using (var reader = File.Exists(filePath) ? new StreamReader(filePath)
+                    : new StreamReader(typeof(XBUtils).Assembly.GetManifestResourceStream("reWASDCommon.Profiles." + filePath)))
                 {
                     int c;
                     while ((c = reader.Read()) != -1 && char.IsWhiteSpace((char)c))
