@@ -7,12 +7,11 @@ namespace reWASDCommon.Infrastructure.SupportedControllers
 {
     /// <summary>
     /// Wired DualSense Edge: the DualSense table plus the two Fn buttons (BUTTON_14, BUTTON_15) and
-    /// the two back buttons (BUTTON_16, BUTTON_17). Like the plain wired model it reports code 25.
+    /// the two back buttons (BUTTON_16, BUTTON_17). It reports the plain wired model's code, 25.
     /// </summary>
     internal class SonyDualSenseEdgeUSB : SonyDualSenseUSB
     {
         public override ControllerTypeEnum ControllerType => ControllerTypeEnum.SonyDualSenseEdgeUSB;
-        public override uint ServiceControllerType => 25u;
 
         public override string Icon => "MiniGamepadDualSenseEdge";
         public override string IconBT => "MiniGamepadDualSenseEdgeBluetooth";
