@@ -37,8 +37,8 @@ class WiiRemote : SupportedGamepad
   /// Rebuilt on each read with new button objects, so reference comparisons between two reads never
   /// match. Each trigger has three zone entries (LOW, MED, HIGH) whose second icon names the side,
   /// LT or RT. Keys must not repeat within the array or against LeftStick and RightStick. Union
-  /// only removes pairs equal in both key and value, so a duplicated key reaches the Dictionary
-  /// constructor or ToDictionary and throws ArgumentException. Stick entries follow the listed ones
+  /// only removes pairs equal in both key and value, so a duplicated key reaches
+  /// ToDictionary and throws ArgumentException. Stick entries follow the listed ones
   /// in enumeration order.
   /// </summary>
   public override Dictionary<GamepadButton, SupportedGamepadButton> Buttons => (new KeyValuePair<GamepadButton, SupportedGamepadButton>[]
