@@ -619,7 +619,7 @@ namespace reWASDCommon.MacroCompilers
         /// </summary>
         private static bool IsSonyTouchpadUnmapped(MainXBBindingCollection bindings, bool isShift, int layerIndex)
         {
-            BaseXBBindingCollection layer = GetLayerCollection(bindings, isShift, layerIndex);
+            BaseXBBindingCollection layer = isShift ? bindings.GetCollectionByLayer(layerIndex) : bindings;
             return layer != null && layer.Touchpad1DirectionalGroup.IsUnmapped;
         }
 
@@ -630,18 +630,9 @@ namespace reWASDCommon.MacroCompilers
         private static bool IsGyroAccelUnmapped(ControllerTypeEnum controllerType, MainXBBindingCollection bindings,
             bool isAdvancedMappingFeatureUnlocked, bool isShift, int layerIndex)
         {
-            BaseXBBindingCollection layer = GetLayerCollection(bindings, isShift, layerIndex);
+            BaseXBBindingCollection layer = isShift ? bindings.GetCollectionByLayer(layerIndex) : bindings;
             return isAdvancedMappingFeatureUnlocked && controllerType.IsGyroAvailiable() && layer != null &&
                    layer.GyroTiltDirectionalGroup.IsUnmapped;
-        }
-
-        private static BaseXBBindingCollection GetLayerCollection(MainXBBindingCollection bindings, bool isShift, int layerIndex)
-        {
-            if (!isShift)
-                return bindings;
-            return layerIndex > 0 && layerIndex - 1 < bindings.ShiftXBBindingCollections.Count
-                ? bindings.ShiftXBBindingCollections[layerIndex - 1]
-                : null;
         }
 
         /// <summary>
@@ -719,10 +710,10 @@ namespace reWASDCommon.MacroCompilers
             for (int layerIndex = 0; layerIndex < layerTotal; layerIndex++)
             {
                 var layerRemap = newKernelRemap.DeepClone(controllerType);
-                if (layerIndex > 0 && layerIndex - 1 < bindingCollection.ShiftXBBindingCollections.Count &&
-                    bindingCollection.ShiftXBBindingCollections[layerIndex - 1].IsRadialMenuCollection)
+                ShiftXBBindingCollection shift = bindingCollection.GetShiftXBBindingCollections(layerIndex);
+                if (shift != null && shift.IsRadialMenuCollection)
                 {
-                    PrepareGamepadRadialMenuShiftKernelRemap(ref layerRemap, bindingCollection.ShiftXBBindingCollections[layerIndex - 1], controllerType);
+                    PrepareGamepadRadialMenuShiftKernelRemap(ref layerRemap, shift, controllerType);
                 }
 
                 if (isLedExclusiveAccess)

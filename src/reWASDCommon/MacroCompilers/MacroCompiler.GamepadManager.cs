@@ -73,9 +73,7 @@ namespace reWASDCommon.MacroCompilers
 
             for (int modeIndex = 0; modeIndex < layerTotal; modeIndex++)
             {
-                BaseXBBindingCollection layer = modeIndex == 0
-                    ? bindingCollection
-                    : modeIndex - 1 < bindingCollection.ShiftXBBindingCollections.Count ? bindingCollection.ShiftXBBindingCollections[modeIndex - 1] : null;
+                BaseXBBindingCollection layer = bindingCollection.GetCollectionByLayer(modeIndex);
                 if (layer == null)
                     continue;
 
