@@ -35,7 +35,7 @@ namespace reWASDCommon.MacroCompilers
         {
             return CompilePeripheralLayer(controllerIndex, controllerCollection, ref controllerProfile, bindingCollection,
                 bindingCollection, ref currentVirtualGlobalButtonIndex, ref virtualGlobalButtons, configDataAnalyzer,
-                ref macroCounter, 0, ref needMacroFeature, ref needRapidFireFeature, ref needAdvancedMappingFeature,
+                ref macroCounter, modeIndex, ref needMacroFeature, ref needRapidFireFeature, ref needAdvancedMappingFeature,
                 ref needRadialMenuFeature, ref totalMacroSizeError, ref slotMacroList, ref currentMacroIndex,
                 ref isCheatsExist, licenseData, ref macroInfo, traceWriteTag);
         }
@@ -53,9 +53,6 @@ namespace reWASDCommon.MacroCompilers
             ref uint totalMacroSizeError, ref List<byte[]> slotMacroList, ref uint currentMacroIndex, ref bool isCheatsExist,
             LicenseData licenseData, ref MacroInfo macroInfo, string traceWriteTag)
         {
-            if (shiftIndex < 0 || shiftIndex >= bindingCollection.ShiftXBBindingCollections.Count)
-                return true;
-
             return CompilePeripheralLayer(controllerIndex, controllerCollection, ref controllerProfile, bindingCollection,
                 bindingCollection.ShiftXBBindingCollections[shiftIndex], ref currentVirtualGlobalButtonIndex,
                 ref virtualGlobalButtons, configDataAnalyzer, ref macroCounter, shiftIndex + 1, ref needMacroFeature,
