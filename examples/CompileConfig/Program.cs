@@ -5,17 +5,17 @@ using System.Windows;
 using BelsaZo;
 using DTOverlay;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.Infrastructure.JSONModel;
 using reWASDCommon.Infrastructure.LED.Settings;
 using reWASDCommon.MacroCompilers;
+using XBEliteWPF.DataModels.ControllerProfileInfo;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Services.Interfaces;
-using XBEliteWPF.Utils.XBUtilModel;
 
 namespace CompileConfig
 {
     /// <summary>
-    /// Reads a config file, compiles it into slot 1's driver profile and prints what came back.
+    /// Compiles a config file into slot 1's driver profile for one connected gamepad and prints
+    /// what came back.
     /// </summary>
     public static class Program
     {
@@ -31,13 +31,15 @@ namespace CompileConfig
             // The key mappings look up their drawings in the application's resources.
             var application = new Application();
 
-            var configData = XBUtils.CreateConfigData(false);
-            if (!new ConfigJSON_3_0().ReadBindingsFromFile(args[0], configData))
+            // The controllers connected now, as the caller's device list gives them: one Xbox One pad.
+            var controllerInfos = new[]
             {
-                Console.Error.WriteLine("cannot read " + args[0]);
-                return 1;
-            }
-            Console.WriteLine($"read {args[0]}: {configData.Count} device(s), {configData.LayersCount} layer(s)");
+                new ControllerProfileInfoCollection
+                {
+                    ControllerFamily = ControllerFamily.Gamepad,
+                    ControllerProfileInfos = new[] { new ControllerProfileInfo { Id = 1, ControllerType = ControllerTypeEnum.XboxOne } },
+                },
+            };
 
             var profile = REWASD_CONTROLLER_PROFILE.CreateBlankInstance();
             uint macroCounter = 0;
@@ -48,7 +50,8 @@ namespace CompileConfig
                 out bool needMacro, out bool needAdvancedMapping, out bool needRapidFire, out bool needMobileController,
                 out bool needRadialMenu, ref needFeatureInfo, out uint totalMacroSizeError, out List<byte[]> slotMacros, 0,
                 new LicenseData(), out bool shouldCancel, out bool shouldReload, out ApplyResultStatus status,
-                new CallerSettings(), ref skipSteamWarning, ref skipSteamBsodWarning, showGuiMessages: false);
+                new CallerSettings(), ref skipSteamWarning, ref skipSteamBsodWarning, controllerInfos: controllerInfos,
+                showGuiMessages: false);
 
             Console.WriteLine($"compiled: {compiled}, status: {status}");
             Console.WriteLine($"needs macro: {needMacro}, advanced mapping: {needAdvancedMapping}, rapid fire: {needRapidFire}, " +
