@@ -21,7 +21,8 @@ namespace reWASDCommon.MacroCompilers
         /// The keyboard and mouse counterpart of CompileGamepad for the main layer: every device of
         /// the collection compiles the keys of its category (as AnalyzePeripheral selects them)
         /// that carry a virtual mapping. The devices take consecutive controller indexes from
-        /// controllerIndex; keyboardIndex and mouseIndex only name the device in traces.
+        /// controllerIndex; controllerInfos, keyboardIndex, mouseIndex, remap,
+        /// needMobileControllerFeature and needFeatureAdditionalInfo are not read here.
         /// </summary>
         private static bool CompilePeripheral(ref ControllerProfileInfoCollection[] controllerInfos, byte controllerIndex,
             byte keyboardIndex, byte mouseIndex, ControllerProfileInfoCollection controllerCollection,
