@@ -21,7 +21,8 @@ namespace reWASDCommon.MacroCompilers
         /// The keyboard and mouse counterpart of CompileGamepad for the main layer: every device of
         /// the collection compiles the keys of its category (as AnalyzePeripheral selects them)
         /// that carry a virtual mapping. The devices take consecutive controller indexes from
-        /// controllerIndex; keyboardIndex and mouseIndex only name the device in traces.
+        /// controllerIndex; controllerInfos, keyboardIndex, mouseIndex, remap,
+        /// needMobileControllerFeature and needFeatureAdditionalInfo are not read here.
         /// </summary>
         private static bool CompilePeripheral(ref ControllerProfileInfoCollection[] controllerInfos, byte controllerIndex,
             byte keyboardIndex, byte mouseIndex, ControllerProfileInfoCollection controllerCollection,
@@ -35,7 +36,7 @@ namespace reWASDCommon.MacroCompilers
         {
             return CompilePeripheralLayer(controllerIndex, controllerCollection, ref controllerProfile, bindingCollection,
                 bindingCollection, ref currentVirtualGlobalButtonIndex, ref virtualGlobalButtons, configDataAnalyzer,
-                ref macroCounter, 0, ref needMacroFeature, ref needRapidFireFeature, ref needAdvancedMappingFeature,
+                ref macroCounter, modeIndex, ref needMacroFeature, ref needRapidFireFeature, ref needAdvancedMappingFeature,
                 ref needRadialMenuFeature, ref totalMacroSizeError, ref slotMacroList, ref currentMacroIndex,
                 ref isCheatsExist, licenseData, ref macroInfo, traceWriteTag);
         }
@@ -53,9 +54,6 @@ namespace reWASDCommon.MacroCompilers
             ref uint totalMacroSizeError, ref List<byte[]> slotMacroList, ref uint currentMacroIndex, ref bool isCheatsExist,
             LicenseData licenseData, ref MacroInfo macroInfo, string traceWriteTag)
         {
-            if (shiftIndex < 0 || shiftIndex >= bindingCollection.ShiftXBBindingCollections.Count)
-                return true;
-
             return CompilePeripheralLayer(controllerIndex, controllerCollection, ref controllerProfile, bindingCollection,
                 bindingCollection.ShiftXBBindingCollections[shiftIndex], ref currentVirtualGlobalButtonIndex,
                 ref virtualGlobalButtons, configDataAnalyzer, ref macroCounter, shiftIndex + 1, ref needMacroFeature,
