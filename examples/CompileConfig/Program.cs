@@ -5,17 +5,19 @@ using System.Windows;
 using BelsaZo;
 using DTOverlay;
 using reWASDCommon.Infrastructure.Enums;
+using reWASDCommon.Infrastructure.JSONModel;
 using reWASDCommon.Infrastructure.LED.Settings;
 using reWASDCommon.MacroCompilers;
 using XBEliteWPF.DataModels.ControllerProfileInfo;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Services.Interfaces;
+using XBEliteWPF.Utils.XBUtilModel;
 
 namespace CompileConfig
 {
     /// <summary>
-    /// Compiles a config file into slot 1's driver profile for one connected gamepad and prints
-    /// what came back.
+    /// Reads a config file, compiles it into slot 1's driver profile for one connected gamepad and
+    /// prints what came back.
     /// </summary>
     public static class Program
     {
@@ -30,6 +32,14 @@ namespace CompileConfig
 
             // The key mappings look up their drawings in the application's resources.
             var application = new Application();
+
+            var configData = XBUtils.CreateConfigData(false);
+            if (!new ConfigJSON_3_0().ReadBindingsFromFile(args[0], configData))
+            {
+                Console.Error.WriteLine("cannot read " + args[0]);
+                return 1;
+            }
+            Console.WriteLine($"read {args[0]}: {configData.Count} device(s), {configData.LayersCount} layer(s)");
 
             // The controllers connected now, as the caller's device list gives them: one Xbox One pad.
             var controllerInfos = new[]
