@@ -31,9 +31,9 @@ namespace reWASDCommon.Infrastructure.JSONModel
         /// </summary>
         private reWASDConfigJSON_3_0.RewasdJson JsonGet(bool createOnDemand = false)
         {
-            if (_reWASDconfigJson == null && createOnDemand)
+            if (createOnDemand)
             {
-                _reWASDconfigJson = JsonCreate();
+                _reWASDconfigJson ??= JsonCreate();
             }
 
             return _reWASDconfigJson;
@@ -41,125 +41,85 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
         private reWASDConfigJSON_3_0.RewasdJsonConfig JsonGetConfig(ref reWASDConfigJSON_3_0.RewasdJson json, bool createOnDemand = true)
         {
-            if (json == null)
+            if (json != null && createOnDemand)
             {
-                return null;
+                json.Config ??= new reWASDConfigJSON_3_0.RewasdJsonConfig();
             }
 
-            if (json.Config == null && createOnDemand)
-            {
-                json.Config = new reWASDConfigJSON_3_0.RewasdJsonConfig();
-            }
-
-            return json.Config;
+            return json?.Config;
         }
 
         private List<string> JsonGetConfigProcessNames(ref reWASDConfigJSON_3_0.RewasdJsonConfig config, bool createOnDemand = true)
         {
-            if (config == null)
+            if (config != null && createOnDemand)
             {
-                return null;
+                config.ProcessNames ??= new List<string>();
             }
 
-            if (config.ProcessNames == null && createOnDemand)
-            {
-                config.ProcessNames = new List<string>();
-            }
-
-            return config.ProcessNames;
+            return config?.ProcessNames;
         }
 
         private reWASDConfigJSON_3_0.LedClass JsonGetConfigLedClass(ref reWASDConfigJSON_3_0.RewasdJson json, bool writeChanges = false)
         {
             reWASDConfigJSON_3_0.RewasdJsonConfig config = JsonGetConfig(ref json, writeChanges);
-            if (config == null)
+            if (config != null && writeChanges)
             {
-                return null;
+                config.Led ??= new reWASDConfigJSON_3_0.LedClass();
             }
 
-            if (config.Led == null && writeChanges)
-            {
-                config.Led = new reWASDConfigJSON_3_0.LedClass();
-            }
-
-            return config.Led;
+            return config?.Led;
         }
 
         private reWASDConfigJSON_3_0.LedDefaultClass JsonGetConfigLedDefaultClass(ref reWASDConfigJSON_3_0.LedClass led, bool writeChanges = false)
         {
-            if (led == null)
+            if (led != null && writeChanges)
             {
-                return null;
+                led.Default ??= new reWASDConfigJSON_3_0.LedDefaultClass();
             }
 
-            if (led.Default == null && writeChanges)
-            {
-                led.Default = new reWASDConfigJSON_3_0.LedDefaultClass();
-            }
-
-            return led.Default;
+            return led?.Default;
         }
 
         private List<reWASDConfigJSON_3_0.LedShiftElement> JsonGetConfigLedShiftElementList(ref reWASDConfigJSON_3_0.LedClass led, bool writeChanges = false)
         {
-            if (led == null)
+            if (led != null && writeChanges)
             {
-                return null;
+                led.Shifts ??= new List<reWASDConfigJSON_3_0.LedShiftElement>();
             }
 
-            if (led.Shifts == null && writeChanges)
-            {
-                led.Shifts = new List<reWASDConfigJSON_3_0.LedShiftElement>();
-            }
-
-            return led.Shifts;
+            return led?.Shifts;
         }
 
         private reWASDConfigJSON_3_0.Devices JsonGetDevices(ref reWASDConfigJSON_3_0.RewasdJson json, bool createOnDemand = true)
         {
-            if (json == null)
+            if (json != null && createOnDemand)
             {
-                return null;
+                json.Devices ??= new reWASDConfigJSON_3_0.Devices();
             }
 
-            if (json.Devices == null && createOnDemand)
-            {
-                json.Devices = new reWASDConfigJSON_3_0.Devices();
-            }
-
-            return json.Devices;
+            return json?.Devices;
         }
 
         private List<reWASDConfigJSON_3_0.HardwareDevice> JsonGetDevicesHardwareList(ref reWASDConfigJSON_3_0.RewasdJson json, bool createOnDemand = true)
         {
             reWASDConfigJSON_3_0.Devices devices = JsonGetDevices(ref json, createOnDemand);
-            if (devices == null)
+            if (devices != null && createOnDemand)
             {
-                return null;
+                devices.Hardware ??= new List<reWASDConfigJSON_3_0.HardwareDevice>();
             }
 
-            if (devices.Hardware == null && createOnDemand)
-            {
-                devices.Hardware = new List<reWASDConfigJSON_3_0.HardwareDevice>();
-            }
-
-            return devices.Hardware;
+            return devices?.Hardware;
         }
 
         private List<reWASDConfigJSON_3_0.HardwareGroup> JsonGetGroupsHardwareList(ref reWASDConfigJSON_3_0.RewasdJson json, bool createOnDemand = true)
         {
             reWASDConfigJSON_3_0.Devices devices = JsonGetDevices(ref json, createOnDemand);
-            if (devices == null)
+            if (devices != null && createOnDemand)
             {
-                return null;
+                devices.Groups ??= new List<reWASDConfigJSON_3_0.HardwareGroup>();
             }
 
-            if (devices.Groups == null && createOnDemand)
-            {
-                devices.Groups = new List<reWASDConfigJSON_3_0.HardwareGroup>();
-            }
-
-            return devices.Groups;
+            return devices?.Groups;
         }
 
         /// <summary>
@@ -194,17 +154,12 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
         private reWASDConfigJSON_3_0.HardwareDeviceDefault JsonGetDeviceHardwareDefault(ref reWASDConfigJSON_3_0.HardwareDevice device, bool createOnDemand = true)
         {
-            if (device == null)
+            if (device != null && createOnDemand)
             {
-                return null;
+                device.Default ??= new reWASDConfigJSON_3_0.HardwareDeviceDefault();
             }
 
-            if (device.Default == null && createOnDemand)
-            {
-                device.Default = new reWASDConfigJSON_3_0.HardwareDeviceDefault();
-            }
-
-            return device.Default;
+            return device?.Default;
         }
 
         /// <summary>
@@ -217,9 +172,9 @@ namespace reWASDCommon.Infrastructure.JSONModel
                 return null;
             }
 
-            if (device.Shifts == null && createOnDemand)
+            if (createOnDemand)
             {
-                device.Shifts = new List<reWASDConfigJSON_3_0.HardwareDeviceShift>();
+                device.Shifts ??= new List<reWASDConfigJSON_3_0.HardwareDeviceShift>();
             }
 
             reWASDConfigJSON_3_0.HardwareDeviceShift shift = device.Shifts?.Find(x => x.ShiftId == shiftNum);
@@ -234,62 +189,42 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
         private List<reWASDConfigJSON_3_0.Shift> JsonGetShiftList(ref reWASDConfigJSON_3_0.RewasdJson json, bool createOnDemand = true)
         {
-            if (json == null)
+            if (json != null && createOnDemand)
             {
-                return null;
+                json.Shifts ??= new List<reWASDConfigJSON_3_0.Shift>();
             }
 
-            if (json.Shifts == null && createOnDemand)
-            {
-                json.Shifts = new List<reWASDConfigJSON_3_0.Shift>();
-            }
-
-            return json.Shifts;
+            return json?.Shifts;
         }
 
         private List<reWASDConfigJSON_3_0.Mask> JsonGetMaskList(ref reWASDConfigJSON_3_0.RewasdJson json, bool createOnDemand = true)
         {
-            if (json == null)
+            if (json != null && createOnDemand)
             {
-                return null;
+                json.Masks ??= new List<reWASDConfigJSON_3_0.Mask>();
             }
 
-            if (json.Masks == null && createOnDemand)
-            {
-                json.Masks = new List<reWASDConfigJSON_3_0.Mask>();
-            }
-
-            return json.Masks;
+            return json?.Masks;
         }
 
         private List<reWASDConfigJSON_3_0.Mapping> JsonGetMappingList(ref reWASDConfigJSON_3_0.RewasdJson json, bool createOnDemand = true)
         {
-            if (json == null)
+            if (json != null && createOnDemand)
             {
-                return null;
+                json.Mappings ??= new List<reWASDConfigJSON_3_0.Mapping>();
             }
 
-            if (json.Mappings == null && createOnDemand)
-            {
-                json.Mappings = new List<reWASDConfigJSON_3_0.Mapping>();
-            }
-
-            return json.Mappings;
+            return json?.Mappings;
         }
 
         private List<reWASDConfigJSON_3_0.UserCommandElement> JsonGetUserCommandsList(ref reWASDConfigJSON_3_0.RewasdJson json, bool createOnDemand = true)
         {
-            if (json == null)
+            if (json != null && createOnDemand)
             {
-                return null;
+                json.UserCommands ??= new List<reWASDConfigJSON_3_0.UserCommandElement>();
             }
 
-            if (json.UserCommands == null && createOnDemand)
-            {
-                json.UserCommands = new List<reWASDConfigJSON_3_0.UserCommandElement>();
-            }
-
-            return json.UserCommands;
+            return json?.UserCommands;
         }
 
         /// <summary>
