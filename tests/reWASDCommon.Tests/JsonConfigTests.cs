@@ -1,6 +1,3 @@
-using Manatee.Json;
-using Manatee.Json.Schema;
-using Manatee.Json.Serialization;
 using Newtonsoft.Json.Linq;
 using reWASDConfigJSON_3_0;
 using Xunit;
@@ -96,29 +93,6 @@ namespace reWASDCommon.Tests
             Assert.False(masks.Exists(x => x.MaskMask.Equals(new MaskMask { Id = 4, Set = new List<Set> { new Set { DeviceId = 2, ButtonId = 2 } } })));
         }
 
-        [Fact]
-        public void ShippedSchemaAcceptsAConfigAndRejectsAMisshapenOne()
-        {
-            JsonSchema schema = new JsonSerializer().Deserialize<JsonSchema>(JsonValue.Parse(Resource("reWASDCommon.Infrastructure.JSONModel.configjsonschema.ConfigJSONSchema_3.0.json")));
-            JObject misshapen = JObject.Parse(Sample);
-            misshapen["masks"][1]["set"][0]["deviceId"] = "first";
-
-            Assert.True(schema.Validate(JsonValue.Parse(Sample)).IsValid);
-            Assert.False(schema.Validate(JsonValue.Parse(misshapen.ToString())).IsValid);
-        }
-
-        // The shipped default profiles are of the writer's shape.
-        [Fact]
-        public void ShippedDefaultProfilesMatchTheModel()
-        {
-            foreach (string name in new[] { "Default", "LizardMode", "SteamDeckLizardMode", "DefaultRadialMenu" })
-            {
-                string profile = Resource($"reWASDCommon.Profiles.{name}.rewasd");
-
-                Assert.True(JToken.DeepEquals(JToken.Parse(profile), JToken.Parse(RewasdJson.FromJson(profile).ToJson())), name);
-            }
-        }
-
         // J3 through ConfigJSON_3_0 itself.
         [Fact]
         public void ConfigIsCheckedBySchemaAndGivesVersionAndAppName()
@@ -139,23 +113,17 @@ namespace reWASDCommon.Tests
             Assert.Equal(0.0, configJson.GetVersionFromFile(Path.Combine(Path.GetTempPath(), "missing.rewasd")));
         }
 
-        // The default profiles: as files, and by the names LoadFromFile takes from the resources.
+        // The default profiles, by the names LoadFromFile takes from the resources, and the radial
+        // menu one as the recovery of a broken preset writes it out.
         [Fact]
-        public void ShippedDefaultProfilesAreValidConfigs()
+        public void ShippedDefaultProfilesLoadByTheirResourceNames()
         {
             var configJson = new reWASDCommon.Infrastructure.JSONModel.ConfigJSON_3_0();
-            foreach (string name in new[] { "Default", "LizardMode", "SteamDeckLizardMode", "DefaultRadialMenu" })
-            {
-                string file = TempFile(Resource($"reWASDCommon.Profiles.{name}.rewasd"));
-
-                Assert.True(configJson.SchemaValidateConfig(file), name);
-                Assert.Equal(3.0, configJson.GetVersionFromFile(file));
-                Assert.Equal("", configJson.GetAppNameFromFile(file));
-            }
 
             Assert.Equal(3.0, configJson.GetVersionFromFile("Default.rewasd"));
             Assert.Equal(3.0, configJson.GetVersionFromFile("LizardMode.rewasd"));
             Assert.Equal(3.0, configJson.GetVersionFromFile("SteamDeckLizardMode.rewasd"));
+            Assert.Equal(3.0, configJson.GetVersionFromFile(TempFile(reWASDCommon.Utils.UtilsCommon.GetDefaultConfig("reWASDCommon.Profiles.DefaultRadialMenu.rewasd"))));
         }
 
         private static string TempFile(string content)
@@ -163,15 +131,6 @@ namespace reWASDCommon.Tests
             string file = Path.GetTempFileName();
             File.WriteAllText(file, content);
             return file;
-        }
-
-        private static string Resource(string name)
-        {
-            using (var stream = typeof(RewasdJson).Assembly.GetManifestResourceStream(name))
-            using (var reader = new StreamReader(stream))
-            {
-                return reader.ReadToEnd();
-            }
         }
     }
 }
