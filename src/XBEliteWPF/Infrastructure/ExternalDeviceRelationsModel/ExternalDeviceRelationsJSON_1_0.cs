@@ -211,7 +211,7 @@ namespace XBEliteWPF.Infrastructure.ExternalDeviceRelationsModel
                 default:
                     {
                         // This is reached only for ConsoleType.Unknown or an unlisted value. The
-                        // save path filters out Undefined before calling.
+                        // save path filters out Unknown before calling.
                         throw new Exception("Invalid ExternalDeviceType");
                     }
             }

@@ -125,7 +125,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                         _RepeatMode == reWASDConfigJSON_3_0.RepeatMode.Fixed
                        )
                     {
-                        // Factory value 0 maps to Disabled, 50 maps to Slow and 10 maps to Fast.
+                        // Fixed value 0 maps to Disabled, 50 maps to Slow and 10 maps to Fast.
                         // The stored repeat value is the raw number in every case.
                         if (
                             _RepeatValue == 0
