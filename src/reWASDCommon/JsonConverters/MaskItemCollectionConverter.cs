@@ -2,8 +2,9 @@ using System;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using XBEliteWPF.Infrastructure.KeyBindingsModel.Mask;
 
-namespace XBEliteWPF.Infrastructure.KeyBindingsModel.Mask
+namespace reWASDCommon.JsonConverters
 {
     /// <summary>
     /// Writes a mask collection as a plain array. Reading adds the items through
