@@ -7,7 +7,7 @@ namespace XBEliteWPF.Infrastructure
     /// <summary>
     /// Forwards changes from its two sticks and gyro as one OnSettingsChanged event.
     /// </summary>
-    public class VirtualDeviceSettings : IDisposable
+    public class VirtualDeviceSettings
     {
         private VirtualStickSettings _virtualLeftStick;
         private VirtualStickSettings _virtualRightStick;

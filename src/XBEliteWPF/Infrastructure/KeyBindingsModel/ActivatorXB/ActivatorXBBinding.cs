@@ -15,7 +15,7 @@ using XBEliteWPF.Utils.Extensions;
 namespace XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB
 {
     [JsonObject(MemberSerialization.OptIn)]
-    public class ActivatorXBBinding : IDisposable
+    public class ActivatorXBBinding
     {
         #region Fields
 
