@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using BelsaZo;
 using reWASDCommon.Infrastructure.Enums;
@@ -14,24 +13,33 @@ namespace reWASDCommon.Tests
     {
         /// <summary>
         /// J9: every driver struct that ServiceStructSizes names has the driver's byte size. A
-        /// union (REWASD_CONTROLLER_STATE, JALRALIA_KERNEL_REMAP) keeps each view in a field of its
-        /// own, so a struct that ends in one counts the union at its driver size; the views are
-        /// checked by their own sizes.
+        /// union (JALRALIA_KERNEL_REMAP, REWASD_CONTROLLER_STATE) keeps each view in a field of its
+        /// own, so it is checked through its views, and a struct that ends in one up to the union.
         /// </summary>
         [Fact]
         public void DriverStructsHaveTheServiceSizes()
         {
+            var unions = new[]
+            {
+                typeof(JALRALIA_KERNEL_REMAP), typeof(REWASD_CONTROLLER_STATE), typeof(REWASD_CONTROLLER_PROFILE),
+                typeof(REWASD_GET_PROFILE_RESPONSE), typeof(REWASD_GET_CONTROLLER_STATE_RESPONSE), typeof(REWASD_SET_CONTROLLER_STATE_REQUEST)
+            };
             var structs = typeof(ServiceStructSizes).GetFields()
                 .Where(f => f.Name.EndsWith("_SIZE"))
                 .Select(f => typeof(ServiceStructSizes).Assembly.GetType("BelsaZo." + f.Name.Substring(0, f.Name.Length - 5)))
-                .Where(t => t != null && !IsUnion(t))
+                .Where(t => t != null && !unions.Contains(t))
                 .ToList();
 
-            Assert.Contains(structs, t => t.Name == "REWASD_SET_CONTROLLER_STATE_REQUEST");
+            Assert.Contains(typeof(REWASD_CONTROLLER_STATE_Gamepad), structs);
             foreach (var type in structs)
             {
-                Assert.True(ServiceStructSizes.GetServiceStructSize(type.Name) == DriverSize(type), type.Name);
+                Assert.True(Size(type) == Marshal.SizeOf(type), type.Name);
             }
+
+            Assert.Equal(Size(typeof(REWASD_CONTROLLER_PROFILE)), Offset(typeof(REWASD_CONTROLLER_PROFILE), "Remap") + 15 * Size(typeof(JALRALIA_KERNEL_REMAP)));
+            Assert.Equal(Size(typeof(REWASD_GET_PROFILE_RESPONSE)), Offset(typeof(REWASD_GET_PROFILE_RESPONSE), "Profile") + Size(typeof(REWASD_CONTROLLER_PROFILE)));
+            Assert.Equal(Size(typeof(REWASD_GET_CONTROLLER_STATE_RESPONSE)), Offset(typeof(REWASD_GET_CONTROLLER_STATE_RESPONSE), "State") + Size(typeof(REWASD_CONTROLLER_STATE)));
+            Assert.Equal(Size(typeof(REWASD_SET_CONTROLLER_STATE_REQUEST)), Offset(typeof(REWASD_SET_CONTROLLER_STATE_REQUEST), "State") + Size(typeof(REWASD_CONTROLLER_STATE)));
         }
 
         /// <summary>J9: a profile, a kernel remap and a controller state survive GetBytes and the read back.</summary>
@@ -63,46 +71,14 @@ namespace reWASDCommon.Tests
             Assert.Equal(1234, stateBack.Gamepad.LeftStickX);
         }
 
-        private static bool IsUnion(Type type)
+        private static int Size(Type type)
         {
-            return type.Namespace == "BelsaZo" &&
-                   Fields(type).All(f => ServiceStructSizes.GetServiceStructSize(type.Name + "_" + f.Name) >= 0);
+            return ServiceStructSizes.GetServiceStructSize(type.Name);
         }
 
-        private static bool HoldsUnion(Type type)
+        private static int Offset(Type type, string field)
         {
-            return IsUnion(type) || Fields(type).Any(f => HoldsUnion(ElementType(f)));
-        }
-
-        /// <summary>
-        /// The marshalled size, except that a union counts at its driver size and a struct ending in
-        /// one counts up to the union's offset plus the unions it holds.
-        /// </summary>
-        private static int DriverSize(Type type)
-        {
-            if (IsUnion(type))
-            {
-                return ServiceStructSizes.GetServiceStructSize(type.Name);
-            }
-
-            if (!HoldsUnion(type))
-            {
-                return Marshal.SizeOf(type);
-            }
-
-            var last = Fields(type).OrderBy(f => (int)Marshal.OffsetOf(type, f.Name)).Last();
-            var count = last.FieldType.IsArray ? last.GetCustomAttribute<MarshalAsAttribute>().SizeConst : 1;
-            return (int)Marshal.OffsetOf(type, last.Name) + count * DriverSize(ElementType(last));
-        }
-
-        private static FieldInfo[] Fields(Type type)
-        {
-            return type.GetFields(BindingFlags.Instance | BindingFlags.Public);
-        }
-
-        private static Type ElementType(FieldInfo field)
-        {
-            return field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
+            return (int)Marshal.OffsetOf(type, field);
         }
     }
 }
