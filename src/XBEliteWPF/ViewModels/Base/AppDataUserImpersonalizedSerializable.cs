@@ -3,26 +3,19 @@ using System.IO;
 using System.Runtime.Serialization;
 using JalraLia.NET.Common.Utils;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Serialization;
 
 namespace XBEliteWPF.ViewModels.Base
 {
     /// <summary>
     /// Settings kept per user as a JSON file under the user's AppData folder
-    /// (%APPDATA%\JalraLia\reWASD\&lt;type name&gt;.json). The file is written through the
-    /// objects' ISerializable form, so their deserialization constructors run on load.
+    /// (%APPDATA%\JalraLia\reWASD\&lt;type name&gt;.json). Json.NET writes ISerializable objects
+    /// through their ISerializable form, so their deserialization constructors run on load.
     /// </summary>
     [Serializable]
     public abstract class AppDataUserImpersonalizedSerializable<T> : BaseSerializable
         where T : AppDataUserImpersonalizedSerializable<T>, new()
     {
-        private static readonly JsonSerializerSettings _jsonSettings = new JsonSerializerSettings
-        {
-            ContractResolver = new DefaultContractResolver { IgnoreSerializableInterface = false },
-            Formatting = Formatting.Indented
-        };
-
-        public static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+        private static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
             "JalraLia", "reWASD", typeof(T).Name + ".json");
 
         protected AppDataUserImpersonalizedSerializable()
@@ -52,7 +45,7 @@ namespace XBEliteWPF.ViewModels.Base
             {
                 if (File.Exists(FilePath))
                 {
-                    result = JsonConvert.DeserializeObject<T>(File.ReadAllText(FilePath), _jsonSettings);
+                    result = JsonConvert.DeserializeObject<T>(File.ReadAllText(FilePath));
                 }
             }
             catch (Exception ex)
@@ -68,7 +61,7 @@ namespace XBEliteWPF.ViewModels.Base
         public void Save()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-            File.WriteAllText(FilePath, JsonConvert.SerializeObject(this, _jsonSettings));
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(this, Formatting.Indented));
         }
     }
 }

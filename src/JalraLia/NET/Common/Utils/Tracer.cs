@@ -14,14 +14,13 @@ namespace JalraLia.NET.Common.Utils
     {
         private static readonly RewasdETWTracerWrapper _etwTracer = new RewasdETWTracerWrapper();
         private static readonly object _fileLock = new object();
+        private static readonly string _logFilePath =
+            Path.Combine(Constants.COMMON_DOCUMENTS_DIRECTORY_PATH, "Logs", "reWASDCommon.log");
 
         /// <summary>
-        /// Switched on by the host; messages are then also written to LogFilePath.
+        /// Switched on by the host; messages are then also written to _logFilePath.
         /// </summary>
         public static bool IsTextFileTraceEnabled { get; set; }
-
-        public static string LogFilePath { get; set; } =
-            Path.Combine(Constants.COMMON_DOCUMENTS_DIRECTORY_PATH, "Logs", "reWASDCommon.log");
 
         /// <summary>
         /// With logOnlyToLogFile the message skips the ETW provider and goes to the text log only.
@@ -56,8 +55,8 @@ namespace JalraLia.NET.Common.Utils
             {
                 lock (_fileLock)
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(LogFilePath));
-                    File.AppendAllText(LogFilePath, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} {message}{Environment.NewLine}");
+                    Directory.CreateDirectory(Path.GetDirectoryName(_logFilePath));
+                    File.AppendAllText(_logFilePath, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} {message}{Environment.NewLine}");
                 }
             }
             catch (Exception)
