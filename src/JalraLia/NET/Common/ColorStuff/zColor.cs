@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.Serialization;
 using Color = System.Windows.Media.Color;
 using JalraLia.NET.Common.ViewModel.BindableBase;
 using Newtonsoft.Json;
@@ -8,10 +7,10 @@ namespace JalraLia.NET.Common.ColorStuff
 {
     /// <summary>
     /// An ARGB colour whose channels can be edited and bound. ToString gives "#AARRGGBB", the form
-    /// that WPF's ColorConverter reads back. JSON and ISerializable both store the four channels.
+    /// that WPF's ColorConverter reads back. JSON stores the four channels.
     /// </summary>
     [Serializable]
-    public class zColor : ZBindableBase, ISerializable
+    public class zColor : ZBindableBase
     {
         private byte _a;
         private byte _r;
@@ -53,19 +52,6 @@ namespace JalraLia.NET.Common.ColorStuff
             _r = r;
             _g = g;
             _b = b;
-        }
-
-        protected zColor(SerializationInfo info, StreamingContext context)
-            : this(info.GetByte(nameof(A)), info.GetByte(nameof(R)), info.GetByte(nameof(G)), info.GetByte(nameof(B)))
-        {
-        }
-
-        public void GetObjectData(SerializationInfo info, StreamingContext context)
-        {
-            info.AddValue(nameof(A), A);
-            info.AddValue(nameof(R), R);
-            info.AddValue(nameof(G), G);
-            info.AddValue(nameof(B), B);
         }
 
         public override string ToString()
