@@ -546,9 +546,9 @@ namespace reWASDCommon.Infrastructure.JSONModel
                     continue;
                 }
 
-                // Unlike the single-press path, an activator here is written only when there is a
-                // valid macro. A mapping struct alone is not enough.
-                if (macroSequence != null && macroSequence.IsMacroSequenceValid(false))
+                // As in the single-press path, an activator is written when there is a mapping
+                // struct or a valid macro.
+                if (mappingStruct is not null || (macroSequence != null && macroSequence.IsMacroSequenceValid(false)))
                 {
                     bindings.ControllerBindings[keyScanCode].ActivatorXBBindingDictionary[activator] =
                         new XBEliteWPF.Infrastructure.KeyBindingsModel.ActivatorXB.ActivatorXBBinding(reWASDCommon.Infrastructure.Enums.GamepadButton.BTN_EMPTY, activator, macroSequence, mappingStruct, mappingDescription);

@@ -404,9 +404,9 @@ namespace reWASDCommon.Infrastructure.JSONModel {
                     
                     macroSequence?.FixMacroSequenceKeys();
 
-                    // Unlike Single, a direct mapping with no valid macro creates no binding here.
+                    // As for Single, a binding is created for a direct mapping or a valid macro.
                     // Description and jump then index the existing entry for t.
-                    if ((macroSequence != null) && macroSequence.IsMacroSequenceValid()) 
+                    if (rewasdMapping != null || ((macroSequence != null) && macroSequence.IsMacroSequenceValid())) 
                     {
                         bindings[button].ActivatorXBBindingDictionary[t] = new ActivatorXBBinding(curButtonDescription.Button, t, macroSequence, rewasdMapping, mappingDescription);
 
