@@ -1475,7 +1475,7 @@ namespace reWASDCommon.Infrastructure.XML
 
                     macroSequence?.FixMacroSequenceKeys();
 
-                    if ((macroSequence != null) && macroSequence.IsMacroSequenceValid(false))
+                    if ((firstMappedKeyByte != 0) || ((macroSequence != null) && macroSequence.IsMacroSequenceValid(false)))
                     {
                         bindings[button].ActivatorXBBindingDictionary[activatorType] = new ActivatorXBBinding(curButtonDescription.Button, activatorType, macroSequence, KeyScanCodeV2.GetKeyScanCodeByIndex(firstMappedKeyByte), mappingDescription);
                         bindings[button].ActivatorXBBindingDictionary[activatorType].SetIsTurboLocal(isTurbo);

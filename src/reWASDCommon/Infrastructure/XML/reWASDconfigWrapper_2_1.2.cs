@@ -620,9 +620,8 @@ namespace reWASDCommon.Infrastructure.XML
 
                     macroSequence?.FixMacroSequenceKeys();
 
-                    // Unlike the single press, a plain key alone does not create a binding here. A
-                    // valid macro sequence is required.
-                    if (macroSequence != null && macroSequence.IsMacroSequenceValid(false))
+                    // As for the single press, a plain key or a valid macro sequence creates a binding.
+                    if (firstMappedKeyByte != 0 || (macroSequence != null && macroSequence.IsMacroSequenceValid(false)))
                     {
                         bindings[button].ActivatorXBBindingDictionary[activatorType] = new ActivatorXBBinding(
                             curButtonDescription.Button,
