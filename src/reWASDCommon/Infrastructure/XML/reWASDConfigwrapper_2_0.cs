@@ -1563,8 +1563,8 @@ namespace reWASDCommon.Infrastructure.XML
                         }
                         // Stick directions, stick clicks (BUTTON_9 and BUTTON_10) and stick zones
                         // are read from the stick element, not from the generic button list. This
-                        // relies on the enum ranges LEFT..DOWN and LOW..HIGH being contiguous.
-                        if ((((((curButtonDescription.Button >= GamepadButton.BTN_LEFT_THUMBSTICK_LEFT) && (curButtonDescription.Button <= GamepadButton.BTN_LEFT_THUMBSTICK_DOWN)) || ((curButtonDescription.Button >= GamepadButton.BTN_RIGHT_THUMBSTICK_LEFT) && (curButtonDescription.Button <= GamepadButton.BTN_RIGHT_THUMBSTICK_DOWN))) || ((curButtonDescription.Button == GamepadButton.BUTTON_9) || (curButtonDescription.Button == GamepadButton.BUTTON_10))) || (((curButtonDescription.Button >= GamepadButton.BTN_LEFT_THUMBSTICK_LOW) && (curButtonDescription.Button <= GamepadButton.BTN_RIGHT_THUMBSTICK_HIGH)))))
+                        // relies on the enum ranges UP..RIGHT and LOW..HIGH being contiguous.
+                        if ((((((curButtonDescription.Button >= GamepadButton.BTN_LEFT_THUMBSTICK_UP) && (curButtonDescription.Button <= GamepadButton.BTN_LEFT_THUMBSTICK_RIGHT)) || ((curButtonDescription.Button >= GamepadButton.BTN_RIGHT_THUMBSTICK_UP) && (curButtonDescription.Button <= GamepadButton.BTN_RIGHT_THUMBSTICK_RIGHT))) || ((curButtonDescription.Button == GamepadButton.BUTTON_9) || (curButtonDescription.Button == GamepadButton.BUTTON_10))) || (((curButtonDescription.Button >= GamepadButton.BTN_LEFT_THUMBSTICK_LOW) && (curButtonDescription.Button <= GamepadButton.BTN_RIGHT_THUMBSTICK_HIGH)))))
                         {
                             if (curButtonDescription.Button == GamepadButton.BUTTON_9)
                             {
