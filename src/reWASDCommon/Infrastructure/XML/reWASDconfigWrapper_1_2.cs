@@ -876,7 +876,7 @@ namespace reWASDCommon.Infrastructure.XML
 						if (curButtonDescription.Button == GamepadButton.BTN_RIGHT_THUMBSTICK_RIGHT)
 							ReadStickDirectionKeyBytes(ref keyBytes, currNode, stickName.right, directionName.right, ref description);
 					}
-					else if (button >= GamepadButton.BTN_LEFT_TRIGGER && button <= GamepadButton.BTN_RIGHT_TRIGGER_LOW)
+					else if (button >= GamepadButton.BTN_LEFT_TRIGGER && button <= GamepadButton.BTN_RIGHT_TRIGGER_HIGH)
 					{
 						if (curButtonDescription.Button == GamepadButton.BTN_LEFT_TRIGGER)
 						{
