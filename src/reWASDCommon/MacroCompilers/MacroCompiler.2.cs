@@ -2630,19 +2630,19 @@ namespace reWASDCommon.MacroCompilers
                             mouseIndex++;
                         }
                     }
+                }
 
-                    // This runs inside the per-item loop, so the amounts are added up once for
-                    // every sub-config item. Shortcut count is the highest code seen.
-                    foreach (var maskCollection in configData.AdditionalData.Where(a => a.MaskBindingCollection != null))
+                // The amounts are added up once, over the non-empty collections. Shortcut count is
+                // the highest code seen.
+                foreach (var maskCollection in configData.AdditionalData.Where(a => a.MaskBindingCollection != null && a.MaskBindingCollection.Count > 0))
+                {
+                    int local = maskCollection.MaskBindingCollection.Max(x => x.ShortcutCode);
+                    if (shortcutCount < local)
                     {
-                        int local = maskCollection.MaskBindingCollection.Max(x => x.ShortcutCode);
-                        if (shortcutCount < local)
-                        {
-                            shortcutCount = local;
-                        }
-
-                        shortcutArrayAmount = shortcutArrayAmount + maskCollection.MaskBindingCollection.Count;
+                        shortcutCount = local;
                     }
+
+                    shortcutArrayAmount = shortcutArrayAmount + maskCollection.MaskBindingCollection.Count;
                 }
 
                 SenderGoogleAnalytics.SendProfileAppliedEvent(guideButtonUsed, virtualMapping, virtualButtonUsed, macroInfo, mouseToStickMapping, rumble, jumpShiftHold, jumpShiftToggle,
