@@ -35,9 +35,8 @@ public class MacroGamepadBinding : BaseMacroBinding
     public KeyScanCodeV2 KeyScanCode => KeyScanCodeV2.FindKeyScanCodeByGamepadButton(GamepadButtonDescription.Button);
 
     /// <summary>
-    /// The copy keeps DeflectionPercentage but not GamepadIndex, which always resets to 0 through
-    /// the constructor.
+    /// The copy keeps GamepadIndex and DeflectionPercentage.
     /// </summary>
     public override BaseMacro Clone() =>
-        new MacroGamepadBinding(GamepadButtonDescription, MacroKeyType) {DeflectionPercentage = DeflectionPercentage};
+        new MacroGamepadBinding(GamepadButtonDescription, MacroKeyType) {GamepadIndex = GamepadIndex, DeflectionPercentage = DeflectionPercentage};
 }
