@@ -23,7 +23,8 @@ namespace BelsaZo
         }
 
         /// <summary>
-        /// All views zero, their arrays allocated: nothing is remapped and no flag is set.
+        /// Nothing remapped and no flag set: the gamepad view holds each input's own code, the
+        /// other views zero with their arrays allocated.
         /// </summary>
         public static JALRALIA_KERNEL_REMAP CreateBlankInstance()
         {

@@ -34,11 +34,28 @@ namespace BelsaZo
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 18)]
         public byte[] Reserved;
 
+        /// <summary>
+        /// Every input on its own code (button i on i + 1, triggers 33/34, sticks 35-38), motors at
+        /// 100, no flag set: nothing is remapped.
+        /// </summary>
         public static JALRALIA_KERNEL_REMAP_Gamepad CreateBlankInstance()
         {
+            var buttons = new byte[32];
+            for (var i = 0; i < buttons.Length; i++)
+                buttons[i] = (byte)(i + 1);
             return new JALRALIA_KERNEL_REMAP_Gamepad
             {
-                Buttons = new byte[32],
+                Buttons = buttons,
+                LeftTrigger = 33,
+                RightTrigger = 34,
+                LeftStickX = 35,
+                LeftStickY = 36,
+                RightStickX = 37,
+                RightStickY = 38,
+                ScaleFactorLeftMotor = 100,
+                ScaleFactorRightMotor = 100,
+                ScaleFactorLeftTriggerMotor = 100,
+                ScaleFactorRightTriggerMotor = 100,
                 LeftStickCurve = JALRALIA_GAMEPAD_STICK_DEFLECTION.CreateBlankInstance(),
                 RightStickCurve = JALRALIA_GAMEPAD_STICK_DEFLECTION.CreateBlankInstance(),
                 Reserved = new byte[18]
