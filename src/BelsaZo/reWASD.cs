@@ -337,8 +337,6 @@ namespace BelsaZo
         m_abs_var = 13,
         m_call_virtual_analog_button_by_index = 14,
         m_copy_var_to_var_once = 15,
-        m_get_left_stick_y = 16,
-        m_get_right_stick_y = 17,
         m_jump_if_mask_not_equal = 18,
         m_jump_if_var_less_var = 19,
         m_mask_trigger = 25,

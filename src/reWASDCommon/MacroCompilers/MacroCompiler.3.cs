@@ -661,23 +661,23 @@ public static partial class MacroCompiler
 
                             var isLeftSource = false;
                             var isUpSource = false;
-                            // The defaults read the same physical stick. Mapping a direction to
-                            // the opposite direction sets the invert flag, and mapping it to the
-                            // right stick switches the source axis. Any other mapping keeps the
-                            // defaults.
-                            byte sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_get_left_stick;
-                            byte sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_get_left_stick_y;
+                            // The defaults write the same stick of the virtual gamepad. Mapping a
+                            // direction to the opposite direction sets the invert flag, and mapping
+                            // it to the right stick switches the target axis. Any other mapping
+                            // keeps the defaults.
+                            byte sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_virtual_left_stick_x_abs;
+                            byte sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_virtual_left_stick_y_abs;
 
                             if (bindingCollection.LeftStickDirectionalGroup.LeftDirectionValue.SingleActivator
                                     .MappedKey == KeyScanCodeV2.GamepadButtonLeftStickRight)
                                 isLeftSource = true;
                             else if (bindingCollection.LeftStickDirectionalGroup.LeftDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonRightStickLeft)
-                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_get_right_stick;
+                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_virtual_right_stick_x_abs;
                             else if (bindingCollection.LeftStickDirectionalGroup.LeftDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonRightStickRight)
                             {
-                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_get_right_stick;
+                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_virtual_right_stick_x_abs;
                                 isLeftSource = true;
                             }
 
@@ -686,11 +686,11 @@ public static partial class MacroCompiler
                                 isUpSource = true;
                             else if (bindingCollection.LeftStickDirectionalGroup.UpDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonRightStickUp)
-                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_get_right_stick_y;
+                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_virtual_right_stick_y_abs;
                             else if (bindingCollection.LeftStickDirectionalGroup.UpDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonRightStickDown)
                             {
-                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_get_right_stick_y;
+                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_virtual_right_stick_y_abs;
                                 isUpSource = true;
                             }
 
@@ -790,19 +790,19 @@ public static partial class MacroCompiler
 
                             var isLeftSource = false;
                             var isUpSource = false;
-                            byte sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_get_right_stick;
-                            byte sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_get_right_stick_y;
+                            byte sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_virtual_right_stick_x_abs;
+                            byte sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_virtual_right_stick_y_abs;
 
                             if (bindingCollection.RightStickDirectionalGroup.LeftDirectionValue.SingleActivator
                                     .MappedKey == KeyScanCodeV2.GamepadButtonRightStickRight)
                                 isLeftSource = true;
                             else if (bindingCollection.RightStickDirectionalGroup.LeftDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonLeftStickLeft)
-                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_get_left_stick;
+                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_virtual_left_stick_x_abs;
                             else if (bindingCollection.RightStickDirectionalGroup.LeftDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonLeftStickRight)
                             {
-                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_get_left_stick;
+                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_virtual_left_stick_x_abs;
                                 isLeftSource = true;
                             }
 
@@ -811,11 +811,11 @@ public static partial class MacroCompiler
                                 isUpSource = true;
                             else if (bindingCollection.RightStickDirectionalGroup.UpDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonLeftStickUp)
-                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_get_left_stick_y;
+                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_virtual_left_stick_y_abs;
                             else if (bindingCollection.RightStickDirectionalGroup.UpDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonLeftStickDown)
                             {
-                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_get_left_stick_y;
+                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_virtual_left_stick_y_abs;
                                 isUpSource = true;
                             }
 
@@ -902,19 +902,19 @@ public static partial class MacroCompiler
 
                             var isLeftSource = false;
                             var isUpSource = false;
-                            byte sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_get_right_stick;
-                            byte sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_get_right_stick_y;
+                            byte sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_virtual_right_stick_x_abs;
+                            byte sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_virtual_right_stick_y_abs;
 
                             if (bindingCollection.AdditionalStickDirectionalGroup.LeftDirectionValue.SingleActivator
                                     .MappedKey == KeyScanCodeV2.GamepadButtonRightStickRight)
                                 isLeftSource = true;
                             else if (bindingCollection.AdditionalStickDirectionalGroup.LeftDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonLeftStickLeft)
-                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_get_left_stick;
+                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_virtual_left_stick_x_abs;
                             else if (bindingCollection.AdditionalStickDirectionalGroup.LeftDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonLeftStickRight)
                             {
-                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_get_left_stick;
+                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_virtual_left_stick_x_abs;
                                 isLeftSource = true;
                             }
 
@@ -923,11 +923,11 @@ public static partial class MacroCompiler
                                 isUpSource = true;
                             else if (bindingCollection.AdditionalStickDirectionalGroup.UpDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonLeftStickUp)
-                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_get_left_stick_y;
+                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_virtual_left_stick_y_abs;
                             else if (bindingCollection.AdditionalStickDirectionalGroup.UpDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonLeftStickDown)
                             {
-                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_get_left_stick_y;
+                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_virtual_left_stick_y_abs;
                                 isUpSource = true;
                             }
 
@@ -1006,8 +1006,8 @@ public static partial class MacroCompiler
                         }
 
                         // Gyro directions bound to a virtual stick use the relative gyro press and
-                        // release builders instead of VirtualStickPress. Its defaults read the
-                        // right stick.
+                        // release builders instead of VirtualStickPress. Its defaults write the
+                        // virtual right stick.
                         if (binding.GamepadButton.IsGyroTiltDirection() &&
                             (bindingCollection.GyroTiltDirectionalGroup.IsBoundToVirtualLeftStick ||
                              bindingCollection.GyroTiltDirectionalGroup.IsBoundToVirtualRightStick
@@ -1018,19 +1018,19 @@ public static partial class MacroCompiler
 
                             var isLeftSource = false;
                             var isUpSource = false;
-                            byte sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_get_right_stick;
-                            byte sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_get_right_stick_y;
+                            byte sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_virtual_right_stick_x_abs;
+                            byte sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_virtual_right_stick_y_abs;
 
                             if (bindingCollection.GyroTiltDirectionalGroup.LeftDirectionValue.SingleActivator
                                     .MappedKey == KeyScanCodeV2.GamepadButtonRightStickRight)
                                 isLeftSource = true;
                             else if (bindingCollection.GyroTiltDirectionalGroup.LeftDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonLeftStickLeft)
-                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_get_left_stick;
+                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_virtual_left_stick_x_abs;
                             else if (bindingCollection.GyroTiltDirectionalGroup.LeftDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonLeftStickRight)
                             {
-                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_get_left_stick;
+                                sourceLocalAbsX = (byte)REWASD_MACRO_COMMAND.m_virtual_left_stick_x_abs;
                                 isLeftSource = true;
                             }
 
@@ -1039,11 +1039,11 @@ public static partial class MacroCompiler
                                 isUpSource = true;
                             else if (bindingCollection.GyroTiltDirectionalGroup.UpDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonLeftStickUp)
-                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_get_left_stick_y;
+                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_virtual_left_stick_y_abs;
                             else if (bindingCollection.GyroTiltDirectionalGroup.UpDirectionValue.SingleActivator
                                          .MappedKey == KeyScanCodeV2.GamepadButtonLeftStickDown)
                             {
-                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_get_left_stick_y;
+                                sourceLocalAbsY = (byte)REWASD_MACRO_COMMAND.m_virtual_left_stick_y_abs;
                                 isUpSource = true;
                             }
 
