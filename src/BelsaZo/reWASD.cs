@@ -326,6 +326,11 @@ namespace BelsaZo
         BREAK = m_is_profile_bit_set,
 
         /// <summary>
+        /// Not a command: the variable count (VarMaxInUse) the shift stick macros pass.
+        /// </summary>
+        m_call_virtual_analog_button_by_index = 202,
+
+        /// <summary>
         /// Commands the compiler uses whose byte the code does not give: they take the codes the
         /// enum leaves free, from 251 to 254 and then from 12 up.
         /// </summary>
@@ -335,7 +340,6 @@ namespace BelsaZo
         VAR_VIRT_TO_ABS_BRIDGE = 254,
         VIRT_X_AXIS_STICK_LOAD_REL = 12,
         m_abs_var = 13,
-        m_call_virtual_analog_button_by_index = 14,
         m_copy_var_to_var_once = 15,
         m_jump_if_mask_not_equal = 18,
         m_jump_if_var_less_var = 19,
