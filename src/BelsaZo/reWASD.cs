@@ -43,8 +43,7 @@ namespace BelsaZo
         m_call_rel,
         m_call_abs_ulong,
         /// <summary>
-        /// Pause commands start a new range at 20; codes 12 to 19 are taken by commands added at
-        /// the end of the enum.
+        /// Codes 12 to 19 are left unused; pause commands start a new range at 20.
         /// </summary>
         m_pause_ushort = 20,
         m_pause_ulong,
@@ -281,7 +280,8 @@ namespace BelsaZo
         /// compiler's comments (90/0x5a, 91/0x5b, "14 46 00", "D0 01 01 03 ...") and from the raw
         /// bytes it writes for the same command elsewhere (0x06 jumps, 0x1E button tests, 0x96,
         /// 0xAE and 0xB6 with the same operands, 54 to 57 for the motors, the switch cases the
-        /// stick and finger commands are looked up by).
+        /// stick and finger commands are looked up by, the stick and trigger chains for 1, 183,
+        /// 200, 201 and 224, the mask test's 30, and 188 beside 170 to 172).
         /// </summary>
         m_return = m_ret,
         BINDING_TYPE_SCANCODE = m_stop_press_macro_and_ret,
@@ -324,6 +324,14 @@ namespace BelsaZo
         m_add_v_var = m_var_add_var,
         m_sub_v_var = m_var_sub_var,
         BREAK = m_is_profile_bit_set,
+        DEREFERENCE = m_reset_and_ret,
+        CLAMP = m_scale_deflection,
+        VAR_VIRTUAL_INCLAMP = m_get_profile_variable,
+        VAR_VIRT_TO_ABS_BRIDGE = m_set_profile_variable,
+        VIRT_X_AXIS_STICK_LOAD_REL = m_var_add_var,
+        m_jump_if_mask_not_equal = m_if_button_pressed,
+        m_read_virtual_touchpad = m_get_left_finger,
+        m_jump_if_var_less_var = m_if_var_less_var,
 
         /// <summary>
         /// Not a command: the variable count (VarMaxInUse) the shift stick macros pass.
@@ -331,21 +339,13 @@ namespace BelsaZo
         m_call_virtual_analog_button_by_index = 202,
 
         /// <summary>
-        /// Commands the compiler uses whose byte the code does not give: they take the codes the
-        /// enum leaves free, from 251 to 254 and then from 12 up.
+        /// Commands the compiler uses whose byte the code does not give: the codes are chosen from
+        /// those the enum leaves free, outside 12 to 19.
         /// </summary>
-        DEREFERENCE = 251,
-        CLAMP = 252,
-        VAR_VIRTUAL_INCLAMP = 253,
-        VAR_VIRT_TO_ABS_BRIDGE = 254,
-        VIRT_X_AXIS_STICK_LOAD_REL = 12,
-        m_abs_var = 13,
-        m_copy_var_to_var_once = 15,
-        m_jump_if_mask_not_equal = 18,
-        m_jump_if_var_less_var = 19,
         m_mask_trigger = 25,
         m_unmask_trigger = 26,
-        m_read_virtual_touchpad = 27,
+        m_abs_var = 27,
+        m_copy_var_to_var_once = 28,
     }
 
     public enum REWASD_CURVE_TYPE

@@ -32,7 +32,8 @@ namespace reWASDCommon.Tests
         /// <summary>
         /// A virtual trigger's release waits while its axis is locked: the backward jump lands just
         /// after the leading byte, the hold test skips exactly over its pause and the jump to the
-        /// release block, which zeroes the axis and ends in a one-tick pause.
+        /// release block, which zeroes the axis and ends in a one-tick pause and the 1 that also
+        /// closes VirtualStickRelease.
         /// </summary>
         [Fact]
         public void TriggerReleaseHoldsWhileLockedThenZeroes()
@@ -50,7 +51,7 @@ namespace reWASDCommon.Tests
             Assert.Equal(1, jump + 3 + (short)(release[jump + 1] | release[jump + 2] << 8));
 
             Assert.Equal(new byte[] { (byte)REWASD_MACRO_COMMAND.VAR_SET_IMM, 32, 0, 0 }, release.Skip(jump + 3).Take(4));
-            Assert.Equal(new byte[] { (byte)REWASD_MACRO_COMMAND.m_pause_ushort, 1, 0, (byte)REWASD_MACRO_COMMAND.DEREFERENCE },
+            Assert.Equal(new byte[] { (byte)REWASD_MACRO_COMMAND.m_pause_ushort, 1, 0, 1 },
                 release.Skip(release.Length - 4));
 
             Assert.Null(MacroCompiler.VirtualTriggerRelease((byte)REWASD_MACRO_COMMAND.m_virtual_trigger_abs, 0, 32));
