@@ -264,8 +264,8 @@ namespace reWASDCommon.MacroCompilers
                           || (virtualGlobalAnalogButtonType == VirtualGlobalAnalogButtonEnum.RightTrigger);
 
             // Until the global relative axis drops below the local copy, the temp delta is added
-            // to both the local relative axis and the restore variable. The jump of 8 skips
-            // exactly those two 3-byte adds plus the 2 bytes before them.
+            // to both the local relative axis and the restore variable. The two-byte skip of 6
+            // jumps exactly over those two 3-byte adds.
             List<byte[]> temp = new List<byte[]>()
             {
                 new byte[]
@@ -279,7 +279,8 @@ namespace reWASDCommon.MacroCompilers
                     (byte)REWASD_MACRO_COMMAND.m_jump_if_var_less_var,
                         globalRelativeAxis,
                         localRelativeAxis,
-                        8,
+                        6,
+                        0,
 
                     (byte)REWASD_MACRO_COMMAND.m_add_v_var,
                         localRelativeAxis,
