@@ -5,6 +5,6 @@ namespace BelsaZo
     /// </summary>
     public enum LocalVar
     {
-        Temp3 = 3,
+        Temp3 = 34,
     }
 }
