@@ -265,6 +265,10 @@ namespace reWASDCommon.MacroCompilers
             // code can refer to them.
             Buffer.BlockCopy(virtualGlobalButtonCommonFunctionProcess, 0, controllerProfile.Macros, virtualGlobalButtonCommonFunctionProcessPosition, virtualGlobalButtonCommonFunctionProcessSize);
             Buffer.BlockCopy(virtualGlobalButtonCommonFunctionRelease, 0, controllerProfile.Macros, virtualGlobalButtonCommonFunctionReleasePosition, virtualGlobalButtonCommonFunctionReleaseSize);
+            // The mouse delta and stick update routines go at the fixed offsets their callers use.
+            Buffer.BlockCopy(MacroCompilerVirtualMouse.CalculateVirtualMouseDelta(), 0, controllerProfile.Macros, (int)CalculateMouseDeltaOffset, MouseDeltaSize);
+            Buffer.BlockCopy(VirtualGamepadLeftStickUpdate(), 0, controllerProfile.Macros, (int)VirtualGamepadLeftStickUpdateOffset, VirtualGamepadStickUpdateSize);
+            Buffer.BlockCopy(VirtualGamepadRightStickUpdate(), 0, controllerProfile.Macros, (int)VirtualGamepadRightStickUpdateOffset, VirtualGamepadStickUpdateSize);
 
             // From here on, user macros must stay below the release routine. The final size check
             // at the end compares against this lowered limit.
