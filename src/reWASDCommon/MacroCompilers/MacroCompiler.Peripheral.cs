@@ -21,8 +21,8 @@ namespace reWASDCommon.MacroCompilers
         /// The keyboard and mouse counterpart of CompileGamepad for the main layer: every device of
         /// the collection compiles the keys of its category (as AnalyzePeripheral selects them)
         /// that carry a virtual mapping. The devices take consecutive controller indexes from
-        /// controllerIndex; controllerInfos, keyboardIndex, mouseIndex, remap,
-        /// needMobileControllerFeature and needFeatureAdditionalInfo are not read here.
+        /// controllerIndex; controllerInfos, keyboardIndex, mouseIndex, remap and
+        /// needFeatureAdditionalInfo are not read here.
         /// </summary>
         private static bool CompilePeripheral(ref ControllerProfileInfoCollection[] controllerInfos, byte controllerIndex,
             byte keyboardIndex, byte mouseIndex, ControllerProfileInfoCollection controllerCollection,
@@ -37,8 +37,8 @@ namespace reWASDCommon.MacroCompilers
             return CompilePeripheralLayer(controllerIndex, controllerCollection, ref controllerProfile, bindingCollection,
                 bindingCollection, ref currentVirtualGlobalButtonIndex, ref virtualGlobalButtons, configDataAnalyzer,
                 ref macroCounter, modeIndex, ref needMacroFeature, ref needRapidFireFeature, ref needAdvancedMappingFeature,
-                ref needRadialMenuFeature, ref totalMacroSizeError, ref slotMacroList, ref currentMacroIndex,
-                ref isCheatsExist, licenseData, ref macroInfo, traceWriteTag);
+                ref needMobileControllerFeature, ref needRadialMenuFeature, ref totalMacroSizeError, ref slotMacroList,
+                ref currentMacroIndex, ref isCheatsExist, licenseData, ref macroInfo, traceWriteTag);
         }
 
         /// <summary>
@@ -57,8 +57,9 @@ namespace reWASDCommon.MacroCompilers
             return CompilePeripheralLayer(controllerIndex, controllerCollection, ref controllerProfile, bindingCollection,
                 bindingCollection.ShiftXBBindingCollections[shiftIndex], ref currentVirtualGlobalButtonIndex,
                 ref virtualGlobalButtons, configDataAnalyzer, ref macroCounter, shiftIndex + 1, ref needMacroFeature,
-                ref needRapidFireFeature, ref needAdvancedMappingFeature, ref needRadialMenuFeature, ref totalMacroSizeError,
-                ref slotMacroList, ref currentMacroIndex, ref isCheatsExist, licenseData, ref macroInfo, traceWriteTag);
+                ref needRapidFireFeature, ref needAdvancedMappingFeature, ref needMobileControllerFeature,
+                ref needRadialMenuFeature, ref totalMacroSizeError, ref slotMacroList, ref currentMacroIndex,
+                ref isCheatsExist, licenseData, ref macroInfo, traceWriteTag);
         }
 
         private static bool CompilePeripheralLayer(byte controllerIndex, ControllerProfileInfoCollection controllerCollection,
@@ -66,9 +67,9 @@ namespace reWASDCommon.MacroCompilers
             BaseXBBindingCollection layerCollection, ref uint currentVirtualGlobalButtonIndex,
             ref VirtualGlobalButtons virtualGlobalButtons, ConfigDataAnalyzer configDataAnalyzer, ref uint macroCounter,
             int modeIndex, ref bool needMacroFeature, ref bool needRapidFireFeature, ref bool needAdvancedMappingFeature,
-            ref bool needRadialMenuFeature, ref uint totalMacroSizeError, ref List<byte[]> slotMacroList,
-            ref uint currentMacroIndex, ref bool isCheatsExist, LicenseData licenseData, ref MacroInfo macroInfo,
-            string traceWriteTag)
+            ref bool needMobileControllerFeature, ref bool needRadialMenuFeature, ref uint totalMacroSizeError,
+            ref List<byte[]> slotMacroList, ref uint currentMacroIndex, ref bool isCheatsExist, LicenseData licenseData,
+            ref MacroInfo macroInfo, string traceWriteTag)
         {
             byte deviceIndex = controllerIndex;
             foreach (ControllerProfileInfo controllerProfileInfo in controllerCollection.ControllerProfileInfos)
@@ -86,6 +87,14 @@ namespace reWASDCommon.MacroCompilers
                 {
                     if (binding.IsAnyMacroSequenceNeedLicence && !licenseData.IsMacroFeatureUnlocked)
                         needMacroFeature = true;
+
+                    // Without the mobile controller licence an engine controller's keys are
+                    // skipped after flagging the feature, as in CompileGamepad.
+                    if (!licenseData.IsMobileControllerFeatureUnlocked && controllerType.IsAnyEngineController())
+                    {
+                        needMobileControllerFeature = true;
+                        continue;
+                    }
 
                     if (!CompilePeripheralBinding(binding, deviceIndex, controllerType, ref controllerProfile, bindingCollection,
                             layerCollection, ref currentVirtualGlobalButtonIndex, ref virtualGlobalButtons, configDataAnalyzer,
