@@ -224,6 +224,7 @@ namespace XBEliteWPF.Utils.XBUtilModel
                 }
             }
 
+            conditions.RecalculateBitMask();
             return conditions;
         }
 
