@@ -55,12 +55,18 @@ namespace reWASDCommon.Tests
         }
 
         [Fact]
-        public async Task WithoutTheServiceRegistrationAndStateReportFailure()
+        public async Task WithoutTheServiceRegistrationAndStateReportFailureAndARetryWithItRegisters()
         {
             using (var engineControllers = new EngineControllersWpapper())
             {
                 Assert.False(await engineControllers.AddEngineController(78, ENGINE_TYPE_GAMEPAD, new AddEngineControllerInfo()));
                 Assert.False(await engineControllers.SetEngineControllerState(GamepadState(78), true, false, false));
+
+                using (var service = new StandInRemapService())
+                {
+                    Assert.True(await engineControllers.AddEngineController(78, ENGINE_TYPE_GAMEPAD, new AddEngineControllerInfo()));
+                    Assert.Equal(78ul, Assert.Single(service.AddedControllers).Id);
+                }
             }
         }
 

@@ -206,7 +206,7 @@ public class EngineServiceCommunicator : IDisposable
 
     public bool IsInited()
     {
-        return _isCommunicatorInited;
+        return _isCommunicatorInited && _engineControllerPipeClient?.IsConnected() == true;
     }
 
     public async Task<ServiceResponseWrapper<REWASD_ADD_ENGINE_CONTROLLER_RESPONSE>> AddEngineController()
