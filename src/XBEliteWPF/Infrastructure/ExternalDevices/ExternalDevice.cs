@@ -33,11 +33,11 @@ namespace XBEliteWPF.Infrastructure.ExternalDevices
         public bool IsSerialPortCH340 { get; set; }
 
         /// <summary>
-        /// One adapter per port: the type and the upper-case port name; the Bluetooth adapter has
-        /// no port.
+        /// The id the driver profile gives the adapter (GetExternalDeviceId): "Bluetooth", or
+        /// "ESP32" (Bluetooth and a port) or "GIMX" (a port alone) before the upper-case port name.
         /// </summary>
         public string ExternalDeviceId => DeviceType == ExternalDeviceType.Bluetooth
             ? DeviceType.ToString()
-            : $"{DeviceType}_{SerialPort?.ToUpperInvariant()}";
+            : (DeviceType == ExternalDeviceType.ESP32 ? "ESP32" : "GIMX") + SerialPort?.ToUpper();
     }
 }
