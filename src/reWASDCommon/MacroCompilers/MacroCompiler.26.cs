@@ -5,7 +5,6 @@ using Manatee.Json;
 using reWASDCommon.Infrastructure;
 using reWASDCommon.Infrastructure.Enums;
 using reWASDCommon.Infrastructure.JSONModel;
-using reWASDCommon.Infrastructure.XML;
 using reWASDCommon.MacroCompilers;
 using reWASDCommon.Utils;
 using System;
@@ -109,26 +108,11 @@ namespace reWASDCommon.MacroCompilers
                     return false;
                 }
 
-                // Only ".rewasd" files whose first character is '{' are read as JSON. An XML config
-                // (versions 1.1 to 2.1, the main layer and four shifts of one gamepad) goes to the
-                // wrapper of its version. Other files still return true, with someButtonsMapped
-                // left false.
+                // Only ".rewasd" files whose first character is '{' are read as JSON. Other files
+                // still return true, with someButtonsMapped left false.
                 if (configFileName.EndsWith(".rewasd") && XBUtils.CheckProfileFirstChar(configFileName, (char)0x7B))
                 {
                     someButtonsMapped = newConfigJson.ReadBindingsFromFile(configFileName, configData, jsonInfo, true);
-                }
-                else if (new reWASDconfigWrapper_2_0().GetNodeValue(configFileName, "version", out string xmlVersion))
-                {
-                    configData.SetLayersCount(5);
-                    MainXBBindingCollection bindings = configData.FindSubConfigGamepad(0, true).MainXBBindingCollection;
-                    someButtonsMapped = xmlVersion switch
-                    {
-                        "1.1" => new reWASDconfigWrapper_1_1().ReadBindingsFromFile(configFileName, bindings),
-                        "1.2" => new reWASDconfigWrapper_1_2().ReadBindingsFromFile(configFileName, bindings),
-                        "2.0" => new reWASDconfigWrapper_2_0().ReadBindingsFromFile(configFileName, bindings),
-                        "2.1" => new reWASDconfigWrapper_2_1().ReadBindingsFromFile(configFileName, bindings),
-                        _ => false
-                    };
                 }
             }
             catch (Exception ex)
