@@ -596,19 +596,17 @@ namespace reWASDCommon.Infrastructure.JSONModel
 
                     // A previous corrupted backup is replaced, so only the latest broken copy is
                     // kept. The move makes room for the default to be written at the original
-                    // path; a file that is missing has nothing to move.
+                    // path.
                     string bakFile = fileName + "_corrupted.bak";
 
-                    if (System.IO.File.Exists(fileName))
-                    {
-                        if (System.IO.File.Exists(bakFile))
-                        {
-                            System.IO.File.Delete(bakFile);
-                        }
 
-                        System.IO.File.Move(fileName, bakFile);
-                        System.IO.File.SetAttributes(bakFile, System.IO.FileAttributes.Normal);
+                    if (System.IO.File.Exists(bakFile))
+                    {
+                        System.IO.File.Delete(bakFile);
                     }
+
+                    System.IO.File.Move(fileName, bakFile);
+                    System.IO.File.SetAttributes(bakFile, System.IO.FileAttributes.Normal);
                     Tracer.TraceWrite("reWASDconfigWrapper_3.0_read: revert JSON config to default.");
 
                     //restore profile with default contents - and try to read it from string
