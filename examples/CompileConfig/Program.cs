@@ -5,19 +5,17 @@ using System.Windows;
 using BelsaZo;
 using DTOverlay;
 using reWASDCommon.Infrastructure.Enums;
-using reWASDCommon.Infrastructure.JSONModel;
 using reWASDCommon.Infrastructure.LED.Settings;
 using reWASDCommon.MacroCompilers;
 using XBEliteWPF.DataModels.ControllerProfileInfo;
 using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Services.Interfaces;
-using XBEliteWPF.Utils.XBUtilModel;
 
 namespace CompileConfig
 {
     /// <summary>
-    /// Reads a config file, compiles it into slot 1's driver profile for one connected gamepad and
-    /// prints what came back.
+    /// Compiles a config file into slot 1's driver profile for one connected gamepad and prints
+    /// what came back; the compiler reads the file itself.
     /// </summary>
     public static class Program
     {
@@ -32,14 +30,6 @@ namespace CompileConfig
 
             // The key mappings look up their drawings in the application's resources.
             var application = new Application();
-
-            var configData = XBUtils.CreateConfigData(false);
-            if (!new ConfigJSON_3_0().ReadBindingsFromFile(args[0], configData))
-            {
-                Console.Error.WriteLine("cannot read " + args[0]);
-                return 1;
-            }
-            Console.WriteLine($"read {args[0]}: {configData.Count} device(s), {configData.LayersCount} layer(s)");
 
             // The controllers connected now, as the caller's device list gives them: one Xbox One pad.
             var controllerInfos = new[]
