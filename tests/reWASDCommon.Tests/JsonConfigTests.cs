@@ -100,12 +100,15 @@ namespace reWASDCommon.Tests
             var configJson = new reWASDCommon.Infrastructure.JSONModel.ConfigJSON_3_0();
             JObject misshapen = JObject.Parse(Sample);
             misshapen["devices"]["hardware"][0]["id"] = "one";
+            JObject unknownName = JObject.Parse(Sample);
+            unknownName["shifts"][0]["type"] = "sometimes";
             string valid = TempFile(Sample);
             string invalid = TempFile(misshapen.ToString());
             string broken = TempFile("{ \"schemaVersion\": 3.0, \"config\": ");
 
             Assert.True(configJson.SchemaValidateConfig(valid));
             Assert.False(configJson.SchemaValidateConfig(invalid));
+            Assert.False(configJson.SchemaValidateConfig(TempFile(unknownName.ToString())));
             Assert.Equal(3.0, configJson.GetVersionFromFile(valid));
             Assert.Equal("game.exe", configJson.GetAppNameFromFile(valid));
             Assert.Equal(0.0, configJson.GetVersionFromFile(broken));
