@@ -188,8 +188,10 @@ namespace GIMXEngine
 
             process.Start();
 
-            // Output is read only after the process exits. A tool that writes more than the pipe
-            // buffer can hold would block on the write and run into this timeout.
+            // Both streams are drained while the tool runs, so a large amount of output cannot
+            // fill the pipe buffer and block the tool.
+            var standardOutputTask = process.StandardOutput.ReadToEndAsync();
+            var standardErrorTask = process.StandardError.ReadToEndAsync();
             if (!process.WaitForExit(timeout))
             {
                 process.Kill();
@@ -199,9 +201,10 @@ namespace GIMXEngine
             // Short pause after exit before the redirected streams are drained.
             Thread.Sleep(500);
 
-            while (!process.StandardOutput.EndOfStream)
+            using var standardOutput = new StringReader(standardOutputTask.Result);
+            while (standardOutput.Peek() != -1)
             {
-                var line = process.StandardOutput.ReadLine();
+                var line = standardOutput.ReadLine();
                 if (line != null)
                 {
                     // esptool prints this when the chip is not in download mode; StartEsptool
@@ -212,9 +215,10 @@ namespace GIMXEngine
                 }
             }
 
-            while (!process.StandardError.EndOfStream)
+            using var standardError = new StringReader(standardErrorTask.Result);
+            while (standardError.Peek() != -1)
             {
-                Logger.LogMessage(process.StandardError.ReadLine());
+                Logger.LogMessage(standardError.ReadLine());
             }
 
             // Zero means success to both callers; any other value is treated as a failure.
