@@ -56,8 +56,8 @@ namespace GIMXEngine
                     string pathToFile = Path.Combine(directoryPath, "reWASDHardwarelog.txt");
                     if (!File.Exists(pathToFile))
                     {
-                        // Only the call that creates the file opens its ACL to Everyone with full
-                        // control, so processes running under other accounts can append to the
+                        // Only the call that creates the file opens its ACL to Everyone with read
+                        // and write access, so processes running under other accounts can append to the
                         // same log later.
                         File.CreateText(pathToFile).Close();
                         GrantAccess(pathToFile);
@@ -86,7 +86,7 @@ namespace GIMXEngine
         {
             FileInfo dInfo = new FileInfo(fullPath);
             FileSecurity dSecurity = dInfo.GetAccessControl();
-            dSecurity.SetAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, AccessControlType.Allow));
+            dSecurity.SetAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.Read | FileSystemRights.Write, AccessControlType.Allow));
             dInfo.SetAccessControl(dSecurity);
         }
     }
