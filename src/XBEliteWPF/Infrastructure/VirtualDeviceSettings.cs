@@ -68,7 +68,8 @@ namespace XBEliteWPF.Infrastructure
             VirtualGyro = new VirtualGyroSettings(shiftIndex, main);
 
             // A shift layer (shiftIndex not 0) with a main follows the main's Nintendo Switch Pro
-            // flash deadzone. This subscription keeps a reference from main to this instance.
+            // flash deadzone. This subscription keeps a reference from main to this instance
+            // until Dispose.
             if (main != null && shiftIndex != 0)
             {
                 MainVirtualDeviceSettings = main;
@@ -90,6 +91,8 @@ namespace XBEliteWPF.Infrastructure
 
         public void Dispose()
         {
+            if (MainVirtualDeviceSettings != null)
+                MainVirtualDeviceSettings.OnSettingsChanged -= MainVirtualDeviceSettings_OnSettingsChanged;
             _virtualLeftStick.Dispose();
             _virtualLeftStick = null;
             _virtualRightStick.Dispose();
