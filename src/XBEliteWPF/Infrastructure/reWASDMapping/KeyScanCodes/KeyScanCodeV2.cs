@@ -183,7 +183,7 @@ namespace XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes {
 
         public static bool IsValid(KeyScanCodeV2 ksc) {
             int index = GetIndex(ksc);
-            return index != 0 && index <= SCAN_CODE_TABLE.Length - 1;
+            return index > 0 && index <= SCAN_CODE_TABLE.Length - 1;
         }        
         
         public static bool IsPeripheralValid(KeyScanCodeV2 ksc) {
@@ -191,7 +191,7 @@ namespace XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes {
             // Besides being a valid table index, the index must fit in one byte, so it can be at
             // most 255. An entry appended past position 255 fails this check even though IsValid
             // accepts it.
-            return index != 0 && index <= SCAN_CODE_TABLE.Length - 1 && index <= byte.MaxValue;
+            return index > 0 && index <= SCAN_CODE_TABLE.Length - 1 && index <= byte.MaxValue;
         }
 
         public static int GetIndex(KeyScanCodeV2 ksc) {
