@@ -465,10 +465,10 @@ namespace XBEliteWPF.Utils.Extensions
                         }
 
                         result.DeviceStatFlags |= controllerType.ConvertEnumToStatsType();
-                        if (controllerType.IsGamepadWithBuiltInAnyKeypad() && fullControllersList != null && fullControllersList.Exists(x => x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard && x.ContainerId == controllerProfileInfo.ContainerId))
+                        if (i + 1 < REWASD_CONTROLLER_PROFILE_MAX_CONTROLLERS && controllerType.IsGamepadWithBuiltInAnyKeypad() && fullControllersList != null && fullControllersList.Exists(x => x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard && x.ContainerId == controllerProfileInfo.ContainerId))
                         {
                             // The companion device takes the next slot. This increment and the one
-                            // below are not checked against the 15-slot limit.
+                            // below happen only while a slot is left within the 15-slot limit.
                             i++;
 
                             BelsaZo.REWASD_CONTROLLER_INFO builtInKeyboardInfo = fullControllersList.Find(x => x.Type == (uint)ControllerTypeEnum.BuiltInKeyboard && x.ContainerId == controllerProfileInfo.ContainerId);
@@ -487,7 +487,7 @@ namespace XBEliteWPF.Utils.Extensions
                             }
                         }
 
-                        if (controllerType.IsGamepadWithBuiltInMouse() && fullControllersList != null && fullControllersList.Exists(x => x.Type == (uint)ControllerTypeEnum.BuiltInMouse && x.ContainerId == controllerProfileInfo.ContainerId))
+                        if (i + 1 < REWASD_CONTROLLER_PROFILE_MAX_CONTROLLERS && controllerType.IsGamepadWithBuiltInMouse() && fullControllersList != null && fullControllersList.Exists(x => x.Type == (uint)ControllerTypeEnum.BuiltInMouse && x.ContainerId == controllerProfileInfo.ContainerId))
                         {
                             i++;
 
