@@ -460,10 +460,16 @@ namespace reWASDCommon.Infrastructure.JSONModel
                             bindings.IsSameScrollDelta = false;
                         }
 
-                        // Both scroll bindings are assumed to exist once default hardware is
-                        // found; the step is assigned without a null check.
-                        mouseScrollButtonUpBinding.MouseScrollDelta = xbScrollUpDelta;
-                        mouseScrollButtonDownBinding.MouseScrollDelta = xbScrollDownDelta;
+                        // Once default hardware is found, the step is assigned to each scroll
+                        // binding that exists.
+                        if (mouseScrollButtonUpBinding != null)
+                        {
+                            mouseScrollButtonUpBinding.MouseScrollDelta = xbScrollUpDelta;
+                        }
+                        if (mouseScrollButtonDownBinding != null)
+                        {
+                            mouseScrollButtonDownBinding.MouseScrollDelta = xbScrollDownDelta;
+                        }
                     }
                 }
             }
