@@ -710,8 +710,9 @@ namespace reWASDCommon.Infrastructure.JSONModel
             }
             #endregion
 
-            // Holds the running device index as left after the mouse loop.
-            byte HardwareGamepadAndSubGamepadAndKeyboardAndMouseCount = hardwareGamepadIndex;
+            // Holds the total device count, including mouse mask devices.
+            byte HardwareGamepadAndSubGamepadAndKeyboardAndMouseCount =
+                (byte)(HardwareGamepadAndSubGamepadAndKeyboardCount + hardwareMouseCount);
             // Shift ids are copied into a separate list first, because shifts are removed from
             // configJsonShiftList while looping over them. Duplicate ids are dropped.
             var luaCmdListFile = new List<int>();
@@ -740,8 +741,8 @@ namespace reWASDCommon.Infrastructure.JSONModel
                         hasLuaContent = true;
                     }
 
-                    // A shift counts as used when any device up to the running index has its own
-                    // section for it.
+                    // A shift counts as used when any device up to the total device count has its
+                    // own section for it.
                     for (int gamepadIndex = 0;
                          gamepadIndex < HardwareGamepadAndSubGamepadAndKeyboardAndMouseCount;
                          gamepadIndex++)
