@@ -688,7 +688,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 							uint num = pause.Duration;
 							globalMacro.Pause.Value = num;
 
-							if (i > 0 && item.Value.MacroSequence[i - 1].IsPause)
+							if (i > 0 && item.Value.MacroSequence[i - 1].IsPause && mapping.Macros.Count > 0 && mapping.Macros[mapping.Macros.Count - 1].Pause != null)
 							{
 								// Two pauses in a row are merged into one entry: the new duration
 								// is added to the pause already appended last, instead of adding a

@@ -1007,8 +1007,8 @@ namespace reWASDCommon.Infrastructure.JSONModel
                             // Consecutive pauses are merged into the step already written. For
                             // example, 100 followed by 200 becomes one pause of 300. If the
                             // previous pause had zero duration and was never written, the new
-                            // duration is added to whatever step is last.
-                            if (indexMacro > 0 && item.Value.MacroSequence[indexMacro - 1].IsPause)
+                            // pause is added as its own step.
+                            if (indexMacro > 0 && item.Value.MacroSequence[indexMacro - 1].IsPause && mapping.Macros.Count > 0 && mapping.Macros[^1].Pause != null)
                             {
                                 var prevPause1 = mapping.Macros[^1].Pause;
                                 if (prevPause1 != null)

@@ -651,7 +651,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
                             jso.Pause.Value = duration;
                             // Back-to-back pauses are merged into the last written pause. For
                             // example, pauses of 100 and 200 in a row become one pause of 300.
-                            if (i > 0 && activator.MacroSequence[i - 1].IsPause == true)
+                            if (i > 0 && activator.MacroSequence[i - 1].IsPause == true && jsonMapping.Macros.Count > 0 && jsonMapping.Macros[jsonMapping.Macros.Count - 1].Pause != null)
                             {
                                 var lastPause = jsonMapping.Macros[jsonMapping.Macros.Count - 1].Pause;
                                 if (lastPause != null)
