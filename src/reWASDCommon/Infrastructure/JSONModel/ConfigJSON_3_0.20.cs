@@ -845,9 +845,9 @@ namespace reWASDCommon.Infrastructure.JSONModel
                             if (i > 0)
                             {
                                 // Consecutive pauses are merged into the last entry. Example: 100
-                                // followed by 200 gives one pause of 300. This relies on the
-                                // previous step's entry being the last one in Macros.
-                                if (activator.MacroSequence[i - 1].IsPause)
+                                // followed by 200 gives one pause of 300. When the last entry
+                                // is not a pause, the pause gets its own entry.
+                                if (activator.MacroSequence[i - 1].IsPause && map.Macros.Count > 0)
                                 {
                                     reWASDConfigJSON_3_0.Pause pause2 = map.Macros[map.Macros.Count - 1].Pause;
                                     if (pause2 != null)
@@ -855,6 +855,10 @@ namespace reWASDCommon.Infrastructure.JSONModel
                                         uint pauseValue3 = Convert.ToUInt32(pause2.Value);
                                         pauseValue3 += pauseValue;
                                         pause2.Value = pauseValue3;
+                                    }
+                                    else
+                                    {
+                                        map.Macros.Add(mappingPause);
                                     }
                                 }
                                 else
