@@ -520,8 +520,12 @@ namespace reWASDCommon.Infrastructure.JSONModel
                         if (gamepadButton.IsAnyStickDirection())
                         {
                             // Deflection percentage convert
-                            var pstAxisPercent = (short) (((JSONgamepad.Value + 1) *
+                            short pstAxisPercent = 0;
+                            if (JSONgamepad.Value is { } stickValue)
+                            {
+                                pstAxisPercent = (short) (((stickValue + 1) *
                                                            100) / 32767);
+                            }
                         
                             // With compensation the percentage is not capped at 100.
                             var stickCompensation = JSONgamepad.Compensation ?? false; 
