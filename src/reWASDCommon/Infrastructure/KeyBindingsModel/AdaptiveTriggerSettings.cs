@@ -141,7 +141,9 @@ public class AdaptiveTriggerSettings
             && EndResistance == item.EndResistance 
             && Force == item.Force
             && Strength == item.Strength  
-            && Frequency == item.Frequency;  
+            && Frequency == item.Frequency
+            && IsCustom == item.IsCustom
+            && Bytes.SequenceEqual(item.Bytes);  
              
     }
 }
