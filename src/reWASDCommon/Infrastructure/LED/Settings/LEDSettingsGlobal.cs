@@ -32,9 +32,8 @@ namespace reWASDCommon.Infrastructure.LED.Settings
             base.OnAfterLoaded();
 
             List<LEDSupportedDevice> devices = LEDSupportedDeviceHelper.GetUserAvailableItems();
-            // The count check skips the fill loop when the dictionary holds at least as many
-            // entries as available devices, even if some of those keys are different devices.
-            if (LEDSettingsGlobalDictionary.Count() < devices.Count)
+            // The fill loop runs when any available device has no entry in the dictionary yet.
+            if (devices.Any(d => !LEDSettingsGlobalDictionary.ContainsKey(d)))
             {
                 foreach (var device in devices)
                 {
