@@ -329,21 +329,25 @@ namespace reWASDCommon.Infrastructure.LED.Settings
                 {
                     LedSlotSettings.Slot1LEDSettings =
                         (LEDSettingsPerSlot) info.GetValue(entry.Name, type); // deserializer for Slot-Shift setting
+                    LedSlotSettings.Slot1LEDSettings.OnLEDSettingsChanged += (sender, args) => RaiseOnLEDSettingsChanged();
                 }
                 else if (entry.Name == nameof(LedSlotSettings.Slot2LEDSettings))
                 {
                     LedSlotSettings.Slot2LEDSettings =
                         (LEDSettingsPerSlot) info.GetValue(entry.Name, type); // deserializer for Slot-Shift setting
+                    LedSlotSettings.Slot2LEDSettings.OnLEDSettingsChanged += (sender, args) => RaiseOnLEDSettingsChanged();
                 }
                 else if (entry.Name == nameof(LedSlotSettings.Slot3LEDSettings))
                 {
                     LedSlotSettings.Slot3LEDSettings =
                         (LEDSettingsPerSlot) info.GetValue(entry.Name, type); // deserializer for Slot-Shift setting
+                    LedSlotSettings.Slot3LEDSettings.OnLEDSettingsChanged += (sender, args) => RaiseOnLEDSettingsChanged();
                 }
                 else if (entry.Name == nameof(LedSlotSettings.Slot4LEDSettings))
                 {
                     LedSlotSettings.Slot4LEDSettings =
                         (LEDSettingsPerSlot) info.GetValue(entry.Name, type); // deserializer for Slot-Shift setting
+                    LedSlotSettings.Slot4LEDSettings.OnLEDSettingsChanged += (sender, args) => RaiseOnLEDSettingsChanged();
                 }
             }
         }
