@@ -325,11 +325,24 @@ namespace reWASDCommon.Infrastructure.RadialMenu.Utils
         }
         /// <summary>
         /// Returns the line/circle intersection nearest lineStart, rounded to whole pixels, or null
-        /// if there is none. A vertical line makes the slope infinite or NaN, so the result is not
-        /// usable.
+        /// if there is none. A vertical line is solved directly at its X coordinate.
         /// </summary>
         public static  Point? FindIntersectionPoint(Point lineStart, Point lineEnd, Point circleCenter, double radius)
         {
+            if (lineEnd.X == lineStart.X)
+            {
+                double dx = lineStart.X - circleCenter.X;
+                double rest = radius * radius - dx * dx;
+                if (rest < 0)
+                {
+                    return null;
+                }
+                double yA = circleCenter.Y + Math.Sqrt(rest);
+                double yB = circleCenter.Y - Math.Sqrt(rest);
+                double yNear = Math.Abs(yB - lineStart.Y) < Math.Abs(yA - lineStart.Y) ? yB : yA;
+                return new Point((int)Math.Round(lineStart.X), (int)Math.Round(yNear));
+            }
+
             double slopeValue = (lineEnd.Y - lineStart.Y) / (lineEnd.X - lineStart.X);
             double yInterceptValue = lineStart.Y - slopeValue * lineStart.X;
 
