@@ -98,7 +98,7 @@ namespace reWASDCommon.Infrastructure.XML
                         isZeroRumble = true;
                     }
 
-                    rumbleDuration = Convert.ToByte(rumble.duration.value);
+                    rumbleDuration = Convert.ToUInt32(rumble.duration.value);
                     if (rumbleDuration == 0) 
                     {
                         isZeroRumble = false;
