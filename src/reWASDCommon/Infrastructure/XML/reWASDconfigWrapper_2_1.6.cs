@@ -319,9 +319,9 @@ namespace reWASDCommon.Infrastructure.XML {
                                     // Back-to-back pauses merge into the pause at order
                                     // key_count-1 without using a new order. For example, 100 ms
                                     // followed by 250 ms gives one pause of 10+25=35.
-                                    if (i > 0 && pair.Value.MacroSequence[i - 1].IsPause)
+                                    reWASDConfigXML_2_1.activatorPause _pause = (i > 0 && pair.Value.MacroSequence[i - 1].IsPause) ? GetPauseInActivator(key_count - 1, activator.pause) : null;
+                                    if (_pause != null)
                                     {
-                                        reWASDConfigXML_2_1.activatorPause _pause = GetPauseInActivator(key_count - 1, activator.pause);
                                         uint _tmpPause = Convert.ToUInt32(_pause.value);
                                         _tmpPause += tmpPause;
 
