@@ -301,7 +301,7 @@ namespace reWASDCommon.MacroCompilers
                                             }
                                             // This captures macroCounter as it stands before the
                                             // gyro macro pair is added.
-                                            bindingCollection.GyroTiltDirectionalGroupMacroCounter = (int)macroCounter;
+                                            bindingCollection.ShiftXBBindingCollections[shiftIndex].GyroTiltDirectionalGroupMacroCounter = (int)macroCounter;
                                             // Button indices are passed one-based, so virtual
                                             // global button 4 goes out as 5. Zero is the value the
                                             // four-entry button arrays below use for their empty
