@@ -483,13 +483,16 @@ namespace reWASDCommon.MacroCompilers
                     {
                         VirtualGlobalAnalogButton virtualGlobalButtonVirtualStick = virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, gyroIndex, VirtualGlobalAnalogButtonEnum.Gyro, (byte)(shiftIndex + 1), true);
 
-                        ushort buttonFlagIndex = (ushort)(virtualGlobalButtonVirtualStick.VirtualGlobalButtonIndex + 1);
-                        bindingCollection.ShiftXBBindingCollections[shiftIndex].GyroTiltDirectionalGroupMacroCounter = (int)macroCounter;
-                        const string traceWriteTagHere = "";
-                        if (!AddCustomMacrosToList(ref controllerProfile, ref macroCounter, shiftIndex + 1, ref leftStickPressMacroBytes, ref leftStickReleaseMacroBytes, ref slotMacroList, ref currentMacroIndex, ref totalMacroSizeError, buttonFlagIndex, 0, 0, 0, 0, 0, 0, 0, (byte)REWASD_MACRO_COMMAND.m_call_virtual_analog_button_by_index, 0, 0, 0, false, traceWriteTagHere))
+                        if (virtualGlobalButtonVirtualStick != null && virtualGlobalButtonVirtualStick.IsValid())
                         {
-                            Tracer.TraceWrite("InheritGroupMappingsToShift: TotalMacroSizeError!", false);
-                            return false;
+                            ushort buttonFlagIndex = (ushort)(virtualGlobalButtonVirtualStick.VirtualGlobalButtonIndex + 1);
+                            bindingCollection.ShiftXBBindingCollections[shiftIndex].GyroTiltDirectionalGroupMacroCounter = (int)macroCounter;
+                            const string traceWriteTagHere = "";
+                            if (!AddCustomMacrosToList(ref controllerProfile, ref macroCounter, shiftIndex + 1, ref leftStickPressMacroBytes, ref leftStickReleaseMacroBytes, ref slotMacroList, ref currentMacroIndex, ref totalMacroSizeError, buttonFlagIndex, 0, 0, 0, 0, 0, 0, 0, (byte)REWASD_MACRO_COMMAND.m_call_virtual_analog_button_by_index, 0, 0, 0, false, traceWriteTagHere))
+                            {
+                                Tracer.TraceWrite("InheritGroupMappingsToShift: TotalMacroSizeError!", false);
+                                return false;
+                            }
                         }
                     }
                 }
