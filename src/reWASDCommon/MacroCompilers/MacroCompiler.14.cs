@@ -46,7 +46,7 @@ namespace reWASDCommon.MacroCompilers
             // works the same way for up.
             if (analogGroup.LeftDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.MouseXRight)
                 isInvertedX = true;
-            if (analogGroup.UpDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.MouseYUp)
+            if (analogGroup.UpDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.MouseYDown)
                 isInvertedY = true;
 
             REWASD_MACRO_COMMAND trackPadCommand = isLeftTrackPad ? REWASD_MACRO_COMMAND.LeftTrackPad : REWASD_MACRO_COMMAND.RightTrackPad;
