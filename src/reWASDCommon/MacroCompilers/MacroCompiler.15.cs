@@ -106,7 +106,7 @@ namespace reWASDCommon.MacroCompilers
                                 // For a Joy-Con pair, a condition whose button is not on the half
                                 // the first gamepad reports is moved to controller index value 2.
                                 // Its type is then taken from the first gamepad of
-                                // controllerInfos[num].
+                                // controllerInfos[1].
                                 if (flag)
                                 {
                                     var firstOrDefault = controllerInfos[0].ControllerProfileInfos
@@ -120,7 +120,7 @@ namespace reWASDCommon.MacroCompilers
                                             !maskCondition.GamepadButton.IsJoyConRightContainsButton()))
                                     {
                                         maskItemControllerIndexList[num] = 2;
-                                        maskItemControllerTypeList[num] = controllerInfos[num]
+                                        maskItemControllerTypeList[num] = controllerInfos[1]
                                             .ControllerProfileInfos
                                             .Where(controllerProfileInfos =>
                                                 controllerProfileInfos.ControllerType.IsGamepad())

@@ -69,7 +69,7 @@ namespace reWASDCommon.MacroCompilers
                         // On a Joy-Con pair, controllerInfos[0] decides which half is the main
                         // gamepad. A button that half lacks is moved to controller id 2, which is
                         // bit 1, so the trace shows "1". Its type comes from the gamepad of
-                        // controllerInfos at the same position as the condition.
+                        // controllerInfos[1].
                         if (hasJoyCon)
                         {
                             // If this is a joycon, we need to determine which controller is a joycon
@@ -89,7 +89,7 @@ namespace reWASDCommon.MacroCompilers
                                 }
                                 if (i < copyControllerTypes.Count)
                                 {
-                                    copyControllerTypes[i] = controllerInfos[i]
+                                    copyControllerTypes[i] = controllerInfos[1]
                                         .ControllerProfileInfos
                                         .Where(controllerProfileInfos => controllerProfileInfos.ControllerType.IsGamepad())
                                         .Select(controllerProfileInfos => controllerProfileInfos.ControllerType).FirstOrDefault();
@@ -293,7 +293,7 @@ namespace reWASDCommon.MacroCompilers
                                 // Unlike the slot version, these writes assume controllerIDs and
                                 // controllerTypes have an entry for every condition.
                                 controllerIDs[i] = 2;
-                                controllerTypes[i] = controllerInfos[i]
+                                controllerTypes[i] = controllerInfos[1]
                                     .ControllerProfileInfos
                                     .Where(controllerProfileInfos => controllerProfileInfos.ControllerType.IsGamepad())
                                     .Select(controllerProfileInfos => controllerProfileInfos.ControllerType).FirstOrDefault();
