@@ -416,9 +416,14 @@ namespace reWASDCommon.MacroCompilers
             result.Add(new byte[] { 0x0b, 0x5b, (byte)(virtualGlobalButtonProcessOffset & 0xff), (byte)((virtualGlobalButtonProcessOffset >> 8) & 0xff), (byte)((virtualGlobalButtonProcessOffset >> 16) & 0xff), (byte)((virtualGlobalButtonProcessOffset >> 24) & 0xff) }); // need this trigger on btn release
             if (controllerType.IsGamepad() || isAnyXBAMouseToVirtualJoystick)
             {
-                // This can append null when allocation fails. SelectMany would then throw, so any
-                // failure there surfaces as an exception rather than as a false return.
-                result.Add(CompileSpecialModeVirtualGlobalDigitalButton(ref currentVirtualGlobalButtonIndex, baseVirtualGlobalDigitalButton.ControllerButton, ref virtualGlobalButtons, controllerType, controllerIndexBitmask, ref jumpToLayerInfoTable, 30));
+                // A null result means allocation or validation failed, and the manager returns false.
+                var specialModeResult = CompileSpecialModeVirtualGlobalDigitalButton(ref currentVirtualGlobalButtonIndex, baseVirtualGlobalDigitalButton.ControllerButton, ref virtualGlobalButtons, controllerType, controllerIndexBitmask, ref jumpToLayerInfoTable, 30);
+                if (specialModeResult == null)
+                {
+                    Tracer.TraceWrite($"CompileVirtualGlobalDigitalButtonManager: CompileSpecialModeVirtualGlobalDigitalButton failed");
+                    return false;
+                }
+                result.Add(specialModeResult);
             }
 
             result.Add(new byte[] { 0x14, 0x04, 0x00 });//return - end of "virtual button process"
