@@ -345,10 +345,9 @@ namespace reWASDCommon.MacroCompilers
                 var shiftXBBinding = bindingCollection.ShiftXBBindingCollections[layerIndex - 1].TryGetValue(gamepadButton);
                 if (xbBinding != null)
                 {
-                    if (shiftXBBinding == null || !shiftXBBinding.IsAnyActivatorVirtualMappingPresent)
+                    if ((shiftXBBinding == null || !shiftXBBinding.IsAnyActivatorVirtualMappingPresent) && bindingCollection.ShiftXBBindingCollections[layerIndex - 1].VirtualDeviceSettings != null)
                     {
-                        // Null settings compare unequal to the default, so a layer without
-                        // VirtualDeviceSettings passes this test and then dereferences null below.
+                        // A layer without VirtualDeviceSettings keeps the main-layer values.
                         if (bindingCollection.ShiftXBBindingCollections[layerIndex - 1].VirtualDeviceSettings?.VirtualLeftStick.MaxDeflection != 32768u)
                         {
                             leftStickMaxDeflectionMin = (ushort)bindingCollection.ShiftXBBindingCollections[layerIndex - 1].VirtualDeviceSettings.VirtualLeftStick.MaxDeflection;
