@@ -513,7 +513,7 @@ namespace reWASDCommon.MacroCompilers
             if (!controllerType.IsMouse()) return false;
 
             // Skip default mouse deadzone!
-            if (mouseGroup.XHigh == 0) return false;
+            if (mouseGroup.XHigh == 0) return true;
 
             // Convert values to integer
             uint noiseFilter = mouseGroup.NoiseFilter;
