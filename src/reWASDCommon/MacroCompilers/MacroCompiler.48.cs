@@ -109,10 +109,10 @@ namespace reWASDCommon.MacroCompilers
                                 {
                                     // In a Joy-Con pair, a button the first Joy-Con lacks is moved
                                     // to the slot mask 2, which is bit 1, the second controller.
-                                    // Its type is then read from controllerInfos at the condition
-                                    // position.
+                                    // Its type is then read from the second entry of
+                                    // controllerInfos.
                                     maskItemControllerIndexes[conditionIndex] = 2;
-                                    maskItemControllerTypes[conditionIndex] = controllerInfos[conditionIndex].ControllerProfileInfos
+                                    maskItemControllerTypes[conditionIndex] = controllerInfos[1].ControllerProfileInfos
                                   .Where(controllerProfileInfos => controllerProfileInfos.ControllerType.IsGamepad())
                                   .Select(controllerProfileInfos => controllerProfileInfos.ControllerType)
                                   .FirstOrDefault();
