@@ -2638,7 +2638,7 @@ namespace reWASDCommon.MacroCompilers
                                             //releasing previous keys, practically it is not a release, it is nonebuttons
                                             foreach (var holdUntilReleaseKey in downKeysWithTimingList)
                                             {
-                                                downKeysWithTimingListForNeverEndedButtons.Add(holdUntilReleaseKey.Key, 0);
+                                                downKeysWithTimingListForNeverEndedButtons[holdUntilReleaseKey.Key] = 0;
                                             }
                                         }
 
@@ -2780,7 +2780,7 @@ namespace reWASDCommon.MacroCompilers
                                         //releasing previous keys, practically it is not a release, it is nonebuttons
                                         foreach (var holdUntilReleaseKey in downKeysWithTimingList)
                                         {
-                                            downKeysWithTimingListForNeverEndedButtons.Add(holdUntilReleaseKey.Key, 0);
+                                            downKeysWithTimingListForNeverEndedButtons[holdUntilReleaseKey.Key] = 0;
                                         }
                                     }
 
