@@ -84,7 +84,7 @@ namespace reWASDCommon.MacroCompilers
                 }
 
                 var vgsJumpLen = 0;
-                var hasAnyStickRelative = gamepadStickDict.Any(x => x.Relative);
+                var hasAnyStickRelative = gamepadStickDict != null && gamepadStickDict.Any(x => x.Relative);
                 if (hasAnyStickRelative)
                 {
                     // The length is measured once from a sample reset and reused as a fixed term
