@@ -184,6 +184,12 @@ namespace reWASDCommon.MacroCompilers
                             // Release that existed before the compile is not passed to FillEmpty.
                             if (binding != null && binding.ActivatorXBBindingDictionary.HasRelease && binding.ActivatorXBBindingDictionary[ActivatorType.Release].MacroCompilerActivatorBinding.DeleteActivator)
                                 binding.ActivatorXBBindingDictionary.FillEmpty(ActivatorType.Release);
+                            else if (binding != null && binding.ActivatorXBBindingDictionary.TryGetValue(ActivatorType.Release) is { } releaseActivator && releaseActivator.MacroCompilerActivatorBinding.JumpToShiftRestore)
+                            {
+                                releaseActivator.MacroCompilerActivatorBinding.JumpToShiftRestore = false;
+                                releaseActivator.JumpToShift = releaseActivator.MacroCompilerActivatorBinding.JumpToShiftSave;
+                                releaseActivator.MacroCompilerActivatorBinding.JumpToShiftSave = -1;
+                            }
                         }
                     }
 
@@ -209,6 +215,12 @@ namespace reWASDCommon.MacroCompilers
 
                         if (_binding.ActivatorXBBindingDictionary.HasRelease && _binding.ActivatorXBBindingDictionary[ActivatorType.Release].MacroCompilerActivatorBinding.DeleteActivator)
                             _binding.ActivatorXBBindingDictionary.FillEmpty(ActivatorType.Release);
+                        else if (_binding.ActivatorXBBindingDictionary.TryGetValue(ActivatorType.Release) is { } releaseAct && releaseAct.MacroCompilerActivatorBinding.JumpToShiftRestore)
+                        {
+                            releaseAct.MacroCompilerActivatorBinding.JumpToShiftRestore = false;
+                            releaseAct.JumpToShift = releaseAct.MacroCompilerActivatorBinding.JumpToShiftSave;
+                            releaseAct.MacroCompilerActivatorBinding.JumpToShiftSave = -1;
+                        }
                     }
                 }
 
