@@ -14,6 +14,7 @@ public class ConfigInfo
     public string Path { get; private set; }
     public bool IsAutodetectEnabledForAnySlot { get; private set; }
 
+    [JsonConstructor]
     public ConfigInfo(string gameName, string name, string path, bool isAutodetectEnabledForAnySlot)
     {
         this.GameName = gameName;
