@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using BelsaZo;
 using reWASDCommon.Infrastructure.Enums;
+using XBEliteWPF.DataModels.ControllerProfileInfo;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Infrastructure.XBEliteService;
 using Xunit;
@@ -69,6 +71,32 @@ namespace reWASDCommon.Tests
             var stateBack = new REWASD_CONTROLLER_STATE();
             stateBack.FillWithBytes(state.GetBytes((uint)ControllerTypeEnum.XboxOne));
             Assert.Equal(1234, stateBack.Gamepad.LeftStickX);
+        }
+
+        /// <summary>
+        /// J9: a gamepad with a built-in keypad in the last of the 15 slots fills that slot; its
+        /// keypad finds no slot left and is dropped.
+        /// </summary>
+        [Fact]
+        public void BuiltInKeypadInTheLastSlotIsDropped()
+        {
+            var containerId = Guid.NewGuid();
+            var gamepads = Enumerable.Range(1, 15).Select(n => new ControllerProfileInfo
+            {
+                Id = (ulong)n,
+                ControllerType = n == 15 ? ControllerTypeEnum.Ipega9023 : ControllerTypeEnum.XboxOne,
+                ContainerId = n == 15 ? containerId : Guid.Empty
+            }).ToArray();
+            var infos = new[] { new ControllerProfileInfoCollection { ControllerFamily = ControllerFamily.Gamepad, ControllerProfileInfos = gamepads } };
+            var fullList = new List<REWASD_CONTROLLER_INFO>
+            {
+                new REWASD_CONTROLLER_INFO { Id = 99, Type = (uint)ControllerTypeEnum.BuiltInKeyboard, ContainerId = containerId }
+            };
+
+            var profile = REWASD_CONTROLLER_PROFILE.CreateBlankInstance().FillControllerInfos(infos, null, null, fullControllersList: fullList);
+
+            Assert.Equal(15ul, profile.Id[14]);
+            Assert.DoesNotContain(99ul, profile.Id);
         }
 
         private static int Size(Type type)
