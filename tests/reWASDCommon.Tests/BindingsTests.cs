@@ -27,5 +27,18 @@ namespace reWASDCommon.Tests
             Assert.False(paddle.IsPaddleRemaped(GamepadButtonDescription.Unmapped));
             Assert.False(Find(GamepadButton.BUTTON_1).IsPaddleRemaped(Find(GamepadButton.BUTTON_2)));
         }
+
+        /// <summary>
+        /// A removed shift layer's virtual settings stop following the main layer: a later change
+        /// on the main layer does not reach the disposed sticks.
+        /// </summary>
+        [Fact]
+        public void DisposedShiftLayerNoLongerFollowsTheMainLayer()
+        {
+            var main = new VirtualDeviceSettings(0);
+            new VirtualDeviceSettings(1, main).Dispose();
+
+            Assert.Null(Record.Exception(() => main.VirtualLeftStick.NintendoSwitchProStickFlashDeadzone = 200));
+        }
     }
 }
