@@ -119,6 +119,19 @@ namespace reWASDCommon.Tests
         }
 
         [Fact]
+        public void ConfigInfoReadsBackItsNameAndPath()
+        {
+            var json = JsonConvert.SerializeObject(new ConfigInfo("Game", "Config", @"C:\Game\Config.rewasd", true));
+
+            var config = JsonConvert.DeserializeObject<ConfigInfo>(json);
+
+            Assert.Equal("Game", config.GameName);
+            Assert.Equal("Config", config.Name);
+            Assert.Equal(@"C:\Game\Config.rewasd", config.Path);
+            Assert.True(config.IsAutodetectEnabledForAnySlot);
+        }
+
+        [Fact]
         public void UdpServerStateListsEachPadsMeta()
         {
             var state = new GamepadUdpServerState { PadList = new List<PadMeta> { PadData.InitializeNewPadMeta(1, 7, new ulong[] { 99 }) } };
