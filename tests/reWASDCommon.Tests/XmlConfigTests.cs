@@ -1,3 +1,5 @@
+using System.Reflection;
+using reWASDCommon.Infrastructure.XML;
 using Xunit;
 
 namespace reWASDCommon.Tests
@@ -100,6 +102,19 @@ namespace reWASDCommon.Tests
                 File.Delete(first);
                 File.Delete(second);
             }
+        }
+
+        [Fact]
+        public void Version21RumbleLongerThan255IsCappedOnRead()
+        {
+            var v21 = reWASDConfigXML_2_1.rewasd.Deserialize(
+                "<rewasd><version>2.1</version><common><button id='4'><mapping><activators><start mode='onetime'>" +
+                "<rumble order='1'><duration value='300'/><amplitude name='motor_left' value='50'/></rumble>" +
+                "</start></activators></mapping></button></common></rewasd>");
+            var args = new object[] { v21.common.button[0].mapping.activators.start.rumble[0], false, 0u, (byte)0, (byte)0, (byte)0, (byte)0 };
+            typeof(reWASDconfigWrapper_2_1).GetMethod("ReadRumble", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(new reWASDconfigWrapper_2_1(), args);
+            Assert.Equal(255u, args[2]);
         }
     }
 }
