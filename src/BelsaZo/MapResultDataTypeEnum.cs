@@ -1,7 +1,7 @@
 namespace BelsaZo
 {
     /// <summary>
-    /// Record kinds of the controller map block (MacroCompiler.45). The code gives no number; they
+    /// Record kinds of the controller map block (MacroCompiler.ConfigDataAnalyzer.cs). The code gives no number; they
     /// follow in the order the block writes them.
     /// </summary>
     public enum MapResultDataTypeEnum

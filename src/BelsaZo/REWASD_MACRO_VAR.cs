@@ -2,7 +2,7 @@ namespace BelsaZo
 {
     /// <summary>
     /// Macro variable numbers the compiler names. The compiler gives the relative axes by number
-    /// (MacroCompiler.32.cs: global 17-22 and local 105-130, the resets and temp/restore/overflow
+    /// (MacroCompiler.VirtualStickRelative.cs: global 17-22 and local 105-130, the resets and temp/restore/overflow
     /// variables beside them); the rest follow in this order from 37, above the global variables
     /// it uses by number (1-36). 0 stays the "no variable" answer of the lookups that return them.
     /// </summary>

@@ -2,7 +2,7 @@ namespace reWASDCommon.Infrastructure.Enums;
 
 /// <summary>
 /// Sector counts of the radial menu: each main sector owns a block of 8 virtual analog buttons for
-/// its submenu (MacroCompiler.19).
+/// its submenu (MacroCompiler.RadialMenu.cs).
 /// </summary>
 public enum RadialMenuSectorQuantityEnum
 {
