@@ -9,7 +9,7 @@ namespace XBEliteWPF.Infrastructure.reWASDMapping.RewasduserCommands
     public partial class BaseRewasdUserCommand : BaseRewasdMapping
     {
         /// <summary>
-        /// Filled by the static constructor (BaseRewasdUserCommand.2.cs); indices are positions in
+        /// Filled by the static constructor (BaseRewasdUserCommand.CommandTable.cs); indices are positions in
         /// this table.
         /// </summary>
         public static BaseRewasdUserCommand[] REWASD_USER_COMMAND_TABLE;
