@@ -43,12 +43,12 @@ public static partial class MacroCompiler
 		// MaxRewasdMacroTableSize is static and this method shrinks it below, so it must be reset
 		// first. Without the reset, each call would lose more space.
 		MaxRewasdMacroTableSize = MaxRewasdMacroTableSizeInitial;
-		uint num = 0u;
-		List<byte[]> list = new List<byte[]>();
+		uint macroCounter = 0u;
+		List<byte[]> slotMacroList = new List<byte[]>();
 		// User macros start at byte 55. The final copy writes at offset 55, and the size check
 		// counts 55 plus the macro bytes.
-		uint macroLength = 55u;
-		uint macroFirstByteIndex = 0u;
+		uint currentMacroIndex = 55u;
+		uint totalMacroSizeError = 0u;
 		if (controllerProfileEx.ServiceProfileIds == null)
 		{
 			Tracer.TraceWrite("CompileSlotManagerProfile: ServiceProfileIds is null");
@@ -61,11 +61,11 @@ public static partial class MacroCompiler
 		}
 		// Puts SlotsWrapperId in the high 32 bits of GuiContext, and the next lines set bit 0. For
 		// example, wrapper id 5 gives 0x0000000500000001.
-		ulong num2 = (ulong)controllerProfileEx.SlotsWrapperId << 32 & 0xFFFFFFFF00000000uL;
+		ulong guiContext = (ulong)controllerProfileEx.SlotsWrapperId << 32 & 0xFFFFFFFF00000000uL;
 		controllerProfileEx.SlotManagerProfile = REWASD_CONTROLLER_PROFILE.CreateBlankInstance();
 		controllerProfileEx.SlotManagerProfile = controllerProfileEx.SlotManagerProfile.FillControllerInfos(controllerInfos, userSettingsService, duplicateGamepadCollection, isSlotManager: true, fullControllersList, hideGamepad: false, exclusiveHideXboxOrEliteGamepad: false, null, simpleDeviceInfoList);
 		controllerProfileEx.SlotManagerProfile.Enabled = true;
-		controllerProfileEx.SlotManagerProfile.GuiContext = num2;
+		controllerProfileEx.SlotManagerProfile.GuiContext = guiContext;
 		controllerProfileEx.SlotManagerProfile.GuiContext |= 1uL;
 		controllerProfileEx.SlotManagerProfile.BroadcastFlags |= 2;
 		controllerProfileEx.SlotManagerProfile.Macros[0] = 0;
@@ -76,20 +76,20 @@ public static partial class MacroCompiler
 		controllerProfileEx.SlotManagerProfile.Macros[8] = 0;
 		ConfigData presetData = XBUtils.CreateConfigData(isFreeUser: false);
 		int layersCount = presetData.LayersCount;
-		byte[] array = CompileVirtualGlobalDigitalButtonCommonFunctionProcess(layersCount);
-		int num3 = array.Length;
-		byte[] array2 = CompileVirtualGlobalDigitalButtonCommonFunctionRelease(layersCount);
-		int num4 = array2.Length;
+		byte[] virtualGlobalButtonCommonFunctionProcess = CompileVirtualGlobalDigitalButtonCommonFunctionProcess(layersCount);
+		int virtualGlobalButtonCommonFunctionProcessSize = virtualGlobalButtonCommonFunctionProcess.Length;
+		byte[] virtualGlobalButtonCommonFunctionRelease = CompileVirtualGlobalDigitalButtonCommonFunctionRelease(layersCount);
+		int virtualGlobalButtonCommonFunctionReleaseSize = virtualGlobalButtonCommonFunctionRelease.Length;
 		// The common process routine goes at the very end of the table, with the release routine
 		// just below it, one byte apart. With a 1000-byte table, a 40-byte process and a 30-byte
-		// release, num5 is 959, num6 is 928, and user space ends at 927.
-		int num5 = (int)MaxRewasdMacroTableSize - num3 - 1;
-		int num6 = num5 - num4 - 1;
-		Buffer.BlockCopy(array, 0, controllerProfileEx.SlotManagerProfile.Macros, num5, num3);
-		Buffer.BlockCopy(array2, 0, controllerProfileEx.SlotManagerProfile.Macros, num6, num4);
+		// release, virtualGlobalButtonCommonFunctionProcessPosition is 959, virtualGlobalButtonCommonFunctionReleasePosition is 928, and user space ends at 927.
+		int virtualGlobalButtonCommonFunctionProcessPosition = (int)MaxRewasdMacroTableSize - virtualGlobalButtonCommonFunctionProcessSize - 1;
+		int virtualGlobalButtonCommonFunctionReleasePosition = virtualGlobalButtonCommonFunctionProcessPosition - virtualGlobalButtonCommonFunctionReleaseSize - 1;
+		Buffer.BlockCopy(virtualGlobalButtonCommonFunctionProcess, 0, controllerProfileEx.SlotManagerProfile.Macros, virtualGlobalButtonCommonFunctionProcessPosition, virtualGlobalButtonCommonFunctionProcessSize);
+		Buffer.BlockCopy(virtualGlobalButtonCommonFunctionRelease, 0, controllerProfileEx.SlotManagerProfile.Macros, virtualGlobalButtonCommonFunctionReleasePosition, virtualGlobalButtonCommonFunctionReleaseSize);
 		// Shrinking the limit keeps user macros from being written over the two common routines,
-		// whose offsets num5 and num6 go to the analyzer.
-		MaxRewasdMacroTableSize = num6 - 1;
+		// whose offsets virtualGlobalButtonCommonFunctionProcessPosition and virtualGlobalButtonCommonFunctionReleasePosition go to the analyzer.
+		MaxRewasdMacroTableSize = virtualGlobalButtonCommonFunctionReleasePosition - 1;
 		VirtualGlobalButtons virtualGlobalButtons = new VirtualGlobalButtons(layersCount);
 		JALRALIA_KERNEL_REMAP[,] gamepadRemaps = GeneratorUtils.CreateInitialized2DimensionalArray<JALRALIA_KERNEL_REMAP>(15, layersCount);
 		for (int i = 0; i < 15; i++)
@@ -101,13 +101,13 @@ public static partial class MacroCompiler
 		}
 		// Slot hotkeys are passed only when the slot feature is unlocked, and the overlay
 		// collections only when the overlay is on. Otherwise null is passed.
-		ConfigDataAnalyzer configDataAnalyzer = new ConfigDataAnalyzer(presetData, licenseData, controllerInfos, virtualGamepadMapping: false, hideOriginalGamepad: false, num5, num6, presetData.VirtualDevicePerformance, userSettingsService, fullControllersList, isSlotManager: true, licenseData.IsSlotFeatureUnlocked ? hotkeyCollection : null, userSettingsService.IsOverlayEnable ? gamepadOverlayAssociatedButtonCollectionDict : null, userSettingsService.IsOverlayEnable ? mappingOverlayAssociatedButtonCollectionDict : null, userSettingsService.IsOverlayEnable ? mappingDescriptionsOverlayAssociatedButtonCollectionDict : null);
+		ConfigDataAnalyzer configDataAnalyzer = new ConfigDataAnalyzer(presetData, licenseData, controllerInfos, virtualGamepadMapping: false, hideOriginalGamepad: false, virtualGlobalButtonCommonFunctionProcessPosition, virtualGlobalButtonCommonFunctionReleasePosition, presetData.VirtualDevicePerformance, userSettingsService, fullControllersList, isSlotManager: true, licenseData.IsSlotFeatureUnlocked ? hotkeyCollection : null, userSettingsService.IsOverlayEnable ? gamepadOverlayAssociatedButtonCollectionDict : null, userSettingsService.IsOverlayEnable ? mappingOverlayAssociatedButtonCollectionDict : null, userSettingsService.IsOverlayEnable ? mappingDescriptionsOverlayAssociatedButtonCollectionDict : null);
 		configDataAnalyzer.GenerateControllersDigitalButtonBitmask(ref virtualGlobalButtonIndex, ref virtualGlobalButtons, virtualGamepadMapping: false, hideOriginalGamepad: false, " - ApplySlotManager");
-		byte[] array3 = configDataAnalyzer.ProcessControllersDigitalButtonBitmask(" - ApplySlotManager");
-		if (array3 != null && array3.Length != 0)
+		byte[] controllerDigitalButtonBitmask = configDataAnalyzer.ProcessControllersDigitalButtonBitmask(" - ApplySlotManager");
+		if (controllerDigitalButtonBitmask != null && controllerDigitalButtonBitmask.Length != 0)
 		{
 			byte[] macroHeader = new byte[1];
-			if (!AddCustomMacrosToList(ref controllerProfileEx.SlotManagerProfile, ref num, 0, ref array3, ref macroHeader, ref list, ref macroLength, ref macroFirstByteIndex, 0, 0, 0, 0, 0, 0, 0, 0, 202, 0, 0, 0u, true, "skip"))
+			if (!AddCustomMacrosToList(ref controllerProfileEx.SlotManagerProfile, ref macroCounter, 0, ref controllerDigitalButtonBitmask, ref macroHeader, ref slotMacroList, ref currentMacroIndex, ref totalMacroSizeError, 0, 0, 0, 0, 0, 0, 0, 0, 202, 0, 0, 0u, true, "skip"))
 			{
 				Tracer.TraceWrite("CompileSlotManagerProfile: ProcessControllersDigitalButtonBitmask() TotalMacroSizeError!");
 				return false;
@@ -118,12 +118,12 @@ public static partial class MacroCompiler
 		List<KeyValuePair<uint, VirtualGlobalDigitalButton>> list2 = (from x in virtualGlobalButtons.VirtualGlobalDigitalButtonsDictionary
 			where x.Value != null && x.Value.IsValid() && x.Value.Mode == 150
 			select x).ToList();
-		List<byte[]> list3 = new List<byte[]>();
-		// Each physical gamepad button or key scan code is handled once. list4 collects every Mode
+		List<byte[]> sharedButtonsMacro = new List<byte[]>();
+		// Each physical gamepad button or key scan code is handled once. linkedButtons collects every Mode
 		// 150 virtual button bound to it, so they all share one new virtual button.
 		foreach (KeyValuePair<uint, VirtualGlobalDigitalButton> baseVirtualGlobalDigitalButton in list2)
 		{
-			List<KeyValuePair<uint, VirtualGlobalDigitalButton>> list4 = null;
+			List<KeyValuePair<uint, VirtualGlobalDigitalButton>> linkedButtons = null;
 			if (baseVirtualGlobalDigitalButton.Value.ControllerButton.IsGamepad)
 			{
 				if (source.Contains(baseVirtualGlobalDigitalButton.Value.ControllerButton.GamepadButton))
@@ -131,7 +131,7 @@ public static partial class MacroCompiler
 					continue;
 				}
 				source.Add(baseVirtualGlobalDigitalButton.Value.ControllerButton.GamepadButton);
-				list4 = (from x in virtualGlobalButtons.VirtualGlobalDigitalButtonsDictionary
+				linkedButtons = (from x in virtualGlobalButtons.VirtualGlobalDigitalButtonsDictionary
 					where x.Value != null && x.Value.IsValid() && x.Value.Mode == 150 && x.Value.ControllerButton.IsGamepad && x.Value.ControllerButton.GamepadButton == baseVirtualGlobalDigitalButton.Value.ControllerButton.GamepadButton
 					select x).ToList();
 			}
@@ -142,11 +142,11 @@ public static partial class MacroCompiler
 					continue;
 				}
 				source2.Add(baseVirtualGlobalDigitalButton.Value.ControllerButton.KeyScanCode);
-				list4 = (from x in virtualGlobalButtons.VirtualGlobalDigitalButtonsDictionary
+				linkedButtons = (from x in virtualGlobalButtons.VirtualGlobalDigitalButtonsDictionary
 					where x.Value != null && x.Value.IsValid() && x.Value.Mode == 150 && x.Value.ControllerButton.IsKeyScanCode && ReferenceEquals(x.Value.ControllerButton.KeyScanCode, baseVirtualGlobalDigitalButton.Value.ControllerButton.KeyScanCode)
 					select x).ToList();
 			}
-			if ((list4?.Count ?? 0) <= 0)
+			if ((linkedButtons?.Count ?? 0) <= 0)
 			{
 				continue;
 			}
@@ -157,13 +157,13 @@ public static partial class MacroCompiler
 				Tracer.TraceWrite("CompileSlotManagerProfile: InitSpecialVirtualGlobalButton failed. SlotManager");
 				return false;
 			}
-			list3.Add(new byte[4] { 150, 32, 0, 0 });
+			sharedButtonsMacro.Add(new byte[4] { 150, 32, 0, 0 });
 			{
-				foreach (KeyValuePair<uint, VirtualGlobalDigitalButton> linkedButton in list4)
+				foreach (KeyValuePair<uint, VirtualGlobalDigitalButton> linkedButton in linkedButtons)
 				{
 					// The linked button key is stored low byte first. For example, key 300 becomes
 					// 44, 1. Keys above 65535 would not fit.
-					list3.Add(new byte[11]
+					sharedButtonsMacro.Add(new byte[11]
 					{
 						31, 0, 0, (byte)(linkedButton.Key % 256),
 						(byte)(linkedButton.Key / 256), 4, 0, 152, 32, 1,
@@ -171,7 +171,7 @@ public static partial class MacroCompiler
 					});
 				}
 				// The new virtual button index is written twice in the same low/high byte order.
-				list3.Add(new byte[19]
+				sharedButtonsMacro.Add(new byte[19]
 				{
 					170, 32, 1, 0, 8, 0, 91, 0, 0,
 					(byte)(virtualGlobalButton.VirtualGlobalButtonIndex % 256),
@@ -183,25 +183,25 @@ public static partial class MacroCompiler
 				continue;
 			}
 		}
-		// Runs only when at least one shared button was built, so an empty list3 adds no macro.
-		if (list3.Count > 0)
+		// Runs only when at least one shared button was built, so an empty sharedButtonsMacro adds no macro.
+		if (sharedButtonsMacro.Count > 0)
 		{
 			byte[] item = new byte[3] { 20, 4, 0 };
-			list3.Add(item);
-			int listRangeElementsTotalSize = XBUtils.GetListRangeElementsTotalSize(ref list3, 0, list3.Count);
+			sharedButtonsMacro.Add(item);
+			int listRangeElementsTotalSize = XBUtils.GetListRangeElementsTotalSize(ref sharedButtonsMacro, 0, sharedButtonsMacro.Count);
 			// This is a negative 16-bit value equal to the block size including this 3-byte entry.
 			// For a 100-byte block it is -103, stored as 0x99, 0xFF.
-			int num7 = 0 - (listRangeElementsTotalSize + 3);
-			byte b = (byte)(num7 & 0xFF);
-			byte b2 = (byte)((num7 >> 8) & 0xFF);
-			byte[] item2 = new byte[3] { 6, b, b2 };
-			list3.Add(item2);
+			int jumpBackOffset = 0 - (listRangeElementsTotalSize + 3);
+			byte jumpBackLow = (byte)(jumpBackOffset & 0xFF);
+			byte jumpBackHigh = (byte)((jumpBackOffset >> 8) & 0xFF);
+			byte[] item2 = new byte[3] { 6, jumpBackLow, jumpBackHigh };
+			sharedButtonsMacro.Add(item2);
 		}
-		byte[] array4 = list3.SelectMany((byte[] x) => x).ToArray();
+		byte[] array4 = sharedButtonsMacro.SelectMany((byte[] x) => x).ToArray();
 		if (array4 != null && array4.Length != 0)
 		{
 			byte[] macroHeader2 = new byte[1] { 3 };
-			if (!AddCustomMacrosToList(ref controllerProfileEx.SlotManagerProfile, ref num, 0, ref array4, ref macroHeader2, ref list, ref macroLength, ref macroFirstByteIndex, 0, 0, 0, 0, 0, 0, 0, 0, 202, 0, 0, 0u, true, "skip"))
+			if (!AddCustomMacrosToList(ref controllerProfileEx.SlotManagerProfile, ref macroCounter, 0, ref array4, ref macroHeader2, ref slotMacroList, ref currentMacroIndex, ref totalMacroSizeError, 0, 0, 0, 0, 0, 0, 0, 0, 202, 0, 0, 0u, true, "skip"))
 			{
 				Tracer.TraceWrite("CompileSlotManagerProfile: Compile Base virtual buttons to SlotManager virtual buttons failed! TotalMacroSizeError!");
 				return false;
@@ -215,7 +215,7 @@ public static partial class MacroCompiler
 				Tracer.TraceWrite("CompileSlotManagerProfile: CompileOverlayHotkey OverlayShowGamepad");
 				foreach (KeyValuePair<string, List<AssociatedControllerButton>> gamepadOverlayAssociatedButtonCollection in gamepadOverlayAssociatedButtonCollectionDict)
 				{
-					if (!CompileOverlayHotkey(ref controllerProfileEx.SlotManagerProfile, gamepadOverlayAssociatedButtonCollection, RewasdHiddenServiceCommand.OverlayShowGamepad, controllerInfos, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref num, ref macroFirstByteIndex, ref list, ref macroLength, excludeControllerButtons))
+					if (!CompileOverlayHotkey(ref controllerProfileEx.SlotManagerProfile, gamepadOverlayAssociatedButtonCollection, RewasdHiddenServiceCommand.OverlayShowGamepad, controllerInfos, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref macroCounter, ref totalMacroSizeError, ref slotMacroList, ref currentMacroIndex, excludeControllerButtons))
 					{
 						Tracer.TraceWrite("CompileSlotManagerProfile: CompileOverlayHotkey: OverlayShowGamepad failed");
 					}
@@ -227,7 +227,7 @@ public static partial class MacroCompiler
 				Tracer.TraceWrite("CompileSlotManagerProfile: CompileOverlayHotkey OverlayShowMappings");
 				foreach (KeyValuePair<string, List<AssociatedControllerButton>> item3 in mappingOverlayAssociatedButtonCollectionDict)
 				{
-					if (!CompileOverlayHotkey(ref controllerProfileEx.SlotManagerProfile, item3, RewasdHiddenServiceCommand.OverlayShowMappings, controllerInfos, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref num, ref macroFirstByteIndex, ref list, ref macroLength, excludeControllerButtons2))
+					if (!CompileOverlayHotkey(ref controllerProfileEx.SlotManagerProfile, item3, RewasdHiddenServiceCommand.OverlayShowMappings, controllerInfos, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref macroCounter, ref totalMacroSizeError, ref slotMacroList, ref currentMacroIndex, excludeControllerButtons2))
 					{
 						Tracer.TraceWrite("CompileSlotManagerProfile: CompileOverlayHotkey: OverlayShowMappings failed");
 					}
@@ -239,7 +239,7 @@ public static partial class MacroCompiler
 				Tracer.TraceWrite("CompileSlotManagerProfile: CompileOverlayHotkey OverlayShowMappingDescriptions");
 				foreach (KeyValuePair<string, List<AssociatedControllerButton>> item4 in mappingDescriptionsOverlayAssociatedButtonCollectionDict)
 				{
-					if (!CompileOverlayHotkey(ref controllerProfileEx.SlotManagerProfile, item4, RewasdHiddenServiceCommand.OverlayShowMappingDescriptions, controllerInfos, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref num, ref macroFirstByteIndex, ref list, ref macroLength, excludeControllerButtons3))
+					if (!CompileOverlayHotkey(ref controllerProfileEx.SlotManagerProfile, item4, RewasdHiddenServiceCommand.OverlayShowMappingDescriptions, controllerInfos, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref macroCounter, ref totalMacroSizeError, ref slotMacroList, ref currentMacroIndex, excludeControllerButtons3))
 					{
 						Tracer.TraceWrite("CompileSlotManagerProfile: CompileOverlayHotkey: OverlayShowMappingDescriptions failed");
 					}
@@ -250,42 +250,42 @@ public static partial class MacroCompiler
 		{
 			// Slot hotkeys are compiled in order of how many buttons are set, from three down to
 			// one. A hotkey with zero or more than three set buttons is never compiled.
-			for (int num8 = 3; num8 > 0; num8--)
+			for (int setButtonCount = 3; setButtonCount > 0; setButtonCount--)
 			{
 				// The slot's own profile id goes first and the other three follow in order.
 				// ServiceProfileIds must therefore hold at least four entries.
-				if (hotkeyCollection.IsSlot1Enabled && hotkeyCollection.Slot1AssociatedButtonCollection.Count((AssociatedControllerButton x) => x.IsSet) == num8 && !CompileSlotHotkey(ref controllerProfileEx.SlotManagerProfile, Slot.Slot1, controllerProfileEx.ServiceProfileIds[0], controllerProfileEx.ServiceProfileIds[1], controllerProfileEx.ServiceProfileIds[2], controllerProfileEx.ServiceProfileIds[3], hotkeyCollection.Slot1AssociatedButtonCollection.Convert(), controllerInfos, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref num, ref macroFirstByteIndex, ref list, ref macroLength))
+				if (hotkeyCollection.IsSlot1Enabled && hotkeyCollection.Slot1AssociatedButtonCollection.Count((AssociatedControllerButton x) => x.IsSet) == setButtonCount && !CompileSlotHotkey(ref controllerProfileEx.SlotManagerProfile, Slot.Slot1, controllerProfileEx.ServiceProfileIds[0], controllerProfileEx.ServiceProfileIds[1], controllerProfileEx.ServiceProfileIds[2], controllerProfileEx.ServiceProfileIds[3], hotkeyCollection.Slot1AssociatedButtonCollection.Convert(), controllerInfos, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref macroCounter, ref totalMacroSizeError, ref slotMacroList, ref currentMacroIndex))
 				{
 					Tracer.TraceWrite("CompileSlotManagerProfile: CompileSlotHotkey for Slot1 failed");
 				}
-				if (hotkeyCollection.IsSlot2Enabled && hotkeyCollection.Slot2AssociatedButtonCollection.Count((AssociatedControllerButton x) => x.IsSet) == num8 && !CompileSlotHotkey(ref controllerProfileEx.SlotManagerProfile, Slot.Slot2, controllerProfileEx.ServiceProfileIds[1], controllerProfileEx.ServiceProfileIds[0], controllerProfileEx.ServiceProfileIds[2], controllerProfileEx.ServiceProfileIds[3], hotkeyCollection.Slot2AssociatedButtonCollection.Convert(), controllerInfos, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref num, ref macroFirstByteIndex, ref list, ref macroLength))
+				if (hotkeyCollection.IsSlot2Enabled && hotkeyCollection.Slot2AssociatedButtonCollection.Count((AssociatedControllerButton x) => x.IsSet) == setButtonCount && !CompileSlotHotkey(ref controllerProfileEx.SlotManagerProfile, Slot.Slot2, controllerProfileEx.ServiceProfileIds[1], controllerProfileEx.ServiceProfileIds[0], controllerProfileEx.ServiceProfileIds[2], controllerProfileEx.ServiceProfileIds[3], hotkeyCollection.Slot2AssociatedButtonCollection.Convert(), controllerInfos, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref macroCounter, ref totalMacroSizeError, ref slotMacroList, ref currentMacroIndex))
 				{
 					Tracer.TraceWrite("CompileSlotManagerProfile: CompileSlotHotkey for Slot2 failed");
 				}
-				if (hotkeyCollection.IsSlot3Enabled && hotkeyCollection.Slot3AssociatedButtonCollection.Count((AssociatedControllerButton x) => x.IsSet) == num8 && !CompileSlotHotkey(ref controllerProfileEx.SlotManagerProfile, Slot.Slot3, controllerProfileEx.ServiceProfileIds[2], controllerProfileEx.ServiceProfileIds[0], controllerProfileEx.ServiceProfileIds[1], controllerProfileEx.ServiceProfileIds[3], hotkeyCollection.Slot3AssociatedButtonCollection.Convert(), controllerInfos, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref num, ref macroFirstByteIndex, ref list, ref macroLength))
+				if (hotkeyCollection.IsSlot3Enabled && hotkeyCollection.Slot3AssociatedButtonCollection.Count((AssociatedControllerButton x) => x.IsSet) == setButtonCount && !CompileSlotHotkey(ref controllerProfileEx.SlotManagerProfile, Slot.Slot3, controllerProfileEx.ServiceProfileIds[2], controllerProfileEx.ServiceProfileIds[0], controllerProfileEx.ServiceProfileIds[1], controllerProfileEx.ServiceProfileIds[3], hotkeyCollection.Slot3AssociatedButtonCollection.Convert(), controllerInfos, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref macroCounter, ref totalMacroSizeError, ref slotMacroList, ref currentMacroIndex))
 				{
 					Tracer.TraceWrite("CompileSlotManagerProfile: CompileSlotHotkey for Slot3 failed");
 				}
-				if (hotkeyCollection.IsSlot4Enabled && hotkeyCollection.Slot4AssociatedButtonCollection.Count((AssociatedControllerButton x) => x.IsSet) == num8 && !CompileSlotHotkey(ref controllerProfileEx.SlotManagerProfile, Slot.Slot4, controllerProfileEx.ServiceProfileIds[3], controllerProfileEx.ServiceProfileIds[0], controllerProfileEx.ServiceProfileIds[1], controllerProfileEx.ServiceProfileIds[2], hotkeyCollection.Slot4AssociatedButtonCollection.Convert(), controllerInfos, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref num, ref macroFirstByteIndex, ref list, ref macroLength))
+				if (hotkeyCollection.IsSlot4Enabled && hotkeyCollection.Slot4AssociatedButtonCollection.Count((AssociatedControllerButton x) => x.IsSet) == setButtonCount && !CompileSlotHotkey(ref controllerProfileEx.SlotManagerProfile, Slot.Slot4, controllerProfileEx.ServiceProfileIds[3], controllerProfileEx.ServiceProfileIds[0], controllerProfileEx.ServiceProfileIds[1], controllerProfileEx.ServiceProfileIds[2], hotkeyCollection.Slot4AssociatedButtonCollection.Convert(), controllerInfos, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref macroCounter, ref totalMacroSizeError, ref slotMacroList, ref currentMacroIndex))
 				{
 					Tracer.TraceWrite("CompileSlotManagerProfile: CompileSlotHotkey for Slot4 failed");
 				}
 			}
 		}
-		int num9 = 0;
-		int num10 = 0;
+		int controllerPosition = 0;
+		int eliteCount = 0;
 		uint[] type = controllerProfileEx.SlotManagerProfile.Type;
-		// num9 counts every controller position, and num10 counts only Elite controllers. Up to
+		// controllerPosition counts every controller position, and eliteCount counts only Elite controllers. Up to
 		// four Elites get switch inputs 6 to 9 in turn, each marked by the bit of its position.
 		// For example, an Elite at position 1 gets mask 2.
 		foreach (uint physicalType in type)
 		{
 			ControllerTypeEnum controllerTypeEnum = ControllerTypeEnum.Unknown.ConvertPhysicalTypeToEnum(physicalType, 0uL);
-			if (controllerTypeEnum.IsAnyXboxElite() && num10 < 4)
+			if (controllerTypeEnum.IsAnyXboxElite() && eliteCount < 4)
 			{
-				num10++;
+				eliteCount++;
 				byte nextSlotInput = 0;
-				switch (num10)
+				switch (eliteCount)
 				{
 				case 1:
 					nextSlotInput = 6;
@@ -300,19 +300,19 @@ public static partial class MacroCompiler
 					nextSlotInput = 9;
 					break;
 				}
-				if (nextSlotInput >= 6 && nextSlotInput <= 9 && !CompileEliteControllerSlotSwitch(ref controllerProfileEx.SlotManagerProfile, controllerTypeEnum, (ushort)(1 << num9), controllerProfileEx.ServiceProfileIds, nextSlotInput, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref num, ref macroFirstByteIndex, ref list, ref macroLength))
+				if (nextSlotInput >= 6 && nextSlotInput <= 9 && !CompileEliteControllerSlotSwitch(ref controllerProfileEx.SlotManagerProfile, controllerTypeEnum, (ushort)(1 << controllerPosition), controllerProfileEx.ServiceProfileIds, nextSlotInput, ref virtualGlobalButtonIndex, ref virtualGlobalButtons, ref macroCounter, ref totalMacroSizeError, ref slotMacroList, ref currentMacroIndex))
 				{
 					Tracer.TraceWrite("CompileSlotManagerProfile: CompileEliteControllerSlotSwitch failed");
 				}
 			}
-			num9++;
+			controllerPosition++;
 		}
 		if (!string.IsNullOrEmpty(" - ApplySlotManager"))
 		{
 			Tracer.TraceWriteTag(" - ApplySlotManager", "");
 			Tracer.TraceWriteTag(" - ApplySlotManager", "---");
-			Tracer.TraceWriteTag(" - ApplySlotManager", $"CompileSlotManagerProfile: MacroCounter: {num}");
-			Tracer.TraceWriteTag(" - ApplySlotManager", $"CompileSlotManagerProfile: CurrentMacroIndex: {macroLength}");
+			Tracer.TraceWriteTag(" - ApplySlotManager", $"CompileSlotManagerProfile: MacroCounter: {macroCounter}");
+			Tracer.TraceWriteTag(" - ApplySlotManager", $"CompileSlotManagerProfile: CurrentMacroIndex: {currentMacroIndex}");
 			Tracer.TraceWriteTag(" - ApplySlotManager", $"CompileSlotManagerProfile: MacroTableSize: Total {262144} bytes / For User {MaxRewasdMacroTableSize} bytes");
 			Tracer.TraceWriteTag(" - ApplySlotManager", $"CompileSlotManagerProfile: VirtualGlobalButtons: {virtualGlobalButtonIndex}");
 			Tracer.TraceWriteTag(" - ApplySlotManager", "---");
@@ -327,21 +327,21 @@ public static partial class MacroCompiler
 		// Stores the index plus one, capped at 32767. For example, index 100 gives 101, and index
 		// 32767 stays 32767.
 		controllerProfileEx.SlotManagerProfile.MaxVirtualButtons = (ushort)((virtualGlobalButtonIndex + 1 < 32767) ? (virtualGlobalButtonIndex + 1) : 32767u);
-		byte[] array5 = list.SelectMany((byte[] bytes) => bytes).ToArray();
-		if (array5.Length != 0)
+		byte[] slotMacros = slotMacroList.SelectMany((byte[] bytes) => bytes).ToArray();
+		if (slotMacros.Length != 0)
 		{
-			Tracer.TraceWrite($"CompileSlotManagerProfile: Slot macro size {55 + array5.Length}");
+			Tracer.TraceWrite($"CompileSlotManagerProfile: Slot macro size {55 + slotMacros.Length}");
 			// The test is strict: 55 plus the macro bytes must stay below the reduced limit, so
 			// the copy cannot reach the common routines at the end. On overflow the size is
 			// reported and nothing is copied.
-			if (55 + array5.Length < MaxRewasdMacroTableSize)
+			if (55 + slotMacros.Length < MaxRewasdMacroTableSize)
 			{
-				Buffer.BlockCopy(array5, 0, controllerProfileEx.SlotManagerProfile.Macros, 55, array5.Length);
+				Buffer.BlockCopy(slotMacros, 0, controllerProfileEx.SlotManagerProfile.Macros, 55, slotMacros.Length);
 			}
 			else
 			{
-				Tracer.TraceWrite("CompileSlotManagerProfile: Error! MACRO_TABLE_SIZE " + MaxRewasdMacroTableSize + " < TotalMacroSize " + (55 + array5.Length));
-				SenderGoogleAnalytics.SendComboEditorError("TotalSizeError", Convert.ToUInt32(55 + array5.Length));
+				Tracer.TraceWrite("CompileSlotManagerProfile: Error! MACRO_TABLE_SIZE " + MaxRewasdMacroTableSize + " < TotalMacroSize " + (55 + slotMacros.Length));
+				SenderGoogleAnalytics.SendComboEditorError("TotalSizeError", Convert.ToUInt32(55 + slotMacros.Length));
 				return false;
 			}
 		}
