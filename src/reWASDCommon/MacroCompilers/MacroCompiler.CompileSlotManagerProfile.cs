@@ -47,7 +47,7 @@ public static partial class MacroCompiler
 		List<byte[]> slotMacroList = new List<byte[]>();
 		// User macros start at byte 55. The final copy writes at offset 55, and the size check
 		// counts 55 plus the macro bytes.
-		uint currentMacroIndex = 55u;
+		uint currentMacroIndex = MacroStartIndex;
 		uint totalMacroSizeError = 0u;
 		if (controllerProfileEx.ServiceProfileIds == null)
 		{
@@ -68,12 +68,12 @@ public static partial class MacroCompiler
 		controllerProfileEx.SlotManagerProfile.GuiContext = guiContext;
 		controllerProfileEx.SlotManagerProfile.GuiContext |= 1uL;
 		controllerProfileEx.SlotManagerProfile.BroadcastFlags |= 2;
-		controllerProfileEx.SlotManagerProfile.Macros[0] = 0;
-		controllerProfileEx.SlotManagerProfile.Macros[1] = 1;
-		controllerProfileEx.SlotManagerProfile.Macros[3] = 2;
-		controllerProfileEx.SlotManagerProfile.Macros[5] = 3;
-		controllerProfileEx.SlotManagerProfile.Macros[7] = 4;
-		controllerProfileEx.SlotManagerProfile.Macros[8] = 0;
+		controllerProfileEx.SlotManagerProfile.Macros[MacroRetIndex] = 0;
+		controllerProfileEx.SlotManagerProfile.Macros[MacroResetAndRetIndex] = 1;
+		controllerProfileEx.SlotManagerProfile.Macros[MacroStopPressMacroIndex] = 2;
+		controllerProfileEx.SlotManagerProfile.Macros[MacroStopPressMacroAndRetIndex] = 3;
+		controllerProfileEx.SlotManagerProfile.Macros[MacroStopPressMacroResetAndRetIndex] = 4;
+		controllerProfileEx.SlotManagerProfile.Macros[MacroExecuteReleaseIndex] = 0;
 		ConfigData presetData = XBUtils.CreateConfigData(isFreeUser: false);
 		int layersCount = presetData.LayersCount;
 		byte[] virtualGlobalButtonCommonFunctionProcess = CompileVirtualGlobalDigitalButtonCommonFunctionProcess(layersCount);
@@ -330,18 +330,18 @@ public static partial class MacroCompiler
 		byte[] slotMacros = slotMacroList.SelectMany((byte[] bytes) => bytes).ToArray();
 		if (slotMacros.Length != 0)
 		{
-			Tracer.TraceWrite($"CompileSlotManagerProfile: Slot macro size {55 + slotMacros.Length}");
+			Tracer.TraceWrite($"CompileSlotManagerProfile: Slot macro size {MacroStartIndex + slotMacros.Length}");
 			// The test is strict: 55 plus the macro bytes must stay below the reduced limit, so
 			// the copy cannot reach the common routines at the end. On overflow the size is
 			// reported and nothing is copied.
-			if (55 + slotMacros.Length < MaxRewasdMacroTableSize)
+			if (MacroStartIndex + slotMacros.Length < MaxRewasdMacroTableSize)
 			{
-				Buffer.BlockCopy(slotMacros, 0, controllerProfileEx.SlotManagerProfile.Macros, 55, slotMacros.Length);
+				Buffer.BlockCopy(slotMacros, 0, controllerProfileEx.SlotManagerProfile.Macros, MacroStartIndex, slotMacros.Length);
 			}
 			else
 			{
-				Tracer.TraceWrite("CompileSlotManagerProfile: Error! MACRO_TABLE_SIZE " + MaxRewasdMacroTableSize + " < TotalMacroSize " + (55 + slotMacros.Length));
-				SenderGoogleAnalytics.SendComboEditorError("TotalSizeError", Convert.ToUInt32(55 + slotMacros.Length));
+				Tracer.TraceWrite("CompileSlotManagerProfile: Error! MACRO_TABLE_SIZE " + MaxRewasdMacroTableSize + " < TotalMacroSize " + (MacroStartIndex + slotMacros.Length));
+				SenderGoogleAnalytics.SendComboEditorError("TotalSizeError", Convert.ToUInt32(MacroStartIndex + slotMacros.Length));
 				return false;
 			}
 		}
