@@ -16,6 +16,7 @@ using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.ExternalDeviceRelations;
 using XBEliteWPF.Infrastructure.ExternalDevices;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
+using XBEliteWPF.Infrastructure.XBEliteService;
 using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Extensions;
@@ -2702,7 +2703,7 @@ namespace reWASDCommon.MacroCompilers
                 Tracer.TraceWriteTag(debugPrefix, "---", false);
                 Tracer.TraceWriteTag(debugPrefix, "MacroCounter: " + $"{macroCounter}", false);
                 Tracer.TraceWriteTag(debugPrefix, "CurrentMacroIndex: " + $"{currentMacroIndex}", false);
-                Tracer.TraceWriteTag(debugPrefix, $"MacroTableSize: Total {262144} bytes / For User {MaxRewasdMacroTableSize} bytes", false);
+                Tracer.TraceWriteTag(debugPrefix, $"MacroTableSize: Total {ServiceStructSizes.REWASD_CONTROLLER_PROFILE_SIZE_Macros} bytes / For User {MaxRewasdMacroTableSize} bytes", false);
                 Tracer.TraceWriteTag(debugPrefix, "VirtualGlobalButtons: " + $"{virtualGlobalButtonCount}", false);
                 Tracer.TraceWriteTag(debugPrefix, "VirtualGlobalButtons Function Press: " + $"{virtualGlobalButtonCommonFunctionProcessSize}" + " bytes", false);
                 Tracer.TraceWriteTag(debugPrefix, "VirtualGlobalButtons Function Release: " + $"{virtualGlobalButtonCommonFunctionReleaseSize}" + " bytes", false);

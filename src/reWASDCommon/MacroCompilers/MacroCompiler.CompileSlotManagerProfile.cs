@@ -9,6 +9,7 @@ using XBEliteWPF.Infrastructure;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
 using XBEliteWPF.Infrastructure.KeyBindingsModel.Mask;
 using XBEliteWPF.Infrastructure.reWASDMapping.KeyScanCodes;
+using XBEliteWPF.Infrastructure.XBEliteService;
 using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.Utils;
 using XBEliteWPF.Utils.Extensions;
@@ -313,7 +314,7 @@ public static partial class MacroCompiler
 			Tracer.TraceWriteTag(" - ApplySlotManager", "---");
 			Tracer.TraceWriteTag(" - ApplySlotManager", $"CompileSlotManagerProfile: MacroCounter: {macroCounter}");
 			Tracer.TraceWriteTag(" - ApplySlotManager", $"CompileSlotManagerProfile: CurrentMacroIndex: {currentMacroIndex}");
-			Tracer.TraceWriteTag(" - ApplySlotManager", $"CompileSlotManagerProfile: MacroTableSize: Total {262144} bytes / For User {MaxRewasdMacroTableSize} bytes");
+			Tracer.TraceWriteTag(" - ApplySlotManager", $"CompileSlotManagerProfile: MacroTableSize: Total {ServiceStructSizes.REWASD_CONTROLLER_PROFILE_SIZE_Macros} bytes / For User {MaxRewasdMacroTableSize} bytes");
 			Tracer.TraceWriteTag(" - ApplySlotManager", $"CompileSlotManagerProfile: VirtualGlobalButtons: {virtualGlobalButtonIndex}");
 			Tracer.TraceWriteTag(" - ApplySlotManager", "---");
 			Tracer.TraceWriteTag(" - ApplySlotManager", "");

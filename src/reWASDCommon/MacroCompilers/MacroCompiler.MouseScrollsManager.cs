@@ -5,6 +5,7 @@ using JalraLia.NET.Common.Utils;
 using BelsaZo;
 using reWASDCommon.Infrastructure.Enums;
 using XBEliteWPF.Infrastructure.KeyBindingsModel;
+using XBEliteWPF.Infrastructure.XBEliteService;
 using XBEliteWPF.Services.Interfaces;
 using XBEliteWPF.Utils.Extensions;
 using XBEliteWPF.Utils.XBUtilModel;
@@ -23,7 +24,7 @@ namespace reWASDCommon.MacroCompilers
         /// The mouse delta routine sits at the end of a 262,144-byte area, with one spare byte
         /// before the end.
         /// </summary>
-        public static readonly long CalculateMouseDeltaOffset = 262_144 - MouseDeltaSize - 1;
+        public static readonly long CalculateMouseDeltaOffset = ServiceStructSizes.REWASD_CONTROLLER_PROFILE_SIZE_Macros - MouseDeltaSize - 1;
 
         public static readonly ushort VirtualGamepadStickUpdateSize = (ushort)VirtualGamepadStickUpdate(Stick.Left).Length;
 
