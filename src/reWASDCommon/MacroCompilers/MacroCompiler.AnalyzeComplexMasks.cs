@@ -291,7 +291,7 @@ namespace reWASDCommon.MacroCompilers
                                         ConfigDataMainBinding, ref virtualGlobalButtons, ref radialMenuVirtualGlobalButtons, controllerType, 
                                         controllerFamilyGamepadIndex, ref remap, ref controllerProfile, licenseData, 
                                         ref macroCounter, ref totalMacroSizeError, ref slotMacroList, ref currentMacroIndex,
-                                        _virtualGlobalButtonProcessOffset, _virtualGlobalButtonReleaseOffse, analogTriggersPresent))
+                                        _virtualGlobalButtonProcessOffset, _virtualGlobalButtonReleaseOffset, analogTriggersPresent))
                                 {
                                     Tracer.TraceWrite("ConfigDataAnalyzer: CompileVirtualGlobalButtons: Error! CompileGamepadVirtualGlobalButtonManager failed");
                                     return false;

@@ -34,7 +34,7 @@ namespace reWASDCommon.MacroCompilers
                 _layerTotal = configData.LayersCount;
                 _performance = configData.VirtualDevicePerformance;
                 _virtualGlobalButtonProcessOffset = virtualGlobalButtonProcessOffset;
-                _virtualGlobalButtonReleaseOffse = virtualGlobalButtonReleaseOffset;
+                _virtualGlobalButtonReleaseOffset = virtualGlobalButtonReleaseOffset;
                 _userSettingsService = userSettingsService;
                 _isSlotManager = isSlotManager;
                 if (hotkeyCollection is not null)

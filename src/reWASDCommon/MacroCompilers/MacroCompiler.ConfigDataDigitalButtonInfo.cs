@@ -93,7 +93,7 @@ namespace reWASDCommon.MacroCompilers
                                 ref radialMenuVirtualGlobalButtons, controllerProfileInfo.ControllerType,
                                 localControllerGroupIndex, ref controllerProfile, licenseData,
                                 ref macroCounter, ref totalMacroSizeError, ref slotMacroList, ref currentMacroIndex,
-                                _virtualGlobalButtonProcessOffset, _virtualGlobalButtonReleaseOffse,
+                                _virtualGlobalButtonProcessOffset, _virtualGlobalButtonReleaseOffset,
                                 configDataDigitalButtonInfo))
                         {
                             Tracer.TraceWrite("CompilePeripheralsVirtualGlobalButtons: CompileVirtualGlobalDigitalButtonManager failed");

@@ -815,7 +815,7 @@ namespace reWASDCommon.MacroCompilers
             private List<ControllerInfo> _controllerInfoList;
             private int _layerTotal;
             private int _virtualGlobalButtonProcessOffset;
-            private int _virtualGlobalButtonReleaseOffse;
+            private int _virtualGlobalButtonReleaseOffset;
             private Performance _performance;
             private IUserSettingsService _userSettingsService;
             private bool _isSlotManager;
