@@ -256,38 +256,38 @@ public static partial class MacroCompiler
 			Tracer.TraceWrite("CompileBaseAnalogGroupToVirtualStickOrFlickStick: invalid BaseDirectionalAnalogGroup type!");
 			return false;
 		}
-		ushort num = (ushort)(1 << (int)controllerIndex);
+		ushort controllerIndexBitmask = (ushort)(1 << (int)controllerIndex);
 		// A group already compiled through this flag is skipped. The flag is set only after a
 		// successful add, so a group that emits nothing can be tried again.
 		if (compileAnalogGroup)
 		{
 			return true;
 		}
-		bool flag = false;
-		bool flag2 = false;
+		bool invertX = false;
+		bool invertY = false;
 		LayerType layerType = LayerType.LayerMainWithShiftInherits;
 		REWASD_MACRO_COMMAND stick;
 		short rotation = 0;
-		byte b = 5;
+		byte varVirtualStickDeflection = 5;
 		// Left stick and first touchpad use 5; right stick, additional stick and second touchpad
 		// use 6. Touchpads keep zero rotation unless the controller is a Steam one.
 		if (analogGroup.IsLeftStickGroup)
 		{
 			stick = REWASD_MACRO_COMMAND.m_get_left_stick;
 			rotation = analogGroup.Rotation;
-			b = 5;
+			varVirtualStickDeflection = 5;
 		}
 		else if (analogGroup.IsRightStickGroup)
 		{
 			stick = REWASD_MACRO_COMMAND.m_get_right_stick;
 			rotation = analogGroup.Rotation;
-			b = 6;
+			varVirtualStickDeflection = 6;
 		}
 		else if (analogGroup.IsAdditionalStickGroup)
 		{
 			stick = REWASD_MACRO_COMMAND.m_get_trigger;
 			rotation = analogGroup.Rotation;
-			b = 6;
+			varVirtualStickDeflection = 6;
 		}
 		else if (analogGroup.IsTrackPad1Group)
 		{
@@ -296,7 +296,7 @@ public static partial class MacroCompiler
 			{
 				rotation = analogGroup.Rotation;
 			}
-			b = 5;
+			varVirtualStickDeflection = 5;
 		}
 		else
 		{
@@ -310,44 +310,44 @@ public static partial class MacroCompiler
 			{
 				rotation = analogGroup.Rotation;
 			}
-			b = 6;
+			varVirtualStickDeflection = 6;
 		}
 		// The axes default to 130 and 131. Mapping to the right stick moves them to 132 and 133.
 		// Mapping to the opposite direction sets the inversion flag.
-		byte b2 = 130;
-		byte b3 = 131;
+		byte dstStickX = 130;
+		byte dstStickY = 131;
 		if ((object)analogGroup.LeftDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonLeftStickRight)
 		{
-			flag = true;
+			invertX = true;
 		}
 		else if ((object)analogGroup.LeftDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonRightStickLeft)
 		{
-			b2 = 132;
+			dstStickX = 132;
 		}
 		else if ((object)analogGroup.LeftDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonRightStickRight)
 		{
-			b2 = 132;
-			flag = true;
+			dstStickX = 132;
+			invertX = true;
 		}
 		if ((object)analogGroup.UpDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonLeftStickDown)
 		{
-			flag2 = true;
+			invertY = true;
 		}
 		else if ((object)analogGroup.UpDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonRightStickUp)
 		{
-			b3 = 133;
+			dstStickY = 133;
 		}
 		else if ((object)analogGroup.UpDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonRightStickDown)
 		{
-			b3 = 133;
-			flag2 = true;
+			dstStickY = 133;
+			invertY = true;
 		}
-		byte varGlobalVirtualStickRelativeAxisByCommand = GetVarGlobalVirtualStickRelativeAxisByCommand((REWASD_MACRO_COMMAND)b2);
-		byte varLocalVirtualStickRelativeAxisByCommand = GetVarLocalVirtualStickRelativeAxisByCommand((REWASD_MACRO_COMMAND)b2);
-		byte varGlobalVirtualStickRelativeAxisByCommand2 = GetVarGlobalVirtualStickRelativeAxisByCommand((REWASD_MACRO_COMMAND)b3);
-		byte varLocalVirtualStickRelativeAxisByCommand2 = GetVarLocalVirtualStickRelativeAxisByCommand((REWASD_MACRO_COMMAND)b3);
-		byte[] array = null;
-		byte[] array2 = null;
+		byte varGlobalVirtualStickRelativeAxisByCommand = GetVarGlobalVirtualStickRelativeAxisByCommand((REWASD_MACRO_COMMAND)dstStickX);
+		byte varLocalVirtualStickRelativeAxisByCommand = GetVarLocalVirtualStickRelativeAxisByCommand((REWASD_MACRO_COMMAND)dstStickX);
+		byte varGlobalVirtualStickRelativeAxisByCommand2 = GetVarGlobalVirtualStickRelativeAxisByCommand((REWASD_MACRO_COMMAND)dstStickY);
+		byte varLocalVirtualStickRelativeAxisByCommand2 = GetVarLocalVirtualStickRelativeAxisByCommand((REWASD_MACRO_COMMAND)dstStickY);
+		byte[] pressMacro = null;
+		byte[] releaseMacro = null;
 		// Friction needs all of these: enabled, at most 100, supported by the controller, a
 		// touchpad group, and a virtual stick binding.
 		bool trackballFriction = analogGroup.IsTrackballFriction && analogGroup.TrackballFriction <= 100 && controllerType.IsTrackballFrictionAvailiable() && analogGroup.IsAnyTrackPadGroup && (analogGroup.IsBoundToVirtualLeftStick || analogGroup.IsBoundToVirtualRightStick);
@@ -355,13 +355,13 @@ public static partial class MacroCompiler
 		{
 			if (analogGroup.IsAnyTrackPadGroup && analogGroup.SpringMode)
 			{
-				array = VirtualStickSpringModePress(controllerType, num, stick, b2, b3, varGlobalVirtualStickRelativeAxisByCommand, varLocalVirtualStickRelativeAxisByCommand, varGlobalVirtualStickRelativeAxisByCommand2, varLocalVirtualStickRelativeAxisByCommand2, ref deflectionPoints, flag, flag2, b, performance, (byte)modeIndex, (ushort)analogGroup.ScaleFactorX, (ushort)analogGroup.ScaleFactorY, rotation, trackballFriction);
+				pressMacro = VirtualStickSpringModePress(controllerType, controllerIndexBitmask, stick, dstStickX, dstStickY, varGlobalVirtualStickRelativeAxisByCommand, varLocalVirtualStickRelativeAxisByCommand, varGlobalVirtualStickRelativeAxisByCommand2, varLocalVirtualStickRelativeAxisByCommand2, ref deflectionPoints, invertX, invertY, varVirtualStickDeflection, performance, (byte)modeIndex, (ushort)analogGroup.ScaleFactorX, (ushort)analogGroup.ScaleFactorY, rotation, trackballFriction);
 			}
 			else
 			{
-				array = VirtualStickPress(controllerType, num, stick, b2, b3, varGlobalVirtualStickRelativeAxisByCommand, varLocalVirtualStickRelativeAxisByCommand, varGlobalVirtualStickRelativeAxisByCommand2, varLocalVirtualStickRelativeAxisByCommand2, ref deflectionPoints, flag, flag2, b, performance, (byte)modeIndex, (ushort)analogGroup.ScaleFactorX, (ushort)analogGroup.ScaleFactorY, specialMode, rotation, analogGroup.IsAdditionalStickGroup, additionalStickNativeMode, trackballFriction);
+				pressMacro = VirtualStickPress(controllerType, controllerIndexBitmask, stick, dstStickX, dstStickY, varGlobalVirtualStickRelativeAxisByCommand, varLocalVirtualStickRelativeAxisByCommand, varGlobalVirtualStickRelativeAxisByCommand2, varLocalVirtualStickRelativeAxisByCommand2, ref deflectionPoints, invertX, invertY, varVirtualStickDeflection, performance, (byte)modeIndex, (ushort)analogGroup.ScaleFactorX, (ushort)analogGroup.ScaleFactorY, specialMode, rotation, analogGroup.IsAdditionalStickGroup, additionalStickNativeMode, trackballFriction);
 			}
-			array2 = (trackballFriction ? VirtualStickReleaseTrackball(controllerType, num, stick, analogGroup, b2, b3, varGlobalVirtualStickRelativeAxisByCommand, varLocalVirtualStickRelativeAxisByCommand, varGlobalVirtualStickRelativeAxisByCommand2, varLocalVirtualStickRelativeAxisByCommand2, b, performance) : VirtualStickRelease(b2, b3, varGlobalVirtualStickRelativeAxisByCommand, varLocalVirtualStickRelativeAxisByCommand, varGlobalVirtualStickRelativeAxisByCommand2, varLocalVirtualStickRelativeAxisByCommand2, b));
+			releaseMacro = (trackballFriction ? VirtualStickReleaseTrackball(controllerType, controllerIndexBitmask, stick, analogGroup, dstStickX, dstStickY, varGlobalVirtualStickRelativeAxisByCommand, varLocalVirtualStickRelativeAxisByCommand, varGlobalVirtualStickRelativeAxisByCommand2, varLocalVirtualStickRelativeAxisByCommand2, varVirtualStickDeflection, performance) : VirtualStickRelease(dstStickX, dstStickY, varGlobalVirtualStickRelativeAxisByCommand, varLocalVirtualStickRelativeAxisByCommand, varGlobalVirtualStickRelativeAxisByCommand2, varLocalVirtualStickRelativeAxisByCommand2, varVirtualStickDeflection));
 		}
 		// Runs after the virtual stick block, so if both bindings are set the flick stick press
 		// and release replace the virtual stick ones.
@@ -372,106 +372,106 @@ public static partial class MacroCompiler
 			// Inverted only when both horizontal directions are swapped together.
 			if ((object)analogGroup.LeftDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.MouseFlickRight && (object)analogGroup.RightDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.MouseFlickLeft)
 			{
-				flag = true;
+				invertX = true;
 			}
-			array = MouseFlickStickPress(controllerType, analogGroup, num, stick, flag, b, performance, rotation, analogGroup.IsAdditionalStickGroup, additionalStickNativeMode);
-			int num3 = 0;
+			pressMacro = MouseFlickStickPress(controllerType, analogGroup, controllerIndexBitmask, stick, invertX, varVirtualStickDeflection, performance, rotation, analogGroup.IsAdditionalStickGroup, additionalStickNativeMode);
+			int varGlobalFlickStick = 0;
 			if (analogGroup.IsLeftStickGroup)
 			{
-				num3 = GetVarGlobalFlickStick(VirtualGlobalAnalogButtonEnum.LeftStick);
+				varGlobalFlickStick = GetVarGlobalFlickStick(VirtualGlobalAnalogButtonEnum.LeftStick);
 			}
 			else if (analogGroup.IsRightStickGroup)
 			{
-				num3 = GetVarGlobalFlickStick(VirtualGlobalAnalogButtonEnum.RightStick);
+				varGlobalFlickStick = GetVarGlobalFlickStick(VirtualGlobalAnalogButtonEnum.RightStick);
 			}
 			else if (analogGroup.IsAdditionalStickGroup)
 			{
-				num3 = GetVarGlobalFlickStick(VirtualGlobalAnalogButtonEnum.AdditionalStick);
+				varGlobalFlickStick = GetVarGlobalFlickStick(VirtualGlobalAnalogButtonEnum.AdditionalStick);
 			}
 			else if (analogGroup.IsTrackPad1Group)
 			{
-				num3 = GetVarGlobalFlickStick(VirtualGlobalAnalogButtonEnum.TrackPad1);
+				varGlobalFlickStick = GetVarGlobalFlickStick(VirtualGlobalAnalogButtonEnum.TrackPad1);
 			}
 			else if (analogGroup.IsTrackPad2Group)
 			{
-				num3 = GetVarGlobalFlickStick(VirtualGlobalAnalogButtonEnum.TrackPad2);
+				varGlobalFlickStick = GetVarGlobalFlickStick(VirtualGlobalAnalogButtonEnum.TrackPad2);
 			}
 			// The release carries the group's flick variable and the lowest set bit of the
 			// controller mask.
-			array2 = new byte[5]
+			releaseMacro = new byte[5]
 			{
 				2,
 				207,
-				(byte)num3,
-				GetFirstNonZeroBit(num),
+				(byte)varGlobalFlickStick,
+				GetFirstNonZeroBit(controllerIndexBitmask),
 				0
 			};
 		}
 		// With no virtual stick or flick stick binding nothing is emitted and the method still
 		// returns true.
-		if (array != null && array2 != null)
+		if (pressMacro != null && releaseMacro != null)
 		{
-			string text = "";
+			string groupName = "";
 			VirtualGlobalAnalogButtonEnum virtualGlobalAnalogButtonEnum = VirtualGlobalAnalogButtonEnum.Invalid;
 			if (analogGroup.IsLeftStickGroup)
 			{
-				text = "Left Stick";
+				groupName = "Left Stick";
 				virtualGlobalAnalogButtonEnum = VirtualGlobalAnalogButtonEnum.LeftStick;
 			}
 			if (analogGroup.IsRightStickGroup)
 			{
-				text = "Right Stick";
+				groupName = "Right Stick";
 				virtualGlobalAnalogButtonEnum = VirtualGlobalAnalogButtonEnum.RightStick;
 			}
 			if (analogGroup.IsAdditionalStickGroup)
 			{
-				text = "Additional Stick";
+				groupName = "Additional Stick";
 				virtualGlobalAnalogButtonEnum = VirtualGlobalAnalogButtonEnum.AdditionalStick;
 			}
 			if (analogGroup.IsTrackPad1Group)
 			{
-				text = "Left Touchpad";
+				groupName = "Left Touchpad";
 				virtualGlobalAnalogButtonEnum = VirtualGlobalAnalogButtonEnum.TrackPad1;
 			}
 			if (analogGroup.IsTrackPad2Group)
 			{
-				text = "Right Touchpad";
+				groupName = "Right Touchpad";
 				virtualGlobalAnalogButtonEnum = VirtualGlobalAnalogButtonEnum.TrackPad2;
 			}
 			// The button is keyed by mask, group and layer. In special mode the layer is layerType
 			// rather than modeIndex. Flick sticks therefore share one button across modes, and a
 			// caller-passed specialMode puts a virtual stick on LayerMainWithShiftInherits.
-			VirtualGlobalAnalogButton virtualGlobalButton = virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, num, virtualGlobalAnalogButtonEnum, specialMode ? ((byte)layerType) : ((byte)modeIndex), createVirtualGlobalButtonOnDemand: true);
+			VirtualGlobalAnalogButton virtualGlobalButton = virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, controllerIndexBitmask, virtualGlobalAnalogButtonEnum, specialMode ? ((byte)layerType) : ((byte)modeIndex), createVirtualGlobalButtonOnDemand: true);
 			if (virtualGlobalButton == null || !virtualGlobalButton.IsValid())
 			{
 				Tracer.TraceWrite("CompileBaseAnalogGroupToVirtualStickOrFlickStick: invalid VirtualGlobalAnalogButton!");
 				return false;
 			}
-			string text2 = "";
+			string sourceTrace = "";
 			if (!string.IsNullOrEmpty(traceWriteTag))
 			{
-				string text3 = ((modeIndex != 0) ? $"    Activator                         [Shift {modeIndex}]  " : "    Activator                         [Main   ]  ");
-				text2 = $"Source    -> Gamepad [{controllerType.GetLetter()} {controllerIndex}: {text}]  (VGB: {virtualGlobalButton.VirtualGlobalButtonIndex}) ";
-				text3 += text2;
-				string text4 = "Mapping";
-				text4 += "   -> ";
-				text4 += "Single:";
+				string activatorTrace = ((modeIndex != 0) ? $"    Activator                         [Shift {modeIndex}]  " : "    Activator                         [Main   ]  ");
+				sourceTrace = $"Source    -> Gamepad [{controllerType.GetLetter()} {controllerIndex}: {groupName}]  (VGB: {virtualGlobalButton.VirtualGlobalButtonIndex}) ";
+				activatorTrace += sourceTrace;
+				string mappingTrace = "Mapping";
+				mappingTrace += "   -> ";
+				mappingTrace += "Single:";
 				if (analogGroup.IsBoundToVirtualLeftStick || analogGroup.IsBoundToVirtualRightStick)
 				{
-					text4 = text4 + (analogGroup.IsBoundToVirtualLeftStick ? " Virtual LeftStick" : " Virtual RightStick");
+					mappingTrace = mappingTrace + (analogGroup.IsBoundToVirtualLeftStick ? " Virtual LeftStick" : " Virtual RightStick");
 				}
 				if (analogGroup.IsBoundToFlickStick)
 				{
-					text4 += " FlickStick";
+					mappingTrace += " FlickStick";
 				}
-				Tracer.TraceWriteTag(traceWriteTag, text3);
-				Tracer.TraceWriteTag(traceWriteTag, "                                                 " + text4);
+				Tracer.TraceWriteTag(traceWriteTag, activatorTrace);
+				Tracer.TraceWriteTag(traceWriteTag, "                                                 " + mappingTrace);
 			}
 			uint interpretationFlags = 32u;
 			// The jump target is the button index plus one. Special mode also sets abort value 8.
 			ushort jumpIfZeroGoToMacroIndex = (ushort)(virtualGlobalButton.VirtualGlobalButtonIndex + 1);
 			byte abortMacro = ((!specialMode) ? ((byte)0) : ((byte)8));
-			if (!AddCustomMacrosToList(ref controllerProfile, ref macroCounter, modeIndex, ref array, ref array2, ref slotMacroList, ref currentMacroIndex, ref totalMacroSizeError, jumpIfZeroGoToMacroIndex, 0, 0, 0, 0, 0, 0, 0, 202, 0, abortMacro, interpretationFlags, dontBindMacro: false, text2))
+			if (!AddCustomMacrosToList(ref controllerProfile, ref macroCounter, modeIndex, ref pressMacro, ref releaseMacro, ref slotMacroList, ref currentMacroIndex, ref totalMacroSizeError, jumpIfZeroGoToMacroIndex, 0, 0, 0, 0, 0, 0, 0, 202, 0, abortMacro, interpretationFlags, dontBindMacro: false, sourceTrace))
 			{
 				Tracer.TraceWrite("CompileBaseAnalogGroupToVirtualStickOrFlickStick: TotalMacroSizeError!");
 				return false;
