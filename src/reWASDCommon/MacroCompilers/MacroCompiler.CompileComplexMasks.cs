@@ -34,7 +34,7 @@ namespace reWASDCommon.MacroCompilers
             LicenseData licenseData, ref MacroInfo macroInfo, string traceWriteTag)
         {
             int layersCount = configData.LayersCount;
-            bool flag = IsJoyconPair(ref controllerInfos);
+            bool joyconPair = IsJoyconPair(ref controllerInfos);
             // A positive modeIndex + 1 means a shift layer, which takes its own virtual sticks.
             // The main layer takes them from the first AdditionalData entry.
             var virtualDeviceSettings = modeIndex + 1 > 0
@@ -92,12 +92,12 @@ namespace reWASDCommon.MacroCompilers
                             {
                                 needMacroFeature = true;
                             }
-                            // One entry per condition, indexed by num. Entries past the condition
+                            // One entry per condition, indexed by conditionIndex. Entries past the condition
                             // count stay 0.
                             ushort[] maskItemControllerGlobalElementIndexBuffer = new ushort[4];
                             ushort[] maskItemControllerJumpToLayerGlobalElementIndexBuffer = new ushort[4];
                             bool maskItemConditionZoneOrDirection = maskItem.MaskConditions.IsZoneOrDirectionsPresent();
-                            int num = 0;
+                            int conditionIndex = 0;
                             // Trace text of the mask's sources. The prefix is also the marker for
                             // "no source appended yet".
                             string str2 = "Source    -> ";
@@ -107,7 +107,7 @@ namespace reWASDCommon.MacroCompilers
                                 // the first gamepad reports is moved to controller index value 2.
                                 // Its type is then taken from the first gamepad of
                                 // controllerInfos[1].
-                                if (flag)
+                                if (joyconPair)
                                 {
                                     var firstOrDefault = controllerInfos[0].ControllerProfileInfos
                                         .Where(controllerProfileInfos =>
@@ -119,8 +119,8 @@ namespace reWASDCommon.MacroCompilers
                                         (firstOrDefault == ControllerTypeEnum.NintendoSwitchJoyConR &&
                                             !maskCondition.GamepadButton.IsJoyConRightContainsButton()))
                                     {
-                                        maskItemControllerIndexList[num] = 2;
-                                        maskItemControllerTypeList[num] = controllerInfos[1]
+                                        maskItemControllerIndexList[conditionIndex] = 2;
+                                        maskItemControllerTypeList[conditionIndex] = controllerInfos[1]
                                             .ControllerProfileInfos
                                             .Where(controllerProfileInfos =>
                                                 controllerProfileInfos.ControllerType.IsGamepad())
@@ -141,14 +141,14 @@ namespace reWASDCommon.MacroCompilers
                                 // Lists the set bits of the controller index mask for the trace.
                                 // For example, 5 (bits 0 and 2) prints "0 2". Both 0 and 32767
                                 // (all 15 bits the loop reads) print "All".
-                                if (maskItemControllerIndexList[num] != 0 && maskItemControllerIndexList[num] != 32767)
+                                if (maskItemControllerIndexList[conditionIndex] != 0 && maskItemControllerIndexList[conditionIndex] != 32767)
                                 {
                                     text2 = "";
                                     for (int index = 0;
                                          index < 15;
                                          ++index)
                                     {
-                                        if (Convert.ToBoolean(maskItemControllerIndexList[num] & (1 << index)))
+                                        if (Convert.ToBoolean(maskItemControllerIndexList[conditionIndex] & (1 << index)))
                                         {
                                             if (!string.IsNullOrEmpty(text2))
                                             {
@@ -166,8 +166,8 @@ namespace reWASDCommon.MacroCompilers
                     if (maskCondition.ControllerFamily.IsGamepad())
                     {
                         bool isGamepadTrackPad1DirBehavesAsRightStick =
-                            (maskItemControllerTypeList[num].IsGamepadWithSonyTouchpad() ||
-                             maskItemControllerTypeList[num].IsEngineControllerWithTouchpad()) &&
+                            (maskItemControllerTypeList[conditionIndex].IsGamepadWithSonyTouchpad() ||
+                             maskItemControllerTypeList[conditionIndex].IsEngineControllerWithTouchpad()) &&
                             maskCondition.ControllerButton.IsGamepad &&
                             maskCondition.GamepadButton.IsPhysicalTrackPad1Direction();
 
@@ -188,11 +188,11 @@ namespace reWASDCommon.MacroCompilers
                         // the mappings layer.
                         virtualGlobalButtonCurrent = isVirtualGlobalAnalogEnumValid
                                     ? new VirtualGlobalButton(virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex,
-                                                (ushort)maskItemControllerIndexList[num],
+                                                (ushort)maskItemControllerIndexList[conditionIndex],
                                                 GetVirtualGlobalAnalogEnum(maskCondition.GamepadButton, maskCondition.IsTiltMode),
                                                 (byte)(modeIndex + 1), true))
                                     : new VirtualGlobalButton(virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex,
-                                                (ushort)maskItemControllerIndexList[num],
+                                                (ushort)maskItemControllerIndexList[conditionIndex],
                                                 new AssociatedControllerButtonCompiler(maskCondition.GamepadButton), GetMappingsLayer((byte)(modeIndex + 1)), true));
 
                         // An analog source reuses its button as the jump-to-layer one. A digital
@@ -200,22 +200,22 @@ namespace reWASDCommon.MacroCompilers
                         virtualGlobalButtonCurrentJumpToLayerExecuted = isVirtualGlobalAnalogEnumValid
                             ? virtualGlobalButtonCurrent
                             : new VirtualGlobalButton(virtualGlobalButtons.GetVirtualGlobalButton(
-                                ref currentVirtualGlobalButtonIndex, (ushort)maskItemControllerIndexList[num],
+                                ref currentVirtualGlobalButtonIndex, (ushort)maskItemControllerIndexList[conditionIndex],
                                 new AssociatedControllerButtonCompiler(maskCondition.GamepadButton),
                                 (byte)150, false));
 
-                        str2 += $"Gamepad [{maskItemControllerTypeList[num].GetLetter()} {text2}: {GetGamepadButtonDescriptionForTrace(maskCondition.GamepadButton, maskItemControllerTypeList[num], maskCondition.IsTiltMode)}]";
+                        str2 += $"Gamepad [{maskItemControllerTypeList[conditionIndex].GetLetter()} {text2}: {GetGamepadButtonDescriptionForTrace(maskCondition.GamepadButton, maskItemControllerTypeList[conditionIndex], maskCondition.IsTiltMode)}]";
                     }
                     else if (maskCondition.ControllerFamily.IsKeyboardOrMouse())
                     {
                         virtualGlobalButtonCurrent = new VirtualGlobalButton(virtualGlobalButtons.GetVirtualGlobalButton(
-                                ref currentVirtualGlobalButtonIndex, (ushort)maskItemControllerIndexList[num],
+                                ref currentVirtualGlobalButtonIndex, (ushort)maskItemControllerIndexList[conditionIndex],
                                 new AssociatedControllerButtonCompiler(maskCondition.KeyScanCode),
                                 GetMappingsLayer((byte)(modeIndex + 1)), true));
                                     
                         virtualGlobalButtonCurrentJumpToLayerExecuted = new VirtualGlobalButton(
                             virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex,
-                                (ushort)maskItemControllerIndexList[num],
+                                (ushort)maskItemControllerIndexList[conditionIndex],
                                 new AssociatedControllerButtonCompiler(maskCondition.KeyScanCode),
                                      (byte)150, false));
 
@@ -225,20 +225,20 @@ namespace reWASDCommon.MacroCompilers
                             ? (ushort)KeyScanCodeV2.GetMouseServiceButton(maskCondition.KeyScanCode)
                             : KeyScanCodeV2.GetIndex(maskCondition.KeyScanCode);
                         str2 +=
-                            $"Peripheral [{maskItemControllerTypeList[num].GetLetter()} {text2}: " +
+                            $"Peripheral [{maskItemControllerTypeList[conditionIndex].GetLetter()} {text2}: " +
                             $"0x{index:X2} - {maskCondition.KeyScanCode.Description}]";
                     }
 
                     // Stored one-based, so index 0 becomes 1 and an untouched entry stays 0. Each
                     // condition must be gamepad, keyboard or mouse. For any other family the
                     // button stays null and this line throws.
-                    maskItemControllerGlobalElementIndexBuffer[num] = (ushort)
+                    maskItemControllerGlobalElementIndexBuffer[conditionIndex] = (ushort)
                         (virtualGlobalButtonCurrent.GetVirtualGlobalButtonIndex() + 1);
                     // The zone-or-direction check covers the whole mask. The 0x8000 bit is
                     // therefore set on every entry of the mask or on none.
                     if (!maskItemConditionZoneOrDirection)
                     {
-                        maskItemControllerGlobalElementIndexBuffer[num] |= 0x8000;
+                        maskItemControllerGlobalElementIndexBuffer[conditionIndex] |= 0x8000;
                     }
 
                     maskCondition.VirtualGlobalButton.SetVirtualGlobalButton(virtualGlobalButtonCurrentJumpToLayerExecuted ?? virtualGlobalButtonCurrent);
@@ -248,39 +248,39 @@ namespace reWASDCommon.MacroCompilers
                     // Adding, removing or reordering them can change the indices that later
                     // buttons and masks receive. A result is attached to the condition only when
                     // it is valid and global digital.
-                    VirtualGlobalButton jumpToLayerExecutedVirtualGlobalDigitalButton = new VirtualGlobalButton(virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, (ushort)maskItemControllerIndexList[num], new AssociatedControllerButtonCompiler(maskCondition.ControllerButton), (byte)110, true));
+                    VirtualGlobalButton jumpToLayerExecutedVirtualGlobalDigitalButton = new VirtualGlobalButton(virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, (ushort)maskItemControllerIndexList[conditionIndex], new AssociatedControllerButtonCompiler(maskCondition.ControllerButton), (byte)110, true));
                     if (jumpToLayerExecutedVirtualGlobalDigitalButton.IsValid() && jumpToLayerExecutedVirtualGlobalDigitalButton.IsGlobalDigital)
                     {
                         maskCondition.VirtualGlobalButton.SetJumpToLayerExecutedVirtualGlobalDigitalButton(jumpToLayerExecutedVirtualGlobalDigitalButton.VirtualGlobalDigitalButton);
                     }
 
-                    VirtualGlobalButton jumpToLayerExecutedDoubleActivatorVirtualGlobalDigitalButton = new VirtualGlobalButton(virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, (ushort)maskItemControllerIndexList[num], new AssociatedControllerButtonCompiler(maskCondition.ControllerButton), (byte)111, true));
+                    VirtualGlobalButton jumpToLayerExecutedDoubleActivatorVirtualGlobalDigitalButton = new VirtualGlobalButton(virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, (ushort)maskItemControllerIndexList[conditionIndex], new AssociatedControllerButtonCompiler(maskCondition.ControllerButton), (byte)111, true));
                     if (jumpToLayerExecutedDoubleActivatorVirtualGlobalDigitalButton.IsValid() && jumpToLayerExecutedDoubleActivatorVirtualGlobalDigitalButton.IsGlobalDigital)
                     {
                         maskCondition.VirtualGlobalButton.SetJumpToLayerExecutedDoubleActivatorVirtualGlobalDigitalButton(jumpToLayerExecutedDoubleActivatorVirtualGlobalDigitalButton.VirtualGlobalDigitalButton);
                     }
 
-                    VirtualGlobalButton jumpToLayerExecutedTripleActivatorVirtualGlobalDigitalButton = new VirtualGlobalButton(virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, (ushort)maskItemControllerIndexList[num], new AssociatedControllerButtonCompiler(maskCondition.ControllerButton), (byte)112, true));
+                    VirtualGlobalButton jumpToLayerExecutedTripleActivatorVirtualGlobalDigitalButton = new VirtualGlobalButton(virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, (ushort)maskItemControllerIndexList[conditionIndex], new AssociatedControllerButtonCompiler(maskCondition.ControllerButton), (byte)112, true));
                     if (jumpToLayerExecutedTripleActivatorVirtualGlobalDigitalButton.IsValid() && jumpToLayerExecutedTripleActivatorVirtualGlobalDigitalButton.IsGlobalDigital)
                     {
                         maskCondition.VirtualGlobalButton.SetJumpToLayerExecutedTripleActivatorVirtualGlobalDigitalButton(jumpToLayerExecutedTripleActivatorVirtualGlobalDigitalButton.VirtualGlobalDigitalButton);
                     }
 
-                    VirtualGlobalButton jumpToLayerExecutedSingleToggleActivatorVirtualGlobalDigitalButton = new VirtualGlobalButton(virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, (ushort)maskItemControllerIndexList[num], new AssociatedControllerButtonCompiler(maskCondition.ControllerButton), (byte)113, true));
+                    VirtualGlobalButton jumpToLayerExecutedSingleToggleActivatorVirtualGlobalDigitalButton = new VirtualGlobalButton(virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, (ushort)maskItemControllerIndexList[conditionIndex], new AssociatedControllerButtonCompiler(maskCondition.ControllerButton), (byte)113, true));
                     if (jumpToLayerExecutedSingleToggleActivatorVirtualGlobalDigitalButton.IsValid() && jumpToLayerExecutedSingleToggleActivatorVirtualGlobalDigitalButton.IsGlobalDigital)
                     {
                         maskCondition.VirtualGlobalButton.SetJumpToLayerExecutedSingleToggleActivatorVirtualGlobalDigitalButton(jumpToLayerExecutedSingleToggleActivatorVirtualGlobalDigitalButton.VirtualGlobalDigitalButton);
                     }
 
-                    VirtualGlobalButton virtualGlobalButtonMappingLockJoystick = new VirtualGlobalButton(virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, (ushort)maskItemControllerIndexList[num], new AssociatedControllerButtonCompiler(maskCondition.ControllerButton), GetMappingsLockLayer((byte)(modeIndex + 1)), true));
+                    VirtualGlobalButton virtualGlobalButtonMappingLockJoystick = new VirtualGlobalButton(virtualGlobalButtons.GetVirtualGlobalButton(ref currentVirtualGlobalButtonIndex, (ushort)maskItemControllerIndexList[conditionIndex], new AssociatedControllerButtonCompiler(maskCondition.ControllerButton), GetMappingsLockLayer((byte)(modeIndex + 1)), true));
                     if (virtualGlobalButtonMappingLockJoystick.IsValid() && virtualGlobalButtonMappingLockJoystick.IsGlobalDigital)
                     {
                         maskCondition.VirtualGlobalButton.SetMappingLockVirtualGlobalDigitalButton(virtualGlobalButtonMappingLockJoystick.VirtualGlobalDigitalButton);
                     }
 
-                                // num must stay in step with the conditions. It indexes the type
+                                // conditionIndex must stay in step with the conditions. It indexes the type
                                 // and index lists and the four-entry buffers.
-                                num++;
+                                conditionIndex++;
                             }
 
 
@@ -371,7 +371,7 @@ namespace reWASDCommon.MacroCompilers
                                         ref maskItemConditions, ref maskItemControllerTypeList,
                                         ref maskItemControllerIndexList,
                                         false,
-                                        maskItemConditionAdaptiveTriggerCompile, flag, ref isCheatsExist,
+                                        maskItemConditionAdaptiveTriggerCompile, joyconPair, ref isCheatsExist,
                                         licenseData, mouseData, keyboardData, maxDeflectionData, virtualDeviceSettings,
                                         ref needMacroFeature, ref needRapidFireFeature,
                                         ref needAdvancedMappingFeature, ref needRadialMenuFeature, false,
@@ -389,7 +389,7 @@ namespace reWASDCommon.MacroCompilers
                                         ref maskItemConditions, ref maskItemControllerTypeList,
                                         ref maskItemControllerIndexList,
                                         false,
-                                        maskItemConditionAdaptiveTriggerCompile, flag, ref isCheatsExist,
+                                        maskItemConditionAdaptiveTriggerCompile, joyconPair, ref isCheatsExist,
                                         licenseData, mouseData, keyboardData, maxDeflectionData, ref virtualDeviceSettings,
                                         ref needMacroFeature, ref needRapidFireFeature,
                                         ref needAdvancedMappingFeature, ref needRadialMenuFeature, false,
@@ -407,7 +407,7 @@ namespace reWASDCommon.MacroCompilers
                                         ref maskItemConditions, ref maskItemControllerTypeList,
                                         ref maskItemControllerIndexList,
                                         false,
-                                        maskItemConditionAdaptiveTriggerCompile, flag, ref isCheatsExist,
+                                        maskItemConditionAdaptiveTriggerCompile, joyconPair, ref isCheatsExist,
                                         licenseData, mouseData, keyboardData, maxDeflectionData, ref virtualDeviceSettings,
                                         ref needMacroFeature, ref needRapidFireFeature,
                                         ref needAdvancedMappingFeature, ref needRadialMenuFeature, false,
@@ -494,7 +494,7 @@ namespace reWASDCommon.MacroCompilers
                                         ref maskItemConditions, ref maskItemControllerTypeList,
                                         ref maskItemControllerIndexList,
                                         false,
-                                        maskItemConditionAdaptiveTriggerCompile, flag, ref isCheatsExist,
+                                        maskItemConditionAdaptiveTriggerCompile, joyconPair, ref isCheatsExist,
                                         licenseData, mouseData, keyboardData, maxDeflectionData, virtualDeviceSettings,
                                         ref needMacroFeature, ref needRapidFireFeature,
                                         ref needAdvancedMappingFeature, ref needRadialMenuFeature, false,
@@ -559,7 +559,7 @@ namespace reWASDCommon.MacroCompilers
                                         ref maskItemConditions, ref maskItemControllerTypeList,
                                         ref maskItemControllerIndexList,
                                         false,
-                                        maskItemConditionAdaptiveTriggerCompile, flag, ref isCheatsExist,
+                                        maskItemConditionAdaptiveTriggerCompile, joyconPair, ref isCheatsExist,
                                         licenseData, mouseData, keyboardData, maxDeflectionData, ref virtualDeviceSettings,
                                         ref needMacroFeature, ref needRapidFireFeature,
                                         ref needAdvancedMappingFeature, ref needRadialMenuFeature, false,
@@ -614,7 +614,7 @@ namespace reWASDCommon.MacroCompilers
                                         ref maskItemConditions, ref maskItemControllerTypeList,
                                         ref maskItemControllerIndexList,
                                         false,
-                                        maskItemConditionAdaptiveTriggerCompile, flag, ref isCheatsExist,
+                                        maskItemConditionAdaptiveTriggerCompile, joyconPair, ref isCheatsExist,
                                         licenseData, mouseData, keyboardData, maxDeflectionData, ref virtualDeviceSettings,
                                         ref needMacroFeature, ref needRapidFireFeature,
                                         ref needAdvancedMappingFeature, ref needRadialMenuFeature, false,
