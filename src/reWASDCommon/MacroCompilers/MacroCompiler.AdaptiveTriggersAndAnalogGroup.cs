@@ -316,28 +316,28 @@ public static partial class MacroCompiler
 		// Mapping to the opposite direction sets the inversion flag.
 		byte dstStickX = 130;
 		byte dstStickY = 131;
-		if ((object)analogGroup.LeftDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonLeftStickRight)
+		if (analogGroup.LeftDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonLeftStickRight)
 		{
 			invertX = true;
 		}
-		else if ((object)analogGroup.LeftDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonRightStickLeft)
+		else if (analogGroup.LeftDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonRightStickLeft)
 		{
 			dstStickX = 132;
 		}
-		else if ((object)analogGroup.LeftDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonRightStickRight)
+		else if (analogGroup.LeftDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonRightStickRight)
 		{
 			dstStickX = 132;
 			invertX = true;
 		}
-		if ((object)analogGroup.UpDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonLeftStickDown)
+		if (analogGroup.UpDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonLeftStickDown)
 		{
 			invertY = true;
 		}
-		else if ((object)analogGroup.UpDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonRightStickUp)
+		else if (analogGroup.UpDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonRightStickUp)
 		{
 			dstStickY = 133;
 		}
-		else if ((object)analogGroup.UpDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonRightStickDown)
+		else if (analogGroup.UpDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.GamepadButtonRightStickDown)
 		{
 			dstStickY = 133;
 			invertY = true;
@@ -370,7 +370,7 @@ public static partial class MacroCompiler
 			specialMode = true;
 			layerType = LayerType.LayerFlickStick;
 			// Inverted only when both horizontal directions are swapped together.
-			if ((object)analogGroup.LeftDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.MouseFlickRight && (object)analogGroup.RightDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.MouseFlickLeft)
+			if (analogGroup.LeftDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.MouseFlickRight && analogGroup.RightDirectionValue.SingleActivator.MappedKey == KeyScanCodeV2.MouseFlickLeft)
 			{
 				invertX = true;
 			}
