@@ -434,8 +434,7 @@ namespace reWASDCommon.MacroCompilers
             };
             deflectionPressList.Add(ifDefaultModeCheckPath2);
 
-            var deflectionPress = deflectionPressList.SelectMany(x => x).ToArray();
-            return deflectionPress;
+            return deflectionPressList.SelectMany(x => x).ToArray();
         }
 
         /// <summary>
@@ -488,9 +487,7 @@ namespace reWASDCommon.MacroCompilers
             deflectionPressList.Add(path4);
             deflectionPressList.Add(new byte[]{1});
             
-            var deflectionPress = deflectionPressList.SelectMany(x => x).ToArray();
-
-            return deflectionPress;
+            return deflectionPressList.SelectMany(x => x).ToArray();
         }
         #endregion
 
@@ -750,8 +747,7 @@ namespace reWASDCommon.MacroCompilers
             };
             deflectionPressList.Add(ifDefaultModeCheckPath2);
 
-            var deflectionPress = deflectionPressList.SelectMany(x => x).ToArray();
-            return deflectionPress;
+            return deflectionPressList.SelectMany(x => x).ToArray();
         }
         #endregion
     }
