@@ -60,10 +60,10 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 						int index = KeyScanCodeV2.GetIndex(controllerBinding.XBBinding.KeyScanCode);
 						// Scan-code index N (1-based) maps to byte (N-1)/8 and bit (N-1)%8. For
 						// example, index 0x1E (30) sets byte 3, bit 5, mask 0x20.
-						byte b = (byte)((index - 1) / 8);
+						byte baseOffset = (byte)((index - 1) / 8);
 						// The mask is truncated to byte, which is lossless because the shift is
 						// always 0..7.
-						byte b2 = (byte)(1 << (index - 1) % 8);
+						byte bitMask = (byte)(1 << (index - 1) % 8);
 						if (controllerProfileInfo.ControllerType.IsKeyboardStandart() && controllerBinding.XBBinding.KeyScanCode.IsCategoryKeyboardStandart)
 						{
 							// The keyboard bitmask is indexed by (index-1)/8, so index 255 lands
@@ -75,7 +75,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 								{
 									Tracer.TraceWriteTag(traceWriteTag, "    Unmap                             [Main   ]  Unmap     -> Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - " + controllerBinding.XBBinding.KeyScanCode.Description + "]");
 								}
-								newKernelRemap.Keyboard.UnmappedKeys[(int)b] |= b2;
+								newKernelRemap.Keyboard.UnmappedKeys[(int)baseOffset] |= bitMask;
 								unmappingPresent = true;
 							}
 							else
@@ -114,7 +114,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 								{
 									Tracer.TraceWriteTag(traceWriteTag, "    Unmap                             [Main   ]  Unmap     -> Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - " + controllerBinding.XBBinding.KeyScanCode.Description + "]");
 								}
-								newKernelRemap.Keyboard.UnmappedKeys[(int)b] |= b2;
+								newKernelRemap.Keyboard.UnmappedKeys[(int)baseOffset] |= bitMask;
 								unmappingPresent = true;
 							}
 							else
@@ -132,7 +132,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 								{
 									Tracer.TraceWriteTag(traceWriteTag, "    Unmap                             [Main   ]  Unmap     -> Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - " + controllerBinding.XBBinding.KeyScanCode.Description + "]");
 								}
-								newKernelRemap.Consumer.UnmappedButtons[(int)b] |= b2;
+								newKernelRemap.Consumer.UnmappedButtons[(int)baseOffset] |= bitMask;
 								unmappingPresent = true;
 							}
 							else
@@ -151,7 +151,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 								{
 									Tracer.TraceWriteTag(traceWriteTag, "    Unmap                             [Main   ]  Unmap     -> Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - " + controllerBinding.XBBinding.KeyScanCode.Description + "]");
 								}
-								newKernelRemap.Keyboard.UnmappedKeys[(int)b] |= b2;
+								newKernelRemap.Keyboard.UnmappedKeys[(int)baseOffset] |= bitMask;
 								unmappingPresent = true;
 							}
 							else
@@ -182,9 +182,9 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 						}
 						// Mouse-mask bits 5..8 belong to the axis directions (0x1E0), separate
 						// from buttons 0..4 and wheel bits 9..12.
-						for (byte b3 = 5; b3 <= 8; b3 = (byte)(b3 + 1))
+						for (byte offset = 5; offset <= 8; offset = (byte)(offset + 1))
 						{
-							newKernelRemap.Mouse.UnmappedButtons |= (ushort)(1 << (int)b3);
+							newKernelRemap.Mouse.UnmappedButtons |= (ushort)(1 << (int)offset);
 						}
 						unmappingPresent = true;
 					}
@@ -193,50 +193,50 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 						skippedAdvancedMapping = true;
 					}
 				}
-				List<GamepadButton> list = new List<GamepadButton>();
-				list.Add(GamepadButton.BTN_MOUSE_SCROLL_DOWN);
-				list.Add(GamepadButton.BTN_MOUSE_SCROLL_UP);
-				list.Add(GamepadButton.BTN_MOUSE_SCROLL_LEFT);
-				list.Add(GamepadButton.BTN_MOUSE_SCROLL_RIGHT);
-				foreach (GamepadButton item in list)
+				List<GamepadButton> directionalGamepadButtons = new List<GamepadButton>();
+				directionalGamepadButtons.Add(GamepadButton.BTN_MOUSE_SCROLL_DOWN);
+				directionalGamepadButtons.Add(GamepadButton.BTN_MOUSE_SCROLL_UP);
+				directionalGamepadButtons.Add(GamepadButton.BTN_MOUSE_SCROLL_LEFT);
+				directionalGamepadButtons.Add(GamepadButton.BTN_MOUSE_SCROLL_RIGHT);
+				foreach (GamepadButton directionalGamepadButton in directionalGamepadButtons)
 				{
-					XBBinding xBBinding = bindings.TryGetValue(item);
+					XBBinding xBBinding = bindings.TryGetValue(directionalGamepadButton);
 					// A direction with no binding, or one bound to anything but Unmap, leaves its
 					// wheel bit clear.
 					if (xBBinding == null || !xBBinding.IsUnmapped)
 					{
 						continue;
 					}
-					byte b4 = 0;
-					string text = "";
-					switch (item)
+					byte offset = 0;
+					string description = "";
+					switch (directionalGamepadButton)
 					{
 					case GamepadButton.BTN_MOUSE_SCROLL_DOWN:
-						b4 = 12;
-						text = "MouseWheelDown";
+						offset = 12;
+						description = "MouseWheelDown";
 						break;
 					case GamepadButton.BTN_MOUSE_SCROLL_UP:
-						b4 = 11;
-						text = "MouseWheelUp";
+						offset = 11;
+						description = "MouseWheelUp";
 						break;
 					case GamepadButton.BTN_MOUSE_SCROLL_LEFT:
-						b4 = 9;
-						text = "MouseWheelLeft";
+						offset = 9;
+						description = "MouseWheelLeft";
 						break;
 					case GamepadButton.BTN_MOUSE_SCROLL_RIGHT:
-						b4 = 10;
-						text = "MouseWheelRight";
+						offset = 10;
+						description = "MouseWheelRight";
 						break;
 					}
-					// b4 stays 0 only for a button not listed in the switch. Bit 0 is a real
+					// offset stays 0 only for a button not listed in the switch. Bit 0 is a real
 					// button bit, so 0 doubles as the "no match" value.
-					if (b4 != 0)
+					if (offset != 0)
 					{
 						if (!string.IsNullOrEmpty(traceWriteTag))
 						{
-							Tracer.TraceWriteTag(traceWriteTag, "    Unmap                             [Main   ]  Unmap     -> Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: {text}]");
+							Tracer.TraceWriteTag(traceWriteTag, "    Unmap                             [Main   ]  Unmap     -> Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: {description}]");
 						}
-						newKernelRemap.Mouse.UnmappedButtons |= (ushort)(1 << (int)b4);
+						newKernelRemap.Mouse.UnmappedButtons |= (ushort)(1 << (int)offset);
 						unmappingPresent = true;
 					}
 				}
@@ -255,8 +255,8 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 				return;
 			}
 			int index = KeyScanCodeV2.GetIndex(keyScanCode);
-			byte b = (byte)((index - 1) / 8);
-			byte b2 = (byte)(1 << (index - 1) % 8);
+			byte baseOffset = (byte)((index - 1) / 8);
+			byte bitMask = (byte)(1 << (index - 1) % 8);
 			if (controllerProfileInfo.ControllerType.IsKeyboardStandart() && keyScanCode.IsCategoryKeyboardStandart)
 			{
 				if (index <= 255 && UtilsCommon.IsKeyboardUnmapValid(index))
@@ -265,7 +265,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 					{
 						Tracer.TraceWriteTag(traceWriteTag, logText + "AutoUnmap    Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - {keyScanCode.Description}]");
 					}
-					kernelRemap.Keyboard.UnmappedKeys[(int)b] |= b2;
+					kernelRemap.Keyboard.UnmappedKeys[(int)baseOffset] |= bitMask;
 				}
 				else
 				{
@@ -298,7 +298,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 					{
 						Tracer.TraceWriteTag(traceWriteTag, logText + "AutoUnmap    Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - {keyScanCode.Description}]");
 					}
-					kernelRemap.Keyboard.UnmappedKeys[(int)b] |= b2;
+					kernelRemap.Keyboard.UnmappedKeys[(int)baseOffset] |= bitMask;
 				}
 				else
 				{
@@ -313,7 +313,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 					{
 						Tracer.TraceWriteTag(traceWriteTag, logText + "AutoUnmap    Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - {keyScanCode.Description}]");
 					}
-					kernelRemap.Consumer.UnmappedButtons[(int)b] |= b2;
+					kernelRemap.Consumer.UnmappedButtons[(int)baseOffset] |= bitMask;
 				}
 				else
 				{
@@ -330,7 +330,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 						// redirect can be told apart in the logs.
 						Tracer.TraceWriteTag(traceWriteTag, logText + "Source       Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - {keyScanCode.Description}]");
 					}
-					kernelRemap.Keyboard.UnmappedKeys[(int)b] |= b2;
+					kernelRemap.Keyboard.UnmappedKeys[(int)baseOffset] |= bitMask;
 				}
 				else
 				{
