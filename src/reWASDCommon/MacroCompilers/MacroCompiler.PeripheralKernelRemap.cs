@@ -75,7 +75,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 								{
 									Tracer.TraceWriteTag(traceWriteTag, "    Unmap                             [Main   ]  Unmap     -> Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - " + controllerBinding.XBBinding.KeyScanCode.Description + "]");
 								}
-								newKernelRemap.Keyboard.UnmappedKeys[(int)baseOffset] |= bitMask;
+								newKernelRemap.Keyboard.UnmappedKeys[baseOffset] |= bitMask;
 								unmappingPresent = true;
 							}
 							else
@@ -114,7 +114,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 								{
 									Tracer.TraceWriteTag(traceWriteTag, "    Unmap                             [Main   ]  Unmap     -> Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - " + controllerBinding.XBBinding.KeyScanCode.Description + "]");
 								}
-								newKernelRemap.Keyboard.UnmappedKeys[(int)baseOffset] |= bitMask;
+								newKernelRemap.Keyboard.UnmappedKeys[baseOffset] |= bitMask;
 								unmappingPresent = true;
 							}
 							else
@@ -132,7 +132,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 								{
 									Tracer.TraceWriteTag(traceWriteTag, "    Unmap                             [Main   ]  Unmap     -> Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - " + controllerBinding.XBBinding.KeyScanCode.Description + "]");
 								}
-								newKernelRemap.Consumer.UnmappedButtons[(int)baseOffset] |= bitMask;
+								newKernelRemap.Consumer.UnmappedButtons[baseOffset] |= bitMask;
 								unmappingPresent = true;
 							}
 							else
@@ -151,7 +151,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 								{
 									Tracer.TraceWriteTag(traceWriteTag, "    Unmap                             [Main   ]  Unmap     -> Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - " + controllerBinding.XBBinding.KeyScanCode.Description + "]");
 								}
-								newKernelRemap.Keyboard.UnmappedKeys[(int)baseOffset] |= bitMask;
+								newKernelRemap.Keyboard.UnmappedKeys[baseOffset] |= bitMask;
 								unmappingPresent = true;
 							}
 							else
@@ -182,9 +182,9 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 						}
 						// Mouse-mask bits 5..8 belong to the axis directions (0x1E0), separate
 						// from buttons 0..4 and wheel bits 9..12.
-						for (byte offset = 5; offset <= 8; offset = (byte)(offset + 1))
+						for (byte offset = 5; offset <= 8; offset++)
 						{
-							newKernelRemap.Mouse.UnmappedButtons |= (ushort)(1 << (int)offset);
+							newKernelRemap.Mouse.UnmappedButtons |= (ushort)(1 << offset);
 						}
 						unmappingPresent = true;
 					}
@@ -236,7 +236,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 						{
 							Tracer.TraceWriteTag(traceWriteTag, "    Unmap                             [Main   ]  Unmap     -> Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: {description}]");
 						}
-						newKernelRemap.Mouse.UnmappedButtons |= (ushort)(1 << (int)offset);
+						newKernelRemap.Mouse.UnmappedButtons |= (ushort)(1 << offset);
 						unmappingPresent = true;
 					}
 				}
@@ -265,7 +265,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 					{
 						Tracer.TraceWriteTag(traceWriteTag, logText + "AutoUnmap    Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - {keyScanCode.Description}]");
 					}
-					kernelRemap.Keyboard.UnmappedKeys[(int)baseOffset] |= bitMask;
+					kernelRemap.Keyboard.UnmappedKeys[baseOffset] |= bitMask;
 				}
 				else
 				{
@@ -298,7 +298,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 					{
 						Tracer.TraceWriteTag(traceWriteTag, logText + "AutoUnmap    Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - {keyScanCode.Description}]");
 					}
-					kernelRemap.Keyboard.UnmappedKeys[(int)baseOffset] |= bitMask;
+					kernelRemap.Keyboard.UnmappedKeys[baseOffset] |= bitMask;
 				}
 				else
 				{
@@ -313,7 +313,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 					{
 						Tracer.TraceWriteTag(traceWriteTag, logText + "AutoUnmap    Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - {keyScanCode.Description}]");
 					}
-					kernelRemap.Consumer.UnmappedButtons[(int)baseOffset] |= bitMask;
+					kernelRemap.Consumer.UnmappedButtons[baseOffset] |= bitMask;
 				}
 				else
 				{
@@ -330,7 +330,7 @@ private static void PreparePeripheralKernelRemap(byte controllerIndex, ref JALRA
 						// redirect can be told apart in the logs.
 						Tracer.TraceWriteTag(traceWriteTag, logText + "Source       Peripheral [" + $"{controllerProfileInfo.ControllerType.GetLetter()} {controllerIndex}: 0x{index:X2} - {keyScanCode.Description}]");
 					}
-					kernelRemap.Keyboard.UnmappedKeys[(int)baseOffset] |= bitMask;
+					kernelRemap.Keyboard.UnmappedKeys[baseOffset] |= bitMask;
 				}
 				else
 				{
