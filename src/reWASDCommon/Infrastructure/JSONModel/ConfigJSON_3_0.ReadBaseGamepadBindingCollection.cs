@@ -31,26 +31,26 @@ namespace reWASDCommon.Infrastructure.JSONModel
 		/// Fills one binding collection from the profile's masks, mappings and hardware elements,
 		/// and returns true only when something differs from the factory defaults. Parts absent
 		/// from the profile are set to defaults rather than left as they were, so the collection
-		/// always ends up fully initialised. For a shift collection, num is the shift number used
+		/// always ends up fully initialised. For a shift collection, shiftNum is the shift number used
 		/// to look up its own hardware elements.
 		/// </summary>
 		private bool ReadBaseGamepadBindingCollection(byte deviceIndex, BaseXBBindingCollection bindings, ShiftModificatorDictionary shiftModificators, ref RewasdJson rewasdJson, ref List<Mask> maskList, ref List<Mapping> mappingList, ShiftShift currShift = null)
 		{
 			// Worked out once up front because rumble durations below are scaled with it; when it
 			// is true a stored duration of 25 becomes 250 ms.
-			bool IsConvertPauseUnitsToMs = this.IsConvertPauseUnitsToMs(ref rewasdJson);
+			bool convertPauseUnitsToMs = this.IsConvertPauseUnitsToMs(ref rewasdJson);
 			bool result = false;
 			bool isShiftCollection = bindings.IsShiftCollection;
-			int num = 1;
+			int shiftNum = 1;
 			bool flag;
 			if (isShiftCollection)
 			{
 				ShiftXBBindingCollection shiftXBBindingCollection = (ShiftXBBindingCollection)bindings;
-				num = shiftXBBindingCollection.ShiftModificatorNum;
+				shiftNum = shiftXBBindingCollection.ShiftModificatorNum;
 				// A shift entered by a gamepad button can only be read together with its
 				// ShiftShift entry; without it the collection is left untouched and the method
 				// reports nothing custom.
-				if (shiftModificators[num].IsGamepad && currShift == null)
+				if (shiftModificators[shiftNum].IsGamepad && currShift == null)
 				{
 					flag = false;
 					return flag;
@@ -63,7 +63,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 			// Touchpad index 1 and 2 pick the first and second pad; a missing pad falls back to
 			// the default curve and the 13573 X/Y sensitivity, the same value the stick code
 			// treats as non-custom.
-			TouchpadElement touchpadHardware = this.GetTouchpadHardware(deviceIndex, ref rewasdJson, 1, isShiftCollection, num);
+			TouchpadElement touchpadHardware = this.GetTouchpadHardware(deviceIndex, ref rewasdJson, 1, isShiftCollection, shiftNum);
 			if (touchpadHardware != null)
 			{
 				this.ReadBaseTrackPad(bindings.Touchpad1DirectionalGroup, ref touchpadHardware, ref result);
@@ -77,7 +77,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 				bindings.Touchpad1DirectionalGroup.XSensitivity = 13573;
 				bindings.Touchpad1DirectionalGroup.YSensitivity = 13573;
 			}
-			TouchpadElement touchpadHardware2 = this.GetTouchpadHardware(deviceIndex, ref rewasdJson, 2, isShiftCollection, num);
+			TouchpadElement touchpadHardware2 = this.GetTouchpadHardware(deviceIndex, ref rewasdJson, 2, isShiftCollection, shiftNum);
 			if (touchpadHardware2 != null)
 			{
 				this.ReadBaseTrackPad(bindings.Touchpad2DirectionalGroup, ref touchpadHardware2, ref result);
@@ -160,7 +160,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 							// and only when the shift's set and the mask's set start with the same
 							// button id, both missing counting as equal. It gets no activators and
 							// does not count toward the result.
-							if (isShiftCollection && shiftModificators[num].IsGamepad && object.Equals(shiftModificators[num].GamepadButton, gamepadButtonDescription.Button))
+							if (isShiftCollection && shiftModificators[shiftNum].IsGamepad && object.Equals(shiftModificators[shiftNum].GamepadButton, gamepadButtonDescription.Button))
 							{
 								long? buttonId = currShift?.Set?[0].ButtonId;
 								long? buttonId2 = mask?.Set?[0].ButtonId;
@@ -438,7 +438,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 									bindings[button].SingleActivator.SetIsRumbleLocal(leftMotorSpeed > 0 && leftMotorSpeed <= 100, rightMotorSpeed > 0 && rightMotorSpeed <= 100, leftTrigerSpeed > 0 && leftTrigerSpeed <= 100, rightTriggerSpeed > 0 && rightTriggerSpeed <= 100);
 									// The duration is multiplied by 10 only for older pause units;
 									// 30 stored becomes 300 ms, otherwise it is used as stored.
-									bindings[button].SingleActivator.RumbleDuration = (IsConvertPauseUnitsToMs ? (num2 * 10U) : num2);
+									bindings[button].SingleActivator.RumbleDuration = (convertPauseUnitsToMs ? (num2 * 10U) : num2);
 									if (leftMotorSpeed > 0)
 									{
 										bindings[button].SingleActivator.RumbleLeftMotorSpeed = leftMotorSpeed;
@@ -580,10 +580,10 @@ namespace reWASDCommon.Infrastructure.JSONModel
 			}
 			// Hardware elements are fetched for the current shift number; a null result means the
 			// profile has nothing for that stick, and the defaults branch is used.
-			StickElement stickHardware = this.GetStickHardware(deviceIndex, ref rewasdJson, StickEnum.Left, isShiftCollection, num, false);
-			StickElement stickHardware2 = this.GetStickHardware(deviceIndex, ref rewasdJson, StickEnum.Right, isShiftCollection, num, false);
-			StickElement stickHardware3 = this.GetStickHardware(deviceIndex, ref rewasdJson, StickEnum.Additional, isShiftCollection, num, false);
-			StickElement stickHardware4 = this.GetStickHardware(deviceIndex, ref rewasdJson, StickEnum.Gyro, isShiftCollection, num, false);
+			StickElement stickHardware = this.GetStickHardware(deviceIndex, ref rewasdJson, StickEnum.Left, isShiftCollection, shiftNum, false);
+			StickElement stickHardware2 = this.GetStickHardware(deviceIndex, ref rewasdJson, StickEnum.Right, isShiftCollection, shiftNum, false);
+			StickElement stickHardware3 = this.GetStickHardware(deviceIndex, ref rewasdJson, StickEnum.Additional, isShiftCollection, shiftNum, false);
+			StickElement stickHardware4 = this.GetStickHardware(deviceIndex, ref rewasdJson, StickEnum.Gyro, isShiftCollection, shiftNum, false);
 			if (stickHardware != null)
 			{
 				bool? flag18 = stickHardware.DiagonalZones;
@@ -1076,8 +1076,8 @@ namespace reWASDCommon.Infrastructure.JSONModel
 				JALRALIA_GAMEPAD_STICK_DEFLECTION_NPROPCHANGE deflection4 = new JALRALIA_GAMEPAD_STICK_DEFLECTION_NPROPCHANGE(jalraLia_GAMEPAD_STICK_DEFLECTION5);
 				bindings.GyroTiltDirectionalGroup.Sensitivity = deflection4;
 			}
-			TriggerElement triggerHardware = this.GetTriggerHardware(deviceIndex, ref rewasdJson, LeftRightEnum.Left, isShiftCollection, num);
-			TriggerElement triggerHardware2 = this.GetTriggerHardware(deviceIndex, ref rewasdJson, LeftRightEnum.Right, isShiftCollection, num);
+			TriggerElement triggerHardware = this.GetTriggerHardware(deviceIndex, ref rewasdJson, LeftRightEnum.Left, isShiftCollection, shiftNum);
+			TriggerElement triggerHardware2 = this.GetTriggerHardware(deviceIndex, ref rewasdJson, LeftRightEnum.Right, isShiftCollection, shiftNum);
 			// Adaptive trigger settings are read only when the element has some; otherwise an
 			// existing settings object is kept untouched.
 			if (triggerHardware != null && this.IsAdaptiveTriggerSettingsPresent(triggerHardware))
