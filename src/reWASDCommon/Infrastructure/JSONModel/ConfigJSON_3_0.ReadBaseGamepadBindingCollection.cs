@@ -42,7 +42,6 @@ namespace reWASDCommon.Infrastructure.JSONModel
 			bool result = false;
 			bool isShiftCollection = bindings.IsShiftCollection;
 			int shiftNum = 1;
-			bool flag;
 			if (isShiftCollection)
 			{
 				ShiftXBBindingCollection shiftXBBindingCollection = (ShiftXBBindingCollection)bindings;
@@ -52,8 +51,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 				// reports nothing custom.
 				if (shiftModificators[shiftNum].IsGamepad && currShift == null)
 				{
-					flag = false;
-					return flag;
+					return false;
 				}
 			}
 			// Reset to global before reading, so that only a per-stick mouse value found later in
@@ -1106,8 +1104,7 @@ namespace reWASDCommon.Infrastructure.JSONModel
 					result = true;
 				}
 			}
-			flag = result;
-			return flag;
+			return result;
 		}
 	}
 }
