@@ -7,8 +7,8 @@ using Xunit;
 namespace reWASDCommon.Tests
 {
     /// <summary>
-    /// J5/J6 run only with WPF (the binding model); these are the byte emitters and the button
-    /// table they fill, which load without it.
+    /// Compiling a config or the slot-manager profile runs only with WPF (the binding model);
+    /// these are the byte emitters and the button table they fill, which load without it.
     /// </summary>
     public class CompilerTests
     {

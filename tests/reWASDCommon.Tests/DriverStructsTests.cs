@@ -14,7 +14,7 @@ namespace reWASDCommon.Tests
     public class DriverStructsTests
     {
         /// <summary>
-        /// J9: every driver struct that ServiceStructSizes names has the driver's byte size. A
+        /// Every driver struct that ServiceStructSizes names has the driver's byte size. A
         /// union (JALRALIA_KERNEL_REMAP, REWASD_CONTROLLER_STATE) keeps each view in a field of its
         /// own, so it is checked through its views, and a struct that ends in one up to the union.
         /// </summary>
@@ -44,7 +44,7 @@ namespace reWASDCommon.Tests
             Assert.Equal(Size(typeof(REWASD_SET_CONTROLLER_STATE_REQUEST)), Offset(typeof(REWASD_SET_CONTROLLER_STATE_REQUEST), "State") + Size(typeof(REWASD_CONTROLLER_STATE)));
         }
 
-        /// <summary>J9: a profile, a kernel remap and a controller state survive GetBytes and the read back.</summary>
+        /// <summary>A profile, a kernel remap and a controller state survive GetBytes and the read back.</summary>
         [Fact]
         public void DriverStructsRoundTripThroughBytes()
         {
@@ -74,7 +74,7 @@ namespace reWASDCommon.Tests
         }
 
         /// <summary>
-        /// J9: a gamepad with a built-in keypad in the last of the 15 slots fills that slot; its
+        /// A gamepad with a built-in keypad in the last of the 15 slots fills that slot; its
         /// keypad finds no slot left and is dropped.
         /// </summary>
         [Fact]

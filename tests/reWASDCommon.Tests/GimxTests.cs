@@ -9,7 +9,7 @@ namespace reWASDCommon.Tests
     public class GimxTests
     {
         /// <summary>
-        /// J14 (the reply half; the port itself is kernel32): an ESP32 version reply laid out by
+        /// The firmware check's reply half (the port itself is kernel32): an ESP32 version reply laid out by
         /// the dongle protocol (header 0xF3 "reWASD", board type, version, LED flag, MAC, CRC-8 in
         /// the last byte) is accepted, gives the MAC and LED flag, and the checks reject a bad CRC,
         /// another board and another version. The CRC is the one the probe carries: the probe's

@@ -93,7 +93,7 @@ namespace reWASDCommon.Tests
             Assert.False(masks.Exists(x => x.MaskMask.Equals(new MaskMask { Id = 4, Set = new List<Set> { new Set { DeviceId = 2, ButtonId = 2 } } })));
         }
 
-        // J3 through ConfigJSON_3_0 itself.
+        // The config check (schema, version, app name) through ConfigJSON_3_0 itself.
         [Fact]
         public void ConfigIsCheckedBySchemaAndGivesVersionAndAppName()
         {

@@ -10,7 +10,7 @@ namespace reWASDCommon.Tests
     public class LedRadialTests
     {
         /// <summary>
-        /// J11: the icon catalogue (built-in icons first, then the user's) written as JSON reads
+        /// The icon catalogue (built-in icons first, then the user's) written as JSON reads
         /// back with each icon's kind, which the IconType value picks.
         /// </summary>
         [Fact]
